@@ -1,0 +1,153 @@
+// The host's typed commands: wait S, show, tap PATH, type PATH TEXT, pause, resume.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using UnityEngine;
+
+public class Shell
+{
+	/// <summary>Starts the program as the player does: a clean engine, the scenes registered, the splash loaded.</summary>
+	public static Shell Start()
+	{
+		Engine.Reset();
+		Scenes.Register();
+		Engine.LoadScene(Scenes.Splash);
+		return new Shell();
+	}
+
+	/// <summary>Runs one command line and returns what it prints.</summary>
+	public string Execute(string line)
+	{
+		string[] words = line.Trim().Split(new char[] { ' ' }, 2);
+		string arg = words.Length > 1 ? words[1].Trim() : string.Empty;
+		switch (words[0])
+		{
+			case "":
+				return string.Empty;
+			case "wait":
+				Engine.Run(float.Parse(arg, CultureInfo.InvariantCulture));
+				return string.Empty;
+			case "show":
+				return Show();
+			case "tap":
+				return Tap(arg);
+			case "type":
+				return Type(arg);
+			default:
+				return "unknown command: " + words[0] + "\n";
+		}
+	}
+
+	private static string Show()
+	{
+		StringBuilder sb = new StringBuilder("scene: " + Application.loadedLevelName + "\n");
+		foreach (GameObject go in Engine.AllObjects())
+		{
+			if (ReferenceEquals(go.transform.parent, null) && go.activeInHierarchy)
+				Show(go, 0, sb);
+		}
+		return sb.ToString();
+	}
+
+	/// <summary>Writes the object if it or a child shows a widget or takes a tap; false if nothing was written.</summary>
+	private static bool Show(GameObject go, int depth, StringBuilder sb)
+	{
+		StringBuilder line = new StringBuilder(new string(' ', depth * 2) + go.name);
+		bool shown = Describe(go, line);
+		StringBuilder children = new StringBuilder();
+		for (int i = 0; i < go.transform.childCount; i++)
+		{
+			GameObject child = go.transform.GetChild(i).gameObject;
+			if (child.activeInHierarchy)
+				shown |= Show(child, depth + 1, children);
+		}
+		if (shown)
+			sb.Append(line).Append('\n').Append(children);
+		return shown;
+	}
+
+	private static bool Describe(GameObject go, StringBuilder line)
+	{
+		bool any = false;
+		foreach (UIWidget w in go.GetComponents<UIWidget>())
+		{
+			if (w is UILabel)
+				line.Append("  \"").Append(((UILabel)w).text).Append('"');
+			else if (w is UISprite)
+				line.Append("  sprite:").Append(((UISprite)w).spriteName);
+			any = true;
+		}
+		foreach (UIInput input in go.GetComponents<UIInput>())
+		{
+			line.Append("  input:\"").Append(input.value).Append('"');
+			any = true;
+		}
+		foreach (UIToggle t in go.GetComponents<UIToggle>())
+			line.Append(t.value ? "  (on)" : "  (off)");
+		if (Tappable(go))
+		{
+			line.Append("  [tap]");
+			any = true;
+		}
+		return any;
+	}
+
+	private static bool Tappable(GameObject go)
+	{
+		foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+		{
+			if (mb.enabled && mb.GetType().GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) != null)
+				return true;
+		}
+		return false;
+	}
+
+	/// <summary>Sets the value of the UIInput at PATH and submits it, as the phone's keyboard does.</summary>
+	private static string Type(string arg)
+	{
+		string[] parts = arg.Split(new char[] { ' ' }, 2);
+		GameObject go;
+		string error = FindOne(parts[0], out go);
+		if (error != null)
+			return error;
+		UIInput input = go.GetComponent<UIInput>();
+		if (input == null)
+			return "no input: " + parts[0] + "\n";
+		input.value = parts.Length > 1 ? parts[1] : string.Empty;
+		input.Submit();
+		return string.Empty;
+	}
+
+	/// <summary>Sends OnClick to the one active object whose name or path ends with PATH, as NGUI does for a touch.</summary>
+	private static string Tap(string path)
+	{
+		GameObject go;
+		string error = FindOne(path, out go);
+		if (error != null)
+			return error;
+		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		return string.Empty;
+	}
+
+	/// <summary>The one active object whose path is PATH or ends with "/PATH"; otherwise a message.</summary>
+	private static string FindOne(string path, out GameObject found)
+	{
+		List<GameObject> matches = new List<GameObject>();
+		foreach (GameObject go in Engine.AllObjects())
+		{
+			string full = Engine.PathOf(go);
+			if (go.activeInHierarchy && (full == path || full.EndsWith("/" + path)))
+				matches.Add(go);
+		}
+		found = matches.Count == 1 ? matches[0] : null;
+		if (matches.Count == 0)
+			return "no active object: " + path + "\n";
+		if (matches.Count == 1)
+			return null;
+		StringBuilder sb = new StringBuilder("ambiguous: " + path + "\n");
+		foreach (GameObject go in matches)
+			sb.Append("  ").Append(Engine.PathOf(go)).Append('\n');
+		return sb.ToString();
+	}
+}

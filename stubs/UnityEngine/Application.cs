@@ -1,0 +1,73 @@
+// Stand-in for the Unity engine (UnityEngine.Application, Debug, Handheld).
+using System;
+
+namespace UnityEngine
+{
+	public static class Application
+	{
+		public static string loadedLevelName { get; internal set; }
+
+		public static void LoadLevel(string name)
+		{
+			Engine.RequestLoad(name, false, new AsyncOperation());
+		}
+
+		public static AsyncOperation LoadLevelAsync(string levelName)
+		{
+			AsyncOperation op = new AsyncOperation();
+			Engine.RequestLoad(levelName, false, op);
+			return op;
+		}
+	}
+
+	public static class Debug
+	{
+		public static void Log(object message)
+		{
+			Console.Error.WriteLine(message);
+		}
+
+		public static void LogWarning(object message)
+		{
+			Console.Error.WriteLine("warning: " + message);
+		}
+
+		public static void LogError(object message)
+		{
+			Engine.Errors.Add(Convert.ToString(message));
+			Console.Error.WriteLine("error: " + message);
+		}
+
+		public static void LogException(Exception exception)
+		{
+			Engine.Errors.Add(exception.ToString());
+			Console.Error.WriteLine("exception: " + exception);
+		}
+	}
+
+	/// <summary>The phone's movie player: there is no screen here, so playing a movie logs its file name.</summary>
+	public static class Handheld
+	{
+		public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode, FullScreenMovieScalingMode scalingMode)
+		{
+			Debug.Log("movie: " + path);
+			return true;
+		}
+	}
+
+	public enum FullScreenMovieControlMode
+	{
+		Full = 0,
+		Minimal = 1,
+		CancelOnInput = 2,
+		Hidden = 3,
+	}
+
+	public enum FullScreenMovieScalingMode
+	{
+		None = 0,
+		AspectFit = 1,
+		AspectFill = 2,
+		Fill = 3,
+	}
+}

@@ -1,0 +1,53 @@
+// Stand-in for the Unity engine (UnityEngine.Mathf).
+using System;
+
+namespace UnityEngine
+{
+	public static class Mathf
+	{
+		public static float Clamp(float value, float min, float max)
+		{
+			return value < min ? min : (value > max ? max : value);
+		}
+
+		public static int Clamp(int value, int min, int max)
+		{
+			return value < min ? min : (value > max ? max : value);
+		}
+
+		public static float Clamp01(float value)
+		{
+			return Clamp(value, 0f, 1f);
+		}
+
+		public static float Max(float a, float b)
+		{
+			return a > b ? a : b;
+		}
+
+		public static int Max(int a, int b)
+		{
+			return a > b ? a : b;
+		}
+
+		public static int RoundToInt(float f)
+		{
+			return (int)Math.Round(f, MidpointRounding.ToEven);
+		}
+
+		public static float Lerp(float a, float b, float t)
+		{
+			return a + (b - a) * Clamp01(t);
+		}
+
+		public static float Floor(float f)
+		{
+			return (float)Math.Floor(f);
+		}
+
+		public static float Sqrt(float f)
+		{
+			return (float)Math.Sqrt(f);
+		}
+	}
+}
