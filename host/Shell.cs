@@ -126,6 +126,8 @@ public class Shell
 		string error = FindOne(path, out go);
 		if (error != null)
 			return error;
+		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 		return string.Empty;
 	}

@@ -324,7 +324,7 @@ public class AdventureResultEvent : MonoBehaviour
     IEnumerator UpdateClearStar()
     {
         int starCount = 0;
-        ClientDataManager.Stage_Clear_Info stage_Info = null;
+        ClientDataManager.Stage_Clear_Info stage_Info = new ClientDataManager.Stage_Clear_Info();
         StageRewardTableManager.SRewardTable stage_Reward = null;
         if (DungeonSceneScriptManager.Instance.m_DungeonPlayEvent.Game_Success)
         {

@@ -162,13 +162,13 @@ public class AttendanceItem : MonoBehaviour
 			case ItemTableManager.ItemType.Type_Random_Gear:
 				UIGoodsIcon _random = iconObj.GetComponent<UIGoodsIcon>();
 				// Random rewards show the item's name instead of a quantity.
-				_random.SetItem(GoodsManager.Instance.GetSpriteName((ItemTableManager.ItemType)_table.nItemType), GoodsManager.Instance.GetItemName((ItemTableManager.ItemType)_table.nItemType), true );
+				_random.SetItem(GoodsManager.Instance.GetSpriteName((ItemType)_table.nItemType), GoodsManager.Instance.GetItemName((ItemType)_table.nItemType), true );
 				break;
 			default:
 				UIGoodsIcon _goods = iconObj.GetComponent<UIGoodsIcon>();
 				// Plain goods show the amount with group separators under the current culture,
 				// e.g. 12000 as "12,000".
-				_goods.SetItem(GoodsManager.Instance.GetSpriteName((ItemTableManager.ItemType)_table.nItemType), string.Format("{0:n0}", _table.nItemTypeValue), false );
+				_goods.SetItem(GoodsManager.Instance.GetSpriteName((ItemType)_table.nItemType), string.Format("{0:n0}", _table.nItemTypeValue), false );
 				break;
 		}
 	}

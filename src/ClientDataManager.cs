@@ -1184,6 +1184,32 @@ public class ClientDataManager
     public int nAccountRank;
   }
 
+  /// <summary>
+  /// What a mail was sent for (mail_type); its header text's string id ends in the same number.
+  /// </summary>
+  public enum MAIL_TYPE
+  {
+    DAILY = 111,
+    WEEKLY = 112,
+    GUILD_EXP = 113,
+    SWORD = 121,
+    SWORD_PREMIUM = 122,
+    SWORD_BUY = 123,
+    SWORD_FRIEND = 124,
+    SWORD_REGISTER = 125,
+    ENTER_FREE = 126,
+    SEAL = 127,
+    EVOLVE = 128,
+    POINT = 131,
+    POINT_ADS = 132,
+    POINT_BUY = 133,
+    POINT_GUILD = 134,
+    CRYSTAL = 201,
+    CRYSTAL_EVENT = 202,
+    GEM = 203,
+    GEM_EVENT = 204,
+  }
+
   public struct Mail_Info
   {
     public int mailID;
@@ -3794,7 +3820,7 @@ public class ClientDataManager
           if (!swordNew.activeInHierarchy)
             swordNew.SetActive(true);
           break;
-        case (int)MailCategory.Type_Friend_Point:
+        case (int)MailCategory.Type_Point:
           if (!friendPointNew.activeInHierarchy)
             friendPointNew.SetActive(true);
           break;
@@ -3840,7 +3866,7 @@ public class ClientDataManager
       switch (m_vMailList[i].category)
       {
         case (int)MailCategory.Type_Sword:
-        case (int)MailCategory.Type_Friend_Point:
+        case (int)MailCategory.Type_Point:
         case (int)MailCategory.Type_Gift:
           mailList.Add(m_vMailList[i]);
           break;

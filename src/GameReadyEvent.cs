@@ -1,5 +1,5 @@
 using UnityEngine;
-using Magi.LoadAssetbundle;
+using LoadPrefabComplateCB = Magi.LoadAssetbundle.LoadPrefabComplateCB;
 
 /// <summary>
 /// Battle preparation panel. Sets up each game mode's title, background, team and ticket display,

@@ -64,6 +64,55 @@ public enum ItemType
     ,Type_Random_Special_Character_Grade_5 = 95
     ,Type_Random_Special_Character_Grade_6 = 96
 
+    // 우편 보상: 캐릭터/장비 상자와 뽑기권
+    ,CTA = Type_Character_Reward
+    ,GEAR = Type_Gear_Reward
+    ,CTABoxLowGrade = 61
+    ,CTABoxMidGrade = 62
+    ,CTABoxHighGrade = 63
+    ,CTABoxNonEvo = 64
+    ,GearBoxLowGrade = 65
+    ,GearBoxMidGrade = 66
+    ,GearBoxHighGrade = 67
+    ,GearBoxNonEvo = 68
+    ,GearBoxSpecial = 69
+    ,WeaponGachaTicket = 71
+    ,ArmorGachaTicket = 72
+    ,WeaponGradeRandom = 77
+    ,RaceGradeRandom = 78
+    ,ArmorGradeRandom = 79
+    ,AccessaryGradeRandom = 80
+
+    // 무한의 탑 보상 상자
+    ,Type_Random_Point2 = 301
+    ,Type_Random_Point5 = 302
+    ,Type_Random_Point10 = 303
+    ,Type_Point_Treasure = 304
+    ,Type_Random_Body1 = 305
+    ,Type_Random_Body2 = 306
+    ,Type_Random_Body5 = 307
+    ,Type_Random_Body10 = 308
+    ,Type_Body_Treasure = 309
+    ,Type_Random_Skill2 = 310
+    ,Type_Random_Skill5 = 311
+    ,Type_Random_Skill10 = 312
+    ,Type_Skill_Treasure = 313
+
+    // 연금 재료 상자
+    ,AlchemyIceWaterSmall = 401
+    ,AlchemyIceWaterMiddle = 402
+    ,AlchemyIceWaterLarge = 403
+    ,AlchemyIceWaterEX = 404
+    ,AlchemyAlcoholSmall = 405
+    ,AlchemyAlcoholMiddle = 406
+    ,AlchemyAlcoholLarge = 407
+    ,AlchemyAlcoholEX = 408
+    ,AlchemySpoonRandom = 409
+    ,AlchemyYuzuJuiceSmall = 410
+    ,AlchemyYuzuJuiceMiddle = 411
+    ,AlchemyYuzuJuiceLarge = 412
+    ,AlchemyYuzuJuiceEX = 413
+
     ,Type_Cash = 1000
 
 }

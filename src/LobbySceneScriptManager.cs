@@ -827,9 +827,9 @@ public class LobbySceneScriptManager : MonoBehaviour {
 
 			ClientDataManager.Instance.ClosePrevPanel(!isPrev);
 			
-			// Only Panel_EventDungeon_BossAttack_LevelSelect selects BossAttack; every other
-			// panelType opens in Trial mode.
-			m_EventDungeonSelectEvent.OpenEventDungeonSelect(panelType.Equals(ClientDataManager.Panel_Type.Panel_EventDungeon_BossAttack_LevelSelect) ? EventDungeonSelectEvent.EventDungeonMode.BossAttack : EventDungeonSelectEvent.EventDungeonMode.Trial);
+			// Only Panel_EventDungeon_BossAttack_LevelSelect selects the boss level select; every
+			// other panelType opens in time attack mode.
+			m_EventDungeonSelectEvent.OpenEventDungeonSelect(panelType.Equals(ClientDataManager.Panel_Type.Panel_EventDungeon_BossAttack_LevelSelect) ? EventDungeonSelectEvent.EventDungeonMode.Type_BossAttack_LevelSelect : EventDungeonSelectEvent.EventDungeonMode.Type_TimeAttack);
 		}
 	}
 	

@@ -4,24 +4,6 @@ using System.Collections.Generic;
 using LitJson;
 
 /// <summary>
-/// Serialized so each tab's toggle, title and new marker can be set in the inspector.
-/// </summary>
-[System.Serializable]
-public class UIMissionToggle
-{
-	public UIToggle toggle;
-	public UILabel titleLb;
-	public GameObject newObj;
-
-	~UIMissionToggle()
-	{
-		toggle = null;
-		titleLb = null;
-		newObj = null;
-	}
-}
-
-/// <summary>
 /// Mission panel with Daily, Weekly and Challenge tabs; rows are built after the server answers the
 /// mission list request.
 /// </summary>

@@ -218,7 +218,7 @@ public class PatchManager : MonoBehaviour
         // 파일 다운로드 체크
         if (!string.IsNullOrEmpty(www.error))
         {
-            GameResourceUpdateScene.Instance.UpdateMessageBox(UIUpdateMessageBox.eStringType.RetryUpdatePatchInfo);
+            GameResourceUpdateScene.Instance.UpdateMessageBox(UIUpdateMessageBox.eStringType.RetryUpdatePatchInfo, false);
 
             www.Dispose();
             yield break;

@@ -293,7 +293,7 @@ public class PowerUpFrame : MonoBehaviour {
 		if(CheckProperty(skillTable, out isBuff, out isDebuff)) {
 			// The damage goes to the team opposite the active character's team.
 			if(CharacterManager.Instance.GetAvailableCharacterList(
-				activeCharacter.teamType.Equals(CharacterTeam.Type_Player) ? CharacterTeam.Type_Monster : CharacterTeam.Type_Player,	// activeCharacter Team 반대방향으로 데미지 입히는중
+				activeCharacter.teamType.Equals(CharacterTeam.Type_Player) ? CharacterTeam.Type_Enemy : CharacterTeam.Type_Player,	// activeCharacter Team 반대방향으로 데미지 입히는중
 				ref availableList)) {
 				for(int i = 0; i < availableList.Count; i ++) {
 					availableList[i].InstantlyDamage(activeCharacter, skillTable.skillPropertyList);
@@ -311,7 +311,7 @@ public class PowerUpFrame : MonoBehaviour {
 
 			if(isDebuff) {
 				if(CharacterManager.Instance.GetAvailableCharacterList(
-					activeCharacter.teamType.Equals(CharacterTeam.Type_Player) ? CharacterTeam.Type_Monster : CharacterTeam.Type_Player,
+					activeCharacter.teamType.Equals(CharacterTeam.Type_Player) ? CharacterTeam.Type_Enemy : CharacterTeam.Type_Player,
 					ref availableList)) {
 					for(int i = 0; i < availableList.Count; i ++) {
 						availableList[i].AddDebuff(skillTable.skillPropertyList, activeCharacter);

@@ -103,7 +103,7 @@ public class StageRewardTableManager : MonoBehaviour
     /// <summary>
     /// Clears the caller's list. It adds the stage's goods entry first when its count is non-zero,
     /// then the stage's list rows sorted by type ascending and value descending. Example:
-    /// WEAPON_EXP 5, PLAYER_EXP 3, PLAYER_EXP 9 become PLAYER_EXP 9, PLAYER_EXP 3, WEAPON_EXP 5
+    /// Type_Gear_Reward 5, Type_Character_Reward 3, Type_Character_Reward 9 become Type_Character_Reward 9, Type_Character_Reward 3, Type_Gear_Reward 5
     /// after the goods entry.
     /// </summary>
     public bool FindStageRewardList(int stageID, ref List<GoodsManager.GoodsPair> rewardPairList)
@@ -125,10 +125,10 @@ public class StageRewardTableManager : MonoBehaviour
         {
             if (m_vStageReward_List[n].nStageID.Equals(stageID))
             {
-                // The reward ID is stored as the pair's value, and the flag picks the PLAYER_EXP
-                // or WEAPON_EXP type.
+                // The reward ID is stored as the pair's value, and the flag picks the character
+                // or gear reward type.
                 myGoodsPairList.Add(new GoodsManager.GoodsPair(
-                    m_vStageReward_List[n].isCharacterReward ? ItemType.PLAYER_EXP : ItemType.WEAPON_EXP,
+                    m_vStageReward_List[n].isCharacterReward ? ItemType.Type_Character_Reward : ItemType.Type_Gear_Reward,
                     m_vStageReward_List[n].nRewardID));
             }
         }

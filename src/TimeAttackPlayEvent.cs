@@ -245,7 +245,7 @@ public class TimeAttackPlayEvent : MonoBehaviour {
 				{
 					cb = new Magi.LoadAssetbundle.LoadPrefabComplateCB(LoadPrefabCompleteCB);
 					// Team and isElit reach the callback as param[0] and param[1].
-					CharacterManager.Instance.LoadFromTable(characterTable.id, System.Guid.NewGuid(), string.Empty, cb, (int)CharacterTeam.Enemy, respawnCharacterPairGroup[Respawncount].isElit);
+					CharacterManager.Instance.LoadFromTable(characterTable.id, System.Guid.NewGuid(), string.Empty, cb, (int)CharacterTeam.Type_Enemy, respawnCharacterPairGroup[Respawncount].isElit);
 				}
 			}
 		}

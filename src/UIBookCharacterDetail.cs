@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Magi.LoadAssetbundle;
+using LoadPrefabComplateCB = Magi.LoadAssetbundle.LoadPrefabComplateCB;
 
 /// <summary>
 /// Detail view for one character. It shows awakening steps, lets the player browse the evolution

@@ -27,10 +27,10 @@ public class UICharacterEnchantFrame : MonoBehaviour
 	public GameObject confirmBtn;
 	public UILabel confirmBtnLb;
 	
-	private ClientDataManager.Mon_Info characterInfo = null;
+	private ClientDataManager.Mon_Info characterInfo = new ClientDataManager.Mon_Info();
 	private CharacterTableManager.CTable characterTable = null;
 	
-	private ClientDataManager.Mon_Info selectCharacterInfo = null;
+	private ClientDataManager.Mon_Info selectCharacterInfo = new ClientDataManager.Mon_Info();
 	/// <summary>
 	/// 0 means nothing is selected, so a nMonID of 0 can never be picked.
 	/// </summary>

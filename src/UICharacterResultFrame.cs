@@ -111,7 +111,7 @@ public class UICharacterResultFrame : MonoBehaviour
 			// evolution item type.
 			if(characterTable.grade >= 5)
 			{
-				ChatManager.Instance.SendGetItem( resultType.Equals( CharacterManagerResultType.Type_Rebirth )? (int)ItemType.Type_Monster_Rebirth : (int)ItemType.Type_Monster_Evolution, characterTable.id );
+				ChatManager.Instance.SendGetItem( resultType.Equals( CharacterManagerResultType.Type_Rebirth )? (int)ChatGetItemFrom.Type_Rebirth : (int)ChatGetItemFrom.Type_Evolution, characterTable.id );
 			}
 			StartCoroutine( "RebirthResultProcess" );
 		}

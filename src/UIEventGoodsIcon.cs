@@ -88,9 +88,9 @@ public class UIEventGoodsIcon
 
 		UIGoodsIcon iconData = iconObj.GetComponent<UIGoodsIcon>();
 
-		iconData.SetItem( GoodsManager.Instance.GetSpriteName((ItemTableManager.ItemType)info.rewardType), GoodsManager.Instance.GetSpecialEventGoodsValueText((ItemTableManager.ItemType)info.rewardType, info.rewardValue), true );
+		iconData.SetItem( GoodsManager.Instance.GetSpriteName((ItemType)info.rewardType), GoodsManager.Instance.GetSpecialEventGoodsValueText((ItemType)info.rewardType, info.rewardValue), true );
 		// The random reward's grade is shown through the level text.
-		iconData.SetLevel( GoodsManager.Instance.GetRandomItemsGrade( (ItemTableManager.ItemType)info.rewardType ).ToString() );
+		iconData.SetLevel( GoodsManager.Instance.GetRandomItemsGrade( (ItemType)info.rewardType ).ToString() );
 
 		coverObj.SetActive( info.id <= SpecialEventManager.Instance.GetRewardStep );
 	}
@@ -108,7 +108,7 @@ public class UIEventGoodsIcon
 		
 		UIGoodsIcon iconData = iconObj.GetComponent<UIGoodsIcon>();
 
-		iconData.SetItem( GoodsManager.Instance.GetSpriteName((ItemTableManager.ItemType)info.rewardType), GoodsManager.Instance.GetSpecialEventGoodsValueText((ItemTableManager.ItemType)info.rewardType, info.rewardValue), false );
+		iconData.SetItem( GoodsManager.Instance.GetSpriteName((ItemType)info.rewardType), GoodsManager.Instance.GetSpecialEventGoodsValueText((ItemType)info.rewardType, info.rewardValue), false );
 
 		coverObj.SetActive( info.id <= SpecialEventManager.Instance.GetRewardStep );
 	}

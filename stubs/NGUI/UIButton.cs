@@ -9,6 +9,10 @@ public class UIButton : MonoBehaviour
 
 	public List<EventDelegate> onClick = new List<EventDelegate>();
 	public bool isEnabled = true;
+	public string normalSprite;
+	public string hoverSprite;
+	public string pressedSprite;
+	public string disabledSprite;
 
 	void OnClick()
 	{
@@ -24,13 +28,27 @@ public class UIButton : MonoBehaviour
 public class UIEventListener : MonoBehaviour
 {
 	public delegate void VoidDelegate(GameObject go);
+	public delegate void BoolDelegate(GameObject go, bool state);
+	public delegate void TouchDelegate();
 
 	public VoidDelegate onClick;
+	public BoolDelegate onPress;
+
+	/// <summary>Raised when a touch goes down on the object (a member this game's NGUI copy adds).</summary>
+	public TouchDelegate onTouch;
 
 	void OnClick()
 	{
 		if (onClick != null)
 			onClick(gameObject);
+	}
+
+	void OnPress(bool isPressed)
+	{
+		if (onPress != null)
+			onPress(gameObject, isPressed);
+		if (isPressed && onTouch != null)
+			onTouch();
 	}
 
 	public static UIEventListener Get(GameObject go)

@@ -107,9 +107,13 @@ public class TweenAlpha : UITweener
 
 	protected override void OnUpdate(float factor)
 	{
+		float alpha = Mathf.Lerp(from, to, factor);
 		UIWidget widget = GetComponent<UIWidget>();
 		if (widget != null)
-			widget.alpha = Mathf.Lerp(from, to, factor);
+			widget.alpha = alpha;
+		UIPanel panel = GetComponent<UIPanel>();
+		if (panel != null)
+			panel.alpha = alpha;
 	}
 }
 

@@ -7,6 +7,30 @@ namespace UnityEngine
 	{
 		public static string loadedLevelName { get; internal set; }
 
+		/// <summary>The folder the game keeps its files in (set by the host).</summary>
+		public static string persistentDataPath = System.IO.Path.GetTempPath();
+
+		/// <summary>The device's language (set by the host).</summary>
+		public static SystemLanguage systemLanguage = SystemLanguage.English;
+
+		public static RuntimePlatform platform
+		{
+			get { return RuntimePlatform.Android; }
+		}
+
+		public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+
+		public static void Quit()
+		{
+			Engine.QuitRequested = true;
+			Debug.Log("quit");
+		}
+
+		public static void OpenURL(string url)
+		{
+			Debug.Log("open url: " + url);
+		}
+
 		public static void LoadLevel(string name)
 		{
 			Engine.RequestLoad(name, false, new AsyncOperation());
@@ -16,6 +40,13 @@ namespace UnityEngine
 		{
 			AsyncOperation op = new AsyncOperation();
 			Engine.RequestLoad(levelName, false, op);
+			return op;
+		}
+
+		public static AsyncOperation LoadLevelAdditiveAsync(string levelName)
+		{
+			AsyncOperation op = new AsyncOperation();
+			Engine.RequestLoad(levelName, true, op);
 			return op;
 		}
 	}
@@ -52,6 +83,19 @@ namespace UnityEngine
 		{
 			Debug.Log("movie: " + path);
 			return true;
+		}
+
+		public static void Vibrate()
+		{
+		}
+	}
+
+	public static class SystemInfo
+	{
+		/// <summary>One id per machine and user, stable across starts.</summary>
+		public static string deviceUniqueIdentifier
+		{
+			get { return (System.Environment.MachineName + "-" + System.Environment.UserName).ToLowerInvariant(); }
 		}
 	}
 

@@ -24,3 +24,14 @@ namespace UnityEngine
 	{
 	}
 }
+
+namespace UnityEngine
+{
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class AddComponentMenu : Attribute
+	{
+		public AddComponentMenu(string menuName)
+		{
+		}
+	}
+}

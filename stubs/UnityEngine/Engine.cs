@@ -41,6 +41,9 @@ namespace UnityEngine
 		/// <summary>Every scene loaded since the last Reset, in order.</summary>
 		public static readonly List<string> LoadedScenes = new List<string>();
 
+		/// <summary>Set once the game calls Application.Quit; the host ends then.</summary>
+		public static bool QuitRequested;
+
 		/// <summary>Every error and exception logged since the last Reset.</summary>
 		public static readonly List<string> Errors = new List<string>();
 
@@ -66,7 +69,9 @@ namespace UnityEngine
 			LoadedScenes.Clear();
 			Errors.Clear();
 			suspended = 0;
+			QuitRequested = false;
 			Time.Reset();
+			Random.Reset();
 		}
 
 		/// <summary>Loads a registered scene at once, as the player does with the first scene.</summary>
@@ -86,6 +91,7 @@ namespace UnityEngine
 		/// <summary>Runs one frame: Start, Invoke, Update, coroutines, LateUpdate, end of frame, destruction, scene loads.</summary>
 		public static void Step()
 		{
+			WWW.WaitForReplies();
 			Time.Advance(FrameStep);
 			foreach (MonoBehaviour mb in behaviours.ToArray())
 			{
@@ -403,6 +409,8 @@ namespace UnityEngine
 				return ((Coroutine)wait).done;
 			if (wait is AsyncOperation)
 				return ((AsyncOperation)wait).isDone;
+			if (wait is WWW)
+				return ((WWW)wait).isDone;
 			return true;
 		}
 

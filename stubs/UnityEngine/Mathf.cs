@@ -40,6 +40,36 @@ namespace UnityEngine
 			return a + (b - a) * Clamp01(t);
 		}
 
+		public static float Min(float a, float b)
+		{
+			return a < b ? a : b;
+		}
+
+		public static int Min(int a, int b)
+		{
+			return a < b ? a : b;
+		}
+
+		public static float Abs(float f)
+		{
+			return Math.Abs(f);
+		}
+
+		public static int Abs(int value)
+		{
+			return Math.Abs(value);
+		}
+
+		public static float Round(float f)
+		{
+			return (float)Math.Round(f, MidpointRounding.ToEven);
+		}
+
+		public static int CeilToInt(float f)
+		{
+			return (int)Math.Ceiling(f);
+		}
+
 		public static float Floor(float f)
 		{
 			return (float)Math.Floor(f);

@@ -146,7 +146,7 @@ namespace UnityEngine
 
 		private static bool IsSerialized(FieldInfo f)
 		{
-			if (f.IsNotSerialized || f.IsInitOnly || typeof(Delegate).IsAssignableFrom(f.FieldType))
+			if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly || typeof(Delegate).IsAssignableFrom(f.FieldType))
 				return false;
 			return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
 		}

@@ -7,6 +7,7 @@ namespace UnityEngine
 		private static double s_Realtime;
 
 		public static float timeScale = 1f;
+		public static float fixedDeltaTime = 0.02f;
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
@@ -27,6 +28,7 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			timeScale = 1f;
+			fixedDeltaTime = 0.02f;
 			s_Time = s_Realtime = 0.0;
 			time = deltaTime = unscaledDeltaTime = realtimeSinceStartup = 0f;
 			frameCount = 0;

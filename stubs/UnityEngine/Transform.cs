@@ -89,6 +89,47 @@ namespace UnityEngine
 			set { localRotation = value; }
 		}
 
+		public Transform FindChild(string name)
+		{
+			return Find(name);
+		}
+
+		public Vector3 localEulerAngles
+		{
+			get { return localRotation.eulerAngles; }
+			set { localRotation = Quaternion.Euler(value); }
+		}
+
+		public Vector3 eulerAngles
+		{
+			get { return localRotation.eulerAngles; }
+			set { localRotation = Quaternion.Euler(value); }
+		}
+
+		/// <summary>A local point in world space (the parent chain's offsets; rotation and scale aside).</summary>
+		public Vector3 TransformPoint(Vector3 position)
+		{
+			return this.position + position;
+		}
+
+		public void Rotate(Vector3 eulerAngles, Space relativeTo = Space.Self)
+		{
+			this.eulerAngles = this.eulerAngles + eulerAngles;
+		}
+
+		/// <summary>Turns about the vertical axis to face the target.</summary>
+		public void LookAt(Vector3 worldPosition)
+		{
+			Vector3 d = worldPosition - position;
+			if (d.x != 0f || d.z != 0f)
+				localRotation = Quaternion.Euler(0f, (float)(System.Math.Atan2(d.x, d.z) * 180.0 / System.Math.PI), 0f);
+		}
+
+		public void LookAt(Transform target)
+		{
+			LookAt(target.position);
+		}
+
 		public bool IsChildOf(Transform parent)
 		{
 			for (Transform t = this; !ReferenceEquals(t, null); t = t.m_Parent)

@@ -1,0 +1,120 @@
+using UnityEngine;
+using Fenvirio.FenvirioSDK;
+
+/// <summary>
+/// The game's receiver of the platform SDK's callbacks on Android. Callbacks the game has no use
+/// for are left empty.
+/// </summary>
+public class FenvirioSDKAndroidManager : MonoBehaviour, FenvirioSDKInterface {
+	public static FenvirioSDKAndroidManager instance = null;
+
+	// Language the SDK's own dialogs use, as its language code.
+	public string fenvirioLanguage = "en";
+
+	public FenvirioCommon.GameMarketId MarketId = FenvirioCommon.GameMarketId.GOOGLE_PLAY;
+
+	void Awake() {
+		instance = this;
+	}
+
+	void OnDestroy() {
+		instance = null;
+	}
+
+	public void onUnityPause(string val) {
+	}
+
+	public void onChangeLanguageSuccess() {
+	}
+
+	/// <summary>
+	/// The update scene asks for permissions first; once they are granted it checks the version.
+	/// A refusal leaves it waiting.
+	/// </summary>
+	public void onRequestPermissionsResult(int requestCode, bool permissionGranted) {
+		if(!permissionGranted)
+			return;
+
+		if(GameResourceUpdateScene.Instance != null)
+			GameResourceUpdateScene.Instance.SendVersionCheck();
+	}
+
+	public void onAuthInitSuccess(bool guest, bool fenvirio) {
+		throw new System.NotImplementedException("login");
+	}
+
+	public void onInitAuthFailed() {
+		throw new System.NotImplementedException("login");
+	}
+
+	public void onLoginSuccess(string sessionToken, string extendToken, int userType) {
+		throw new System.NotImplementedException("login");
+	}
+
+	public void onReboot(string sessionToken, string extendToken, int userType) {
+		throw new System.NotImplementedException("login");
+	}
+
+	public void onLogoutSuccess() {
+		throw new System.NotImplementedException("login");
+	}
+
+	public void onFailure(string resultCode) {
+		throw new System.NotImplementedException("login");
+	}
+
+	/// <summary>
+	/// The loading screen shows the full banner on the first entry and goes on loading once it
+	/// is closed.
+	/// </summary>
+	public void closeFullBannerUser(string bannerType) {
+		if(LoadingSceneManager.Instance != null)
+			LoadingSceneManager.Instance.LoadingStart();
+	}
+
+	// A banner the player cannot close is closed by the SDK after a while; loading goes on too.
+	public void closeFullBannerNothing(string bannerType) {
+		if(LoadingSceneManager.Instance != null)
+			LoadingSceneManager.Instance.LoadingStart();
+	}
+
+	public void onAgreementClosed() {
+	}
+
+	public void onWebViewClosed() {
+	}
+
+	public void onMoveInGame(string promotionLink) {
+	}
+
+	public void onFloatingSuccess() {
+	}
+
+	public void onFloatingFailure() {
+	}
+
+	public void exitApplication() {
+		Application.Quit();
+	}
+
+	public void onExitPopupDismissed() {
+	}
+
+	public void onPaySuccess(string payInfo) {
+		throw new System.NotImplementedException("pay");
+	}
+
+	public void onPayFailed(string error) {
+		throw new System.NotImplementedException("pay");
+	}
+
+	public void onProductInfoResult(string productInfos) {
+		throw new System.NotImplementedException("pay");
+	}
+
+	public void onPushSuccess(string pushToken, bool isGetPush) {
+	}
+
+	public void onPushReceived(string data) {
+	}
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+
+/// <summary>The game's log: hands on to the engine's Debug.</summary>
+public static class MagiDebug
+{
+    public static void Log(object message)
+    {
+        Debug.Log(message);
+    }
+
+    public static void LogWarning(object message)
+    {
+        Debug.LogWarning(message);
+    }
+
+    public static void LogError(object message)
+    {
+        Debug.LogError(message);
+    }
+}

@@ -1,0 +1,10 @@
+namespace MagiRsc
+{
+	/// <summary>
+	/// UICharacterRebirthFrame.cs imports this namespace but uses nothing from it; this empty type
+	/// only keeps the using directive valid.
+	/// </summary>
+	internal static class MagiRscNamespace
+	{
+	}
+}

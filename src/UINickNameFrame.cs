@@ -1,0 +1,81 @@
+using UnityEngine;
+using System.Collections;
+
+/// <summary>
+/// Nickname input popup. Registering the name with the server is not built yet.
+/// </summary>
+public class UINickNameFrame : MonoBehaviour
+{
+    public GameObject tweenUIGroup;
+    private TweenScale tweenScale;
+
+    public UILabel titleLb;
+    public UILabel helpTextLb;
+    public UILabel okBtnLb;
+    public UILabel cancelBtnLb;
+
+    public UIInput nickNameInput;
+
+    private bool isLoadComplete;
+
+    //------------------------------------------------------------------------------
+    void Awake()
+    {
+        tweenScale = tweenUIGroup.GetComponent<TweenScale>();
+
+        titleLb.text = MagiStringUtil.GetString(1000192);
+        helpTextLb.text = MagiStringUtil.GetString(1000193);
+        okBtnLb.text = MagiStringUtil.GetString(1000128);
+        cancelBtnLb.text = MagiStringUtil.GetString(1000129);
+
+        isLoadComplete = true;
+    }
+    //------------------------------------------------------------------------------
+    /// <summary>
+    /// Panel Open
+    /// </summary>
+    public void OpenFrame()
+    {
+        this.gameObject.SetActive(true);
+        StartCoroutine("InitFrame");
+    }
+    //------------------------------------------------------------------------------
+    IEnumerator InitFrame()
+    {
+        while (!isLoadComplete) yield return null;
+
+        tweenScale.gameObject.SetActive(true);
+        tweenScale.PlayForward();
+    }
+    //------------------------------------------------------------------------------
+    /// <summary>
+    /// Panel Close
+    /// </summary>
+    public void CloseFrame()
+    {
+        nickNameInput.value = string.Empty;
+        tweenScale.ResetToBeginning();
+        this.gameObject.SetActive(false);
+    }
+    //------------------------------------------------------------------------------
+    public void OnOk()
+    {
+        throw new System.NotImplementedException("nickname registration");
+    }
+    //------------------------------------------------------------------------------
+    public void OnCancel()
+    {
+        CloseFrame();
+    }
+    //------------------------------------------------------------------------------
+    void OnDestroy()
+    {
+        tweenUIGroup = null;
+        tweenScale = null;
+        titleLb = null;
+        helpTextLb = null;
+        okBtnLb = null;
+        cancelBtnLb = null;
+        nickNameInput = null;
+    }
+}

@@ -1,0 +1,2093 @@
+using UnityEngine;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+/// <summary>
+/// Queues encrypted requests to the game server from the lobby, sends them one at a time from
+/// Update and routes each reply to a Set handler by request type. Works like WWW_Dungeon_Server.
+/// </summary>
+public class WWW_Lobby_Server : MonoBehaviour
+{
+	/// <summary>
+	/// Each value is sent as the "pno" field of its request. Requests that are the same as the
+	/// dungeon server's keep its numbers. The leading digits name the server path: 200xx /lobby,
+	/// 300xx /monmanage, 310xx /itemmanage, 400xx /dungeon, 500xx /pvp, 510xx /infinite,
+	/// 600xx /shop, 700xx /expedition, 900xx /tutorial. Type_None means no reply is awaited.
+	/// </summary>
+	public enum WWW_Lobby_Type
+	{
+		Type_None = -1,
+
+		Type_Profile_List				= 20002,
+		Type_Profile_Change				= 20003,
+		Type_Mail_List					= 20004,
+		Type_Mail_Accept				= 20005,
+		Type_Friend_List				= 20006,
+		Type_Friend_Recommend_List		= 20007,
+		Type_Friend_Search				= 20008,
+		Type_Friend_Heart_Point			= 20009,
+		Type_Friend_Delete				= 20010,
+		Type_Friend_Request				= 20011,
+		Type_Friend_Accept				= 20012,
+		Type_Friend_Refusal				= 20013,
+		Type_Mission_List				= 20014,
+		Type_Mission_Reward				= 20015,
+		Type_Special_Event				= 20017,
+		Type_Special_Event_Reward		= 20018,
+		Type_In_BackGround				= 20021,
+		Type_In_ForeGround				= 20022,
+		Type_Sleep_Enter				= 20024,
+		Type_Sleep_Reward				= 20025,
+
+		Type_Character_List				= 30001,
+		Type_Character_Info				= 30002,
+		Type_Character_PowerUp			= 30003,
+		Type_Character_Enchant			= 30004,
+		Type_Character_Rebirth			= 30005,
+		Type_Character_Evolution		= 30006,
+		Type_Character_Sell				= 30007,
+		Type_Character_SkillUp			= 30008,
+		Type_Team_Slot_Clear			= 30009,
+		Type_Team_Slot_Add				= 30010,
+		Type_Goods_Rune_Info			= 30011,
+		Type_Goods_Essence_Info			= 30012,
+
+		Type_Gear_List					= 31001,
+		Type_Gear_Info					= 31002,
+		Type_Gear_Equip					= 31003,
+		Type_Gear_Release				= 31004,
+		Type_Gear_PowerUp				= 31005,
+		Type_Gear_Compose				= 31006,
+		Type_Gear_Promote				= 31007,
+		Type_Gear_Option_Change			= 31008,
+		Type_Gear_Sell					= 31009,
+
+		Type_Adventure_Enter			= 40001,
+		Type_Stage_Group_Reward			= 40003,
+		Type_TimeAttack_Info			= 40005,
+		Type_TimeAttack_Enter			= 40006,
+		Type_BossAttack_Info			= 40008,
+		Type_BossAttack_Enter			= 40009,
+
+		Type_Arena_Info					= 50001,
+		Type_Arena_Enter				= 50002,
+		Type_Arena_Reward				= 50004,
+		Type_Arena_Ranker_List			= 50005,
+		Type_Arena_Ranker_Team_Info		= 50006,
+		Type_Arena_Ranker_Detail_Info	= 50007,
+
+		Type_Infinity_Enter				= 51001,
+		Type_Infinity_Info				= 51003,
+
+		Type_Shop_List					= 60001,
+		Type_Shop_Buy_Character_Item	= 60002,
+		Type_Shop_Buy_Item				= 60003,
+
+		Type_Expedition_Info			= 70001,
+		Type_Expedition_Get_Reward		= 70002,
+		Type_Expedition_Enter			= 70003,
+		Type_Expedition_Check			= 70005,
+		Type_Expedition_Shop_Info		= 70006,
+		Type_Expedition_Shop_Buy		= 70007,
+
+		Type_Content_Unlock				= 90001,
+		Type_Tutorial_Step				= 90002,
+	}
+
+	private bool 				isSendPost;
+	
+	public WWW_Lobby_Type 							GetWWWType			{ get { return m_WWW_Lobby_Type;} }
+	public bool 									GetWWWSendPost		{ get { return isSendPost;} }
+	
+	private WWW_Lobby_Type 							m_WWW_Lobby_Type	= WWW_Lobby_Type.Type_None;
+	private bool									m_bIs_WWW_Request	= true;
+	private bool									isRetry				= false;
+
+	private Queue<WWWPOST> 							wwwPostQueue_		= new Queue<WWWPOST>();
+	
+	/// <summary>
+	/// Everything needed to send or resend one request. The same form is reused when a timed-out
+	/// post is sent again.
+	/// </summary>
+	public struct WWWPOST
+	{
+		public WWW_Lobby_Type	type_;
+		public string			url_;
+		public WWWForm			form_;
+		public object[]			param_;
+	}
+
+	
+	void Update()
+	{
+		// One request in flight at a time; the gate reopens on a reply or on the first timeout.
+		if( m_bIs_WWW_Request == true && wwwPostQueue_.Count > 0 )
+		{
+			WWWPOST post = wwwPostQueue_.Peek();
+			
+			WWW www = new WWW( post.url_, post.form_ );
+			
+			m_WWW_Lobby_Type = post.type_;
+			
+			// Started by name so that ServerTimeOut can stop it with StopCoroutine(string).
+			StartCoroutine( "WaitForRequest", www );
+			m_bIs_WWW_Request = false;
+		}
+	}
+	
+	/// <summary>
+	/// As in the dungeon: the first timeout reopens the gate so the same head post is sent again;
+	/// a later one shows the restart message and the queue stops.
+	/// </summary>
+	private IEnumerator ServerTimeOut()
+	{
+		yield return new WaitForSeconds( ClientDataManager.Instance.ServerTimeOut );
+		StopCoroutine( "WaitForRequest" );
+		if(isRetry)
+			LobbySceneScriptManager.Instance.m_MessageBoxEvent.SetConfirmMessage( MessageBoxEvent.Type.Type_Default_Restart, MagiStringUtil.GetString (10001006), MessageBoxEvent.MessageBoxType.Type_Confirm);
+		else
+		{
+			isRetry = true;
+			m_WWW_Lobby_Type = WWW_Lobby_Type.Type_None;
+			LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( false );
+			m_bIs_WWW_Request = true;
+		}
+		
+		isSendPost = false;
+	}
+	
+	IEnumerator WaitForRequest( WWW www )
+	{
+		StartCoroutine("ServerTimeOut");
+		
+		yield return www;
+		
+		StopCoroutine("ServerTimeOut");
+		
+		// Dequeued only once a reply arrives, so a timed-out post stays at the head.
+		WWWPOST post = wwwPostQueue_.Dequeue();
+		object[] param = post.param_;
+
+		m_bIs_WWW_Request = true;
+
+		if ( www.error == null )
+		{
+			Hashtable hashTable_ = null;
+			
+			if ( WWW_Error.Instance.CheckWWWtext( www.text, out hashTable_, true ) )
+			{
+				WWW_Lobby_Type type = m_WWW_Lobby_Type;
+				m_WWW_Lobby_Type = WWW_Lobby_Type.Type_None;
+				
+				switch( type )
+				{
+				// Reached when the type was reset by a timeout retry.
+				case WWW_Lobby_Type.Type_None:
+					LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( false );
+					break;
+					
+				case WWW_Lobby_Type.Type_In_ForeGround:
+					SetInForeground( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_In_BackGround:
+					SetInBackground( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Tutorial_Step:
+					SetTutorialStep( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Content_Unlock:
+					SetContentUnlock( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Profile_Change:
+					SetProfileChange( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Profile_List:
+					SetProfileList( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Special_Event:
+					SetSpecialEvent( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Special_Event_Reward:
+					SetSpecialEventReward( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Sleep_Enter:
+					SetSleepEnter( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Sleep_Reward:
+					SetSleepReward( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Mail_List:
+					SetMailList( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Mail_Accept:
+					SetAcceptMail( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Friend_List:
+					SetFriendList( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Friend_Recommend_List:
+					SetRecommendFriendList( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Friend_Search:
+					SetSearchFriend( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Friend_Heart_Point:
+					SetFriendHeartPoint( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Friend_Delete:
+					SetFriendDelete( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Friend_Request:
+					SetRequestFriend( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Friend_Accept:
+					SetAcceptFriend( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Friend_Refusal:
+					SetRefusalFriend( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Mission_List:
+					SetMissionList( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Mission_Reward:
+					SetMissionReward( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Character_List:
+					SetCharacterList( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Character_Info:
+					SetCharacterInfo( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Character_PowerUp:
+					SetCharacterPowerUp( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Character_Enchant:
+					SetCharacterEnchant( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Character_Rebirth:
+					SetCharacterRebirth( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Character_Evolution:
+					SetCharacterEvolution( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Character_Sell:
+					SetCharacterSell( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Character_SkillUp:
+					SetCharacterSkillUp( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Team_Slot_Add:
+					SetTeamSlotAdd( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Team_Slot_Clear:
+					SetTeamSlotClear( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Goods_Rune_Info:
+					SetGoodsRuneInfo( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Goods_Essence_Info:
+					SetGoodsEssenceInfo( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Gear_List:
+					SetGearList( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Gear_Info:
+					SetGearInfo( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Gear_Equip:
+					SetGearEquip( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Gear_Release:
+					SetGearRelease( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Gear_PowerUp:
+					SetGearPowerUp( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Gear_Compose:
+					SetGearCompose( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Gear_Promote:
+					SetGearPromote( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Gear_Option_Change:
+					SetGearOptionChange( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Gear_Sell:
+					SetGearSell( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Adventure_Enter:
+					SetAdventureEnter( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Stage_Group_Reward:
+					SetStageGroupReward( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_TimeAttack_Info:
+					SetTimeAttackInfo( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_TimeAttack_Enter:
+					SetTimeAttackEnter( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_BossAttack_Info:
+					SetBossAttackInfo( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_BossAttack_Enter:
+					SetBossAttackEnter( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Arena_Info:
+					SetArenaInfo( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Arena_Enter:
+					SetArenaEnter( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Arena_Reward:
+					SetArenaReward( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Arena_Ranker_List:
+					SetArenaRankerList( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Arena_Ranker_Team_Info:
+					SetArenaRankerTeamInfo( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Arena_Ranker_Detail_Info:
+					SetArenaRankerDetailInfo( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Infinity_Info:
+					SetInfinityInfo( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Infinity_Enter:
+					SetInfinityEnter( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Expedition_Check:
+					SetExpeditionCheck( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Expedition_Info:
+					SetExpeditionInfo( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Expedition_Get_Reward:
+					SetExpeditionGetReward( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Expedition_Enter:
+					SetExpeditionEnter( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Expedition_Shop_Info:
+					SetExpeditionShopInfo( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Expedition_Shop_Buy:
+					SetExpeditionShopBuy( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Shop_List:
+					SetShopList( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Shop_Buy_Character_Item:
+					SetShopBuyCharacterItem( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Shop_Buy_Item:
+					SetShopBuyItem( hashTable_, param );
+					break;
+				}
+			}
+			else
+			{
+				m_WWW_Lobby_Type = WWW_Lobby_Type.Type_None;
+				LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( false );
+			}
+		}
+		else
+		{
+			LobbySceneScriptManager.Instance.m_MessageBoxEvent.SetConfirmMessage( MessageBoxEvent.Type.Type_Default_Restart, MagiStringUtil.GetString (999900001), MessageBoxEvent.MessageBoxType.Type_Confirm);
+			m_WWW_Lobby_Type = WWW_Lobby_Type.Type_None;
+			LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( false );
+		}
+		
+		www.Dispose();
+		www = null;
+		
+		isSendPost = false;
+	}
+	
+	public void SendInForeground()
+	{
+		MagiDebug.Log("SendInForeground");
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_In_ForeGround;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("Rank", string.Format( "{0}", ClientDataManager.Instance.OwnRankLevel ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/lobby"), postData );
+	}
+	
+	public void SendInBackground()
+	{
+		MagiDebug.Log("SendInBackground");
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_In_BackGround;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("Rank", string.Format( "{0}", ClientDataManager.Instance.OwnRankLevel ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/lobby"), postData );
+	}
+	
+	/// <summary>
+	/// Shows no loading frame, as in the dungeon. The reply only clears the tutorial's pending response.
+	/// </summary>
+	public void SendTutorialStepChange( int tutorialStep )
+	{
+		MagiDebug.Log("SendTutorialStepChange");
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Tutorial_Step;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("Step", string.Format( "{0}", tutorialStep ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/tutorial"), postData );
+	}
+	
+	public void SendContentsUnlock( int contentsID )
+	{
+		MagiDebug.Log("SendContentsUnlock");
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Content_Unlock;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("Content", string.Format( "{0}", contentsID ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/tutorial"), postData );
+	}
+	
+	public void SendUserProfileChange( int iconID )
+	{
+		MagiDebug.Log("SendUserProfileChange");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Profile_Change;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("ProfileNumber", string.Format( "{0}", iconID ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/lobby"), postData, iconID );
+	}
+	
+	public void SendProfileList()
+	{
+		MagiDebug.Log("SendProfileList");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Profile_List;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/lobby"), postData );
+	}
+	
+	public void SendSpecialEvent( bool isCheck )
+	{
+		MagiDebug.Log("SendSpecialEvent");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Special_Event;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/lobby"), postData, isCheck );
+	}
+	
+	public void SendSpecialEventReward( int eventID )
+	{
+		MagiDebug.Log("SendSpecialEventReward");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Special_Event_Reward;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("EventID", string.Format( "{0}", eventID ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/lobby"), postData );
+	}
+	
+	public void SendSleepEnter( int sleepID )
+	{
+		MagiDebug.Log("SendSleepEnter");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Sleep_Enter;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("SleepID", string.Format( "{0}", sleepID ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/lobby"), postData );
+	}
+	
+	public void SendSleepReward( int sleepID )
+	{
+		MagiDebug.Log("SendSleepReward");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Sleep_Reward;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("SleepID", string.Format( "{0}", sleepID ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/lobby"), postData );
+	}
+	
+	public void SendMailList()
+	{
+		MagiDebug.Log("SendMailList");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Mail_List;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/lobby"), postData );
+	}
+	
+	/// <summary>
+	/// One mail per request. isAll tells the reply whether it is part of accepting every mail.
+	/// </summary>
+	public void SendAcceptMail( ClientDataManager.Mail_Info mailInfo, bool isAll )
+	{
+		MagiDebug.Log("SendAcceptMail");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Mail_Accept;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("MailID", string.Format( "{0}", mailInfo.mailID ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/lobby"), postData, mailInfo, isAll );
+	}
+	
+	public void SendGameFriendList()
+	{
+		MagiDebug.Log("SendGameFriendList");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Friend_List;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/lobby"), postData );
+	}
+	
+	public void SendRecommendFriendList()
+	{
+		MagiDebug.Log("SendRecommendFriendList");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Friend_Recommend_List;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/lobby"), postData );
+	}
+	
+	public void SendSearchFriend( string nickName )
+	{
+		MagiDebug.Log("SendSearchFriend");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Friend_Search;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("NickName", nickName);
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/lobby"), postData );
+	}
+	
+	public void SendFriendHeartPoint( ClientDataManager.Game_Friend_Info friendInfo )
+	{
+		MagiDebug.Log("SendFriendHeartPoint");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Friend_Heart_Point;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("FriendID", string.Format( "{0}", friendInfo.nFriendID ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/lobby"), postData, friendInfo );
+	}
+	
+	public void SendFriendDelete( ClientDataManager.Game_Friend_Info friendInfo )
+	{
+		MagiDebug.Log("SendFriendDelete");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Friend_Delete;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("FriendID", string.Format( "{0}", friendInfo.nFriendID ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/lobby"), postData, friendInfo );
+	}
+	
+	public void SendRequestFriend( int friendID )
+	{
+		MagiDebug.Log("SendRequestFriend");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Friend_Request;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("FriendID", string.Format( "{0}", friendID ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/lobby"), postData, friendID );
+	}
+	
+	public void SendAcceptFriend( int friendID )
+	{
+		MagiDebug.Log("SendAcceptFriend");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Friend_Accept;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("FriendID", string.Format( "{0}", friendID ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/lobby"), postData, friendID );
+	}
+	
+	public void SendRefusalFriend( int friendID )
+	{
+		MagiDebug.Log("SendRefusalFriend");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Friend_Refusal;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("FriendID", string.Format( "{0}", friendID ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/lobby"), postData, friendID );
+	}
+	
+	public void SendMissionList( MissionTableManager.MissionCategory category )
+	{
+		MagiDebug.Log("SendMissionList");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Mission_List;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("Category", string.Format( "{0}", (int)category ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/lobby"), postData, category );
+	}
+	
+	/// <summary>
+	/// Without a category every mission comes back.
+	/// </summary>
+	public void SendMissionList()
+	{
+		MagiDebug.Log("SendMissionList");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Mission_List;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/lobby"), postData );
+	}
+	
+	public void SendMissionReward( int missionID )
+	{
+		MagiDebug.Log("SendMissionReward");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Mission_Reward;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("MissionID", string.Format( "{0}", missionID ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/lobby"), postData, missionID );
+	}
+	
+	public void SendCharacterList( bool isRefresh )
+	{
+		MagiDebug.Log("SendCharacterList");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Character_List;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/monmanage"), postData, isRefresh );
+	}
+	
+	public void SendCharacterInfo( int monID )
+	{
+		MagiDebug.Log("SendCharacterInfo");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Character_Info;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("MonID", string.Format( "{0}", monID ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/monmanage"), postData );
+	}
+	
+	/// <summary>
+	/// The material monster IDs go as one JSON array string, like MonIDList in the dungeon.
+	/// </summary>
+	public void SendCharacterPowerUp( int monID, string[] vMaterialMonID )
+	{
+		MagiDebug.Log("SendCharacterPowerUp");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Character_PowerUp;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("MonID", string.Format( "{0}", monID ));
+		postData.Add ("MaterialList", MiniJsonExtensions.toJson(vMaterialMonID));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/monmanage"), postData, monID );
+	}
+	
+	public void SendCharacterEnchant( int monID, int materialMonID )
+	{
+		MagiDebug.Log("SendCharacterEnchant");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Character_Enchant;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("MonID", string.Format( "{0}", monID ));
+		postData.Add ("MaterialMonID", string.Format( "{0}", materialMonID ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/monmanage"), postData, monID, materialMonID );
+	}
+	
+	public void SendCharacterRebirth( int monID )
+	{
+		MagiDebug.Log("SendCharacterRebirth");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Character_Rebirth;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("MonID", string.Format( "{0}", monID ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/monmanage"), postData, monID );
+	}
+	
+	/// <summary>
+	/// The server reads the evolution from its own table, so the row only rides along to the reply.
+	/// </summary>
+	public void SendCharacterEvolution( int monID, CharacterRebirthTableManager.STable rebirthData )
+	{
+		MagiDebug.Log("SendCharacterEvolution");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Character_Evolution;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("MonID", string.Format( "{0}", monID ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/monmanage"), postData, monID, rebirthData );
+	}
+	
+	public void SendCharacterSell( string monID )
+	{
+		MagiDebug.Log("SendCharacterSell");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Character_Sell;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("MonID", monID);
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/monmanage"), postData, monID );
+	}
+	
+	/// <summary>
+	/// skillNo counts from 1.
+	/// </summary>
+	public void SendCharacterSkillUp( int monID, int skillNo )
+	{
+		MagiDebug.Log("SendCharacterSkillUp");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Character_SkillUp;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("MonID", string.Format( "{0}", monID ));
+		postData.Add ("SkillNo", string.Format( "{0}", skillNo ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/monmanage"), postData, monID, skillNo );
+	}
+	
+	/// <summary>
+	/// Teams are numbered from 1 on the server, as in the dungeon's SendTeamSlotClear. isChainBreak
+	/// marks the chain-break rebuild, which waits on ClientDataManager.Server_Send_Resp_Complate.
+	/// </summary>
+	public void SendTeamSlotAdd( int monID, int nTeamIndex, int nSlot, bool isChainBreak )
+	{
+		MagiDebug.Log("SendTeamSlotAdd");
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Team_Slot_Add;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("MonID", string.Format( "{0}", monID ));
+		postData.Add ("TeamNo", string.Format( "{0}", nTeamIndex + 1 ));
+		postData.Add ("SlotNo", string.Format( "{0}", nSlot ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/monmanage"), postData, monID, nSlot, isChainBreak );
+	}
+	
+	public void SendTeamSlotClear( int monID, int nTeamIndex, int nSlot, bool isChainBreak )
+	{
+		MagiDebug.Log("SendTeamSlotClear");
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Team_Slot_Clear;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("MonID", string.Format( "{0}", monID ));
+		postData.Add ("TeamNo", string.Format( "{0}", nTeamIndex + 1 ));
+		postData.Add ("SlotNo", string.Format( "{0}", nSlot ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/monmanage"), postData, monID, nSlot, isChainBreak );
+	}
+	
+	/// <summary>
+	/// buttonIndex names the screen the reply opens or refreshes.
+	/// </summary>
+	public void SendGoodsRuneInfo( UICharacterInfoButtonIndex buttonIndex )
+	{
+		MagiDebug.Log("SendGoodsRuneInfo");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Goods_Rune_Info;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/monmanage"), postData, buttonIndex );
+	}
+	
+	public void SendGoodsEssenceInfo( UICharacterInfoButtonIndex buttonIndex )
+	{
+		MagiDebug.Log("SendGoodsEssenceInfo");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Goods_Essence_Info;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/monmanage"), postData, buttonIndex );
+	}
+	
+	public void SendGearList()
+	{
+		MagiDebug.Log("SendGearList");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Gear_List;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/itemmanage"), postData );
+	}
+	
+	public void SendGearInfo( int itemID )
+	{
+		MagiDebug.Log("SendGearInfo");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Gear_Info;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("ItemID", string.Format( "{0}", itemID ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/itemmanage"), postData );
+	}
+	
+	/// <summary>
+	/// slot is the item type plus 1.
+	/// </summary>
+	public void SendGearEquip( int monID, int slot, int itemID, UIGearManageFrame.DetailFrameIndex frameIndex )
+	{
+		MagiDebug.Log("SendGearEquip");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Gear_Equip;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("MonID", string.Format( "{0}", monID ));
+		postData.Add ("SlotNo", string.Format( "{0}", slot ));
+		postData.Add ("ItemID", string.Format( "{0}", itemID ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/itemmanage"), postData, monID, slot, itemID, frameIndex );
+	}
+	
+	public void SendGearRelease( int monID, int slot, int itemID, UIGearManageFrame.DetailFrameIndex frameIndex )
+	{
+		MagiDebug.Log("SendGearRelease");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Gear_Release;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("MonID", string.Format( "{0}", monID ));
+		postData.Add ("SlotNo", string.Format( "{0}", slot ));
+		postData.Add ("ItemID", string.Format( "{0}", itemID ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/itemmanage"), postData, monID, slot, itemID, frameIndex );
+	}
+	
+	/// <summary>
+	/// The material item IDs go as one JSON array string of numeric strings.
+	/// </summary>
+	public void SendGearPowerUp( int itemID, int[] vMaterialItemID )
+	{
+		MagiDebug.Log("SendGearPowerUp");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Gear_PowerUp;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		string[] vMaterial = new string[ vMaterialItemID.Length ];
+		for( int i = 0 ; i < vMaterialItemID.Length ; ++i )
+			vMaterial[ i ] = vMaterialItemID[ i ].ToString();
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("ItemID", string.Format( "{0}", itemID ));
+		postData.Add ("MaterialList", MiniJsonExtensions.toJson(vMaterial));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/itemmanage"), postData, itemID );
+	}
+	
+	public void SendGearCompose( int itemID, int materialItemID )
+	{
+		MagiDebug.Log("SendGearCompose");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Gear_Compose;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("ItemID", string.Format( "{0}", itemID ));
+		postData.Add ("MaterialItemID", string.Format( "{0}", materialItemID ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/itemmanage"), postData, itemID, materialItemID );
+	}
+	
+	public void SendGearPromote( int itemID )
+	{
+		MagiDebug.Log("SendGearPromote");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Gear_Promote;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("ItemID", string.Format( "{0}", itemID ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/itemmanage"), postData, itemID );
+	}
+	
+	public void SendGearOptionChange( int itemID )
+	{
+		MagiDebug.Log("SendGearOptionChange");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Gear_Option_Change;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("ItemID", string.Format( "{0}", itemID ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/itemmanage"), postData, itemID );
+	}
+	
+	public void SendGearSell( int itemID )
+	{
+		MagiDebug.Log("SendGearSell");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Gear_Sell;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("ItemID", string.Format( "{0}", itemID ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/itemmanage"), postData, itemID );
+	}
+	
+	/// <summary>
+	/// Same request as the dungeon's retry entry, sent through the Hashtable overload because
+	/// option_info is not a string.
+	/// </summary>
+	public void SendAdventureEnter()
+	{
+		MagiDebug.Log("SendAdventureEnter");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Adventure_Enter;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Hashtable postData = new Hashtable ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("option_info", BattleItemManager.Instance.InitBattleItemState(ClientDataManager.GameMode.NormalMode));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/dungeon"), postData );
+	}
+	
+	public void SendStageGroupReward( int stageGroupID )
+	{
+		MagiDebug.Log("SendStageGroupReward");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Stage_Group_Reward;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("StageGroupID", string.Format( "{0}", stageGroupID ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/dungeon"), postData, stageGroupID );
+	}
+	
+	public void SendTimeAttackInfo()
+	{
+		MagiDebug.Log("SendTimeAttackInfo");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_TimeAttack_Info;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/dungeon"), postData );
+	}
+	
+	public void SendTimeAttackEnter()
+	{
+		MagiDebug.Log("SendTimeAttackEnter");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_TimeAttack_Enter;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Hashtable postData = new Hashtable ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("option_info", BattleItemManager.Instance.InitBattleItemState(ClientDataManager.GameMode.TimeAttackMode));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/dungeon"), postData );
+	}
+	
+	public void SendBossAttackInfo()
+	{
+		MagiDebug.Log("SendBossAttackInfo");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_BossAttack_Info;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/dungeon"), postData );
+	}
+	
+	public void SendBossAttackEnter()
+	{
+		MagiDebug.Log("SendBossAttackEnter");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_BossAttack_Enter;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Hashtable postData = new Hashtable ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("option_info", BattleItemManager.Instance.InitBattleItemState(ClientDataManager.GameMode.BossAttackMode));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/dungeon"), postData );
+	}
+	
+	/// <summary>
+	/// isFade is true from the side menu, false when the lobby opens the arena itself.
+	/// </summary>
+	public void SendArenaInfo( bool isFade )
+	{
+		MagiDebug.Log("SendArenaInfo");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Arena_Info;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/pvp"), postData, isFade );
+	}
+	
+	public void SendArenaEnter()
+	{
+		MagiDebug.Log("SendArenaEnter");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Arena_Enter;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Hashtable postData = new Hashtable ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("option_info", BattleItemManager.Instance.InitBattleItemState(ClientDataManager.GameMode.ArenaMode));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/pvp"), postData );
+	}
+	
+	public void SendArenaReward()
+	{
+		MagiDebug.Log("SendArenaReward");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Arena_Reward;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/pvp"), postData );
+	}
+	
+	public void SendArenaRankerList( int startRank, int endRank )
+	{
+		MagiDebug.Log("SendArenaRankerList");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Arena_Ranker_List;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("StartRank", string.Format( "{0}", startRank ));
+		postData.Add ("EndRank", string.Format( "{0}", endRank ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/pvp"), postData, startRank, endRank );
+	}
+	
+	public void SendArenaRankerTeamInfo( int accID, bool isPrev = false )
+	{
+		MagiDebug.Log("SendArenaRankerTeamInfo");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Arena_Ranker_Team_Info;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("TargetAccID", string.Format( "{0}", accID ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/pvp"), postData, accID, isPrev );
+	}
+	
+	public void SendArenaRankerDetailInfo( int accID, int monID )
+	{
+		MagiDebug.Log("SendArenaRankerDetailInfo");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Arena_Ranker_Detail_Info;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("TargetAccID", string.Format( "{0}", accID ));
+		postData.Add ("MonID", string.Format( "{0}", monID ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/pvp"), postData, accID, monID );
+	}
+	
+	/// <summary>
+	/// isOpen is true from the side menu when the floor is open for the player's rank.
+	/// </summary>
+	public void SendInfinityInfo( bool isOpen )
+	{
+		MagiDebug.Log("SendInfinityInfo");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Infinity_Info;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/infinite"), postData, isOpen );
+	}
+	
+	public void SendInfinityEnter()
+	{
+		MagiDebug.Log("SendInfinityEnter");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Infinity_Enter;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Hashtable postData = new Hashtable ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("option_info", BattleItemManager.Instance.InitBattleItemState(ClientDataManager.GameMode.InfinityMode));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/infinite"), postData );
+	}
+	
+	public void SendExpeditionCheck( bool isFade )
+	{
+		MagiDebug.Log("SendExpeditionCheck");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Expedition_Check;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/expedition"), postData, isFade );
+	}
+	
+	public void SendExpeditionInfo( int expeditionID, bool isOpen )
+	{
+		MagiDebug.Log("SendExpeditionInfo");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Expedition_Info;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("ExpeditionID", string.Format( "{0}", expeditionID ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/expedition"), postData, expeditionID, isOpen );
+	}
+	
+	public void SendExpeditionGetReward( int expeditionID )
+	{
+		MagiDebug.Log("SendExpeditionGetReward");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Expedition_Get_Reward;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("ExpeditionID", string.Format( "{0}", expeditionID ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/expedition"), postData, expeditionID );
+	}
+	
+	public void SendExpeditionEnter()
+	{
+		MagiDebug.Log("SendExpeditionEnter");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Expedition_Enter;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Hashtable postData = new Hashtable ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("option_info", BattleItemManager.Instance.InitBattleItemState(ClientDataManager.GameMode.ExpeditionMode));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/expedition"), postData );
+	}
+	
+	public void SendExpeditionShopInfo()
+	{
+		MagiDebug.Log("SendExpeditionShopInfo");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Expedition_Shop_Info;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/expedition"), postData );
+	}
+	
+	public void SendExpeditionShopBuy( int productID, int slotNo )
+	{
+		MagiDebug.Log("SendExpeditionShopBuy");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Expedition_Shop_Buy;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("ProductID", string.Format( "{0}", productID ));
+		postData.Add ("SlotNo", string.Format( "{0}", slotNo ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/expedition"), postData, productID, slotNo );
+	}
+	
+	public void SendShopList( ShopCategory category )
+	{
+		MagiDebug.Log("SendShopList");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Shop_List;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("Category", string.Format( "{0}", (int)category ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/shop"), postData, category );
+	}
+	
+	/// <summary>
+	/// Character and gear summons. isFree spends the daily free summon instead of the price.
+	/// </summary>
+	public void SendShopBuyCharacterItem( ShopInfo shopInfo, bool isFree )
+	{
+		MagiDebug.Log("SendShopBuyCharacterItem");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Shop_Buy_Character_Item;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("ProductID", string.Format( "{0}", shopInfo.nID ));
+		postData.Add ("IsFree", isFree ? "1" : "0");
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/shop"), postData, shopInfo, isFree );
+	}
+	
+	public void SendShopBuyItem( int productID )
+	{
+		MagiDebug.Log("SendShopBuyItem");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Shop_Buy_Item;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("ProductID", string.Format( "{0}", productID ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/shop"), postData, productID );
+	}
+	
+	/// <summary>
+	/// Wraps the fields as one encrypted message and enqueues it. Nothing is sent until Update
+	/// reaches it.
+	/// </summary>
+	public void POST (string url, Dictionary<string, string> post, params object[] param)
+	{
+		if(ClientDataManager.Instance.SessionCode != string.Empty)
+			post.Add ("SessionKey", ClientDataManager.Instance.SessionCode);
+		
+		WWWForm form = new WWWForm ();
+		string msg = MagiUtil.GzipCompression(MagiUtil.AESEncrypt256(MiniJsonExtensions.toJson(post)));
+		form.AddField ("Msg", msg);
+		
+		WWWPOST wwwpost;
+		// Every Send method sets m_WWW_Lobby_Type before calling POST.
+		wwwpost.type_ = m_WWW_Lobby_Type;
+		wwwpost.url_ = url;
+		wwwpost.form_ = form;
+		// Handed back unchanged to the reply handler.
+		wwwpost.param_ = param;
+		
+		wwwPostQueue_.Enqueue( wwwpost );
+		
+		isSendPost = true;
+	}
+
+	/// <summary>
+	/// Hashtable twin of POST for requests whose values are not all strings.
+	/// </summary>
+	private void POST (string url, Hashtable post, params object[] param)
+	{
+		if(ClientDataManager.Instance.SessionCode != string.Empty)
+			post.Add ("SessionKey", ClientDataManager.Instance.SessionCode);
+		
+		WWWForm form = new WWWForm ();
+		string msg = MagiUtil.GzipCompression(MagiUtil.AESEncrypt256(MiniJsonExtensions.toJson(post)));
+		form.AddField ("Msg", msg);
+		
+		WWWPOST wwwpost;
+		wwwpost.type_ = m_WWW_Lobby_Type;
+		wwwpost.url_ = url;
+		wwwpost.form_ = form;
+		wwwpost.param_ = param;
+		
+		wwwPostQueue_.Enqueue( wwwpost );
+		
+		isSendPost = true;
+	}
+	
+	private void SetInForeground( Hashtable result, params object[] param )
+	{
+		MagiDebug.Log("SetInForeground");
+		
+		bool success = false;
+		if (result.ContainsKey("success"))
+		{
+			bool.TryParse(result["success"].ToString(), out success);
+		}
+		
+		if( result.ContainsKey("message") && result["message"] != null )
+		{
+			string back_message	= result["message"].ToString();
+			Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson(back_message);
+			
+			int ticket = 0;
+			DateTime dt = DateTime.Now;
+			
+			if( hashtable_message.ContainsKey("ticket") && hashtable_message["ticket"] != null )
+				int.TryParse(hashtable_message["ticket"].ToString(), out ticket);
+			if( hashtable_message.ContainsKey("ticket_dt") && hashtable_message["ticket_dt"] != null )
+				DateTime.TryParse(hashtable_message["ticket_dt"].ToString(), out dt);
+		
+			ClientDataManager.Instance.Set_Dungeon_Enter_SwordTicket(ticket, dt);
+			
+			// As in the dungeon, a missing pvp field keeps the value read for the sword ticket.
+			if( hashtable_message.ContainsKey("pvp_ticket") && hashtable_message["pvp_ticket"] != null )
+				int.TryParse(hashtable_message["pvp_ticket"].ToString(), out ticket);
+			if( hashtable_message.ContainsKey("pvp_ticket_dt") && hashtable_message["pvp_ticket_dt"] != null )
+				DateTime.TryParse( hashtable_message["pvp_ticket_dt"].ToString(), out dt);
+			
+			ClientDataManager.Instance.Set_Arena_Enter_Ticket(ticket, dt);
+		}
+	}
+
+	private void SetInBackground( Hashtable result, params object[] param )
+	{
+		MagiDebug.Log("SetInBackground");
+		
+		bool success = false;
+		if (result.ContainsKey("success"))
+		{
+			bool.TryParse(result["success"].ToString(), out success);
+		}
+	}
+	
+	private void SetTutorialStep( Hashtable result, params object[] param )
+	{
+		MagiDebug.Log("SetTutorialStep");
+		
+		bool success = false;
+		if (result.ContainsKey("success")) {
+			bool.TryParse(result["success"].ToString(), out success);
+		}
+		
+		TutorialManager.Instance.RespClear();
+	}
+	
+	private void SetContentUnlock( Hashtable result, params object[] param )
+	{
+		MagiDebug.Log("SetContentUnlock");
+		
+		bool success = false;
+		if (result.ContainsKey("success")) {
+			bool.TryParse(result["success"].ToString(), out success);
+		}
+		
+		if( result.ContainsKey("message") && result["message"] != null )
+		{
+			string	back_message	= result["message"].ToString();
+			Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson(back_message);
+			TutorialManager.Instance.SetContentsClose( hashtable_message );
+		}
+		
+		TutorialManager.Instance.RespClear();
+	}
+	
+	// The replies below feed screens that later work builds.
+	
+	private void SetProfileChange( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "profile" );
+	}
+	
+	private void SetProfileList( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "profile" );
+	}
+	
+	private void SetSpecialEvent( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "special event" );
+	}
+	
+	private void SetSpecialEventReward( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "special event" );
+	}
+	
+	private void SetSleepEnter( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "sleep" );
+	}
+	
+	private void SetSleepReward( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "sleep" );
+	}
+	
+	private void SetMailList( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "mail" );
+	}
+	
+	private void SetAcceptMail( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "mail" );
+	}
+	
+	private void SetFriendList( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "friends" );
+	}
+	
+	private void SetRecommendFriendList( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "friends" );
+	}
+	
+	private void SetSearchFriend( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "friends" );
+	}
+	
+	private void SetFriendHeartPoint( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "friends" );
+	}
+	
+	private void SetFriendDelete( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "friends" );
+	}
+	
+	private void SetRequestFriend( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "friends" );
+	}
+	
+	private void SetAcceptFriend( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "friends" );
+	}
+	
+	private void SetRefusalFriend( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "friends" );
+	}
+	
+	private void SetMissionList( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "missions" );
+	}
+	
+	private void SetMissionReward( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "missions" );
+	}
+	
+	private void SetCharacterList( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "characters" );
+	}
+	
+	private void SetCharacterInfo( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "characters" );
+	}
+	
+	private void SetCharacterPowerUp( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "characters" );
+	}
+	
+	private void SetCharacterEnchant( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "characters" );
+	}
+	
+	private void SetCharacterRebirth( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "characters" );
+	}
+	
+	private void SetCharacterEvolution( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "characters" );
+	}
+	
+	private void SetCharacterSell( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "characters" );
+	}
+	
+	private void SetCharacterSkillUp( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "characters" );
+	}
+	
+	private void SetTeamSlotAdd( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "team" );
+	}
+	
+	private void SetTeamSlotClear( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "team" );
+	}
+	
+	private void SetGoodsRuneInfo( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "goods" );
+	}
+	
+	private void SetGoodsEssenceInfo( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "goods" );
+	}
+	
+	private void SetGearList( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "gear" );
+	}
+	
+	private void SetGearInfo( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "gear" );
+	}
+	
+	private void SetGearEquip( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "gear" );
+	}
+	
+	private void SetGearRelease( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "gear" );
+	}
+	
+	private void SetGearPowerUp( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "gear" );
+	}
+	
+	private void SetGearCompose( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "gear" );
+	}
+	
+	private void SetGearPromote( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "gear" );
+	}
+	
+	private void SetGearOptionChange( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "gear" );
+	}
+	
+	private void SetGearSell( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "gear" );
+	}
+	
+	private void SetAdventureEnter( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "adventure" );
+	}
+	
+	private void SetStageGroupReward( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "adventure" );
+	}
+	
+	private void SetTimeAttackInfo( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "time attack" );
+	}
+	
+	private void SetTimeAttackEnter( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "time attack" );
+	}
+	
+	private void SetBossAttackInfo( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "boss attack" );
+	}
+	
+	private void SetBossAttackEnter( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "boss attack" );
+	}
+	
+	private void SetArenaInfo( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "arena" );
+	}
+	
+	private void SetArenaEnter( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "arena" );
+	}
+	
+	private void SetArenaReward( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "arena" );
+	}
+	
+	private void SetArenaRankerList( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "arena" );
+	}
+	
+	private void SetArenaRankerTeamInfo( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "arena" );
+	}
+	
+	private void SetArenaRankerDetailInfo( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "arena" );
+	}
+	
+	private void SetInfinityInfo( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "infinity" );
+	}
+	
+	private void SetInfinityEnter( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "infinity" );
+	}
+	
+	private void SetExpeditionCheck( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "expedition" );
+	}
+	
+	private void SetExpeditionInfo( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "expedition" );
+	}
+	
+	private void SetExpeditionGetReward( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "expedition" );
+	}
+	
+	private void SetExpeditionEnter( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "expedition" );
+	}
+	
+	private void SetExpeditionShopInfo( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "expedition shop" );
+	}
+	
+	private void SetExpeditionShopBuy( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "expedition shop" );
+	}
+	
+	private void SetShopList( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "shop" );
+	}
+	
+	private void SetShopBuyCharacterItem( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "shop" );
+	}
+	
+	private void SetShopBuyItem( Hashtable result, params object[] param )
+	{
+		throw new NotImplementedException( "shop" );
+	}
+	
+	void OnDestroy()
+	{
+		wwwPostQueue_ = null;
+	}
+}

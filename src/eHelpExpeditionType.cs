@@ -1,0 +1,6 @@
+public enum eHelpExpeditionType
+{
+	None = -1,
+	HelpNeedArenaPoint,
+	HelpNeedArenaClass,
+}
