@@ -6,9 +6,9 @@ public static class Program
 {
 	public static int Main(string[] args)
 	{
-		Shell shell = Shell.Start();
+		Shell shell = Shell.Start(Settings.Parse(args));
 		string line;
-		while ((line = Console.ReadLine()) != null)
+		while (!UnityEngine.Engine.QuitRequested && (line = Console.ReadLine()) != null)
 		{
 			if (line.Trim() == "quit")
 				break;

@@ -1,16 +1,26 @@
 // The scenes as the Unity player held them: each builder makes a scene's root objects, with the
 // fields the scene had set, before the engine wakes them.
+using System.IO;
 using UnityEngine;
 
 public static class Scenes
 {
 	public const string Splash = "scene_splash";
 	public const string Update = "scene_update";
+	public const string Login = "scene_login";
 
-	public static void Register()
+	private static Settings settings_;
+
+	public static void Register(Settings settings)
 	{
+		settings_ = settings;
+		Application.persistentDataPath = settings.Home;
+		Application.systemLanguage = settings.Language;
+		Directory.CreateDirectory(settings.Home);
+
 		Engine.RegisterScene(Splash, BuildSplash);
 		Engine.RegisterScene(Update, BuildUpdate);
+		Engine.RegisterScene(Login, BuildLogin);
 	}
 
 	/// <summary>The splash: the logo sprite fades in and out once per sprite name; a tap anywhere skips it.</summary>
@@ -38,10 +48,114 @@ public static class Scenes
 		splash.nextSceneName = Update;
 	}
 
-	/// <summary>The resource-update scene: its content comes with the update issue.</summary>
+	/// <summary>
+	/// The resource-update scene: the managers that the rest of the game keeps (kept across scene
+	/// loads), the update flow with its server, progress bar and message box.
+	/// </summary>
 	private static void BuildUpdate()
 	{
-		new GameObject("GameResourceUpdateScene");
+		GameObject managers = new GameObject("Managers");
+		Object.DontDestroyOnLoad(managers);
+		OptionManager option = managers.AddComponent<OptionManager>();
+		option.pathType = settings_.PathType;
+		option.gameServerPath = settings_.Server;
+		option.downloadPath = settings_.DownloadPath;
+		option.dataPath = settings_.Data;
+		managers.AddComponent<PatchManager>();
+		managers.AddComponent<PrefabManager>();
+		managers.AddComponent<AudioClipManager>();
+		managers.AddComponent<SoundTableManager>();
+		managers.AddComponent<WeaponTrailTableManager>();
+		managers.AddComponent<TutorialManager>();
+		managers.AddComponent<ChatManager>();
+		managers.AddComponent<FenvirioSDKManager>();
+		managers.AddComponent<FenvirioSDKAndroidManager>();
+
+		GameObject tables = Child(managers, "TableManagers");
+		tables.AddComponent<TableManager>();
+		tables.AddComponent<StringTableManager>();
+		tables.AddComponent<PartsTableManager>();
+		System.Collections.Generic.List<MonoBehaviour> loaders = new System.Collections.Generic.List<MonoBehaviour>();
+		foreach (System.Type type in TableManagerTypes)
+		{
+			MonoBehaviour manager = (MonoBehaviour)tables.AddComponent(type);
+			manager.enabled = false;
+			loaders.Add(manager);
+		}
+		tables.AddComponent<LoadTableManager>().tableManagers = loaders.ToArray();
+
+		GameObject root = new GameObject("GameResourceUpdateScene");
+		GameResourceUpdateScene scene = root.AddComponent<GameResourceUpdateScene>();
+		scene.updateServer = root.AddComponent<WWW_Update_Server>();
+		scene.nextSceneName = Login;
+		scene.loadingText = new TextAsset[]
+		{
+			LoadText("loading/loadingtext_English.txt"),
+			LoadText("loading/loadingtext_Korean.txt"),
+		};
+
+		GameObject progress = Child(root, "UIUpdateProgress");
+		UIUpdateProgress updateProgress = progress.AddComponent<UIUpdateProgress>();
+		updateProgress.messageText = Child(progress, "Message").AddComponent<UILabel>();
+		updateProgress.totalProgressBar = Child(progress, "TotalProgressBar").AddComponent<UISlider>();
+		updateProgress.totalProgressBar.valueWidget = Child(updateProgress.totalProgressBar.gameObject, "Value").AddComponent<UILabel>();
+		scene.gameObjectUiUpdateProgress = progress;
+
+		GameObject box = Child(root, "UIUpdateMessageBox");
+		UIUpdateMessageBox messageBox = box.AddComponent<UIUpdateMessageBox>();
+		messageBox.tweenUIGroup = Child(box, "TweenGroup");
+		TweenScale boxTween = messageBox.tweenUIGroup.AddComponent<TweenScale>();
+		boxTween.from = new Vector3(0.5f, 0.5f, 1f);
+		boxTween.duration = 0.2f;
+		boxTween.enabled = false;
+		GameObject group = messageBox.tweenUIGroup;
+		messageBox.bgSp = Child(group, "Background").AddComponent<UISprite>();
+		messageBox.titleText = Child(group, "Title").AddComponent<UILabel>();
+		messageBox.messageText = Child(group, "Message").AddComponent<UILabel>();
+		messageBox.okCancelBtnGroup = Child(group, "OkCancel");
+		messageBox.okBtnLb = Button(messageBox.okCancelBtnGroup, "OK", messageBox, "OnOKButtonClick");
+		messageBox.cancelBtnLb = Button(messageBox.okCancelBtnGroup, "Cancel", messageBox, "OnCancelButtonClick");
+		messageBox.confirmBtnGroup = Child(group, "Confirm");
+		messageBox.confirmText = Button(messageBox.confirmBtnGroup, "OK", messageBox, "OnOKButtonClick");
+		scene.gameObjectUiUpdateMessageBox = box;
+	}
+
+	/// <summary>The login scene: its content comes with the login issue.</summary>
+	private static void BuildLogin()
+	{
+		new GameObject("GameLoginScene");
+	}
+
+	/// <summary>The table managers that load at the update scene's table check, each reporting to LoadTableManager.</summary>
+	private static readonly System.Type[] TableManagerTypes =
+	{
+		typeof(AttackTableManager), typeof(BossAttackTableManager), typeof(ChainBreakSkillTableManager),
+		typeof(ChainBreakTableManager), typeof(CharacterPowerUpTableManager), typeof(CharacterRebirthTableManager),
+		typeof(CharacterShootTableManager), typeof(CharacterTableManager), typeof(CollectionListTableManager),
+		typeof(ComboTableManager), typeof(ContentActiveTableManager), typeof(DailyRewardTableManager),
+		typeof(DefaultIconTableManager), typeof(EventSequenceTableManager), typeof(EvolutionTableManager),
+		typeof(ExpeditionTableManager), typeof(InfinityTableManager), typeof(ItemAdvanceTableManager),
+		typeof(ItemSetEffectTableManager), typeof(ItemTableManager), typeof(ItemUpgradeTableManager),
+		typeof(LoadingTableManager), typeof(MissionTableManager), typeof(PointShopTableManager),
+		typeof(PvpRewardTableManager), typeof(PvpTierTableManager), typeof(RankTableManager),
+		typeof(RewardTableManager), typeof(ServerValueTableManager), typeof(SkillPowerUpTableManager),
+		typeof(SkillTableManager), typeof(SleepTableManager), typeof(StageGroupRewardTableManager),
+		typeof(StageRewardTableManager), typeof(StageSelectTableManager), typeof(StageTableManager),
+		typeof(SwearWordTableManager), typeof(TimeAttackScoreTableManager), typeof(TutorialTableManager),
+	};
+
+	/// <summary>A scene-held text asset, read from the data folder.</summary>
+	private static TextAsset LoadText(string path)
+	{
+		return (TextAsset)Resources.LoadAssetAtPath(Path.Combine(settings_.Data, path), typeof(TextAsset));
+	}
+
+	/// <summary>A button object whose click calls the method on the target; returns its label.</summary>
+	private static UILabel Button(GameObject parent, string name, MonoBehaviour target, string method)
+	{
+		GameObject go = Child(parent, name);
+		go.AddComponent<UIButton>().onClick.Add(new EventDelegate(target, method));
+		return Child(go, "Label").AddComponent<UILabel>();
 	}
 
 	private static GameObject Child(GameObject parent, string name)

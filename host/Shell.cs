@@ -8,10 +8,10 @@ using UnityEngine;
 public class Shell
 {
 	/// <summary>Starts the program as the player does: a clean engine, the scenes registered, the splash loaded.</summary>
-	public static Shell Start()
+	public static Shell Start(Settings settings)
 	{
 		Engine.Reset();
-		Scenes.Register();
+		Scenes.Register(settings);
 		Engine.LoadScene(Scenes.Splash);
 		return new Shell();
 	}

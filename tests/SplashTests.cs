@@ -8,7 +8,7 @@ public class SplashTests
 	[Fact]
 	public void SplashShowsEachSpriteThenLoadsTheUpdateScene()
 	{
-		Shell shell = Shell.Start();
+		Shell shell = Shell.Start(new Settings());
 		shell.Execute("wait 2");
 		Assert.Contains("Logo  sprite:splash_company", shell.Execute("show"));
 
@@ -28,7 +28,7 @@ public class SplashTests
 	[Fact]
 	public void OnlyTheFirstTapSkipsTheSplash()
 	{
-		Shell shell = Shell.Start();
+		Shell shell = Shell.Start(new Settings());
 		shell.Execute("wait 0.5");
 		shell.Execute("tap Touch");
 		shell.Execute("tap Touch");

@@ -1,0 +1,206 @@
+// Stand-in for the game server and the patch server: HTTP on 127.0.0.1. Patch files come from the
+// data folder; game requests are answered from the request and the server's own state.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using System.Threading.Tasks;
+
+namespace GameServer
+{
+	public class Server : IDisposable
+	{
+		public int Port;
+		public string DataPath;
+
+		/// <summary>The client version this server takes; any other is told to update.</summary>
+		public string ClientVersion = "1.0.0";
+		/// <summary>The patch revision it hands out (line 0 of patchRevisionInfo.txt, and each bundle's version).</summary>
+		public int PatchVersion = 1;
+		/// <summary>A maintenance window: set, the version check answers that the server is shut down.</summary>
+		public DateTime? MaintenanceStart;
+		public DateTime? MaintenanceEnd;
+
+		/// <summary>Every request the game sent, as "GET path" or "path pno" (e.g. "/login 10006"), in order.</summary>
+		public readonly List<string> Log = new List<string>();
+
+		private HttpListener listener_;
+		private string cryptKey_;
+		private string iv_;
+
+		public Server(int port, string dataPath)
+		{
+			Port = port;
+			DataPath = dataPath;
+		}
+
+		/// <summary>The nearest "data" folder at or above the given one.</summary>
+		public static string FindDataPath(string from)
+		{
+			for (DirectoryInfo dir = new DirectoryInfo(from); dir != null; dir = dir.Parent)
+			{
+				if (Directory.Exists(Path.Combine(dir.FullName, "data", "table")))
+					return Path.Combine(dir.FullName, "data");
+			}
+			return Path.Combine(from, "data");
+		}
+
+		/// <summary>A loopback port no one listens on now.</summary>
+		public static int FreePort()
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			return port;
+		}
+
+		public void Start()
+		{
+			listener_ = new HttpListener();
+			listener_.Prefixes.Add("http://127.0.0.1:" + Port + "/");
+			listener_.Start();
+			Task.Run(Accept);
+		}
+
+		public void Dispose()
+		{
+			if (listener_ != null)
+				listener_.Close();
+			listener_ = null;
+		}
+
+		private async Task Accept()
+		{
+			HttpListener listener = listener_;
+			while (listener != null && listener.IsListening)
+			{
+				HttpListenerContext context;
+				try
+				{
+					context = await listener.GetContextAsync();
+				}
+				catch (Exception)
+				{
+					return;
+				}
+				try
+				{
+					Serve(context);
+				}
+				catch (Exception e)
+				{
+					Console.Error.WriteLine("server: " + e);
+					context.Response.StatusCode = 500;
+				}
+				context.Response.Close();
+			}
+		}
+
+		private void Serve(HttpListenerContext context)
+		{
+			string path = context.Request.Url.AbsolutePath;
+			byte[] body;
+			if (context.Request.HttpMethod == "GET")
+			{
+				lock (Log)
+					Log.Add("GET " + path);
+				body = Patch.Get(this, path);
+				if (body == null)
+				{
+					context.Response.StatusCode = 404;
+					return;
+				}
+			}
+			else
+			{
+				string form = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
+				body = Encoding.UTF8.GetBytes(Answer(path, form));
+			}
+			context.Response.ContentLength64 = body.Length;
+			context.Response.OutputStream.Write(body, 0, body.Length);
+		}
+
+		/// <summary>Reads the form's Msg (base64 of gzip, of AES for the game servers), answers it, and wraps the answer.</summary>
+		private string Answer(string path, string form)
+		{
+			Dictionary<string, string> fields = new Dictionary<string, string>();
+			foreach (string pair in form.Split('&'))
+			{
+				int eq = pair.IndexOf('=');
+				if (eq > 0)
+					fields[WebUtility.UrlDecode(pair.Substring(0, eq))] = WebUtility.UrlDecode(pair.Substring(eq + 1));
+			}
+			string msg;
+			fields.TryGetValue("Msg", out msg);
+			string text = Gunzip(msg ?? string.Empty);
+			if (path != "/login")
+				text = Decrypt(text);
+			JsonObject request = JsonNode.Parse(text).AsObject();
+			string pno = (string)request["pno"];
+			lock (Log)
+				Log.Add(path + " " + pno);
+
+			JsonObject reply;
+			bool success = true;
+			switch (pno)
+			{
+				case "10005": reply = VersionCheck(request); break;
+				case "10006": reply = new JsonObject(); break;
+				default:
+					reply = new JsonObject { ["error"] = "unknown request " + pno };
+					success = false;
+					break;
+			}
+			JsonObject envelope = new JsonObject { ["success"] = success, ["message"] = reply.ToJsonString() };
+			return envelope.ToJsonString();
+		}
+
+		/// <summary>10005: whether the client must update, the maintenance window, and the key and iv for the game servers.</summary>
+		private JsonObject VersionCheck(JsonObject request)
+		{
+			if (cryptKey_ == null)
+			{
+				cryptKey_ = Convert.ToHexString(RandomNumberGenerator.GetBytes(16));
+				iv_ = Convert.ToHexString(RandomNumberGenerator.GetBytes(8));
+			}
+			bool shutdown = MaintenanceStart.HasValue && MaintenanceEnd.HasValue;
+			JsonObject shutdownInfo = new JsonObject { ["is_shutdown"] = shutdown ? 1 : 0 };
+			if (shutdown)
+			{
+				shutdownInfo["start_dt"] = MaintenanceStart.Value.ToString("yyyy-MM-dd HH:mm:ss");
+				shutdownInfo["end_dt"] = MaintenanceEnd.Value.ToString("yyyy-MM-dd HH:mm:ss");
+			}
+			return new JsonObject
+			{
+				["update"] = (string)request["version_name"] == ClientVersion ? "N" : "Y",
+				["shutdown_info"] = shutdownInfo,
+				["crypto_info"] = new JsonObject { ["cryptkey"] = cryptKey_, ["iv"] = iv_ },
+			};
+		}
+
+		private static string Gunzip(string base64)
+		{
+			using (GZipStream gzip = new GZipStream(new MemoryStream(Convert.FromBase64String(base64)), CompressionMode.Decompress))
+			using (StreamReader reader = new StreamReader(gzip, Encoding.UTF8))
+				return reader.ReadToEnd();
+		}
+
+		private string Decrypt(string base64)
+		{
+			using (Aes aes = Aes.Create())
+			{
+				aes.Key = Encoding.UTF8.GetBytes(cryptKey_);
+				aes.IV = Encoding.UTF8.GetBytes(iv_);
+				byte[] data = Convert.FromBase64String(base64);
+				return Encoding.UTF8.GetString(aes.DecryptCbc(data, aes.IV));
+			}
+		}
+	}
+}
