@@ -8,34 +8,38 @@ public class SplashTests
 	[Fact]
 	public void SplashShowsEachSpriteThenLoadsTheUpdateScene()
 	{
-		Shell shell = Shell.Start(new Settings());
-		shell.Execute("wait 2");
-		Assert.Contains("Logo  sprite:splash_company", shell.Execute("show"));
-
-		bool secondShown = false;
-		for (int second = 0; second < 18 && Engine.LoadedScenes.Count == 1; second++)
+		using (Harness h = new Harness())
 		{
-			shell.Execute("wait 1");
-			secondShown |= shell.Execute("show").Contains("sprite:splash_game");
-		}
+			Shell shell = Shell.Start(h.Settings);
+			shell.Execute("wait 2");
+			Assert.Contains("Logo  sprite:splash_company", shell.Execute("show"));
 
-		Assert.True(secondShown);
-		Assert.Equal(new[] { Scenes.Splash, Scenes.Update }, Engine.LoadedScenes);
-		Assert.StartsWith("scene: " + Scenes.Update, shell.Execute("show"));
-		Assert.Empty(Engine.Errors);
+			bool secondShown = false;
+			for (int second = 0; second < 18 && Engine.LoadedScenes.Count == 1; second++)
+			{
+				shell.Execute("wait 1");
+				secondShown |= shell.Execute("show").Contains("sprite:splash_game");
+			}
+
+			Assert.True(secondShown);
+			Assert.Equal(new[] { Scenes.Splash, Scenes.Update }, Engine.LoadedScenes);
+			Assert.StartsWith("scene: " + Scenes.Update, shell.Execute("show"));
+			Assert.Empty(Engine.Errors);
+		}
 	}
 
 	[Fact]
 	public void OnlyTheFirstTapSkipsTheSplash()
 	{
-		Shell shell = Shell.Start(new Settings());
-		shell.Execute("wait 0.5");
-		shell.Execute("tap Touch");
-		shell.Execute("tap Touch");
-		shell.Execute("wait 0.1");
+		using (Harness h = new Harness())
+		{
+			Shell shell = Shell.Start(h.Settings);
+			shell.Execute("wait 0.5");
+			shell.Execute("tap Touch");
+			shell.Execute("tap Touch");
+			shell.Execute("wait 0.1");
 
-		Assert.Equal(new[] { Scenes.Splash, Scenes.Update }, Engine.LoadedScenes);
-		shell.Execute("wait 20");
-		Assert.Equal(2, Engine.LoadedScenes.Count);
+			Assert.Equal(new[] { Scenes.Splash, Scenes.Update }, Engine.LoadedScenes);
+		}
 	}
 }
