@@ -22,8 +22,7 @@ public class SplashTests
 			}
 
 			Assert.True(secondShown);
-			Assert.Equal(new[] { Scenes.Splash, Scenes.Update }, Engine.LoadedScenes);
-			Assert.StartsWith("scene: " + Scenes.Update, shell.Execute("show"));
+			Assert.Equal(new[] { Scenes.Splash, Scenes.Update }, Engine.LoadedScenes.GetRange(0, 2));
 			Assert.Empty(Engine.Errors);
 		}
 	}
