@@ -8,6 +8,8 @@ public static class Scenes
 	public const string Splash = "scene_splash";
 	public const string Update = "scene_update";
 	public const string Login = "scene_login";
+	public const string Loading = "scene_loading";
+	public const string Lobby = "scene_lobby";
 
 	private static Settings settings_;
 
@@ -21,6 +23,8 @@ public static class Scenes
 		Engine.RegisterScene(Splash, BuildSplash);
 		Engine.RegisterScene(Update, BuildUpdate);
 		Engine.RegisterScene(Login, BuildLogin);
+		Engine.RegisterScene(Loading, BuildLoading);
+		Engine.RegisterScene(Lobby, BuildLobby);
 	}
 
 	/// <summary>The splash: the logo sprite fades in and out once per sprite name; a tap anywhere skips it.</summary>
@@ -55,6 +59,7 @@ public static class Scenes
 	private static void BuildUpdate()
 	{
 		GameObject managers = new GameObject("Managers");
+		managers.AddComponent<GoodsManager>();
 		Object.DontDestroyOnLoad(managers);
 		OptionManager option = managers.AddComponent<OptionManager>();
 		option.pathType = settings_.PathType;
@@ -120,10 +125,57 @@ public static class Scenes
 		scene.gameObjectUiUpdateMessageBox = box;
 	}
 
-	/// <summary>The login scene: its content comes with the login issue.</summary>
+	/// <summary>The login scene: the sign-in runs by itself; a new account's nickname frame opens under the UI root.</summary>
 	private static void BuildLogin()
 	{
-		new GameObject("GameLoginScene");
+		GameObject root = new GameObject("GameLoginScene");
+		root.AddComponent<GameLoginScene>().uiRoot = Child(root, "UIRoot");
+	}
+
+	/// <summary>The loading scene: a tip and a progress bar over a background; the NPC comes from its prefab.</summary>
+	private static void BuildLoading()
+	{
+		GameObject root = new GameObject("LoadingRoot");
+		LoadingSceneManager loading = root.AddComponent<LoadingSceneManager>();
+		loading.rootObj = root;
+		loading.backGroupSp = Child(root, "Background").AddComponent<UISprite>();
+		loading.tipGroup = Child(root, "Tip");
+		loading.tipTitleLb = Child(loading.tipGroup, "Title").AddComponent<UILabel>();
+		loading.tipTextLb = Child(loading.tipGroup, "Text").AddComponent<UILabel>();
+		loading.loadingProgress = Child(root, "Progress").AddComponent<UISlider>();
+	}
+
+	/// <summary>
+	/// The lobby scene: its script manager with the lobby server, the UI roots the panels go under,
+	/// the fade it copies, and the panels it knows by type (those marked isCreate load at start).
+	/// </summary>
+	private static void BuildLobby()
+	{
+		GameObject root = new GameObject("LobbyRoot");
+		LobbySceneScriptManager lobby = root.AddComponent<LobbySceneScriptManager>();
+		lobby.m_WWW_Lobby_Server = root.AddComponent<WWW_Lobby_Server>();
+		lobby.m_Root = root;
+		lobby.m_UIAc = Child(root, "UIAc");
+		lobby.m_UIPopupAc = Child(root, "UIPopupAc");
+		lobby.m_Effect_Camera = Child(root, "EffectCamera").AddComponent<Camera>();
+		lobby.m_Front_Effect_Camera = Child(root, "FrontEffectCamera").AddComponent<Camera>();
+		lobby.m_CameraFade = Child(root, "CameraFade").AddComponent<CameraFade>();
+		lobby.panelKeyPairArray = new UILobbyPanelKeyPair[]
+		{
+			Panel(ClientDataManager.Panel_Type.Panel_Lobby, "ui/ui_lobby/ui_lobby_lobby/Panel_Lobby_UI", true),
+			Panel(ClientDataManager.Panel_Type.Panel_GameMenu, "ui/ui_lobby/ui_lobby_menu/Panel_Game_Menu_UI", true),
+			Panel(ClientDataManager.Panel_Type.Panel_Chat, "ui/ui_lobby/ui_lobby_chat/Panel_Chat_UI", true),
+			Panel(ClientDataManager.Panel_Type.Panel_Attendance, "ui/ui_lobby/ui_lobby_attendance/Panel_Attendance_UI", true),
+		};
+	}
+
+	private static UILobbyPanelKeyPair Panel(ClientDataManager.Panel_Type type, string path, bool isCreate)
+	{
+		UILobbyPanelKeyPair pair = new UILobbyPanelKeyPair();
+		pair.type = type;
+		pair.path = path;
+		pair.isCreate = isCreate;
+		return pair;
 	}
 
 	/// <summary>The table managers that load at the update scene's table check, each reporting to LoadTableManager.</summary>

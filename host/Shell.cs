@@ -34,6 +34,10 @@ public class Shell
 				return Tap(arg);
 			case "type":
 				return Type(arg);
+			case "pause":
+			case "resume":
+				Engine.ApplicationPause(words[0] == "pause");
+				return string.Empty;
 			default:
 				return "unknown command: " + words[0] + "\n";
 		}
@@ -132,9 +136,16 @@ public class Shell
 		return string.Empty;
 	}
 
-	/// <summary>The one active object whose path is PATH or ends with "/PATH"; otherwise a message.</summary>
+	/// <summary>
+	/// The one active object whose path is PATH or ends with "/PATH" (PATH#N: the Nth of several, as
+	/// the ambiguity message numbers them); otherwise a message.
+	/// </summary>
 	private static string FindOne(string path, out GameObject found)
 	{
+		int pick = 0;
+		int hash = path.LastIndexOf('#');
+		if (hash > 0 && int.TryParse(path.Substring(hash + 1), out pick))
+			path = path.Substring(0, hash);
 		List<GameObject> matches = new List<GameObject>();
 		foreach (GameObject go in Engine.AllObjects())
 		{
@@ -142,14 +153,16 @@ public class Shell
 			if (go.activeInHierarchy && (full == path || full.EndsWith("/" + path)))
 				matches.Add(go);
 		}
+		if (pick > 0)
+			matches = pick <= matches.Count ? matches.GetRange(pick - 1, 1) : new List<GameObject>();
 		found = matches.Count == 1 ? matches[0] : null;
 		if (matches.Count == 0)
 			return "no active object: " + path + "\n";
 		if (matches.Count == 1)
 			return null;
 		StringBuilder sb = new StringBuilder("ambiguous: " + path + "\n");
-		foreach (GameObject go in matches)
-			sb.Append("  ").Append(Engine.PathOf(go)).Append('\n');
+		for (int i = 0; i < matches.Count; i++)
+			sb.Append("  #").Append(i + 1).Append(' ').Append(Engine.PathOf(matches[i])).Append('\n');
 		return sb.ToString();
 	}
 }

@@ -42,10 +42,16 @@ public class ClientManager
 	}
 
 	/// <summary>
-	/// Run by the caller as a coroutine after a logout, an SDK reboot or a language change.
+	/// Run by the caller as a coroutine after a logout, an SDK reboot or a language change: the kept
+	/// managers and the account's data go, and the game starts again from its first scene.
 	/// </summary>
 	public IEnumerator LoadStartScene()
 	{
-		throw new System.NotImplementedException( "restart" );
+		if( PatchManager.Instance != null )
+			Object.Destroy( PatchManager.Instance.gameObject );
+
+		ClientDataManager.Instance = new ClientDataManager();
+
+		yield return Application.LoadLevelAsync( 0 );
 	}
 }

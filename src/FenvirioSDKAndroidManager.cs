@@ -39,28 +39,31 @@ public class FenvirioSDKAndroidManager : MonoBehaviour, FenvirioSDKInterface {
 			GameResourceUpdateScene.Instance.SendVersionCheck();
 	}
 
+	/// <summary>The login scene signs in as a guest unless an account is still signed in.</summary>
 	public void onAuthInitSuccess(bool guest, bool fenvirio) {
-		throw new System.NotImplementedException("login");
+		if(GameLoginScene.Instance != null)
+			GameLoginScene.Instance.OnAuthInit(guest || fenvirio);
 	}
 
 	public void onInitAuthFailed() {
-		throw new System.NotImplementedException("login");
+		MagiDebug.LogError("SDK auth init failed");
 	}
 
 	public void onLoginSuccess(string sessionToken, string extendToken, int userType) {
-		throw new System.NotImplementedException("login");
+		if(GameLoginScene.Instance != null)
+			GameLoginScene.Instance.SendLogin(sessionToken, userType);
 	}
 
 	public void onReboot(string sessionToken, string extendToken, int userType) {
-		throw new System.NotImplementedException("login");
+		FenvirioSDKManager.Instance.Reboot();
 	}
 
 	public void onLogoutSuccess() {
-		throw new System.NotImplementedException("login");
+		FenvirioSDKManager.Instance.LogoutSwitch = false;
 	}
 
 	public void onFailure(string resultCode) {
-		throw new System.NotImplementedException("login");
+		MagiDebug.LogError("SDK failure " + resultCode);
 	}
 
 	/// <summary>

@@ -128,7 +128,8 @@ public class MessageBoxEvent : MonoBehaviour
 		switch (type)
 		{
 		case Type.Type_Logout_Check:
-			throw new System.NotImplementedException("logout");
+			LobbySceneScriptManager.Instance.m_WWW_Lobby_Server.SendLogout(true);
+			break;
 		case Type.Type_Gold_Lack:
 			OpenShop(ShopCategory.Type_Gold);
 			break;

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// Nickname input popup. Registering the name with the server is not built yet.
+/// Nickname input popup: OK registers the typed name through the login scene.
 /// </summary>
 public class UINickNameFrame : MonoBehaviour
 {
@@ -60,7 +60,7 @@ public class UINickNameFrame : MonoBehaviour
     //------------------------------------------------------------------------------
     public void OnOk()
     {
-        throw new System.NotImplementedException("nickname registration");
+        GameLoginScene.Instance.SendNickName(nickNameInput.value);
     }
     //------------------------------------------------------------------------------
     public void OnCancel()

@@ -33,6 +33,7 @@ public class WWW_Lobby_Server : MonoBehaviour
 		Type_Friend_Refusal				= 20013,
 		Type_Mission_List				= 20014,
 		Type_Mission_Reward				= 20015,
+		Type_Logout						= 20016,
 		Type_Special_Event				= 20017,
 		Type_Special_Event_Reward		= 20018,
 		Type_In_BackGround				= 20021,
@@ -192,6 +193,9 @@ public class WWW_Lobby_Server : MonoBehaviour
 					break;
 				case WWW_Lobby_Type.Type_In_BackGround:
 					SetInBackground( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Logout:
+					SetLogout( hashTable_, param );
 					break;
 				case WWW_Lobby_Type.Type_Tutorial_Step:
 					SetTutorialStep( hashTable_, param );
@@ -420,6 +424,23 @@ public class WWW_Lobby_Server : MonoBehaviour
 		postData.Add ("AccID",AccID);
 		postData.Add ("Rank", string.Format( "{0}", ClientDataManager.Instance.OwnRankLevel ));
 		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/lobby"), postData );
+	}
+	
+	public void SendLogout( bool isLogout )
+	{
+		MagiDebug.Log("SendLogout");
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Logout;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("Rank", string.Format( "{0}", ClientDataManager.Instance.OwnRankLevel ));
+		// isLogout reaches SetLogout as param and decides between signing out and quitting.
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/lobby"), postData, isLogout );
 	}
 	
 	public void SendInBackground()
@@ -1732,6 +1753,31 @@ public class WWW_Lobby_Server : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// As in the dungeon: a logout signs out of the SDK, forgets the platform id, disconnects chat
+	/// and goes back to the start scene; otherwise the game quits.
+	/// </summary>
+	private void SetLogout( Hashtable result, params object[] param )
+	{
+		MagiDebug.Log("SetLogout");
+		
+		bool param_isLogout = false;
+		if( param.Length > 0 ) 
+			param_isLogout = (bool)param[0];
+		
+		if( param_isLogout )
+		{
+			FenvirioSDKManager.Instance.Logout();
+			PatchManager.Instance.DeletePlatformID();
+			ChatManager.Instance.Disconnect();
+			StartCoroutine( ClientManager.Instance.LoadStartScene() );
+		}
+		else
+		{
+			Application.Quit();
+		}
+	}
+	
 	private void SetInBackground( Hashtable result, params object[] param )
 	{
 		MagiDebug.Log("SetInBackground");

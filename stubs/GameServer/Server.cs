@@ -26,6 +26,13 @@ namespace GameServer
 		/// <summary>A maintenance window: set, the version check answers that the server is shut down.</summary>
 		public DateTime? MaintenanceStart;
 		public DateTime? MaintenanceEnd;
+		/// <summary>The tutorial step a new account starts at. 100 has no row in data/table/tutorial.txt, so the tutorial counts as done.</summary>
+		public int TutorialStep = 100;
+		/// <summary>Seconds for one sword to come back.</summary>
+		public int SwordRechargeSeconds = 600;
+		/// <summary>The server's clock; a test may replace it.</summary>
+		public Func<DateTime> Now = () => DateTime.Now;
+		public readonly Accounts Accounts;
 
 		/// <summary>Every request the game sent, as "GET path" or "path pno" (e.g. "/login 10006"), in order.</summary>
 		public readonly List<string> Log = new List<string>();
@@ -38,6 +45,7 @@ namespace GameServer
 		{
 			Port = port;
 			DataPath = dataPath;
+			Accounts = new Accounts(this);
 		}
 
 		/// <summary>The nearest "data" folder at or above the given one.</summary>
@@ -148,16 +156,32 @@ namespace GameServer
 				Log.Add(path + " " + pno);
 
 			JsonObject reply;
-			bool success = true;
-			switch (pno)
+			lock (Accounts)
 			{
-				case "10005": reply = VersionCheck(request); break;
-				case "10006": reply = new JsonObject(); break;
-				default:
-					reply = new JsonObject { ["error"] = "unknown request " + pno };
-					success = false;
-					break;
+				// Every request but the version check, its log and the sign-in carries AccID and SessionKey.
+				bool open = pno == "10005" || pno == "10006" || pno == "10001";
+				Account account = open ? null : Accounts.Session(request);
+				if (!open && account == null)
+					reply = Accounts.Error("no session");
+				else
+				{
+					switch (pno)
+					{
+						case "10005": reply = VersionCheck(request); break;
+						case "10006": reply = new JsonObject(); break;
+						case "10001": reply = Accounts.Login(request); break;
+						case "10002": reply = Accounts.NickName(account, request); break;
+						case "20001": reply = Accounts.UserInfo(account); break;
+						case "20016": reply = Accounts.Logout(account); break;
+						case "20019": reply = new JsonObject(); break;
+						case "20021": reply = new JsonObject(); break;
+						case "20022": reply = Accounts.Foreground(account); break;
+						default: reply = Accounts.Error("unknown request " + pno); break;
+					}
+				}
 			}
+			// A refused request answers {"error": ...} with success false.
+			bool success = !reply.ContainsKey("error");
 			JsonObject envelope = new JsonObject { ["success"] = success, ["message"] = reply.ToJsonString() };
 			return envelope.ToJsonString();
 		}

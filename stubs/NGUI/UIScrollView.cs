@@ -2,7 +2,7 @@
 // UIDragScrollView, SpringPanel, UISlider): they keep their state; nothing is drawn.
 using UnityEngine;
 
-/// <summary>Lays its active children out in a row or column, ordered by name, cellWidth/cellHeight apart.</summary>
+/// <summary>Lays its active children out in a row or column, ordered by name (same names keep their order), cellWidth/cellHeight apart.</summary>
 public class UIGrid : MonoBehaviour
 {
 	public enum Arrangement
@@ -29,7 +29,7 @@ public class UIGrid : MonoBehaviour
 			if (transform.GetChild(i).gameObject.activeSelf)
 				list.Add(transform.GetChild(i));
 		}
-		list.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
+		list = System.Linq.Enumerable.ToList(System.Linq.Enumerable.OrderBy(list, t => t.name, System.StringComparer.Ordinal));
 		for (int i = 0; i < list.Count; i++)
 		{
 			int line = maxPerLine > 0 ? i / maxPerLine : 0;

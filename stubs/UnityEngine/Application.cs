@@ -43,6 +43,12 @@ namespace UnityEngine
 			return op;
 		}
 
+		/// <summary>The scene registered index-th (0 is the first scene the player starts).</summary>
+		public static AsyncOperation LoadLevelAsync(int index)
+		{
+			return LoadLevelAsync(Engine.SceneName(index));
+		}
+
 		public static AsyncOperation LoadLevelAdditiveAsync(string levelName)
 		{
 			AsyncOperation op = new AsyncOperation();

@@ -46,23 +46,39 @@ namespace UnityEngine
 		/// <summary>Reads the asset at a file path (the editor's way, used by the Develop path).</summary>
 		public static Object LoadAssetAtPath(string assetPath, Type type)
 		{
-			if (!File.Exists(assetPath))
-				return null;
-			return Assets.Make(Path.GetFileNameWithoutExtension(assetPath), File.ReadAllBytes(assetPath), type);
+			return Assets.Make(Path.GetFileNameWithoutExtension(assetPath), File.Exists(assetPath) ? File.ReadAllBytes(assetPath) : null, type);
 		}
 	}
 
 	internal static class Assets
 	{
+		/// <summary>
+		/// The asset of the given type from the file's bytes. With no file, a text asset is missing
+		/// (null) and any other asset is a blank one named after it.
+		/// </summary>
 		internal static Object Make(string name, byte[] bytes, Type type)
 		{
 			if (type == typeof(TextAsset))
-				return new TextAsset(name, bytes);
+				return bytes == null ? null : new TextAsset(name, bytes);
 			if (type == typeof(GameObject))
-				return null;
+				return Prefab.Load(name, bytes);
+			if (typeof(Component).IsAssignableFrom(type))
+			{
+				GameObject go = Prefab.Load(name, bytes);
+				return go.GetComponent(type) ?? AddToAsset(go, type);
+			}
 			Object blank = (Object)Activator.CreateInstance(type, true);
 			blank.name = name;
 			return blank;
+		}
+
+		private static Component AddToAsset(GameObject asset, Type type)
+		{
+			Engine.Suspend();
+			Component c = asset.AddComponent(type);
+			Engine.Resume();
+			Engine.MakeAsset(asset);
+			return c;
 		}
 	}
 
@@ -94,7 +110,7 @@ namespace UnityEngine
 				if (string.Equals(Path.GetFileNameWithoutExtension(entry.Key), name, StringComparison.OrdinalIgnoreCase))
 					return Assets.Make(name, entry.Value, type);
 			}
-			return null;
+			return Assets.Make(name, null, type);
 		}
 
 		public void Unload(bool unloadAllLoadedObjects)

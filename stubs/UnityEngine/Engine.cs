@@ -35,6 +35,7 @@ namespace UnityEngine
 		private static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
 		private static readonly List<PendingLoad> loads = new List<PendingLoad>();
 		private static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
+		private static readonly List<string> sceneOrder = new List<string>();
 		private static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 		private static int suspended;
 
@@ -49,7 +50,14 @@ namespace UnityEngine
 
 		public static void RegisterScene(string name, Action build)
 		{
+			if (!scenes.ContainsKey(name))
+				sceneOrder.Add(name);
 			scenes[name] = build;
+		}
+
+		internal static string SceneName(int index)
+		{
+			return index < sceneOrder.Count ? sceneOrder[index] : string.Empty;
 		}
 
 		/// <summary>Destroys every object and sets the clock back to zero.</summary>
@@ -104,6 +112,7 @@ namespace UnityEngine
 				}
 			}
 			RunInvokes();
+			Broadcast("FixedUpdate");
 			Broadcast("Update");
 			ResumeCoroutines(false);
 			Broadcast("LateUpdate");
@@ -114,6 +123,16 @@ namespace UnityEngine
 				PendingLoad load = loads[0];
 				loads.RemoveAt(0);
 				Load(load);
+			}
+		}
+
+		/// <summary>Delivers OnApplicationPause to every active script, as the phone does when the game is left and resumed.</summary>
+		public static void ApplicationPause(bool paused)
+		{
+			foreach (MonoBehaviour mb in behaviours.ToArray())
+			{
+				if (mb.onEnabled && !mb.destroyed)
+					Call(mb, "OnApplicationPause", paused);
 			}
 		}
 
@@ -173,6 +192,19 @@ namespace UnityEngine
 		internal static void Register(GameObject go)
 		{
 			objects.Add(go);
+		}
+
+		/// <summary>Takes a loaded tree out of the scene: an asset gets no frames or messages until Instantiate copies it.</summary>
+		internal static void MakeAsset(GameObject go)
+		{
+			objects.Remove(go);
+			foreach (Component c in go.components)
+			{
+				if (c is MonoBehaviour)
+					behaviours.Remove((MonoBehaviour)c);
+			}
+			foreach (Transform child in go.transform.children)
+				MakeAsset(child.gameObject);
 		}
 
 		internal static void Suspend()

@@ -123,6 +123,8 @@ namespace UnityEngine
 				if (c is Transform)
 					continue;
 				Component n = copy.AddComponent(c.GetType());
+				if (c is Behaviour)
+					((Behaviour)n).enabled = ((Behaviour)c).enabled;
 				map[c] = n;
 			}
 			for (int i = 0; i < source.transform.childCount; i++)
@@ -144,7 +146,7 @@ namespace UnityEngine
 			}
 		}
 
-		private static bool IsSerialized(FieldInfo f)
+		internal static bool IsSerialized(FieldInfo f)
 		{
 			if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly || typeof(Delegate).IsAssignableFrom(f.FieldType))
 				return false;
