@@ -26,8 +26,10 @@ public class UpdateSceneTests
 				return Application.loadedLevelName == Scenes.Login;
 			}, 30f));
 
-			Assert.Equal(new[] { "/login 10005", "GET /patchRevisionInfo.txt", "GET /1/loading.assetbundle", "GET /1/table.assetbundle" },
-				h.Server.Log.FindAll(l => !l.EndsWith("10006")));
+			List<string> log = h.Server.Log.FindAll(l => !l.EndsWith("10006"));
+			Assert.Equal(new[] { "/login 10005", "GET /patchRevisionInfo.txt" }, log.GetRange(0, 2));
+			foreach (string folder in System.IO.Directory.GetDirectories(h.Settings.Data))
+				Assert.Contains("GET /1/" + System.IO.Path.GetFileName(folder) + ".assetbundle", log);
 			Assert.Contains("50%", progress);
 			Assert.Contains("100%", progress);
 			CharacterTableManager.CTable hero;
