@@ -89,7 +89,13 @@ public class Shell
 		}
 		foreach (UIToggle t in go.GetComponents<UIToggle>())
 			line.Append(t.value ? "  (on)" : "  (off)");
-		if (Tappable(go))
+		UIButton button = go.GetComponent<UIButton>();
+		if (button != null && !button.isEnabled)
+		{
+			line.Append("  [disabled]");
+			any = true;
+		}
+		else if (Tappable(go))
 		{
 			line.Append("  [tap]");
 			any = true;

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine (UnityEngine.Time): virtual time, one fixed step a frame.
+// Stand-in for the Unity engine (UnityEngine.Time): virtual time, one fixed step a frame; the
+// device's clock (DateTime.Now) follows it.
 namespace UnityEngine
 {
 	public static class Time
@@ -32,6 +33,7 @@ namespace UnityEngine
 			s_Time = s_Realtime = 0.0;
 			time = deltaTime = unscaledDeltaTime = realtimeSinceStartup = 0f;
 			frameCount = 0;
+			DeviceClock.Reset();
 		}
 	}
 }

@@ -1,0 +1,151 @@
+using UnityEngine;
+using Xunit;
+
+public class LobbyTests
+{
+	private static bool LobbyReady()
+	{
+		return LobbySceneScriptManager.Instance != null && LobbySceneScriptManager.Instance.LoadComplete;
+	}
+
+	private static bool Shown(string path)
+	{
+		GameObject go = GameObject.Find(path);
+		return go != null && go.activeInHierarchy;
+	}
+
+	/// <summary>From the host's start to the lobby, picking the nickname when the login asks for one.</summary>
+	private static Shell EnterLobby(Harness h, string nickName)
+	{
+		Shell shell = Shell.Start(h.Settings);
+		Assert.True(Harness.RunUntil(() => Shown("NickNameInput") || LobbyReady(), 40f));
+		if (nickName != null)
+			Assert.Equal(string.Empty, shell.Execute("type NickNameInput " + nickName));
+		Assert.True(Harness.RunUntil(LobbyReady, 40f));
+		return shell;
+	}
+
+	[Fact]
+	public void ANewPlayerPicksANicknameAndTheNextStartSignsIntoTheSameAccount()
+	{
+		using (Harness h = new Harness())
+		{
+			string lobby = EnterLobby(h, "Nia").Execute("show");
+			Assert.Contains("Name  \"Nia\"", lobby);
+			Assert.Contains("Level  \"Lv.1\"", lobby);
+			Assert.Contains("Value  \"5,000\"", lobby);
+			Assert.Contains("Value  \"3/5\"", lobby);
+
+			Assert.Contains("Name  \"Nia\"", EnterLobby(h, null).Execute("show"));
+			Assert.Equal(2, h.Server.Log.FindAll(l => l == "/login 10001").Count);
+			Assert.Single(h.Server.Log.FindAll(l => l == "/login 10002"));
+		}
+	}
+
+	[Fact]
+	public void ModeIconsSwitchTheSideMenuALockedModeCannotBeEnteredAndTheGameMenuOpensAndCloses()
+	{
+		using (Harness h = new Harness())
+		{
+			Shell shell = EnterLobby(h, "Oli");
+			shell.Execute("tap SleepMode");
+			Engine.Run(1f);
+			Assert.Contains("Title  \"Sleep\"", shell.Execute("show"));
+			shell.Execute("tap AdventureMode");
+			Engine.Run(1f);
+			Assert.Contains("Title  \"Adventure\"", shell.Execute("show"));
+
+			shell.Execute("tap ArenaMode");
+			Engine.Run(1f);
+			string arena = shell.Execute("show");
+			Assert.Contains("Lock  sprite:icon_lock", arena);
+			Assert.Contains("EnterBtn  sprite:main_bt_enter  [disabled]", arena);
+			Assert.False(Shown("SideMenu"));
+
+			shell.Execute("tap MenuBtn");
+			Engine.Run(1f);
+			Assert.True(Shown("OptionMenu"));
+			shell.Execute("tap MenuCloseBtn");
+			Engine.Run(1f);
+			Assert.False(Shown("OptionMenu"));
+		}
+	}
+
+	[Fact]
+	public void OptionsStayAfterARestartAndSwitchingToKoreanAndBackReloadsTheTexts()
+	{
+		using (Harness h = new Harness())
+		{
+			Shell shell = EnterLobby(h, "Pia");
+			foreach (string step in new[] { "tap MenuBtn", "tap OptionMenu", "tap SettingTab", "tap BgmBtn" })
+			{
+				shell.Execute(step);
+				Engine.Run(1f);
+			}
+			shell = EnterLobby(h, null);
+			foreach (string step in new[] { "tap MenuBtn", "tap OptionMenu", "tap SettingTab" })
+			{
+				shell.Execute(step);
+				Engine.Run(1f);
+			}
+			Assert.Equal("OFF", GameObject.Find("BgmBtn/Label").GetComponent<UILabel>().text);
+
+			foreach (string language in new[] { "CountryIcon#1", "CountryIcon#2" })
+			{
+				foreach (string step in new[] { "tap LanguageBtn", "tap " + language, "tap LanguageOkBtn" })
+				{
+					shell.Execute(step);
+					Engine.Run(1f);
+				}
+				Assert.True(Harness.RunUntil(() => Application.loadedLevelName == Scenes.Splash, 5f));
+				Assert.True(Harness.RunUntil(LobbyReady, 60f));
+				string label = GameObject.Find("AdventureMode/Label").GetComponent<UILabel>().text;
+				Assert.Equal(language == "CountryIcon#1" ? "모험" : "Adventure", label);
+				foreach (string step in new[] { "tap MenuBtn", "tap OptionMenu", "tap SettingTab" })
+				{
+					shell.Execute(step);
+					Engine.Run(1f);
+				}
+			}
+		}
+	}
+
+	[Fact]
+	public void SwordsComeBackWithTimeAndPauseAndResumeAskTheServerForTheTickets()
+	{
+		using (Harness h = new Harness())
+		{
+			Shell shell = EnterLobby(h, "Quin");
+			Assert.Contains("Value  \"3/5\"", shell.Execute("show"));
+			shell.Execute("wait 600");
+			Assert.Contains("Value  \"4/5\"", shell.Execute("show"));
+
+			shell.Execute("pause");
+			shell.Execute("resume");
+			Engine.Run(2f);
+			Assert.Equal(new[] { "/lobby 20021", "/lobby 20022" }, h.Server.Log.GetRange(h.Server.Log.Count - 2, 2));
+			Assert.Contains("Value  \"4/5\"", shell.Execute("show"));
+		}
+	}
+
+	[Fact]
+	public void LogoutAsksFirstThenGoesBackToTheStartScene()
+	{
+		using (Harness h = new Harness())
+		{
+			Shell shell = EnterLobby(h, "Rex");
+			foreach (string step in new[] { "tap MenuBtn", "tap OptionMenu", "tap LogoutBtn" })
+			{
+				shell.Execute(step);
+				Engine.Run(1f);
+			}
+			Assert.Contains("\"Log out now?\"", shell.Execute("show"));
+			Assert.DoesNotContain("/lobby 20016", h.Server.Log);
+
+			shell.Execute("tap MessageOkBtn");
+			Assert.True(Harness.RunUntil(() => Application.loadedLevelName == Scenes.Splash, 5f));
+			Assert.Contains("/lobby 20016", h.Server.Log);
+			Assert.True(Harness.RunUntil(() => Shown("NickNameInput"), 40f));
+		}
+	}
+}
