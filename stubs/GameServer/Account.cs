@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace GameServer
 {
-	public class Account
+	public partial class Account
 	{
 		public int AccountId;
 		public int PlatformId;

@@ -9,7 +9,7 @@ using System.Text.Json.Nodes;
 
 namespace GameServer
 {
-	public class Accounts
+	public partial class Accounts
 	{
 		/// <summary>The client's sword cap is this plus the rank level (ClientDataManager.Set_Dungeon_Enter_SwordTicket).</summary>
 		public const int SwordBaseMax = 4;
@@ -300,6 +300,18 @@ namespace GameServer
 		{
 			JsonNode node = request[name];
 			return node == null ? string.Empty : node.ToString();
+		}
+
+		/// <summary>
+		/// A request of a screen's own: the method Request&lt;pno&gt;(Account, JsonObject) of this
+		/// class (each screen's requests stand in a file of their own); an unknown pno is refused.
+		/// </summary>
+		public JsonObject Handle(string pno, Account account, JsonObject request)
+		{
+			System.Reflection.MethodInfo m = GetType().GetMethod("Request" + pno);
+			if (m == null)
+				return Error("unknown request " + pno);
+			return (JsonObject)m.Invoke(this, new object[] { account, request });
 		}
 	}
 }

@@ -176,7 +176,7 @@ namespace GameServer
 						case "20019": reply = new JsonObject(); break;
 						case "20021": reply = new JsonObject(); break;
 						case "20022": reply = Accounts.Foreground(account); break;
-						default: reply = Accounts.Error("unknown request " + pno); break;
+						default: reply = Accounts.Handle(pno, account, request); break;
 					}
 				}
 			}
