@@ -160,12 +160,22 @@ public static class Scenes
 		lobby.m_Effect_Camera = Child(root, "EffectCamera").AddComponent<Camera>();
 		lobby.m_Front_Effect_Camera = Child(root, "FrontEffectCamera").AddComponent<Camera>();
 		lobby.m_CameraFade = Child(root, "CameraFade").AddComponent<CameraFade>();
+		// The lobby's models (character screens, book) load through the scene's character manager.
+		Child(root, "CharacterManager").AddComponent<CharacterManager>();
 		lobby.panelKeyPairArray = new UILobbyPanelKeyPair[]
 		{
 			Panel(ClientDataManager.Panel_Type.Panel_Lobby, "ui/ui_lobby/ui_lobby_lobby/Panel_Lobby_UI", true),
 			Panel(ClientDataManager.Panel_Type.Panel_GameMenu, "ui/ui_lobby/ui_lobby_menu/Panel_Game_Menu_UI", true),
 			Panel(ClientDataManager.Panel_Type.Panel_Chat, "ui/ui_lobby/ui_lobby_chat/Panel_Chat_UI", true),
+			Panel(ClientDataManager.Panel_Type.Panel_Character, "ui/ui_lobby/ui_lobby_character_info/Panel_Character_UI", false),
+			Panel(ClientDataManager.Panel_Type.Panel_Book, "ui/ui_lobby/ui_lobby_book/Panel_Book_UI", false),
+			Panel(ClientDataManager.Panel_Type.Panel_Friend, "ui/ui_lobby/ui_lobby_friend/Panel_Friend_UI", false),
+			Panel(ClientDataManager.Panel_Type.Panel_Mission, "ui/ui_lobby/ui_lobby_mission/Panel_Mission_UI", false),
 			Panel(ClientDataManager.Panel_Type.Panel_Attendance, "ui/ui_lobby/ui_lobby_attendance/Panel_Attendance_UI", true),
+			Panel(ClientDataManager.Panel_Type.Panel_Special_Attendance, "ui/ui_lobby/ui_lobby_attendance/Panel_Special_Attendance_UI", false),
+			Panel(ClientDataManager.Panel_Type.Panel_Mail, "ui/ui_lobby/ui_lobby_mail/Panel_Mail_UI", false),
+			Panel(ClientDataManager.Panel_Type.Panel_Profile, "ui/ui_lobby/ui_lobby_profile/Panel_Profile_UI", false),
+			Panel(ClientDataManager.Panel_Type.Panel_Sleep, "ui/ui_lobby/ui_lobby_sleep/Panel_Sleep_UI", true),
 		};
 	}
 

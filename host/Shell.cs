@@ -11,9 +11,24 @@ public class Shell
 	public static Shell Start(Settings settings)
 	{
 		Engine.Reset();
+		NewProcess();
 		Scenes.Register(settings);
 		Engine.LoadScene(Scenes.Splash);
 		return new Shell();
+	}
+
+	/// <summary>
+	/// What a new process starts with: every plain singleton of the game (a static instance_ of its
+	/// own class) made anew, so that a start in the same process (a test) keeps nothing of the last.
+	/// </summary>
+	private static void NewProcess()
+	{
+		foreach (System.Type type in typeof(ClientDataManager).Assembly.GetTypes())
+		{
+			System.Reflection.FieldInfo field = type.GetField("instance_", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+			if (field != null && field.FieldType == type && !typeof(UnityEngine.Object).IsAssignableFrom(type))
+				field.SetValue(null, System.Activator.CreateInstance(type, true));
+		}
 	}
 
 	/// <summary>Runs one command line and returns what it prints.</summary>

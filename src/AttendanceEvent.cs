@@ -60,6 +60,13 @@ public class AttendanceEvent : MonoBehaviour
 	{
 		int _dayCount = ClientDataManager.Instance.DailyCount;
 
+		// The cells of an earlier open are removed first, so reopening shows one calendar.
+		for( int _i=itemGroup.transform.childCount-1; _i>=0; _i-- )
+		{
+			NGUITools.Destroy(itemGroup.transform.GetChild(_i).gameObject);
+		}
+		todayItem = null;
+
 		int _counter = 1;
 
 		for( int _height=0; _height<heightPos.Length; _height++ )

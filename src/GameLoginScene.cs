@@ -162,6 +162,10 @@ public class GameLoginScene : MonoBehaviour
 	{
 		ClientDataManager.Instance.SetUserHash(message);
 		ClientDataManager.Instance.SetDailyReward(message);
+		// The missions finished away from the lobby since the last sign-in: the lobby reminds of them.
+		MissionManager.Instance.Clear();
+		if (message.ContainsKey("mission") && message["mission"] != null)
+			MissionManager.Instance.SetCompleteMissionList((ArrayList)message["mission"]);
 		ClientDataManager.Instance.SetNextScene("scene_lobby", ClientDataManager.Panel_Type.Panel_Lobby);
 	}
 

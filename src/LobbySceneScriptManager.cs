@@ -204,6 +204,12 @@ public class LobbySceneScriptManager : MonoBehaviour {
 			yield return new WaitForSeconds(Time.deltaTime);
 		}
 
+		// The special attendance event's dates decide whether the game menu shows its icon, so they
+		// are asked for once the waiting frame the request shows has loaded.
+		while (m_WaitLoadingEvent == null)
+			yield return null;
+		m_WWW_Lobby_Server.SendSpecialEvent(true);
+
 		// attendanceEvent is assigned only in StartLoadPanelCompleteCB. This branch therefore
 		// depends on the attendance panel being marked isCreate in panelKeyPairArray.
 		if (!TutorialManager.Instance.CheckTutorialProgress)

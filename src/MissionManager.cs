@@ -156,6 +156,32 @@ public class MissionManager
         }
     }
 
+    /// <summary>
+    /// A mission list reply: the category's missions as the server has them now.
+    /// </summary>
+    public void SetMissionList(MissionTableManager.MissionCategory category, List<MissionInfo> missionList)
+    {
+        MissionInfoGroup group = null;
+        if (!missionGroupTable.TryGetValue(category, out group))
+        {
+            group = new MissionInfoGroup();
+            missionGroupTable.Add(category, group);
+        }
+
+        group.infoList.Clear();
+        group.infoList.AddRange(missionList);
+        group.isGetList = true;
+    }
+
+    /// <summary>
+    /// A new sign-in: the previous account's lists and completed missions are forgotten.
+    /// </summary>
+    public void Clear()
+    {
+        missionGroupTable.Clear();
+        completeMissionList.Clear();
+    }
+
     public bool GetMissionList(MissionTableManager.MissionCategory category, ref List<MissionInfo> missionList)
     {
         missionList.Clear();

@@ -31,6 +31,9 @@ public class MissionTableManager : MonoBehaviour
         Type_Arena = 5,
         Type_Explore = 6,
         Type_Send_Heart = 7,
+        // Counted by the server only; their rows have no shortcut.
+        Type_Login = 8,
+        Type_Change_Profile = 9,
     }
 
     /// <summary>

@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// Kind of a chat line. Type_None is a plain notice and the only kind shown in the lobby and
-/// dungeon chat previews; the others are system lines.
+/// Kind of a chat line. Type_None is another user's line or notice, the only kind shown in the
+/// lobby and dungeon chat previews; Type_UserMessage is the player's own line; the others are
+/// system lines.
 /// </summary>
 public enum SendMessageType
 {
@@ -10,4 +11,5 @@ public enum SendMessageType
 	Type_UserConnect,
 	Type_ChangeChannel,
 	Type_ErrorMessage,
+	Type_UserMessage,
 }

@@ -251,6 +251,7 @@ public class SleepEvent : MonoBehaviour
 		// Entry 0 returns every menu to the selectable state.
 		ClientDataManager.Instance.OwnSleepEnter = 0;
 		ClientDataManager.Instance.OwnSleepTime = DateTime.Now;
+		PatchManager.Instance.onTimer += UpdateTimer;
 		
 		SetFrame();
 	}

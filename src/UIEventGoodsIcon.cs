@@ -40,6 +40,11 @@ public class UIEventGoodsIcon
 		}
 
 		// Each setter instantiates the token prefab under obj and keeps the new child in iconObj.
+		// The icon of an earlier open is replaced, not stacked.
+		if( iconObj != null )
+		{
+			UnityEngine.Object.Destroy(iconObj);
+		}
 		iconObj = NGUITools.AddChild(obj, token, true, true);
 
 		UICharacterIcon iconData = iconObj.GetComponent<UICharacterIcon>();
@@ -62,6 +67,11 @@ public class UIEventGoodsIcon
 			dailyLb.text = MagiStringUtil.GetReplaceString(1116011, "#@Day@#", info.id.ToString());
 		}
 
+		// The icon of an earlier open is replaced, not stacked.
+		if( iconObj != null )
+		{
+			UnityEngine.Object.Destroy(iconObj);
+		}
 		iconObj = NGUITools.AddChild(obj, token, true, true);
 
 		UIGearIcon iconData = iconObj.GetComponent<UIGearIcon>();
@@ -84,6 +94,11 @@ public class UIEventGoodsIcon
 			dailyLb.text = MagiStringUtil.GetReplaceString(1116011, "#@Day@#", info.id.ToString());
 		}
 
+		// The icon of an earlier open is replaced, not stacked.
+		if( iconObj != null )
+		{
+			UnityEngine.Object.Destroy(iconObj);
+		}
 		iconObj = NGUITools.AddChild(obj, token, true, true);
 
 		UIGoodsIcon iconData = iconObj.GetComponent<UIGoodsIcon>();
@@ -104,6 +119,11 @@ public class UIEventGoodsIcon
 			dailyLb.text = MagiStringUtil.GetReplaceString(1116011, "#@Day@#", info.id.ToString());
 		}
 
+		// The icon of an earlier open is replaced, not stacked.
+		if( iconObj != null )
+		{
+			UnityEngine.Object.Destroy(iconObj);
+		}
 		iconObj = NGUITools.AddChild(obj, token, true, true);
 		
 		UIGoodsIcon iconData = iconObj.GetComponent<UIGoodsIcon>();

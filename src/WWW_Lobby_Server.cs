@@ -1822,134 +1822,566 @@ public class WWW_Lobby_Server : MonoBehaviour
 	
 	// The replies below feed screens that later work builds.
 	
+	/// <summary>
+	/// message: {"profile_number":iconID}. The icon asked for is the one the profile panel has
+	/// selected; the panel stores it and refreshes the main bar.
+	/// </summary>
 	private void SetProfileChange( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "profile" );
+		MagiDebug.Log("SetProfileChange");
+		
+		LobbySceneScriptManager.Instance.m_ProfileEvent.RespProfileChange();
 	}
 	
+	/// <summary>
+	/// message: JSON array [{"monster_code":code}] of the characters raised to their level cap. Each
+	/// becomes a book entry with its max-level mark (its new mark kept), then the panel lists the icons.
+	/// </summary>
 	private void SetProfileList( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "profile" );
+		MagiDebug.Log("SetProfileList");
+		
+		if( result.ContainsKey("message") && result["message"] != null )
+		{
+			ArrayList codeList = MiniJsonExtensions.arrayListFromJson( result["message"].ToString() );
+			
+			for( int i = 0 ; i < codeList.Count ; ++i )
+			{
+				Hashtable codeInfo = (Hashtable)codeList[ i ];
+				int monCode = 0;
+				if( codeInfo.ContainsKey("monster_code") )
+					int.TryParse( codeInfo["monster_code"].ToString(), out monCode );
+				
+				ClientDataManager.Book_Info bookInfo;
+				bool isNew = ClientDataManager.Instance.FindBook_Info( monCode, out bookInfo ) && bookInfo.bIsNew;
+				ClientDataManager.Instance.Add_Book_Info( monCode, 1, isNew );
+			}
+		}
+		
+		LobbySceneScriptManager.Instance.m_ProfileEvent.SetIconList();
 	}
 	
+	/// <summary>
+	/// message: {"event_id", "start_time", "end_time", "reward_step", "is_rewarded", "EventItem":[{"day",
+	/// "reward_type", "reward_value"}]}, read into SpecialEventManager. isCheck (param[0]) only
+	/// refreshes the event, as the lobby does at its start; otherwise the open panel is filled.
+	/// </summary>
 	private void SetSpecialEvent( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "special event" );
+		MagiDebug.Log("SetSpecialEvent");
+		
+		bool param_isCheck = false;
+		if( param.Length > 0 )
+			param_isCheck = (bool)param[0];
+		
+		if( result.ContainsKey("message") && result["message"] != null )
+		{
+			Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+			SpecialEventManager.Instance.SetEventHash( hashtable_message );
+		}
+		
+		if( param_isCheck )
+			LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( false );
+		else
+			LobbySceneScriptManager.Instance.m_SpecialAttendanceEvent.RespSpecialEvent();
 	}
 	
+	/// <summary>
+	/// message: {"reward_step", "is_rewarded"}; the reward itself went to the mail.
+	/// </summary>
 	private void SetSpecialEventReward( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "special event" );
+		MagiDebug.Log("SetSpecialEventReward");
+		
+		if( result.ContainsKey("message") && result["message"] != null )
+		{
+			Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+			SpecialEventManager.Instance.SetRewardHash( hashtable_message );
+		}
+		
+		LobbySceneScriptManager.Instance.m_SpecialAttendanceEvent.RespReward();
 	}
 	
 	private void SetSleepEnter( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "sleep" );
+		MagiDebug.Log("SetSleepEnter");
+		
+		// The end time comes from the sleep's row; the swords left and the next one's time, as
+		// the server counts them, replace the row's local spend.
+		LobbySceneScriptManager.Instance.m_SleepEvent.RespStartSleep();
+		
+		if( result.ContainsKey("message") && result["message"] != null )
+		{
+			Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+			
+			int ticket = GoodsManager.Instance.GetGoodsValue( ItemType.Type_Sword );
+			DateTime dt = ClientDataManager.Instance.OwnSwordTicketTime;
+			
+			if( hashtable_message.ContainsKey("ticket") && hashtable_message["ticket"] != null )
+				int.TryParse( hashtable_message["ticket"].ToString(), out ticket );
+			if( hashtable_message.ContainsKey("ticket_dt") && hashtable_message["ticket_dt"] != null )
+				DateTime.TryParse( hashtable_message["ticket_dt"].ToString(), out dt );
+			
+			ClientDataManager.Instance.Set_Dungeon_Enter_SwordTicket( ticket, dt );
+		}
 	}
 	
+	/// <summary>
+	/// message: {"reward":[{"rewardType":ItemType,"rewardValue":count}], "gold":total}. The goods are
+	/// added and shown in the token popup, whose close ends the sleep (SleepEvent.CloseReward).
+	/// </summary>
 	private void SetSleepReward( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "sleep" );
+		MagiDebug.Log("SetSleepReward");
+		
+		List<RewardKeyPair> rewardList = new List<RewardKeyPair>();
+		
+		if( result.ContainsKey("message") && result["message"] != null )
+		{
+			Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+			
+			if( hashtable_message.ContainsKey("reward") && hashtable_message["reward"] != null )
+			{
+				ArrayList rewards = (ArrayList)hashtable_message["reward"];
+				
+				for( int i = 0 ; i < rewards.Count ; ++i )
+				{
+					Hashtable reward = (Hashtable)rewards[ i ];
+					int type = 0;
+					int value = 0;
+					int.TryParse( reward["rewardType"].ToString(), out type );
+					int.TryParse( reward["rewardValue"].ToString(), out value );
+					
+					GoodsManager.Instance.AddGoodsInfo( reward );
+					rewardList.Add( new RewardKeyPair( 0, "Goods", type, value ) );
+				}
+			}
+		}
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( false );
+		LobbySceneScriptManager.Instance.m_RewardTokenInfo.OpenFrame( rewardList );
 	}
 	
+	/// <summary>
+	/// message: the JSON array of every mail (ClientDataManager.SetMailHash); the server's list
+	/// replaces the one held.
+	/// </summary>
 	private void SetMailList( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "mail" );
+		MagiDebug.Log("SetMailList");
+		
+		if( result.ContainsKey("message") && result["message"] != null )
+		{
+			ClientDataManager.Instance.Clear_Mail_List();
+			ClientDataManager.Instance.SetMailHash( result );
+		}
+		
+		LobbySceneScriptManager.Instance.m_MailEvent.RespMailListComplete();
 	}
 	
+	/// <summary>
+	/// message: the goods totals {"cash","gold","ticket","point"}, plus "MonInfo" for a character or
+	/// "ItemInfo" for a gear the mail gave. param: the mail claimed and whether it is part of
+	/// claiming all (then only RespAllAcceptMail runs, for every kind).
+	/// </summary>
 	private void SetAcceptMail( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "mail" );
+		MagiDebug.Log("SetAcceptMail");
+		
+		bool param_isAll = false;
+		if( param.Length > 1 )
+			param_isAll = (bool)param[1];
+		
+		Hashtable hashtable_message = new Hashtable();
+		if( result.ContainsKey("message") && result["message"] != null )
+			hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+		
+		ClientDataManager.Instance.SetGoods( hashtable_message );
+		
+		MailEvent mailEvent = LobbySceneScriptManager.Instance.m_MailEvent;
+		
+		if( hashtable_message.ContainsKey("MonInfo") && hashtable_message["MonInfo"] != null )
+		{
+			Hashtable monHash = (Hashtable)hashtable_message["MonInfo"];
+			ClientDataManager.Instance.SetMonInfo( monHash );
+			
+			int monID = 0;
+			int.TryParse( monHash["monster_id"].ToString(), out monID );
+			
+			if( param_isAll )
+				mailEvent.RespAllAcceptMail();
+			else
+				mailEvent.RespAcceptMail( ClientDataManager.Instance.FindMonsterInfo( monID ) );
+		}
+		else if( hashtable_message.ContainsKey("ItemInfo") && hashtable_message["ItemInfo"] != null )
+		{
+			Hashtable gearHash = (Hashtable)hashtable_message["ItemInfo"];
+			ClientDataManager.Instance.SetGearInfo( gearHash );
+			
+			int itemID = 0;
+			int.TryParse( gearHash["item_id"].ToString(), out itemID );
+			
+			if( param_isAll )
+				mailEvent.RespAllAcceptMail();
+			else
+				mailEvent.RespAcceptMail( ClientDataManager.Instance.FindGearInfo( itemID ) );
+		}
+		else if( param_isAll )
+		{
+			mailEvent.RespAllAcceptMail();
+		}
+		else
+		{
+			mailEvent.RespAcceptMail();
+		}
 	}
 	
 	private void SetFriendList( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "friends" );
+		MagiDebug.Log("SetFriendList");
+		
+		ClientDataManager.Instance.Clear_Game_Friend_List();
+		ClientDataManager.Instance.SetFriendHash( result );
+		
+		// The pending requests and the recommendations come with the next reply, which draws the panel.
+		SendRecommendFriendList();
 	}
 	
+	/// <summary>
+	/// State 0 rows are recommendations, the others requests waiting for this player's answer.
+	/// </summary>
 	private void SetRecommendFriendList( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "friends" );
+		MagiDebug.Log("SetRecommendFriendList");
+		
+		ClientDataManager.Instance.Clear_Recommend_Friend_Rec_List();
+		ClientDataManager.Instance.Clear_Recommend_Friend_Wait_List();
+		ClientDataManager.Instance.SetRecommendFriendHash( result );
+		
+		LobbySceneScriptManager.Instance.m_FriendEvent.RespFriendList();
 	}
 	
+	/// <summary>
+	/// The found player replaces the recommendations; an empty list means no one was found.
+	/// </summary>
 	private void SetSearchFriend( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "friends" );
+		MagiDebug.Log("SetSearchFriend");
+		
+		ClientDataManager.Instance.Clear_Recommend_Friend_Rec_List();
+		ClientDataManager.Instance.SetRecommendFriendHash( result );
+		
+		LobbySceneScriptManager.Instance.m_FriendEvent.RespFriendSearch();
 	}
 	
 	private void SetFriendHeartPoint( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "friends" );
+		MagiDebug.Log("SetFriendHeartPoint");
+		
+		LobbySceneScriptManager.Instance.m_FriendEvent.RespFriendPoint();
 	}
 	
 	private void SetFriendDelete( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "friends" );
+		MagiDebug.Log("SetFriendDelete");
+		
+		bool success = false;
+		if (result.ContainsKey("success"))
+		{
+			bool.TryParse(result["success"].ToString(), out success);
+		}
+		
+		LobbySceneScriptManager.Instance.m_FriendEvent.RespFriendDelete( success );
 	}
 	
 	private void SetRequestFriend( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "friends" );
+		MagiDebug.Log("SetRequestFriend");
+		
+		LobbySceneScriptManager.Instance.m_FriendEvent.RespFriendRequest();
 	}
 	
 	private void SetAcceptFriend( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "friends" );
+		MagiDebug.Log("SetAcceptFriend");
+		
+		LobbySceneScriptManager.Instance.m_FriendEvent.RespAcceptFriend();
 	}
 	
 	private void SetRefusalFriend( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "friends" );
+		MagiDebug.Log("SetRefusalFriend");
+		
+		bool success = false;
+		if (result.ContainsKey("success"))
+		{
+			bool.TryParse(result["success"].ToString(), out success);
+		}
+		
+		LobbySceneScriptManager.Instance.m_FriendEvent.RespRefusalFriend( success );
 	}
 	
+	/// <summary>
+	/// message: {"mission_list":[{"mission_id","mission_rank","mission_value","complete","reward"}]},
+	/// the missions of the asked category (param[0]), or of every category when none was asked.
+	/// </summary>
 	private void SetMissionList( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "missions" );
+		MagiDebug.Log("SetMissionList");
+		
+		Dictionary<MissionTableManager.MissionCategory, List<MissionInfo>> categoryList = new Dictionary<MissionTableManager.MissionCategory, List<MissionInfo>>();
+		// The asked category counts as received even when it has no mission.
+		if( param != null && param.Length > 0 )
+			categoryList.Add( (MissionTableManager.MissionCategory)param[0], new List<MissionInfo>() );
+		
+		if( result.ContainsKey("message") && result["message"] != null )
+		{
+			Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+			
+			if( hashtable_message.ContainsKey("mission_list") && hashtable_message["mission_list"] != null )
+			{
+				foreach( object item in (ArrayList)hashtable_message["mission_list"] )
+				{
+					Hashtable hasht = item as Hashtable;
+					if( hasht == null )
+						continue;
+					
+					MissionInfo info = new MissionInfo();
+					int flag = 0;
+					int.TryParse( hasht["mission_id"].ToString(), out info.id );
+					// A mission the table does not know is left out.
+					if( !MissionTableManager.Instance.FindTable( info.id, out info.missionTable ) )
+						continue;
+					
+					if( hasht.ContainsKey("mission_rank") )
+						int.TryParse( hasht["mission_rank"].ToString(), out info.rank );
+					if( hasht.ContainsKey("mission_value") )
+						int.TryParse( hasht["mission_value"].ToString(), out info.value );
+					if( hasht.ContainsKey("complete") && int.TryParse( hasht["complete"].ToString(), out flag ) )
+						info.isComplete = flag.Equals(1);
+					if( hasht.ContainsKey("reward") && int.TryParse( hasht["reward"].ToString(), out flag ) )
+						info.isRewarded = flag.Equals(1);
+					
+					if( !categoryList.ContainsKey( info.missionTable.category ) )
+						categoryList.Add( info.missionTable.category, new List<MissionInfo>() );
+					categoryList[ info.missionTable.category ].Add( info );
+				}
+			}
+		}
+		
+		foreach( KeyValuePair<MissionTableManager.MissionCategory, List<MissionInfo>> pair in categoryList )
+			MissionManager.Instance.SetMissionList( pair.Key, pair.Value );
+		
+		if( LobbySceneScriptManager.Instance.m_MissionEvent != null && LobbySceneScriptManager.Instance.m_MissionEvent.gameObject.activeInHierarchy )
+			LobbySceneScriptManager.Instance.m_MissionEvent.RespMissionList();
+		else
+			LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( false );
 	}
 	
+	/// <summary>
+	/// message: {"mission_id","reward_id" (the new character or gear, else 0),"reward_type" (ItemType),
+	/// "reward_value" (the amount, or the character or gear code)}.
+	/// </summary>
 	private void SetMissionReward( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "missions" );
+		MagiDebug.Log("SetMissionReward");
+		
+		int missionID = (param != null && param.Length > 0) ? (int)param[0] : 0;
+		int rewardID = 0;
+		int rewardType = 0;
+		int rewardValue = 0;
+		
+		if( result.ContainsKey("message") && result["message"] != null )
+		{
+			Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+			
+			if( hashtable_message.ContainsKey("mission_id") )
+				int.TryParse( hashtable_message["mission_id"].ToString(), out missionID );
+			if( hashtable_message.ContainsKey("reward_id") )
+				int.TryParse( hashtable_message["reward_id"].ToString(), out rewardID );
+			if( hashtable_message.ContainsKey("reward_type") )
+				int.TryParse( hashtable_message["reward_type"].ToString(), out rewardType );
+			if( hashtable_message.ContainsKey("reward_value") )
+				int.TryParse( hashtable_message["reward_value"].ToString(), out rewardValue );
+		}
+		
+		LobbySceneScriptManager.Instance.m_MissionEvent.RespRewardMission( rewardID, rewardType, rewardValue, missionID );
 	}
 	
+	/// <summary>
+	/// message: {"MonInfo": [monsters as in the user info]}; the list replaces every owned
+	/// character. isRefresh redraws the character manager.
+	/// </summary>
 	private void SetCharacterList( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "characters" );
+		MagiDebug.Log("SetCharacterList");
+		
+		if( result.ContainsKey("message") && result["message"] != null )
+		{
+			Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+			if( hashtable_message.ContainsKey("MonInfo") && hashtable_message["MonInfo"] != null )
+				ClientDataManager.Instance.SetAllMonInfo( (ArrayList)hashtable_message["MonInfo"] );
+		}
+		
+		if( param.Length > 0 && (bool)param[0] && LobbySceneScriptManager.Instance.m_CharacterManagerEvent != null )
+			LobbySceneScriptManager.Instance.m_CharacterManagerEvent.Refresh();
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( false );
 	}
 	
+	/// <summary>
+	/// message: {"MonInfo": one monster}, added or replacing the one of the same id.
+	/// </summary>
 	private void SetCharacterInfo( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "characters" );
+		MagiDebug.Log("SetCharacterInfo");
+		
+		if( result.ContainsKey("message") && result["message"] != null )
+		{
+			Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+			if( hashtable_message.ContainsKey("MonInfo") && hashtable_message["MonInfo"] != null )
+				ClientDataManager.Instance.SetMonInfo( (Hashtable)hashtable_message["MonInfo"] );
+		}
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( false );
 	}
 	
+	/// <summary>
+	/// message: {"gold", "exp", "MaterialList": [material ids], "MonInfo"}. The power-up frame
+	/// applies the exp it reckoned and removes its materials.
+	/// </summary>
 	private void SetCharacterPowerUp( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "characters" );
+		MagiDebug.Log("SetCharacterPowerUp");
+		
+		Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+		ClientDataManager.Instance.SetGoods( hashtable_message );
+		
+		if( hashtable_message.ContainsKey("MaterialList") && hashtable_message["MaterialList"] != null )
+		{
+			ArrayList materialList = (ArrayList)hashtable_message["MaterialList"];
+			for( int i = 0 ; i < materialList.Count ; ++i )
+				ReleaseCharacter( Convert.ToInt32( materialList[ i ] ), true );
+		}
+		
+		LobbySceneScriptManager.Instance.m_CharacterManagerEvent.SetPowerUpResult();
 	}
 	
+	/// <summary>
+	/// message: {"gold", "MaterialMonID", "MonInfo"}. The enchant frame removes its material and
+	/// raises the level.
+	/// </summary>
 	private void SetCharacterEnchant( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "characters" );
+		MagiDebug.Log("SetCharacterEnchant");
+		
+		Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+		ClientDataManager.Instance.SetGoods( hashtable_message );
+		
+		if( param.Length > 1 )
+			ReleaseCharacter( (int)param[1], true );
+		
+		LobbySceneScriptManager.Instance.m_CharacterManagerEvent.SetEnchantResult();
 	}
 	
+	/// <summary>
+	/// message: {"gold", "MonInfo": the reborn character}. Its gear has come off.
+	/// </summary>
 	private void SetCharacterRebirth( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "characters" );
+		MagiDebug.Log("SetCharacterRebirth");
+		
+		Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+		ClientDataManager.Instance.SetGoods( hashtable_message );
+		
+		ReleaseCharacter( (int)param[0], false );
+		ClientDataManager.Instance.SetMonInfo( (Hashtable)hashtable_message["MonInfo"] );
+		
+		LobbySceneScriptManager.Instance.m_CharacterManagerEvent.OpenCharacterResultFrame( CharacterManagerResultType.Type_Rebirth );
 	}
 	
+	/// <summary>
+	/// message: {"gold", "rune_type", "rune_count" (the rune spent, as left), "MonInfo": the
+	/// evolved character}.
+	/// </summary>
 	private void SetCharacterEvolution( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "characters" );
+		MagiDebug.Log("SetCharacterEvolution");
+		
+		Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+		ClientDataManager.Instance.SetGoods( hashtable_message );
+		GoodsManager.Instance.SetRuneInfo( hashtable_message );
+		
+		ClientDataManager.Instance.SetMonInfo( (Hashtable)hashtable_message["MonInfo"] );
+		
+		LobbySceneScriptManager.Instance.m_CharacterManagerEvent.OpenCharacterResultFrame( CharacterManagerResultType.Type_Evolution );
 	}
 	
+	/// <summary>
+	/// message: {"gold", "MonID"}. The sold character leaves the list, which the manager shows
+	/// again.
+	/// </summary>
 	private void SetCharacterSell( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "characters" );
+		MagiDebug.Log("SetCharacterSell");
+		
+		Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+		
+		int monID = 0;
+		int.TryParse( param[0].ToString(), out monID );
+		ReleaseCharacter( monID, true );
+		ClientDataManager.Instance.DeleteMonsterList_Item( monID );
+		ClientDataManager.Instance.SetGoods( hashtable_message );
+		
+		LobbySceneScriptManager.Instance.m_CharacterManagerEvent.OpenCharacterListFrame();
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( false );
 	}
 	
+	/// <summary>
+	/// message: {"gold", "skill_no" (from 1), "skill_level", and "essence_type", "essence_count"
+	/// when essences were spent}.
+	/// </summary>
 	private void SetCharacterSkillUp( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "characters" );
+		MagiDebug.Log("SetCharacterSkillUp");
+		
+		Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+		ClientDataManager.Instance.SetGoods( hashtable_message );
+		if( hashtable_message.ContainsKey("essence_type") )
+			GoodsManager.Instance.SetEssenceInfo( hashtable_message );
+		
+		int skillNo = (int)param[1];
+		int skillLevel = 0;
+		if( hashtable_message.ContainsKey("skill_no") )
+			int.TryParse( hashtable_message["skill_no"].ToString(), out skillNo );
+		if( hashtable_message.ContainsKey("skill_level") )
+			int.TryParse( hashtable_message["skill_level"].ToString(), out skillLevel );
+		
+		LobbySceneScriptManager.Instance.m_CharacterManagerEvent.RespSkillUp( skillLevel, skillNo - 1 );
+	}
+	
+	/// <summary>
+	/// A character that leaves the account (a material, one sold) also leaves its team slots; its
+	/// gear comes off, as with a rebirth. The server has done the same.
+	/// </summary>
+	private void ReleaseCharacter( int monID, bool isLeaving )
+	{
+		ClientDataManager.Mon_Info monInfo;
+		if( !ClientDataManager.Instance.FindMonsterInfo( monID, out monInfo ) )
+			return;
+		
+		for( int team = 0 ; isLeaving && team < monInfo.teamSlot.Length ; ++team )
+		{
+			if( monInfo.teamSlot[ team ] > 0 )
+				ClientDataManager.Instance.SetPlayerTeamSlot( monID, team, monInfo.teamSlot[ team ], false );
+		}
+		
+		ClientDataManager.Gear_Info gearInfo;
+		for( int i = 0 ; i < monInfo.equipGearList.Count ; ++i )
+		{
+			if( ClientDataManager.Instance.FindGearInfo( monInfo.equipGearList[ i ], out gearInfo ) )
+				gearInfo.equipMonID = 0;
+		}
 	}
 	
 	private void SetTeamSlotAdd( Hashtable result, params object[] param )
@@ -1962,14 +2394,66 @@ public class WWW_Lobby_Server : MonoBehaviour
 		throw new NotImplementedException( "team" );
 	}
 	
+	/// <summary>
+	/// message: {"rune_list": [{"rune_type", "rune_count"}, …]} with every rune type. param[0] is
+	/// the screen to open or refresh.
+	/// </summary>
 	private void SetGoodsRuneInfo( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "goods" );
+		MagiDebug.Log("SetGoodsRuneInfo");
+		
+		Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+		if( hashtable_message.ContainsKey("rune_list") && hashtable_message["rune_list"] != null )
+		{
+			ArrayList runeList = (ArrayList)hashtable_message["rune_list"];
+			for( int i = 0 ; i < runeList.Count ; ++i )
+				GoodsManager.Instance.SetRuneInfo( (Hashtable)runeList[ i ] );
+		}
+		
+		OpenGoodsScreen( (UICharacterInfoButtonIndex)param[0] );
 	}
 	
+	/// <summary>
+	/// message: {"essence_list": [{"essence_type", "essence_count"}, …]} with every essence type.
+	/// </summary>
 	private void SetGoodsEssenceInfo( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "goods" );
+		MagiDebug.Log("SetGoodsEssenceInfo");
+		
+		Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+		if( hashtable_message.ContainsKey("essence_list") && hashtable_message["essence_list"] != null )
+		{
+			ArrayList essenceList = (ArrayList)hashtable_message["essence_list"];
+			for( int i = 0 ; i < essenceList.Count ; ++i )
+				GoodsManager.Instance.SetEssenceInfo( (Hashtable)essenceList[ i ] );
+		}
+		
+		OpenGoodsScreen( (UICharacterInfoButtonIndex)param[0] );
+	}
+	
+	/// <summary>
+	/// The screen that asked for the goods counts: the skill tab, the evolution or rebirth frame of
+	/// the character shown, or the goods tab.
+	/// </summary>
+	private void OpenGoodsScreen( UICharacterInfoButtonIndex buttonIndex )
+	{
+		CharacterManagerEvent characterManager = LobbySceneScriptManager.Instance.m_CharacterManagerEvent;
+		
+		switch( buttonIndex )
+		{
+		case UICharacterInfoButtonIndex.Type_Skill_Info:
+			characterManager.uiCharacterInfoFrame.InitFrame( UICharacterInfoButtonIndex.Type_Skill_Info );
+			break;
+		case UICharacterInfoButtonIndex.Type_Rebirth:
+			characterManager.OpenCharacterRebirthFrame( characterManager.GetCurrentCharacterInfo );
+			break;
+		case UICharacterInfoButtonIndex.Type_Goods_Info:
+			if( characterManager.uiCharacterInfoFrame.uiGoodsManageInfo != null )
+				characterManager.uiCharacterInfoFrame.uiGoodsManageInfo.RespGoodsInfo();
+			break;
+		}
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( false );
 	}
 	
 	private void SetGearList( Hashtable result, params object[] param )

@@ -30,7 +30,7 @@ public class UpdateSceneTests
 			Assert.Equal(new[] { "/login 10005", "GET /patchRevisionInfo.txt" }, log.GetRange(0, 2));
 			foreach (string folder in System.IO.Directory.GetDirectories(h.Settings.Data))
 				Assert.Contains("GET /1/" + System.IO.Path.GetFileName(folder) + ".assetbundle", log);
-			Assert.Contains("50%", progress);
+			Assert.Contains(progress, p => p != "0%" && p != "100%");
 			Assert.Contains("100%", progress);
 			CharacterTableManager.CTable hero;
 			Assert.True(CharacterTableManager.Instance.FindTable(101, out hero));

@@ -36,6 +36,7 @@ namespace GameServer
 		public Accounts(Server server)
 		{
 			server_ = server;
+			MakeFriendBots();
 		}
 
 		public Account Find(int accountId)
@@ -70,6 +71,7 @@ namespace GameServer
 			account.Token = token;
 			int.TryParse(Field(request, "UserType"), out account.UserType);
 			account.SessionKey = Convert.ToHexString(RandomNumberGenerator.GetBytes(16));
+			account.LastLoginTime = server_.Now();
 			return new JsonObject
 			{
 				["account_id"] = account.AccountId,
@@ -118,6 +120,7 @@ namespace GameServer
 		public JsonObject UserInfo(Account account)
 		{
 			Regenerate(account);
+			Attend(account);
 			JsonArray teams = new JsonArray();
 			for (int t = 0; t < 4; t++)
 			{
@@ -128,34 +131,10 @@ namespace GameServer
 			}
 			JsonArray items = new JsonArray();
 			foreach (Gear gear in account.Gear)
-			{
-				items.Add(new JsonObject
-				{
-					["item_id"] = gear.Id,
-					["item_code"] = gear.Code,
-					["item_lv"] = 1,
-					["item_exp"] = gear.Exp,
-					["equip_monster_id"] = gear.EquipMonsterId,
-				});
-			}
+				items.Add(GearJson(gear));
 			JsonArray monsters = new JsonArray();
 			foreach (Monster monster in account.Monsters)
-			{
-				JsonObject mon = new JsonObject { ["monster_id"] = monster.Id, ["monster_code"] = monster.Code };
-				for (int slot = 1; slot <= 6; slot++)
-					mon["equip_0" + slot] = Worn(account, monster.Id, slot);
-				mon["passive_slot"] = monster.PassiveSlot;
-				mon["level"] = monster.Level;
-				mon["exp"] = monster.Exp;
-				mon["enchant_level"] = monster.EnchantLevel;
-				mon["enchant_point"] = monster.EnchantPoint;
-				mon["transcendence"] = monster.Transcendence;
-				mon["transcendence_exp"] = monster.TranscendenceExp;
-				mon["hp"] = monster.Hp;
-				for (int i = 0; i < 4; i++)
-					mon["skill_" + (i + 1) + "_level"] = monster.SkillLevels[i];
-				monsters.Add(mon);
-			}
+				monsters.Add(MonsterJson(account, monster));
 			return new JsonObject
 			{
 				["user_id"] = account.AccountId,
@@ -174,7 +153,7 @@ namespace GameServer
 				["free_lottery_item_diff_time"] = Time(account.FreeGearTime),
 				["tutorial_step"] = account.TutorialStep,
 				["daily_count"] = account.DailyCount,
-				["daily_reward"] = account.DailyReward,
+				["daily_reward"] = TakeDailyReward(account),
 				["MonTeam"] = teams,
 				["ItemInfo"] = items,
 				["MonInfo"] = monsters,
@@ -230,28 +209,75 @@ namespace GameServer
 			account.PvpTickets = PvpTicketMax;
 			for (int i = 0; i < StartCharacters.Length; i++)
 			{
-				Monster monster = new Monster();
-				monster.Id = nextMonsterId_++;
-				monster.Code = StartCharacters[i];
-				account.Monsters.Add(monster);
+				Monster monster = AddMonster(account, StartCharacters[i]);
 				if (i < 3)
 					account.Teams[0, i] = monster.Id;
 			}
 			for (int i = 0; i < StartGear.Length; i++)
 			{
-				Gear gear = new Gear();
-				gear.Id = nextGearId_++;
-				gear.Code = StartGear[i];
+				Gear gear = AddGear(account, StartGear[i]);
 				if (i == 0)
 				{
 					gear.EquipMonsterId = account.Monsters[0].Id;
 					gear.Slot = 1;
 				}
-				account.Gear.Add(gear);
 			}
+			StartMails(account);
 			byId_[account.AccountId] = account;
 			byPlatform_[account.PlatformId] = account;
 			return account;
+		}
+
+		/// <summary>A new level-1 monster of the code, given to the account.</summary>
+		public Monster AddMonster(Account account, int code)
+		{
+			Monster monster = new Monster();
+			monster.Id = nextMonsterId_++;
+			monster.Code = code;
+			account.Monsters.Add(monster);
+			return monster;
+		}
+
+		/// <summary>A new gear of the code, given to the account, worn by no one.</summary>
+		public Gear AddGear(Account account, int code)
+		{
+			Gear gear = new Gear();
+			gear.Id = nextGearId_++;
+			gear.Code = code;
+			account.Gear.Add(gear);
+			return gear;
+		}
+
+		/// <summary>One gear as ClientDataManager.SetGearInfo reads it.</summary>
+		public static JsonObject GearJson(Gear gear)
+		{
+			return new JsonObject
+			{
+				["item_id"] = gear.Id,
+				["item_code"] = gear.Code,
+				["item_lv"] = 1,
+				["item_exp"] = gear.Exp,
+				["equip_monster_id"] = gear.EquipMonsterId,
+			};
+		}
+
+		/// <summary>One monster as ClientDataManager.SetMonInfo reads it, with the ids of the gear it wears.</summary>
+		public static JsonObject MonsterJson(Account account, Monster monster)
+		{
+			JsonObject mon = new JsonObject { ["monster_id"] = monster.Id, ["monster_code"] = monster.Code };
+			for (int slot = 1; slot <= 6; slot++)
+				mon["equip_0" + slot] = Worn(account, monster.Id, slot);
+			mon["passive_slot"] = monster.PassiveSlot;
+			mon["level"] = monster.Level;
+			mon["exp"] = monster.Exp;
+			mon["enchant_level"] = monster.EnchantLevel;
+			mon["enchant_point"] = monster.EnchantPoint;
+			mon["transcendence"] = monster.Transcendence;
+			mon["transcendence_exp"] = monster.TranscendenceExp;
+			mon["hp"] = monster.Hp;
+			for (int i = 0; i < 4; i++)
+				mon["skill_" + (i + 1) + "_level"] = monster.SkillLevels[i];
+			return mon;
 		}
 
 		private static int Worn(Account account, int monsterId, int slot)
@@ -305,13 +331,14 @@ namespace GameServer
 		/// <summary>
 		/// A request of a screen's own: the method Request&lt;pno&gt;(Account, JsonObject) of this
 		/// class (each screen's requests stand in a file of their own); an unknown pno is refused.
+		/// A request may return a JsonArray where the client reads the message as a JSON array.
 		/// </summary>
-		public JsonObject Handle(string pno, Account account, JsonObject request)
+		public JsonNode Handle(string pno, Account account, JsonObject request)
 		{
 			System.Reflection.MethodInfo m = GetType().GetMethod("Request" + pno);
 			if (m == null)
 				return Error("unknown request " + pno);
-			return (JsonObject)m.Invoke(this, new object[] { account, request });
+			return (JsonNode)m.Invoke(this, new object[] { account, request });
 		}
 	}
 }

@@ -28,7 +28,7 @@ namespace GameServer
 				}
 			}
 			server.Start();
-			Console.WriteLine("serving " + server.DataPath + " on http://127.0.0.1:" + server.Port + "/");
+			Console.WriteLine("serving " + server.DataPath + " on http://127.0.0.1:" + server.Port + "/, chat on port " + (server.Port + 1));
 			Thread.Sleep(Timeout.Infinite);
 			return 0;
 		}

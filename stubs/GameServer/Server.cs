@@ -1,5 +1,6 @@
 // Stand-in for the game server and the patch server: HTTP on 127.0.0.1. Patch files come from the
-// data folder; game requests are answered from the request and the server's own state.
+// data folder; game requests are answered from the request and the server's own state. The chat
+// server (Chat.cs) listens on the next port.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -38,6 +39,7 @@ namespace GameServer
 		public readonly List<string> Log = new List<string>();
 
 		private HttpListener listener_;
+		private ChatServer chat_;
 		private string cryptKey_;
 		private string iv_;
 
@@ -59,22 +61,44 @@ namespace GameServer
 			return Path.Combine(from, "data");
 		}
 
-		/// <summary>A loopback port no one listens on now.</summary>
+		/// <summary>A loopback port no one listens on now, whose next port (the chat server's) is free too.</summary>
 		public static int FreePort()
 		{
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			return port;
+			while (true)
+			{
+				TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+				probe.Start();
+				int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+				probe.Stop();
+				if (port < IPEndPoint.MaxPort && PortFree(port + 1))
+					return port;
+			}
 		}
 
+		private static bool PortFree(int port)
+		{
+			try
+			{
+				TcpListener probe = new TcpListener(IPAddress.Loopback, port);
+				probe.Start();
+				probe.Stop();
+				return true;
+			}
+			catch (SocketException)
+			{
+				return false;
+			}
+		}
+
+		/// <summary>Starts the HTTP server on Port and the chat server (Chat.cs) on the next port.</summary>
 		public void Start()
 		{
 			listener_ = new HttpListener();
 			listener_.Prefixes.Add("http://127.0.0.1:" + Port + "/");
 			listener_.Start();
 			Task.Run(Accept);
+			chat_ = new ChatServer();
+			chat_.Start(Port + 1);
 		}
 
 		public void Dispose()
@@ -82,6 +106,9 @@ namespace GameServer
 			if (listener_ != null)
 				listener_.Close();
 			listener_ = null;
+			if (chat_ != null)
+				chat_.Dispose();
+			chat_ = null;
 		}
 
 		private async Task Accept()
@@ -155,7 +182,8 @@ namespace GameServer
 			lock (Log)
 				Log.Add(path + " " + pno);
 
-			JsonObject reply;
+			// A reply is an object, or an array for the lists the client reads as a JSON array message.
+			JsonNode reply;
 			lock (Accounts)
 			{
 				// Every request but the version check, its log and the sign-in carries AccID and SessionKey.
@@ -178,10 +206,13 @@ namespace GameServer
 						case "20022": reply = Accounts.Foreground(account); break;
 						default: reply = Accounts.Handle(pno, account, request); break;
 					}
+					// Missions move with what the request did (stubs/GameServer/Mission.cs).
+					if (!(reply is JsonObject && ((JsonObject)reply).ContainsKey("error")))
+						Accounts.Track(pno, account, request, reply);
 				}
 			}
 			// A refused request answers {"error": ...} with success false.
-			bool success = !reply.ContainsKey("error");
+			bool success = !(reply is JsonObject && ((JsonObject)reply).ContainsKey("error"));
 			JsonObject envelope = new JsonObject { ["success"] = success, ["message"] = reply.ToJsonString() };
 			return envelope.ToJsonString();
 		}

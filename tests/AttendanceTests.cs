@@ -1,0 +1,159 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+public class AttendanceTests
+{
+	private static bool LobbyReady()
+	{
+		return LobbySceneScriptManager.Instance != null && LobbySceneScriptManager.Instance.LoadComplete;
+	}
+
+	private static bool Shown(string path)
+	{
+		GameObject go = GameObject.Find(path);
+		return go != null && go.activeInHierarchy;
+	}
+
+	private static Shell EnterLobby(Harness h, string nickName)
+	{
+		Shell shell = Shell.Start(h.Settings);
+		Assert.True(Harness.RunUntil(() => Shown("NickNameInput") || LobbyReady(), 40f));
+		if (nickName != null)
+			Assert.Equal(string.Empty, shell.Execute("type NickNameInput " + nickName));
+		Assert.True(Harness.RunUntil(LobbyReady, 40f));
+		return shell;
+	}
+
+	private static void Steps(Shell shell, params string[] steps)
+	{
+		foreach (string step in steps)
+		{
+			Assert.Equal(string.Empty, shell.Execute(step));
+			Engine.Run(1f);
+		}
+	}
+
+	private static GameServer.Account Account(Harness h)
+	{
+		return h.Server.Accounts.Find(ClientDataManager.Instance.account_ID);
+	}
+
+	/// <summary>Whether calendar cell day (1-based, as numbered on it) is stamped.</summary>
+	private static bool Stamped(int day)
+	{
+		foreach (AttendanceItem item in GameObject.Find("Frame/Items").GetComponentsInChildren<AttendanceItem>(true))
+		{
+			if (item.countLb.text == day.ToString())
+				return item.completeCoverGroup.activeInHierarchy;
+		}
+		throw new InvalidOperationException("no cell " + day);
+	}
+
+	private static readonly string[] Tabs = { null, "Sword_Btn", "Point_Btn", "Item_Btn", "Gift_Btn" };
+
+	[Fact]
+	public void TheFirstSignInOfADayOpensTheCalendarWithTodayStampedAndMailsItsReward()
+	{
+		using (Harness h = new Harness())
+		{
+			DateTime day = new DateTime(2026, 12, 7, 9, 0, 0);
+			h.Server.Now = () => day;
+			Shell shell = EnterLobby(h, "Ola");
+			Engine.Run(2f);
+			Assert.True(Shown("Panel_Attendance_UI(Clone)"));
+			Assert.Equal(1, ClientDataManager.Instance.DailyCount);
+			Assert.True(Stamped(1));
+			Assert.False(Stamped(2));
+			Assert.Contains("Title  \"Attendance\"", shell.Execute("show"));
+
+			GameServer.Account account = Account(h);
+			GameServer.Mail reward = account.Mails.Find(m => m.SenderName == "Attendance");
+			Assert.NotNull(reward);
+			Steps(shell, "tap AttendanceCloseBtn");
+			Assert.False(Shown("Panel_Attendance_UI(Clone)"));
+			Steps(shell, "tap MenuBtn", "tap MailMenu", "tap " + Tabs[reward.Category]);
+			Assert.Contains("Title  \"Attendance reward\"", shell.Execute("show"));
+
+			// The same day again: no calendar, no second reward.
+			EnterLobby(h, null);
+			Engine.Run(2f);
+			Assert.False(Shown("Panel_Attendance_UI(Clone)"));
+			Assert.Single(account.Mails.FindAll(m => m.SenderName == "Attendance"));
+
+			// The next day: the second cell is today's.
+			day = day.AddDays(1);
+			EnterLobby(h, null);
+			Engine.Run(2f);
+			Assert.True(Shown("Panel_Attendance_UI(Clone)"));
+			Assert.Equal(2, ClientDataManager.Instance.DailyCount);
+			Assert.True(Stamped(1));
+			Assert.True(Stamped(2));
+			Assert.False(Stamped(3));
+			Assert.Equal(2, account.Mails.FindAll(m => m.SenderName == "Attendance").Count);
+
+			// The game menu reopens the calendar as it stands.
+			Steps(shell, "tap AttendanceCloseBtn", "tap MenuBtn", "tap AttendanceMenu");
+			Assert.True(Shown("Panel_Attendance_UI(Clone)"));
+			Assert.Equal(28, GameObject.Find("Frame/Items").GetComponentsInChildren<AttendanceItem>(true).Length);
+			Assert.True(Stamped(2));
+		}
+	}
+
+	[Fact]
+	public void TheSpecialEventsDayIsClaimedOnceADayAndTheRewardGoesToTheMail()
+	{
+		using (Harness h = new Harness())
+		{
+			// The server's clock stays in the device's month, so the event it runs is the one the game
+			// menu shows.
+			DateTime now = DateTime.Now;
+			int nextDay = now.Day < DateTime.DaysInMonth(now.Year, now.Month) ? 1 : -1;
+			int shift = 0;
+			h.Server.Now = () => DateTime.Now.AddDays(shift);
+			Shell shell = EnterLobby(h, "Pim");
+			Steps(shell, "tap MenuBtn", "tap SpecialAttendanceMenu");
+			Engine.Run(2f);
+			string panel = shell.Execute("show");
+			Assert.Contains("Title  \"Special Attendance\"", panel);
+			Assert.Contains(string.Format("Date  \"{0:yyyy/MM}/01 ~ ", now), panel);
+			Assert.Contains("Label  \"Day 7\"", panel);
+			Assert.Contains("Text  \"0 days attended. 7 rewards left.\"", panel);
+			Assert.True(Shown("SpecialRewardBtn"));
+
+			GameServer.Account account = Account(h);
+			int gold = account.Gold;
+			Steps(shell, "tap SpecialRewardBtn");
+			Engine.Run(1f);
+			string claimed = shell.Execute("show");
+			Assert.Contains("Message  \"The reward was sent to your mail.\"", claimed);
+			Assert.Contains("Text  \"1 days attended. 6 rewards left.\"", claimed);
+			Assert.True(Shown("Days/Day1/Cover"));
+			Assert.False(Shown("Days/Day2/Cover"));
+			Assert.False(Shown("SpecialRewardBtn"));
+			GameServer.Mail reward = account.Mails.Find(m => m.SenderName == "Special Attendance");
+			Assert.NotNull(reward);
+			Assert.Equal(GameServer.Accounts.RewardGold, reward.RewardType);
+			Assert.Equal(gold, account.Gold);
+
+			// A second claim the same day is refused by the server: nothing more is mailed.
+			SpecialEventInfo info;
+			SpecialEventManager.Instance.GetInfo(out info);
+			LobbySceneScriptManager.Instance.m_WWW_Lobby_Server.SendSpecialEventReward(info.eventID);
+			Engine.Run(1f);
+			Assert.Equal(2, h.Server.Log.FindAll(l => l == "/lobby 20018").Count);
+			Assert.Single(account.Mails.FindAll(m => m.SenderName == "Special Attendance"));
+			Assert.Equal(1, account.SpecialEventStep);
+
+			// Another day: the second day is claimed.
+			shift = nextDay;
+			shell = EnterLobby(h, null);
+			Steps(shell, "tap MenuBtn", "tap SpecialAttendanceMenu");
+			Engine.Run(2f);
+			Assert.True(Shown("Days/Day1/Cover"));
+			Steps(shell, "tap SpecialRewardBtn");
+			Assert.True(Shown("Days/Day2/Cover"));
+			Assert.Equal(2, account.Mails.FindAll(m => m.SenderName == "Special Attendance").Count);
+		}
+	}
+}

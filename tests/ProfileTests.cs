@@ -1,0 +1,73 @@
+using UnityEngine;
+using Xunit;
+
+public class ProfileTests
+{
+	private static bool LobbyReady()
+	{
+		return LobbySceneScriptManager.Instance != null && LobbySceneScriptManager.Instance.LoadComplete;
+	}
+
+	private static bool Shown(string path)
+	{
+		GameObject go = GameObject.Find(path);
+		return go != null && go.activeInHierarchy;
+	}
+
+	private static Shell EnterLobby(Harness h, string nickName)
+	{
+		Shell shell = Shell.Start(h.Settings);
+		Assert.True(Harness.RunUntil(() => Shown("NickNameInput") || LobbyReady(), 40f));
+		if (nickName != null)
+			Assert.Equal(string.Empty, shell.Execute("type NickNameInput " + nickName));
+		Assert.True(Harness.RunUntil(LobbyReady, 40f));
+		return shell;
+	}
+
+	private static void Steps(Shell shell, params string[] steps)
+	{
+		foreach (string step in steps)
+		{
+			Assert.Equal(string.Empty, shell.Execute(step));
+			Engine.Run(1f);
+		}
+	}
+
+	private static string ProfileIcon()
+	{
+		return GameObject.Find("Top/ProfileBtn").GetComponent<UISprite>().spriteName;
+	}
+
+	[Fact]
+	public void TheIconListHoldsTheDefaultsAndTheCharactersAtTheirCapAndAChangedIconStaysAfterARestart()
+	{
+		using (Harness h = new Harness())
+		{
+			Shell shell = EnterLobby(h, "Quy");
+			Assert.Equal("icon_hero_101", ProfileIcon());
+			// The grade 1 character 106 raised to its level cap (grade × 10).
+			GameServer.Account account = h.Server.Accounts.Find(ClientDataManager.Instance.account_ID);
+			account.Monsters.Find(m => m.Code == 106).Level = 10;
+
+			Steps(shell, "tap ProfileBtn");
+			string list = shell.Execute("show");
+			Assert.Contains("Title  \"Profile\"", list);
+			for (int i = 1; i <= 4; i++)
+				Assert.Equal("icon_hero_10" + i, GameObject.Find("ProfileRow/Slot" + i + "/Character/Icon").GetComponent<UISprite>().spriteName);
+			Assert.Equal("icon_hero_106", GameObject.Find("ProfileRow/Slot5/Character/Icon").GetComponent<UISprite>().spriteName);
+			Assert.True(Shown("ProfileRow/Slot1/Select"));
+
+			Steps(shell, "tap Slot5#1", "tap ProfileChangeBtn");
+			Assert.True(Shown("ProfileRow/Slot5/Select"));
+			Assert.False(Shown("ProfileRow/Slot1/Select"));
+			Assert.Equal("icon_hero_106", ProfileIcon());
+			Assert.Equal(106, account.ProfileNumber);
+
+			Steps(shell, "tap ProfileCloseBtn");
+			Assert.False(Shown("Panel_Profile_UI(Clone)"));
+
+			EnterLobby(h, null);
+			Assert.Equal("icon_hero_106", ProfileIcon());
+		}
+	}
+}
