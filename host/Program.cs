@@ -6,7 +6,15 @@ public static class Program
 {
 	public static int Main(string[] args)
 	{
-		Shell shell = Shell.Start(Settings.Parse(args));
+		Settings settings = Settings.Parse(args);
+		if (settings.Server == null)
+		{
+			// In the same process the server shares the engine's clock, so `wait` moves both.
+			GameServer.Server server = new GameServer.Server(GameServer.Server.FreePort(), settings.Data);
+			server.Start();
+			settings.Server = "http://127.0.0.1:" + server.Port;
+		}
+		Shell shell = Shell.Start(settings);
 		string line;
 		while (!UnityEngine.Engine.QuitRequested && (line = Console.ReadLine()) != null)
 		{

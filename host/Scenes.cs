@@ -176,6 +176,7 @@ public static class Scenes
 			Panel(ClientDataManager.Panel_Type.Panel_Mail, "ui/ui_lobby/ui_lobby_mail/Panel_Mail_UI", false),
 			Panel(ClientDataManager.Panel_Type.Panel_Profile, "ui/ui_lobby/ui_lobby_profile/Panel_Profile_UI", false),
 			Panel(ClientDataManager.Panel_Type.Panel_Sleep, "ui/ui_lobby/ui_lobby_sleep/Panel_Sleep_UI", true),
+			Panel(ClientDataManager.Panel_Type.Panel_Shop, "ui/ui_lobby/ui_lobby_shop/Panel_Shop_UI", false),
 		};
 	}
 

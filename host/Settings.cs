@@ -1,13 +1,14 @@
 // The host's settings, from the command line (--server URL, --data DIR, --home DIR, --lang NAME,
-// --develop) or the environment (GAME_SERVER, GAME_DATA, GAME_HOME, GAME_LANG).
+// --develop) or the environment (GAME_SERVER, GAME_DATA, GAME_HOME, GAME_LANG). Without a server
+// address the host runs the server stand-in in its own process, on a free loopback port.
 using System;
 using System.IO;
 using UnityEngine;
 
 public class Settings
 {
-	/// <summary>The game and patch server's address.</summary>
-	public string Server = "http://127.0.0.1:5080";
+	/// <summary>The game and patch server's address; null: the host runs the server stand-in itself.</summary>
+	public string Server;
 	/// <summary>The data folder: the scene-held assets, and every asset on the Develop path.</summary>
 	public string Data = GameServer.Server.FindDataPath(AppContext.BaseDirectory);
 	/// <summary>Where the game keeps its files (Application.persistentDataPath).</summary>

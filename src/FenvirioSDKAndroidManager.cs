@@ -103,16 +103,27 @@ public class FenvirioSDKAndroidManager : MonoBehaviour, FenvirioSDKInterface {
 	public void onExitPopupDismissed() {
 	}
 
+	/// <summary>
+	/// The store took the payment for the shop's current product; the server checks the receipt
+	/// and grants the goods.
+	/// </summary>
 	public void onPaySuccess(string payInfo) {
-		throw new System.NotImplementedException("pay");
+		if(LobbySceneScriptManager.Instance == null || LobbySceneScriptManager.Instance.m_ShopEvent == null)
+			return;
+
+		LobbySceneScriptManager.Instance.m_WWW_Lobby_Server.SendShopBuyItem(LobbySceneScriptManager.Instance.m_ShopEvent.GetCurrentShopInfo.nID, payInfo);
 	}
 
+	// Nothing was paid, so nothing is asked of the server.
 	public void onPayFailed(string error) {
-		throw new System.NotImplementedException("pay");
+		MagiDebug.Log("pay failed " + error);
+
+		if(LobbySceneScriptManager.Instance != null)
+			LobbySceneScriptManager.Instance.m_MessageBoxEvent.SetWarningMessage(MagiStringUtil.GetString(1102235));
 	}
 
+	// The game never asks for the store's product list.
 	public void onProductInfoResult(string productInfos) {
-		throw new System.NotImplementedException("pay");
 	}
 
 	public void onPushSuccess(string pushToken, bool isGetPush) {

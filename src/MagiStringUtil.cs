@@ -9,13 +9,13 @@ public static class MagiStringUtil
     /// <summary>String ids of the texts that the code names instead of numbering.</summary>
     public enum eStringIndexDefine
     {
-        CommonString_Exit = 1000201,
-        CommonString_GiveUp = 1000202,
-        CommonString_Resume = 1000203,
-        ExceptionString_NoExit = 1000204,
-        GameString_OnePunch = 1000205,
-        UIAutoLoopFrame_Auto = 1000206,
-        UIAutoLoopFrame_Cancel = 1000207,
+        CommonString_Exit = 9000001,
+        CommonString_GiveUp = 9000002,
+        CommonString_Resume = 9000003,
+        ExceptionString_NoExit = 9000004,
+        GameString_OnePunch = 9000005,
+        UIAutoLoopFrame_Auto = 9000006,
+        UIAutoLoopFrame_Cancel = 9000007,
     }
 
     /// <summary>The text of the id, or an empty string when the table has none.</summary>

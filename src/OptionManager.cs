@@ -84,12 +84,12 @@ public class OptionManager : MonoBehaviour
     {
         if (language == SystemLanguage.Korean)
         {
-            stringID = 1000301;
+            stringID = 9000101;
             spriteName = "icon_flag_korea";
         }
         else
         {
-            stringID = 1000302;
+            stringID = 9000102;
             spriteName = "icon_flag_english";
         }
     }

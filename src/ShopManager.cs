@@ -1,6 +1,8 @@
 using UnityEngine;
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Holds the shop products per category, the times of the next free character and gear draws,
@@ -103,6 +105,114 @@ public class ShopManager
     {
         freeCharacterTime = characterTime;
         freeGearTime = gearTime;
+    }
+
+    /// <summary>
+    /// The shop list reply: every category's products ("shop_list"; the tabs switch without asking
+    /// again), the purchase state ("first_purchase", "period_id", "period_end") and the free draw
+    /// times.
+    /// </summary>
+    public void SetShopHash(Hashtable hash)
+    {
+        shopListTable.Clear();
+        if (hash.ContainsKey("shop_list") && hash["shop_list"] != null)
+        {
+            ArrayList products = (ArrayList)hash["shop_list"];
+            for (int i = 0; i < products.Count; ++i)
+            {
+                Hashtable product = (Hashtable)products[i];
+
+                ShopInfo info = new ShopInfo();
+                info.nID = GetInt(product, "product_id");
+                info.category = (ShopCategory)GetInt(product, "category");
+                info.nItemType = GetInt(product, "item_type");
+                info.nItemCount = GetInt(product, "item_count");
+                info.nBonusCount = GetInt(product, "bonus_count");
+                info.nFirstBonusCount = GetInt(product, "first_bonus_count");
+                info.nPriceType = GetInt(product, "price_type");
+                info.fPrice_ios = GetFloat(product, "price_ios");
+                info.fPrice_Android = GetFloat(product, "price_android");
+                info.szAndroidItemID = GetString(product, "android_item_id");
+                info.szIconName = GetString(product, "icon_name");
+                info.nItemNameStringID = GetInt(product, "name_string");
+                info.nItemDescStringID = GetInt(product, "desc_string");
+                info.nItemBonusStringID = GetInt(product, "bonus_string");
+                info.nItemGradeStringID = GetInt(product, "grade_string");
+                info.nSubscriptionDay = GetInt(product, "subscription_day");
+                info.nSubscriptionCount = GetInt(product, "subscription_count");
+
+                if (!shopListTable.ContainsKey(info.category))
+                {
+                    shopListTable.Add(info.category, new List<ShopInfo>());
+                }
+                shopListTable[info.category].Add(info);
+            }
+        }
+
+        if (hash.ContainsKey("first_purchase"))
+        {
+            purchaseInfo.isFirstPurchase = GetInt(hash, "first_purchase").Equals(1);
+        }
+
+        if (hash.ContainsKey("period_id"))
+        {
+            purchaseInfo.periodID = GetInt(hash, "period_id");
+            purchaseInfo.isPeriodPurchase = purchaseInfo.periodID > 0;
+            DateTime.TryParse(GetString(hash, "period_end"), out periodEndTime);
+        }
+
+        SetFreeTimeHash(hash);
+    }
+
+    /// <summary>
+    /// The free draw times, named as in the user info; a time left out keeps the one held.
+    /// </summary>
+    public void SetFreeTimeHash(Hashtable hash)
+    {
+        DateTime characterTime = freeCharacterTime;
+        DateTime gearTime = freeGearTime;
+
+        if (hash.ContainsKey("free_lottery_char_diff_time"))
+        {
+            DateTime.TryParse(GetString(hash, "free_lottery_char_diff_time"), out characterTime);
+        }
+
+        if (hash.ContainsKey("free_lottery_item_diff_time"))
+        {
+            DateTime.TryParse(GetString(hash, "free_lottery_item_diff_time"), out gearTime);
+        }
+
+        SetDateTime(characterTime, gearTime);
+    }
+
+    private static int GetInt(Hashtable hash, string key)
+    {
+        int value = 0;
+        if (hash.ContainsKey(key) && hash[key] != null)
+        {
+            int.TryParse(hash[key].ToString(), out value);
+        }
+        return value;
+    }
+
+    // Prices come as JSON numbers or as text; either reads the same whatever the phone's culture.
+    private static float GetFloat(Hashtable hash, string key)
+    {
+        float value = 0f;
+        if (hash.ContainsKey(key) && hash[key] != null)
+        {
+            float.TryParse(Convert.ToString(hash[key], CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture, out value);
+        }
+        return value;
+    }
+
+    private static string GetString(Hashtable hash, string key)
+    {
+        if (hash.ContainsKey(key) && hash[key] != null)
+        {
+            return hash[key].ToString();
+        }
+        return string.Empty;
     }
 
     /// <summary>

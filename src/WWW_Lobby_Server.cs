@@ -1651,6 +1651,29 @@ public class WWW_Lobby_Server : MonoBehaviour
 		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/shop"), postData, shopInfo, isFree );
 	}
 	
+	/// <summary>
+	/// Cash goods once the store has taken the payment: payInfo is the store's receipt, which the
+	/// server checks before it grants them.
+	/// </summary>
+	public void SendShopBuyItem( int productID, string payInfo )
+	{
+		MagiDebug.Log("SendShopBuyItem");
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = WWW_Lobby_Type.Type_Shop_Buy_Item;
+		
+		string pno 				= ((int)m_WWW_Lobby_Type).ToString();
+		string AccID			= string.Format( "{0}", ClientDataManager.Instance.account_ID );
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno",pno);
+		postData.Add ("AccID",AccID);
+		postData.Add ("ProductID", string.Format( "{0}", productID ));
+		postData.Add ("PayInfo", payInfo);
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/shop"), postData, productID );
+	}
+	
 	public void SendShopBuyItem( int productID )
 	{
 		MagiDebug.Log("SendShopBuyItem");
@@ -1927,7 +1950,7 @@ public class WWW_Lobby_Server : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// message: {"reward":[{"rewardType":ItemType,"rewardValue":count}], "gold":total}. The goods are
+	/// message: {"reward":[{"rewardType":ItemType,"rewardValue":count}]}. The goods are
 	/// added and shown in the token popup, whose close ends the sleep (SleepEvent.CloseReward).
 	/// </summary>
 	private void SetSleepReward( Hashtable result, params object[] param )
@@ -2601,19 +2624,92 @@ public class WWW_Lobby_Server : MonoBehaviour
 		throw new NotImplementedException( "expedition shop" );
 	}
 	
+	/// <summary>
+	/// message: {"shop_list": [every category's products: "product_id", "category", "item_type",
+	/// "item_count", "bonus_count", "first_bonus_count", "price_type", "price_ios", "price_android",
+	/// "android_item_id", "icon_name", "name_string", "desc_string", "bonus_string", "grade_string",
+	/// "subscription_day", "subscription_count"], "first_purchase", "period_id", "period_end", and the
+	/// free draw times as in the user info}, read into ShopManager; the shop shows the asked category.
+	/// </summary>
 	private void SetShopList( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "shop" );
+		MagiDebug.Log("SetShopList");
+		
+		if( result.ContainsKey("message") && result["message"] != null )
+		{
+			Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+			ShopManager.Instance.SetShopHash( hashtable_message );
+		}
+		
+		LobbySceneScriptManager.Instance.m_ShopEvent.RespShopEnter();
 	}
 	
+	/// <summary>
+	/// message: the goods totals {"cash","gold","ticket","point"}, the free draw times, and what was
+	/// drawn: "MonInfo" (characters) or "ItemInfo" (gear), a list each. Their codes go to the result panel.
+	/// </summary>
 	private void SetShopBuyCharacterItem( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "shop" );
+		MagiDebug.Log("SetShopBuyCharacterItem");
+		
+		List<int> codeList = new List<int>();
+		
+		if( result.ContainsKey("message") && result["message"] != null )
+		{
+			Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+			ClientDataManager.Instance.SetGoods( hashtable_message );
+			ShopManager.Instance.SetFreeTimeHash( hashtable_message );
+			
+			if( hashtable_message.ContainsKey("MonInfo") && hashtable_message["MonInfo"] != null )
+			{
+				ArrayList monList = (ArrayList)hashtable_message["MonInfo"];
+				for( int i = 0 ; i < monList.Count ; ++i )
+				{
+					Hashtable monHash = (Hashtable)monList[ i ];
+					ClientDataManager.Instance.SetMonInfo( monHash );
+					codeList.Add( Convert.ToInt32( monHash["monster_code"] ) );
+				}
+			}
+			
+			if( hashtable_message.ContainsKey("ItemInfo") && hashtable_message["ItemInfo"] != null )
+			{
+				ArrayList gearList = (ArrayList)hashtable_message["ItemInfo"];
+				for( int i = 0 ; i < gearList.Count ; ++i )
+				{
+					Hashtable gearHash = (Hashtable)gearList[ i ];
+					ClientDataManager.Instance.SetGearInfo( gearHash );
+					codeList.Add( Convert.ToInt32( gearHash["item_code"] ) );
+				}
+			}
+		}
+		
+		LobbySceneScriptManager.Instance.m_ShopEvent.RespBuyCharacter( codeList );
 	}
 	
+	/// <summary>
+	/// message: the goods totals {"cash","gold","ticket","point"} once the price is spent and the goods
+	/// added (a pass's jewels go to the mail), with "ticket_dt", the time of the next sword.
+	/// </summary>
 	private void SetShopBuyItem( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "shop" );
+		MagiDebug.Log("SetShopBuyItem");
+		
+		if( result.ContainsKey("message") && result["message"] != null )
+		{
+			Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+			ClientDataManager.Instance.SetGoods( hashtable_message );
+			
+			if( hashtable_message.ContainsKey("ticket") && hashtable_message.ContainsKey("ticket_dt") )
+			{
+				int ticket = GoodsManager.Instance.GetGoodsValue( ItemType.Type_Sword );
+				DateTime dt = ClientDataManager.Instance.OwnSwordTicketTime;
+				int.TryParse( hashtable_message["ticket"].ToString(), out ticket );
+				DateTime.TryParse( hashtable_message["ticket_dt"].ToString(), out dt );
+				ClientDataManager.Instance.Set_Dungeon_Enter_SwordTicket( ticket, dt );
+			}
+		}
+		
+		LobbySceneScriptManager.Instance.m_ShopEvent.RespBuyGoods();
 	}
 	
 	void OnDestroy()

@@ -8,8 +8,14 @@ using Xunit;
 /// Bruno (101, power, grade 1), Lena (102, speed, grade 2) and Mira (103, magic, grade 3) in its
 /// team, and Ivo (106, magic, grade 1) outside it, with 5,000 gold.
 /// </summary>
-public class CharacterTests
+public class CharacterTests : IDisposable
 {
+	/// <summary>The next test class starts, as a new run of the program would, without this one's screens in the data manager.</summary>
+	public void Dispose()
+	{
+		ClientDataManager.Instance = new ClientDataManager();
+	}
+
 	private static bool LobbyReady()
 	{
 		return LobbySceneScriptManager.Instance != null && LobbySceneScriptManager.Instance.LoadComplete;
@@ -270,6 +276,8 @@ public class CharacterTests
 			Assert.Contains("\"Needs full power-up and level grade x 10.\"", shell.Execute("show"));
 			Assert.Equal(0, Count(h, "/monmanage 30006"));
 			Tap(shell, "MessageConfirmBtn");
+			Tap(shell, "GrowthCloseBtn");
+			Assert.False(Shown("Character_Evolution_UI(Clone)"));
 
 			Tap(shell, "BackBtn");
 			TapIcon(shell, "Character_List_UI(Clone)/View", "Bruno");

@@ -121,6 +121,7 @@ namespace GameServer
 		{
 			Regenerate(account);
 			Attend(account);
+			PeriodMail(account);
 			JsonArray teams = new JsonArray();
 			for (int t = 0; t < 4; t++)
 			{

@@ -68,18 +68,18 @@ namespace GameServer
 	{
 		// As the client's ClientDataManager: level cap per grade and per enchant, the enchant cap,
 		// the top grade, the enchant price per grade and the sale price per grade.
-		private const int LevelPerGrade = 10;
-		private const int LevelPerEnchant = 2;
-		private const int EnchantMax = 5;
-		private const int GradeMax = 6;
-		private const int EnchantGold = 20000;
-		private const int SellGoldPerGrade = 1000;
-		private static readonly int[] RuneTypes = { 31, 32, 33, 131, 132, 133, 231, 232, 233 };
-		private static readonly int[] EssenceTypes = { 36, 37, 38, 136, 137, 138, 236, 237, 238 };
+		private const int CharacterLevelPerGrade = 10;
+		private const int CharacterLevelPerEnchant = 2;
+		private const int CharacterEnchantMax = 5;
+		private const int CharacterGradeMax = 6;
+		private const int CharacterEnchantGold = 20000;
+		private const int CharacterSellGold = 1000;
+		private static readonly int[] GoodsRuneTypes = { 31, 32, 33, 131, 132, 133, 231, 232, 233 };
+		private static readonly int[] GoodsEssenceTypes = { 36, 37, 38, 136, 137, 138, 236, 237, 238 };
 
 		private CharacterTables characterTables_;
 
-		private CharacterTables Tables
+		private CharacterTables CharacterRules
 		{
 			get
 			{
@@ -101,7 +101,7 @@ namespace GameServer
 		/// <summary>30002: one monster.</summary>
 		public JsonObject Request30002(Account account, JsonObject request)
 		{
-			Monster monster = account.FindMonster(IntField(request, "MonID"));
+			Monster monster = account.FindMonster(NumberField(request, "MonID"));
 			if (monster == null)
 				return Error("no such character");
 			return new JsonObject { ["MonInfo"] = MonsterJson(account, monster) };
@@ -113,7 +113,7 @@ namespace GameServer
 		/// </summary>
 		public JsonObject Request30003(Account account, JsonObject request)
 		{
-			Monster target = account.FindMonster(IntField(request, "MonID"));
+			Monster target = account.FindMonster(NumberField(request, "MonID"));
 			if (target == null)
 				return Error("no such character");
 			List<Monster> materials = new List<Monster>();
@@ -132,7 +132,7 @@ namespace GameServer
 			}
 			if (materials.Count == 0)
 				return Error("no material");
-			int grade = Tables.Grade(target.Code);
+			int grade = CharacterRules.Grade(target.Code);
 			if (target.Transcendence >= grade - 1)
 				return Error("power-up at its cap");
 
@@ -140,7 +140,7 @@ namespace GameServer
 			JsonArray used = new JsonArray();
 			foreach (Monster material in materials)
 			{
-				int src = Tables.SourceExp(Level(material), Tables.Grade(material.Code));
+				int src = CharacterRules.SourceExp(MonsterLevel(material), CharacterRules.Grade(material.Code));
 				int add = 0;
 				if (material.Code == target.Code)
 					add += (int)(src * 1f);
@@ -149,7 +149,7 @@ namespace GameServer
 				exp += src + add;
 				used.Add(material.Id);
 			}
-			int gold = (int)(exp * Tables.PowerUpGoldFactor(target.Transcendence));
+			int gold = (int)(exp * CharacterRules.PowerUpGoldFactor(target.Transcendence));
 			if (account.Gold < gold)
 				return Error("not enough gold");
 
@@ -157,7 +157,7 @@ namespace GameServer
 			foreach (Monster material in materials)
 				account.RemoveMonster(material);
 			target.TranscendenceExp += exp;
-			target.Transcendence = Tables.PowerUpLevel(target.TranscendenceExp, grade);
+			target.Transcendence = CharacterRules.PowerUpLevel(target.TranscendenceExp, grade);
 			return new JsonObject
 			{
 				["gold"] = account.Gold,
@@ -170,15 +170,15 @@ namespace GameServer
 		/// <summary>30004: one material of the same character, not in a team, raises the enchant level.</summary>
 		public JsonObject Request30004(Account account, JsonObject request)
 		{
-			Monster target = account.FindMonster(IntField(request, "MonID"));
-			Monster material = account.FindMonster(IntField(request, "MaterialMonID"));
+			Monster target = account.FindMonster(NumberField(request, "MonID"));
+			Monster material = account.FindMonster(NumberField(request, "MaterialMonID"));
 			if (target == null || material == null || material == target)
 				return Error("no such character");
 			if (material.Code != target.Code || account.InTeam(material.Id))
 				return Error("bad material");
-			if (target.EnchantLevel >= EnchantMax)
+			if (target.EnchantLevel >= CharacterEnchantMax)
 				return Error("enchant at its cap");
-			int gold = Tables.Grade(target.Code) * EnchantGold * (target.EnchantLevel + 1);
+			int gold = CharacterRules.Grade(target.Code) * CharacterEnchantGold * (target.EnchantLevel + 1);
 			if (account.Gold < gold)
 				return Error("not enough gold");
 
@@ -200,17 +200,17 @@ namespace GameServer
 		/// </summary>
 		public JsonObject Request30005(Account account, JsonObject request)
 		{
-			Monster monster = account.FindMonster(IntField(request, "MonID"));
+			Monster monster = account.FindMonster(NumberField(request, "MonID"));
 			if (monster == null)
 				return Error("no such character");
-			int grade = Tables.Grade(monster.Code);
+			int grade = CharacterRules.Grade(monster.Code);
 			string refusal = GrowthRefusal(monster, grade);
 			if (refusal != null)
 				return Error(refusal);
-			int code = Tables.RebirthCode(monster.Code);
+			int code = CharacterRules.RebirthCode(monster.Code);
 			if (code == 0)
 				return Error("no character of the next grade");
-			int gold = Tables.RebirthGold(grade);
+			int gold = CharacterRules.RebirthGold(grade);
 			if (account.Gold < gold)
 				return Error("not enough gold");
 
@@ -231,19 +231,19 @@ namespace GameServer
 		/// </summary>
 		public JsonObject Request30006(Account account, JsonObject request)
 		{
-			Monster monster = account.FindMonster(IntField(request, "MonID"));
+			Monster monster = account.FindMonster(NumberField(request, "MonID"));
 			if (monster == null)
 				return Error("no such character");
-			int evolved = Tables.EvolutionCode(monster.Code);
+			int evolved = CharacterRules.EvolutionCode(monster.Code);
 			if (evolved == 0)
 				return Error("no evolution");
-			int grade = Tables.Grade(monster.Code);
+			int grade = CharacterRules.Grade(monster.Code);
 			string refusal = GrowthRefusal(monster, grade);
 			if (refusal != null)
 				return Error(refusal);
-			int gold = Tables.EvolutionGold(grade);
-			int rune = Tables.EvolutionRune(grade, Tables.Type(evolved));
-			int runes = Tables.EvolutionRuneCount(grade);
+			int gold = CharacterRules.EvolutionGold(grade);
+			int rune = CharacterRules.EvolutionRune(grade, CharacterRules.Type(evolved));
+			int runes = CharacterRules.EvolutionRuneCount(grade);
 			if (account.Gold < gold || account.GoodsCount(rune) < runes)
 				return Error("not enough goods");
 
@@ -262,7 +262,7 @@ namespace GameServer
 		/// <summary>30007: gold by grade; the last character and team members stay.</summary>
 		public JsonObject Request30007(Account account, JsonObject request)
 		{
-			Monster monster = account.FindMonster(IntField(request, "MonID"));
+			Monster monster = account.FindMonster(NumberField(request, "MonID"));
 			if (monster == null)
 				return Error("no such character");
 			if (account.Monsters.Count <= 1)
@@ -270,7 +270,7 @@ namespace GameServer
 			if (account.InTeam(monster.Id))
 				return Error("in a team");
 
-			account.Gold += Tables.Grade(monster.Code) * SellGoldPerGrade;
+			account.Gold += CharacterRules.Grade(monster.Code) * CharacterSellGold;
 			account.RemoveMonster(monster);
 			return new JsonObject { ["gold"] = account.Gold, ["MonID"] = monster.Id };
 		}
@@ -281,15 +281,15 @@ namespace GameServer
 		/// </summary>
 		public JsonObject Request30008(Account account, JsonObject request)
 		{
-			Monster monster = account.FindMonster(IntField(request, "MonID"));
-			int slot = IntField(request, "SkillNo") - 1;
+			Monster monster = account.FindMonster(NumberField(request, "MonID"));
+			int slot = NumberField(request, "SkillNo") - 1;
 			if (monster == null || slot < 0 || slot >= monster.SkillLevels.Length)
 				return Error("no such skill");
 			int skillLevel = monster.SkillLevels[slot];
-			if (skillLevel >= Level(monster))
+			if (skillLevel >= MonsterLevel(monster))
 				return Error("skill at the character's level");
 			int materialType, cost;
-			if (!Tables.SkillCost(skillLevel, out materialType, out cost))
+			if (!CharacterRules.SkillCost(skillLevel, out materialType, out cost))
 				return Error("skill at its cap");
 
 			JsonObject reply = new JsonObject();
@@ -301,7 +301,7 @@ namespace GameServer
 			}
 			else
 			{
-				int essence = EssenceType(Tables.Type(monster.Code), materialType);
+				int essence = SkillEssenceType(CharacterRules.Type(monster.Code), materialType);
 				if (account.GoodsCount(essence) < cost)
 					return Error("not enough essences");
 				account.Goods[essence] = account.GoodsCount(essence) - cost;
@@ -318,42 +318,42 @@ namespace GameServer
 		/// <summary>30011: the count of every rune type, none left out.</summary>
 		public JsonObject Request30011(Account account, JsonObject request)
 		{
-			return new JsonObject { ["rune_list"] = GoodsList(account, RuneTypes, "rune_type", "rune_count") };
+			return new JsonObject { ["rune_list"] = GoodsCountList(account, GoodsRuneTypes, "rune_type", "rune_count") };
 		}
 
 		/// <summary>30012: the count of every essence type, none left out.</summary>
 		public JsonObject Request30012(Account account, JsonObject request)
 		{
-			return new JsonObject { ["essence_list"] = GoodsList(account, EssenceTypes, "essence_type", "essence_count") };
+			return new JsonObject { ["essence_list"] = GoodsCountList(account, GoodsEssenceTypes, "essence_type", "essence_count") };
 		}
 
 		/// <summary>Why the character cannot evolve or be reborn yet, or null.</summary>
 		private string GrowthRefusal(Monster monster, int grade)
 		{
-			if (grade >= GradeMax)
+			if (grade >= CharacterGradeMax)
 				return "at the top grade";
 			if (monster.Transcendence < grade - 1)
 				return "power-up below its cap";
-			if (Level(monster) < grade * LevelPerGrade)
+			if (MonsterLevel(monster) < grade * CharacterLevelPerGrade)
 				return "level too low";
 			return null;
 		}
 
 		/// <summary>As the client: the level of the accrued exp (the stored level while there is none), up to the cap.</summary>
-		private int Level(Monster monster)
+		private int MonsterLevel(Monster monster)
 		{
-			int level = monster.Exp == 0 ? monster.Level : Tables.LevelOfExp(monster.Exp);
-			int max = Tables.Grade(monster.Code) * LevelPerGrade + monster.EnchantLevel * LevelPerEnchant;
+			int level = monster.Exp == 0 ? monster.Level : CharacterRules.LevelOfExp(monster.Exp);
+			int max = CharacterRules.Grade(monster.Code) * CharacterLevelPerGrade + monster.EnchantLevel * CharacterLevelPerEnchant;
 			return Math.Min(level, max);
 		}
 
 		/// <summary>The essence of a character type (0 power, 1 speed, 2 magic) and a material grade (1 low, 2 mid, 3 high).</summary>
-		private static int EssenceType(int characterType, int materialType)
+		private static int SkillEssenceType(int characterType, int materialType)
 		{
 			return 36 + characterType + (materialType - 1) * 100;
 		}
 
-		private static JsonArray GoodsList(Account account, int[] types, string typeKey, string countKey)
+		private static JsonArray GoodsCountList(Account account, int[] types, string typeKey, string countKey)
 		{
 			JsonArray list = new JsonArray();
 			foreach (int type in types)
@@ -361,7 +361,7 @@ namespace GameServer
 			return list;
 		}
 
-		private static int IntField(JsonObject request, string name)
+		private static int NumberField(JsonObject request, string name)
 		{
 			int value;
 			int.TryParse(Field(request, name), out value);
