@@ -2479,49 +2479,174 @@ public class WWW_Lobby_Server : MonoBehaviour
 		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( false );
 	}
 	
+	/// <summary>
+	/// message: {"ItemInfo": [every gear, as in the user info]}; the list replaces the owned gear.
+	/// </summary>
 	private void SetGearList( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "gear" );
+		MagiDebug.Log("SetGearList");
+		
+		if( result.ContainsKey("message") && result["message"] != null )
+		{
+			Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+			if( hashtable_message.ContainsKey("ItemInfo") && hashtable_message["ItemInfo"] != null )
+				ClientDataManager.Instance.SetAllGearInfo( (ArrayList)hashtable_message["ItemInfo"] );
+		}
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( false );
 	}
 	
+	/// <summary>
+	/// message: {"ItemInfo": one gear}, added or replacing the one of the same id.
+	/// </summary>
 	private void SetGearInfo( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "gear" );
+		MagiDebug.Log("SetGearInfo");
+		
+		if( result.ContainsKey("message") && result["message"] != null )
+		{
+			Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+			if( hashtable_message.ContainsKey("ItemInfo") && hashtable_message["ItemInfo"] != null )
+				ClientDataManager.Instance.SetGearInfo( (Hashtable)hashtable_message["ItemInfo"] );
+		}
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( false );
 	}
 	
+	/// <summary>
+	/// message: {"MonID", "SlotNo", "ItemID", "ReleaseItemID" (the gear of the same type that came
+	/// off, else 0)}. The gear tab puts the gear of the detail frame param[3] on the character shown,
+	/// taking off the one of its type, as the server did.
+	/// </summary>
 	private void SetGearEquip( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "gear" );
+		MagiDebug.Log("SetGearEquip");
+		
+		LobbySceneScriptManager.Instance.m_CharacterManagerEvent.uiCharacterInfoFrame.uiGearManageInfo.RespGearEquip( (UIGearManageFrame.DetailFrameIndex)param[3] );
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( false );
 	}
 	
+	/// <summary>
+	/// message: {"MonID", "SlotNo", "ItemID"}. The gear of the detail frame param[3] goes back to
+	/// the list.
+	/// </summary>
 	private void SetGearRelease( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "gear" );
+		MagiDebug.Log("SetGearRelease");
+		
+		LobbySceneScriptManager.Instance.m_CharacterManagerEvent.uiCharacterInfoFrame.uiGearManageInfo.RespGearRelease( (UIGearManageFrame.DetailFrameIndex)param[3] );
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( false );
 	}
 	
+	/// <summary>
+	/// message: {"gold", "exp", "MaterialList": [material ids], "ItemInfo": the gear with its new
+	/// awakening exp}. The materials leave the list; the character wearing the gear takes its new
+	/// stats.
+	/// </summary>
 	private void SetGearPowerUp( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "gear" );
+		MagiDebug.Log("SetGearPowerUp");
+		
+		Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+		ClientDataManager.Instance.SetGoods( hashtable_message );
+		
+		if( hashtable_message.ContainsKey("MaterialList") && hashtable_message["MaterialList"] != null )
+		{
+			ArrayList materialList = (ArrayList)hashtable_message["MaterialList"];
+			for( int i = 0 ; i < materialList.Count ; ++i )
+				ClientDataManager.Instance.DeleteGearList_Item( Convert.ToInt32( materialList[ i ] ) );
+		}
+		
+		if( hashtable_message.ContainsKey("ItemInfo") && hashtable_message["ItemInfo"] != null )
+			ClientDataManager.Instance.SetGearInfo( (Hashtable)hashtable_message["ItemInfo"] );
+		
+		ClientDataManager.Gear_Info gearInfo;
+		if( ClientDataManager.Instance.FindGearInfo( (int)param[0], out gearInfo ) && !gearInfo.equipMonID.Equals( 0 ) )
+			ClientDataManager.Instance.Refresh_Monster_Info( gearInfo.equipMonID );
+		
+		LobbySceneScriptManager.Instance.m_CharacterManagerEvent.uiGearPowerUpFrame.RespGearPowerUp();
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( false );
 	}
 	
+	/// <summary>
+	/// message: {"gold", "item_code" (the gear's new code), "MaterialItemID", "ItemInfo"}. The
+	/// compose frame removes its material, gives the gear the new code and opens the result.
+	/// </summary>
 	private void SetGearCompose( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "gear" );
+		MagiDebug.Log("SetGearCompose");
+		
+		Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+		ClientDataManager.Instance.SetGoods( hashtable_message );
+		
+		int newCode = 0;
+		if( hashtable_message.ContainsKey("item_code") )
+			int.TryParse( hashtable_message["item_code"].ToString(), out newCode );
+		
+		LobbySceneScriptManager.Instance.m_CharacterManagerEvent.uiGearComposeFrame.RespGearCompose( newCode );
 	}
 	
+	/// <summary>
+	/// message: {"gold", "item_code", "rune_list": [{"rune_type", "rune_count"}, …] (the runes
+	/// spent, as left), "ItemInfo"}. The promote frame takes the costs it showed off the counts and
+	/// opens the result; the server's totals then replace the counts.
+	/// </summary>
 	private void SetGearPromote( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "gear" );
+		MagiDebug.Log("SetGearPromote");
+		
+		Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+		
+		int newCode = 0;
+		if( hashtable_message.ContainsKey("item_code") )
+			int.TryParse( hashtable_message["item_code"].ToString(), out newCode );
+		
+		LobbySceneScriptManager.Instance.m_CharacterManagerEvent.uiGearPromoteFrame.RespGearPromote( newCode );
+		
+		ClientDataManager.Instance.SetGoods( hashtable_message );
+		if( hashtable_message.ContainsKey("rune_list") && hashtable_message["rune_list"] != null )
+		{
+			ArrayList runeList = (ArrayList)hashtable_message["rune_list"];
+			for( int i = 0 ; i < runeList.Count ; ++i )
+				GoodsManager.Instance.SetRuneInfo( (Hashtable)runeList[ i ] );
+		}
 	}
 	
+	/// <summary>
+	/// message: {"cash", "item_code" (the code with the new third option), "ItemInfo"}. The option
+	/// frame takes the jewels off, gives the gear the new code and shows the option before and
+	/// after; the server's jewel total then replaces the count.
+	/// </summary>
 	private void SetGearOptionChange( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "gear" );
+		MagiDebug.Log("SetGearOptionChange");
+		
+		Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+		
+		int newCode = 0;
+		if( hashtable_message.ContainsKey("item_code") )
+			int.TryParse( hashtable_message["item_code"].ToString(), out newCode );
+		
+		LobbySceneScriptManager.Instance.m_CharacterManagerEvent.uiGearOptionChangeFrame.RespOptionChange( newCode );
+		
+		ClientDataManager.Instance.SetGoods( hashtable_message );
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( false );
 	}
 	
+	/// <summary>
+	/// message: {"gold", "ItemID"}. The sold gear leaves the list.
+	/// </summary>
 	private void SetGearSell( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "gear" );
+		MagiDebug.Log("SetGearSell");
+		
+		Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+		
+		ClientDataManager.Instance.DeleteGearList_Item( (int)param[0] );
+		ClientDataManager.Instance.SetGoods( hashtable_message );
+		
+		LobbySceneScriptManager.Instance.m_CharacterManagerEvent.uiCharacterInfoFrame.uiGearManageInfo.RespGearSell();
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( false );
 	}
 	
 	private void SetAdventureEnter( Hashtable result, params object[] param )
