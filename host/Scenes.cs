@@ -10,6 +10,7 @@ public static class Scenes
 	public const string Login = "scene_login";
 	public const string Loading = "scene_loading";
 	public const string Lobby = "scene_lobby";
+	public const string Dungeon = "scene_Dungeon";
 
 	private static Settings settings_;
 
@@ -25,6 +26,7 @@ public static class Scenes
 		Engine.RegisterScene(Login, BuildLogin);
 		Engine.RegisterScene(Loading, BuildLoading);
 		Engine.RegisterScene(Lobby, BuildLobby);
+		Engine.RegisterScene(Dungeon, BuildDungeon);
 	}
 
 	/// <summary>The splash: the logo sprite fades in and out once per sprite name; a tap anywhere skips it.</summary>
@@ -72,6 +74,8 @@ public static class Scenes
 		managers.AddComponent<SoundTableManager>();
 		managers.AddComponent<WeaponTrailTableManager>();
 		managers.AddComponent<TutorialManager>();
+		// The stage being played; the lobby sets it when a stage is picked.
+		managers.AddComponent<StageManager>();
 		managers.AddComponent<ChatManager>();
 		managers.AddComponent<FenvirioSDKManager>();
 		managers.AddComponent<FenvirioSDKAndroidManager>();
@@ -177,7 +181,19 @@ public static class Scenes
 			Panel(ClientDataManager.Panel_Type.Panel_Profile, "ui/ui_lobby/ui_lobby_profile/Panel_Profile_UI", false),
 			Panel(ClientDataManager.Panel_Type.Panel_Sleep, "ui/ui_lobby/ui_lobby_sleep/Panel_Sleep_UI", true),
 			Panel(ClientDataManager.Panel_Type.Panel_Shop, "ui/ui_lobby/ui_lobby_shop/Panel_Shop_UI", false),
+			Panel(ClientDataManager.Panel_Type.Panel_Dungeon_Select, "ui/ui_lobby/ui_lobby_adventureselect/Panel_DungeonSelect_UI", false),
+			Panel(ClientDataManager.Panel_Type.Panel_GameReady, "ui/ui_lobby/ui_lobby_gameready/Panel_GameReady_UI", false),
 		};
+	}
+
+	/// <summary>
+	/// A placeholder for the dungeon scene until its own builder comes: one root object, labelled
+	/// with the scene's name, so that the scene change shows.
+	/// </summary>
+	private static void BuildDungeon()
+	{
+		GameObject root = new GameObject("DungeonRoot");
+		root.AddComponent<UILabel>().text = Dungeon;
 	}
 
 	private static UILobbyPanelKeyPair Panel(ClientDataManager.Panel_Type type, string path, bool isCreate)

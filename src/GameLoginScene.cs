@@ -14,6 +14,7 @@ public class GameLoginScene : MonoBehaviour
 		Type_Login = 10001,
 		Type_NickName = 10002,
 		Type_User_Info = 20001,
+		Type_Stage_Info = 40004,
 	}
 
 	/// <summary>The object the nickname frame is added under.</summary>
@@ -88,6 +89,15 @@ public class GameLoginScene : MonoBehaviour
 		StartCoroutine(Request(LoginType.Type_User_Info, "/lobby", post));
 	}
 
+	/// <summary>The stages the account has cleared, with their clear times (the stage map's stars).</summary>
+	private void SendStageInfo()
+	{
+		Dictionary<string, string> post = new Dictionary<string, string>();
+		post.Add("AccID", ClientDataManager.Instance.account_ID.ToString());
+		post.Add("SessionKey", ClientDataManager.Instance.SessionCode);
+		StartCoroutine(Request(LoginType.Type_Stage_Info, "/dungeon", post));
+	}
+
 	/// <summary>
 	/// One request at a time. The login server takes the message gzipped; the game server takes it
 	/// encrypted with the version check's key as well.
@@ -111,6 +121,13 @@ public class GameLoginScene : MonoBehaviour
 		if (!string.IsNullOrEmpty(www.error) || !WWW_Error.Instance.CheckWWWtext(www.text, out result, true))
 		{
 			MagiDebug.LogError(string.Format("login {0} failed: {1}{2}", (int)type, www.error, www.text));
+			yield break;
+		}
+
+		// The stage list's message is a JSON array, which its parser reads from the reply itself.
+		if (type == LoginType.Type_Stage_Info)
+		{
+			RespStageInfo(result);
 			yield break;
 		}
 
@@ -166,6 +183,13 @@ public class GameLoginScene : MonoBehaviour
 		MissionManager.Instance.Clear();
 		if (message.ContainsKey("mission") && message["mission"] != null)
 			MissionManager.Instance.SetCompleteMissionList((ArrayList)message["mission"]);
+		SendStageInfo();
+	}
+
+	private void RespStageInfo(Hashtable result)
+	{
+		ClientDataManager.Instance.SetStageClearHash(result);
+		ClientDataManager.Instance.Sort_Stage_Clear_Info();
 		ClientDataManager.Instance.SetNextScene("scene_lobby", ClientDataManager.Panel_Type.Panel_Lobby);
 	}
 

@@ -42,9 +42,11 @@ public class UIGearIcon : MonoBehaviour {
 	#endregion
 
 	/// <summary>
-	/// Owned gear.
+	/// Owned gear. The icon shows: the gear panels hide the icons of empty slots and read a hidden
+	/// icon as an empty slot.
 	/// </summary>
 	public void SetItem(ClientDataManager.Gear_Info info) {
+		gameObject.SetActive(true);
 		gearInfo = info;
 		ItemTableManager.Instance.FindTable(info.itemCode, out gearTable);
 

@@ -198,6 +198,10 @@ public class UIGearOptionChangeFrame : MonoBehaviour
     /// </summary>
     void UpdateFrame()
     {
+        // The character manager's refresh redraws this frame too (UIGearManageFrame.Refresh), back
+        // to the option alone, so it runs before the before and after rows are drawn.
+        LobbySceneScriptManager.Instance.m_CharacterManagerEvent.Refresh();
+
         beforeOptionInfo.SetValue(gearInfo.baseOptionList[2].option,
                                         gearInfo.baseOptionList[2].value * ItemUpgradeTableManager.Instance.GetAddValue(gearInfo.baseOptionList[2].option, gearInfo.trans));
 
@@ -217,8 +221,6 @@ public class UIGearOptionChangeFrame : MonoBehaviour
                 helpTextLb.gameObject.SetActive(false);
             }
         }
-
-        LobbySceneScriptManager.Instance.m_CharacterManagerEvent.Refresh();
     }
 
     /// <summary>

@@ -122,7 +122,7 @@ public class UIGoodsManageFrame : MonoBehaviour
 		PlayerItemList playerItemList;
 		// One row more than the whole rows needed. For example, 7 goods at 5 per row give 2 rows,
 		// and 10 goods give 3, the last one empty.
-		int gridCount = (goodsList.Count / item.GetComponent<PlayerItemList>().GetGearItemList.Count) + 1;
+		int gridCount = (goodsList.Count / item.GetComponent<PlayerItemList>().GetGoodsItemList.Count) + 1;
 		for (int i = 0; i < gridCount; ++i)
 		{
 			addObj = NGUITools.AddChild(grid.gameObject, item);

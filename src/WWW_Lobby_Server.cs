@@ -394,6 +394,9 @@ public class WWW_Lobby_Server : MonoBehaviour
 			else
 			{
 				m_WWW_Lobby_Type = WWW_Lobby_Type.Type_None;
+				// A refused reply ends a wait on it too (the chain-break rebuild: the server keeps a
+				// team's last member until an add takes its slot).
+				ClientDataManager.Instance.Server_Send_Resp_Complate = true;
 				LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( false );
 			}
 		}
@@ -2407,14 +2410,30 @@ public class WWW_Lobby_Server : MonoBehaviour
 		}
 	}
 	
+	/// <summary>
+	/// message: {}. param is { monID, slot, isChainBreak }: the game-ready screen takes the change;
+	/// the chain-break rebuild has set the slot itself and only waits for the reply.
+	/// </summary>
 	private void SetTeamSlotAdd( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "team" );
+		MagiDebug.Log("SetTeamSlotAdd");
+		
+		SetTeamSlot( true, param );
 	}
 	
 	private void SetTeamSlotClear( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "team" );
+		MagiDebug.Log("SetTeamSlotClear");
+		
+		SetTeamSlot( false, param );
+	}
+	
+	private void SetTeamSlot( bool isAdd, object[] param )
+	{
+		if( (bool)param[2] )
+			ClientDataManager.Instance.Server_Send_Resp_Complate = true;
+		else
+			LobbySceneScriptManager.Instance.m_GameReadyEvent.RespTeamSlot( (int)param[0], (int)param[1], isAdd );
 	}
 	
 	/// <summary>
@@ -2649,14 +2668,48 @@ public class WWW_Lobby_Server : MonoBehaviour
 		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( false );
 	}
 	
+	/// <summary>
+	/// message: {"used_option": [the battle items paid], "used_gold", "issue_key", "mission"}, read
+	/// as the dungeon's entry reply; then the game-ready screen spends the swords and goes to the
+	/// dungeon.
+	/// </summary>
 	private void SetAdventureEnter( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "adventure" );
+		MagiDebug.Log("SetAdventureEnter");
+		
+		if( result.ContainsKey("message") && result["message"] != null )
+		{
+			Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+			
+			if( hashtable_message.ContainsKey("mission") && hashtable_message["mission"] != null )
+				MissionManager.Instance.SetCompleteMissionList( (ArrayList)hashtable_message["mission"] );
+			
+			if( hashtable_message.ContainsKey("used_option") && hashtable_message["used_option"] != null )
+				BattleItemManager.Instance.RespBattleItemState( ClientDataManager.GameMode.NormalMode, (ArrayList)hashtable_message["used_option"] );
+			
+			int used_gold = 0;
+			if( hashtable_message.ContainsKey("used_gold") && hashtable_message["used_gold"] != null && int.TryParse( hashtable_message["used_gold"].ToString(), out used_gold ) )
+				GoodsManager.Instance.AddGoodsValue( ItemType.Type_Gold, -used_gold );
+			
+			if( hashtable_message.ContainsKey("issue_key") && hashtable_message["issue_key"] != null )
+				ClientDataManager.Instance.IssueCode = hashtable_message["issue_key"].ToString();
+		}
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( false );
+		LobbySceneScriptManager.Instance.m_GameReadyEvent.RespAdventureConnect();
 	}
 	
+	/// <summary>
+	/// message: {}. The reward went to the mailbox; param[0], the group, is marked as rewarded.
+	/// </summary>
 	private void SetStageGroupReward( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "adventure" );
+		MagiDebug.Log("SetStageGroupReward");
+		
+		ClientDataManager.Instance.SetAreaRewardFlag( (int)param[0] );
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( false );
+		LobbySceneScriptManager.Instance.m_DungeonSelectEvent.RespStageGroupReward();
 	}
 	
 	private void SetTimeAttackInfo( Hashtable result, params object[] param )

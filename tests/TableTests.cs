@@ -45,7 +45,7 @@ public class TableTests
 			Assert.Equal(new[] { 3007, 3008 }, hero.skillID);
 
 			int group, next, type;
-			Assert.True(StageSelectTableManager.Instance.FindNextStageTable(1, 1, 3, out group, out next, out type));
+			Assert.True(StageSelectTableManager.Instance.FindNextStageTable(1, 1001, 3, out group, out next, out type));
 			Assert.Equal(4, next);
 
 			long span;

@@ -1,0 +1,420 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The adventure's stage map and team setup, from the host's start. A new account has stage
+/// group 1001 (stages 1–10) open at stage 1, Bruno, Lena and Mira in team 1 (the Chain Strike
+/// set), Ivo outside it, 3 swords and 5,000 gold. Stage clears are set through the server's own
+/// ClearStage, as the adventure result will.
+/// </summary>
+public class AdventureTests : IDisposable
+{
+	private const string Map = "Panel_DungeonSelect_UI(Clone)";
+	private const string Detail = "Panel_DungeonSelect_UI(Clone)/Dungeon_Info_Group(Clone)";
+	private const string Ready = "Panel_GameReady_UI(Clone)";
+
+	/// <summary>The next test class starts, as a new run of the program would, without this one's screens in the data manager.</summary>
+	public void Dispose()
+	{
+		ClientDataManager.Instance = new ClientDataManager();
+	}
+
+	private static bool LobbyReady()
+	{
+		return LobbySceneScriptManager.Instance != null && LobbySceneScriptManager.Instance.LoadComplete;
+	}
+
+	private static bool Shown(string path)
+	{
+		GameObject go = GameObject.Find(path);
+		return go != null && go.activeInHierarchy;
+	}
+
+	private static GameServer.Account Account(Harness h)
+	{
+		return h.Server.Accounts.Find(ClientDataManager.Instance.account_ID);
+	}
+
+	private static int Count(Harness h, string entry)
+	{
+		return h.Server.Log.FindAll(l => l == entry).Count;
+	}
+
+	/// <summary>A start as a new run of the program: the game's data manager, a plain object that outlives scenes, begins empty.</summary>
+	private static Shell Start(Harness h)
+	{
+		ClientDataManager.Instance = new ClientDataManager();
+		return Shell.Start(h.Settings);
+	}
+
+	/// <summary>A new account in the lobby; setup changes its state on the server, and the next start signs into it again.</summary>
+	private static Shell Lobby(Harness h, string nickName, Action<GameServer.Accounts, GameServer.Account> setup)
+	{
+		Shell shell = Start(h);
+		Assert.True(Harness.RunUntil(() => Shown("NickNameInput"), 40f));
+		shell.Execute("type NickNameInput " + nickName);
+		Assert.True(Harness.RunUntil(LobbyReady, 40f));
+		if (setup != null)
+		{
+			lock (h.Server.Accounts)
+				setup(h.Server.Accounts, Account(h));
+			shell = Restart(h);
+		}
+		return shell;
+	}
+
+	private static Shell Restart(Harness h)
+	{
+		Shell shell = Start(h);
+		Assert.True(Harness.RunUntil(LobbyReady, 40f));
+		return shell;
+	}
+
+	private static void Tap(Shell shell, string path)
+	{
+		Assert.Equal(string.Empty, shell.Execute("tap " + path));
+		Engine.Run(1f);
+	}
+
+	/// <summary>Taps the object by its path, numbered (#N) among others of the same path.</summary>
+	private static void TapObject(Shell shell, GameObject target)
+	{
+		string path = Engine.PathOf(target);
+		int index = 0, count = 0;
+		foreach (GameObject go in Engine.AllObjects())
+		{
+			if (go.activeInHierarchy && Engine.PathOf(go) == path)
+			{
+				count++;
+				if (go == target)
+					index = count;
+			}
+		}
+		Tap(shell, count > 1 ? path + "#" + index : path);
+	}
+
+	private static Shell OpenMap(Harness h, string nickName, Action<GameServer.Accounts, GameServer.Account> setup)
+	{
+		Shell shell = Lobby(h, nickName, setup);
+		Tap(shell, "AdventureMode");
+		Tap(shell, "EnterBtn");
+		Assert.True(Harness.RunUntil(() => Shown(Map + "/Stages/Items"), 5f));
+		return shell;
+	}
+
+	/// <summary>The map's icon of the group's Nth stage (from 1).</summary>
+	private static UIDungeonSelectIcon Stage(int n)
+	{
+		foreach (UIDungeonSelectIcon icon in GameObject.Find(Map + "/Stages/Items").GetComponentsInChildren<UIDungeonSelectIcon>())
+		{
+			if (icon.levelItemIndex == n - 1)
+				return icon;
+		}
+		return null;
+	}
+
+	private static bool OnFire(int n)
+	{
+		Transform fire = Stage(n).transform.Find("UI_stage_fire(Clone)");
+		return fire != null && fire.gameObject.activeInHierarchy;
+	}
+
+	private static string Text(string path)
+	{
+		return GameObject.Find(path).GetComponent<UILabel>().text;
+	}
+
+	private static Shell OpenGameReady(Harness h, string nickName, Action<GameServer.Accounts, GameServer.Account> setup)
+	{
+		Shell shell = OpenMap(h, nickName, setup);
+		TapObject(shell, Stage(1).gameObject);
+		Assert.True(Harness.RunUntil(() => Shown(Detail), 5f));
+		Tap(shell, "StageStartBtn");
+		Assert.True(Harness.RunUntil(() => Shown(Ready + "/Enemy/Adventure_Group(Clone)"), 5f));
+		return shell;
+	}
+
+	/// <summary>The names in team 1's slots on the team setup, "" for an empty slot.</summary>
+	private static string[] TeamSlots()
+	{
+		string[] names = new string[3];
+		for (int i = 0; i < 3; i++)
+		{
+			GameObject slot = GameObject.Find(Ready + "/TeamSetup/TeamSlot" + (i + 1));
+			names[i] = slot != null && slot.activeInHierarchy ? slot.GetComponent<UICharacterIcon>().m_Name_Lb.text : string.Empty;
+		}
+		return names;
+	}
+
+	/// <summary>The owned characters' icons in list order.</summary>
+	private static List<UICharacterIcon> Owned()
+	{
+		List<UICharacterIcon> icons = new List<UICharacterIcon>();
+		foreach (UICharacterIcon icon in GameObject.Find(Ready + "/Owned/View").GetComponentsInChildren<UICharacterIcon>())
+			icons.Add(icon);
+		return icons;
+	}
+
+	private static void TapOwned(Shell shell, string name)
+	{
+		UICharacterIcon icon = Owned().Find(i => i.m_Name_Lb.text == name);
+		Assert.NotNull(icon);
+		TapObject(shell, icon.gameObject);
+	}
+
+	private static int[] ServerTeam(Harness h)
+	{
+		GameServer.Account account = Account(h);
+		int[] codes = new int[3];
+		for (int s = 0; s < 3; s++)
+		{
+			GameServer.Monster monster = account.FindMonster(account.Teams[0, s]);
+			codes[s] = monster == null ? 0 : monster.Code;
+		}
+		return codes;
+	}
+
+	[Fact]
+	public void TheMapShowsTheStarsOfTheClearTimesAndOnlyTheNextStageOpens()
+	{
+		using (Harness h = new Harness())
+		{
+			Shell shell = OpenMap(h, "Ada", (s, a) =>
+			{
+				s.ClearStage(a, 1, 50);
+				s.ClearStage(a, 2, 90);
+				s.ClearStage(a, 3, 150);
+			});
+			Assert.Equal(1, Count(h, "/dungeon 40004"));
+			Assert.Equal("map_icon_star3", Stage(1).starSp.spriteName);
+			Assert.Equal("map_icon_flag_gold_A", Stage(1).flagSp.spriteName);
+			Assert.Equal("map_icon_star2", Stage(2).starSp.spriteName);
+			Assert.Equal("map_icon_star1", Stage(3).starSp.spriteName);
+			Assert.False(Stage(4).starSp.gameObject.activeSelf);
+			Assert.True(OnFire(4));
+			Assert.False(OnFire(5));
+			Assert.Equal("1-4", Stage(4).numberLb.text);
+			Assert.True(Stage(10).bossArt.activeSelf);
+			Assert.Contains("Stars  \"★ 06/30\"", shell.Execute("show"));
+
+			TapObject(shell, Stage(5).gameObject);
+			Assert.False(Shown(Detail));
+			TapObject(shell, Stage(4).gameObject);
+			Assert.True(Harness.RunUntil(() => Shown(Detail), 5f));
+			Assert.Equal("Stage 1-4", Text(Detail + "/Frame/Title"));
+		}
+	}
+
+	[Fact]
+	public void TheArrowsSwitchTheGroupAndTheTierButtonsTheTier()
+	{
+		using (Harness h = new Harness())
+		{
+			Shell shell = OpenMap(h, "Bea", (s, a) =>
+			{
+				for (int stage = 1; stage <= 20; stage++)
+					s.ClearStage(a, stage, 100);
+			});
+			Assert.Equal("1-1", Stage(1).numberLb.text);
+			Assert.Contains("Stars  \"★ 20/30\"", shell.Execute("show"));
+
+			Tap(shell, "MapRightBtn");
+			Assert.Equal("2-1", Stage(1).numberLb.text);
+			Assert.Equal(new Vector3(-1280, 0, 0), GameObject.Find(Map + "/Map").transform.localPosition);
+			Tap(shell, "MapRightBtn");
+			Assert.Equal("1-1", Stage(1).numberLb.text);
+			Tap(shell, "MapLeftBtn");
+			Assert.Equal("2-10", Stage(10).numberLb.text);
+
+			string tiers = shell.Execute("show");
+			Assert.Contains("LegendTierBtn  sprite:Dropdown_Legend_btn  [disabled]", tiers);
+			Tap(shell, "HeroTierBtn");
+			Assert.Equal(2, ClientDataManager.Instance.SelectedStageGroup_Type);
+			Assert.Equal("Hero_Adventure_Map", GameObject.Find(Map + "/Map/World").GetComponent<UISprite>().spriteName);
+			Assert.True(OnFire(1));
+			Assert.Contains("Stars  \"★ 00/30\"", shell.Execute("show"));
+			TapObject(shell, Stage(1).gameObject);
+			Assert.True(Harness.RunUntil(() => Shown(Detail), 5f));
+			Assert.Equal("Hero 1-1", Text(Detail + "/Frame/Title"));
+		}
+	}
+
+	[Fact]
+	public void AStageDetailShowsItsBossAndRewards()
+	{
+		using (Harness h = new Harness())
+		{
+			Shell shell = OpenMap(h, "Cid", (s, a) =>
+			{
+				for (int stage = 1; stage <= 4; stage++)
+					s.ClearStage(a, stage, 100);
+			});
+			TapObject(shell, Stage(5).gameObject);
+			Assert.True(Harness.RunUntil(() => Shown(Detail), 5f));
+			string detail = shell.Execute("show");
+			Assert.Contains("Title  \"Stage 1-5\"", detail);
+			Assert.Contains("Name  \"Stone Golem\"", detail);
+			Assert.Contains("Attribute  sprite:Type_Magic_icon", detail);
+			Assert.Contains("Exp  \"100\"", detail);
+			Assert.Contains("Gold  \"500\"", detail);
+			Assert.Contains("Value  \"x250\"", detail);
+			Assert.Contains("Name  \"Kael\"", detail);
+			Assert.Contains("Icon  sprite:gear_shape_01", detail);
+			Assert.True(Shown(Detail + "/Frame/Boss/Grade/Star3"));
+			Assert.False(Shown(Detail + "/Frame/Boss/Grade/Star4"));
+			Assert.NotNull(GameObject.Find("LobbyRoot/monster_206").GetComponent<Character>());
+
+			Tap(shell, "StageCloseBtn");
+			Assert.False(Shown(Detail));
+			Assert.Null(GameObject.Find("LobbyRoot/monster_206"));
+		}
+	}
+
+	[Fact]
+	public void ThirtyStarsTakeTheGroupRewardOnceByMail()
+	{
+		using (Harness h = new Harness())
+		{
+			Shell shell = OpenMap(h, "Dot", (s, a) =>
+			{
+				for (int stage = 1; stage <= 10; stage++)
+					s.ClearStage(a, stage, 40);
+			});
+			int mails = Account(h).Mails.Count;
+			Assert.Contains("Stars  \"★ 30/30\"", shell.Execute("show"));
+			Tap(shell, "StarRewardBtn");
+			Assert.Contains("Message  \"The star reward was sent to your mailbox.\"", shell.Execute("show"));
+			Assert.Contains("StarRewardBtn  sprite:map_bt_present_off  [disabled]", shell.Execute("show"));
+			Assert.Equal(1, Count(h, "/dungeon 40003"));
+			Assert.Equal(mails + 1, Account(h).Mails.Count);
+			GameServer.Mail mail = Account(h).Mails[Account(h).Mails.Count - 1];
+			Assert.Equal(GameServer.Accounts.RewardCharacter, mail.RewardType);
+			Assert.Contains(mail.RewardCount, new[] { 104, 109 });
+
+			// Taken once: the next start still shows it taken, and the server refuses a second claim.
+			shell = Restart(h);
+			Tap(shell, "AdventureMode");
+			Tap(shell, "EnterBtn");
+			Assert.True(Harness.RunUntil(() => Shown(Map + "/Stages/Items"), 5f));
+			Assert.Contains("StarRewardBtn  sprite:map_bt_present_off  [disabled]", shell.Execute("show"));
+			lock (h.Server.Accounts)
+				Assert.NotNull(h.Server.Accounts.Request40003(Account(h), new System.Text.Json.Nodes.JsonObject { ["StageGroupID"] = "1001" })["error"]);
+		}
+	}
+
+	[Fact]
+	public void TeamOneChangesAreKeptAfterARestart()
+	{
+		using (Harness h = new Harness())
+		{
+			Shell shell = OpenGameReady(h, "Eli", null);
+			Assert.Equal(new[] { "Bruno", "Lena", "Mira" }, TeamSlots());
+			Assert.Equal("Chain Strike", Text(Ready + "/TeamSetup/ChainBreak/Enable/Name"));
+			Assert.Equal(new[] { "Mira", "Lena", "Bruno", "Ivo" }, Owned().ConvertAll(i => i.m_Name_Lb.text));
+			Tap(shell, "TeamTypeSortBtn");
+			Assert.Equal(new[] { "Bruno", "Lena", "Mira", "Ivo" }, Owned().ConvertAll(i => i.m_Name_Lb.text));
+
+			TapOwned(shell, "Bruno");
+			Assert.Equal(new[] { "", "Lena", "Mira" }, TeamSlots());
+			TapOwned(shell, "Ivo");
+			Assert.Equal(new[] { "Ivo", "Lena", "Mira" }, TeamSlots());
+			Assert.True(Owned().Find(i => i.m_Name_Lb.text == "Ivo").selectGroup.activeSelf);
+			Assert.False(Shown(Ready + "/TeamSetup/ChainBreak/Enable"));
+			Assert.Equal(new[] { 106, 102, 103 }, ServerTeam(h));
+			Assert.Equal(1, Count(h, "/monmanage 30009"));
+			Assert.Equal(1, Count(h, "/monmanage 30010"));
+
+			shell = Restart(h);
+			Tap(shell, "AdventureMode");
+			Tap(shell, "EnterBtn");
+			Assert.True(Harness.RunUntil(() => Shown(Map + "/Stages/Items"), 5f));
+			TapObject(shell, Stage(1).gameObject);
+			Tap(shell, "StageStartBtn");
+			Assert.True(Harness.RunUntil(() => Shown(Ready + "/TeamSetup"), 5f));
+			Assert.Equal(new[] { "Ivo", "Lena", "Mira" }, TeamSlots());
+		}
+	}
+
+	[Fact]
+	public void TheLastMemberCannotBeTakenOut()
+	{
+		using (Harness h = new Harness())
+		{
+			Shell shell = OpenGameReady(h, "Fay", (s, a) =>
+			{
+				a.Teams[0, 1] = 0;
+				a.Teams[0, 2] = 0;
+			});
+			Assert.Equal(new[] { "Bruno", "", "" }, TeamSlots());
+			Tap(shell, "TeamSlot1");
+			Assert.Equal(1, Count(h, "/monmanage 30009"));
+			Assert.Equal(new[] { "Bruno", "", "" }, TeamSlots());
+			Assert.True(Owned().Find(i => i.m_Name_Lb.text == "Bruno").selectGroup.activeSelf);
+			Assert.Equal(new[] { 101, 0, 0 }, ServerTeam(h));
+		}
+	}
+
+	[Fact]
+	public void ABattleItemIsToggledAndPaidOnlyWhileTheGoldLasts()
+	{
+		using (Harness h = new Harness())
+		{
+			Shell shell = OpenGameReady(h, "Gus", (s, a) => a.Gold = 1200);
+			Tap(shell, "Items/Damage");
+			Assert.True(Shown(Ready + "/Items/Damage/Select"));
+			Assert.Equal("Attack +10% in this battle (1,000 gold).", Text(Ready + "/Items/Help"));
+			Tap(shell, "Items/Damage");
+			Assert.False(Shown(Ready + "/Items/Damage/Select"));
+			Assert.Equal("Switch on items to take into the battle.", Text(Ready + "/Items/Help"));
+
+			Tap(shell, "Items/Damage");
+			Tap(shell, "Items/AutoSkill");
+			Assert.True(BattleItemManager.Instance.GetBattleItemState(BattleItemType.Type_Auto_Command, ClientDataManager.GameMode.NormalMode));
+			Assert.False(BattleItemManager.Instance.GetBattleItemState(BattleItemType.Type_Add_Damage, ClientDataManager.GameMode.ArenaMode));
+			Assert.False(BattleItemManager.Instance.CheckGoldEnable(ClientDataManager.GameMode.NormalMode));
+
+			Tap(shell, "GameStartBtn");
+			Assert.True(Harness.RunUntil(() => GameObject.Find("DungeonRoot") != null, 20f));
+			// The server took the attack item (1,000) and left out the auto skill, which the rest could not pay.
+			Assert.Equal(200, Account(h).Gold);
+			Assert.Equal(200, GoodsManager.Instance.GetGoodsValue(ItemType.Type_Gold));
+			Assert.True(BattleItemManager.Instance.GetBattleItemState(BattleItemType.Type_Add_Damage, ClientDataManager.GameMode.NormalMode));
+			Assert.False(BattleItemManager.Instance.GetBattleItemState(BattleItemType.Type_Auto_Command, ClientDataManager.GameMode.NormalMode));
+		}
+	}
+
+	[Fact]
+	public void StartingWithAnEmptyFirstSlotIsRefusedWithItsMessage()
+	{
+		using (Harness h = new Harness())
+		{
+			Shell shell = OpenGameReady(h, "Hal", null);
+			Tap(shell, "TeamSlot1");
+			Assert.Equal(new[] { "", "Lena", "Mira" }, TeamSlots());
+			Tap(shell, "GameStartBtn");
+			Assert.Contains("Message  \"Put a character in the first slot.\"", shell.Execute("show"));
+			Assert.Equal(0, Count(h, "/dungeon 40001"));
+			Assert.Equal(3, Account(h).Swords);
+		}
+	}
+
+	[Fact]
+	public void StartingSpendsTwoSwordsAndLoadsTheDungeonScene()
+	{
+		using (Harness h = new Harness())
+		{
+			Shell shell = OpenGameReady(h, "Ivy", null);
+			Assert.Equal("2", Text(Ready + "/Start/Ticket/Count"));
+			Tap(shell, "GameStartBtn");
+			Assert.True(Harness.RunUntil(() => GameObject.Find("DungeonRoot") != null, 20f));
+			Assert.Contains("DungeonRoot  \"scene_Dungeon\"", shell.Execute("show"));
+			Assert.Equal(1, Count(h, "/dungeon 40001"));
+			Assert.Equal(1, Account(h).Swords);
+			Assert.Equal(1, GoodsManager.Instance.GetGoodsValue(ItemType.Type_Sword));
+			Assert.Equal(Account(h).IssueKey, ClientDataManager.Instance.IssueCode);
+			Assert.Equal(5000, Account(h).Gold);
+		}
+	}
+}
