@@ -3,7 +3,7 @@
 using System.IO;
 using UnityEngine;
 
-public static class Scenes
+public static partial class Scenes
 {
 	public const string Splash = "scene_splash";
 	public const string Update = "scene_update";
@@ -184,16 +184,6 @@ public static class Scenes
 			Panel(ClientDataManager.Panel_Type.Panel_Dungeon_Select, "ui/ui_lobby/ui_lobby_adventureselect/Panel_DungeonSelect_UI", false),
 			Panel(ClientDataManager.Panel_Type.Panel_GameReady, "ui/ui_lobby/ui_lobby_gameready/Panel_GameReady_UI", false),
 		};
-	}
-
-	/// <summary>
-	/// A placeholder for the dungeon scene until its own builder comes: one root object, labelled
-	/// with the scene's name, so that the scene change shows.
-	/// </summary>
-	private static void BuildDungeon()
-	{
-		GameObject root = new GameObject("DungeonRoot");
-		root.AddComponent<UILabel>().text = Dungeon;
 	}
 
 	private static UILobbyPanelKeyPair Panel(ClientDataManager.Panel_Type type, string path, bool isCreate)

@@ -60,4 +60,12 @@ public class CharacterAttackTable
 	{
 		table_.Add(nameHash, table);
 	}
+
+	/// <summary>
+	/// The attack of this state (the hash of its name as the table writes it).
+	/// </summary>
+	public bool FindAttack(int nameHash, out STable table)
+	{
+		return table_.TryGetValue(nameHash, out table);
+	}
 }

@@ -36,6 +36,30 @@ public class CharacterComboTable
 	}
 
 	/// <summary>
+	/// The plain attack's row (the first row without a skill), or null.
+	/// </summary>
+	public CTable FindAttackRow()
+	{
+		CTable found = null;
+		foreach (CTable table in table_.Values)
+		{
+			if (table.skillID.Equals(0) && (found == null || table.id < found.id))
+			{
+				found = table;
+			}
+		}
+		return found;
+	}
+
+	/// <summary>
+	/// The row whose motion casts this skill.
+	/// </summary>
+	public bool FindSkillRow(int skillID, out CTable table)
+	{
+		return skillTable_.TryGetValue(skillID, out table);
+	}
+
+	/// <summary>
 	/// Indexes the rows with a skill (skillID not 0) by skill id; a later row of the same skill
 	/// replaces an earlier one.
 	/// </summary>

@@ -264,6 +264,28 @@ public class CharacterManager : MonoBehaviour
 	{
 		auto_ChangeActivePlayerCB_ = cb;
 	}
+
+	/// <summary>
+	/// Auto play reserves this skill of the active player.
+	/// </summary>
+	public void Auto_UseSkillActivePlayer( int skillID )
+	{
+		if( auto_UseSkillActivePlayerCB_ != null )
+		{
+			auto_UseSkillActivePlayerCB_( skillID );
+		}
+	}
+
+	/// <summary>
+	/// Auto play has made the hero with this uid the active player.
+	/// </summary>
+	public void Auto_ChangeActivePlayer( Guid uid )
+	{
+		if( auto_ChangeActivePlayerCB_ != null )
+		{
+			auto_ChangeActivePlayerCB_( uid );
+		}
+	}
 	#endregion Auto play
 
 	#region Attribute

@@ -6,6 +6,14 @@ using System.Collections.Generic;
 /// Runs the fight of the dungeon scene: its state, the stage's respawn points, skill cooldowns and
 /// the active hero swap. Instance is null until the dungeon scene's GameManager wakes, so early
 /// callers wait for it.
+///
+/// A stage plays in order: the tables and the stage row load (LoadingWait), the team's models load
+/// (StartPlayerSpawn) and the HUD opens; the loading screen goes and the HUD's start calls
+/// SectionActive, which turns on the section of the current step, puts the team at its entrance
+/// and readies its enemies hidden at their points (StartEnemySpawn); then the team fights (Fight).
+/// The section's trigger starts its enemy groups; once they are all dead the team walks to the
+/// exit and the next step's section follows. The last section cleared is a Success, the whole team
+/// dead a Fail; either goes to the HUD's SetGameResult.
 /// </summary>
 public class GameManager : MonoBehaviour
 {
@@ -24,6 +32,13 @@ public class GameManager : MonoBehaviour
 		Fail,
 	}
 
+	// Seconds a death or the last blow plays before the result is sent.
+	private const float RESULT_DELAY = 2.0f;
+	// Seconds before a fallen active hero hands over to the next.
+	private const float CHANGE_DEAD_PLAYER_DELAY = 1.0f;
+	// How near the exit the active hero must come to leave the section.
+	private const float EXIT_DISTANCE = 1.0f;
+
 	private static GameManager instance_ = null;
 
 	public static GameManager Instance
@@ -35,6 +50,11 @@ public class GameManager : MonoBehaviour
 	/// The power-up charge at which PowerUpFrame shows its button.
 	/// </summary>
 	public int chainBreakTriggerCount = 100;
+
+	/// <summary>
+	/// The stage's sections in step order, inactive until their step comes (the scene's map).
+	/// </summary>
+	[HideInInspector] public List<Section> sectionList = new List<Section>();
 
 	[HideInInspector] public RespawnPoint entrancePoint;
 	[HideInInspector] public RespawnPoint exitPoint;
@@ -49,7 +69,8 @@ public class GameManager : MonoBehaviour
 	private float gameSpeed_ = 1.0f;
 	private Section gameSection_ = null;
 	private CharacterType enemyAttributeType_ = CharacterType.NONE;
-	private float changeActivePlayerTime_ = 0.0f;
+	private float changeActivePlayerTime_ = -100.0f;
+	private bool sectionReady_ = false;
 
 	private List<RespawnPoint> playerPointList = new List<RespawnPoint>();
 	private List<RespawnPoint> enemyPointList = new List<RespawnPoint>();
@@ -101,6 +122,16 @@ public class GameManager : MonoBehaviour
 	void Awake()
 	{
 		instance_ = this;
+
+		// The stage row is read afresh, from step 1 (a retry plays the same stage again).
+		if(StageManager.Instance != null)
+			StageManager.Instance.ClearStage();
+	}
+
+	void Start()
+	{
+		Time.timeScale = 1.0f;
+		StartCoroutine("StartStage");
 	}
 
 	public State GetState()
@@ -241,19 +272,361 @@ public class GameManager : MonoBehaviour
 	}
 
 	/// <summary>
+	/// A hero's skill was used now: its cooldown starts.
+	/// </summary>
+	public void SetSkillCoolTime(int skillID)
+	{
+		skillCoolStartTime_[skillID] = Time.time;
+	}
+
+	/// <summary>
+	/// Takes seconds off a running cooldown.
+	/// </summary>
+	public void RewindSkillCoolTime(int skillID, float seconds)
+	{
+		float startTime;
+		if(skillCoolStartTime_.TryGetValue(skillID, out startTime))
+			skillCoolStartTime_[skillID] = startTime - seconds;
+	}
+
+	#region Stage
+	/// <summary>
+	/// Waits for the stage row and the tables, loads the team and opens the HUD, then lets the
+	/// loading screen go; the HUD's start then calls SectionActive.
+	/// </summary>
+	private IEnumerator StartStage()
+	{
+		state_ = State.LoadingWait;
+
+		while(StageManager.Instance == null || StageManager.Instance.stageTable == null || !ClientDataManager.Instance.Check_Load_Table_Dungeon_UI())
+			yield return null;
+
+		// Time attack preloads its enemies first; its pooling calls LoadingWaitNextState.
+		if(StageManager.Instance.stageTable.category.Equals(StageTableManager.Category.TIME_ATTACK))
+			StartCoroutine(DungeonSceneScriptManager.Instance.m_TimeAttackEvent.LoadCharacterPooling());
+		else
+			LoadingWaitNextState();
+
+		while(state_.Equals(State.LoadingWait))
+			yield return null;
+
+		List<ClientDataManager.Mon_Info> team = new List<ClientDataManager.Mon_Info>();
+		ClientDataManager.Instance.GetMyTeamList(ref team);
+
+		int loaded = 0;
+		for(int i = 0; i < team.Count; i++)
+		{
+			ClientDataManager.Mon_Info info = team[i];
+			Magi.LoadAssetbundle.LoadPrefabComplateCB cb = delegate(string tableName, GameObject o, System.Guid uid, string name, object[] param)
+			{
+				SpawnPlayer(o, info);
+				loaded++;
+			};
+			CharacterManager.Instance.LoadFromTable(info.nTableID, info.guid, info.wszName, cb);
+		}
+
+		while(loaded < team.Count)
+			yield return null;
+
+		// The team keeps its slot order; the first is the active hero, the others wait off the
+		// field.
+		List<Character> players = CharacterManager.Instance.Battle_Player;
+		players.Sort(delegate(Character a, Character b) { return team.FindIndex(m => m.guid.Equals(a.UID)).CompareTo(team.FindIndex(m => m.guid.Equals(b.UID))); });
+		for(int i = 0; i < players.Count; i++)
+			players[i].SetActive(i == 0);
+		if(players.Count > 0)
+			CharacterManager.Instance.ChangeActivePlayer(players[0].UID);
+
+		DungeonSceneScriptManager.Instance.m_DungeonPlayEvent.OpenDungeonPlay();
+
+		if(LoadingSceneManager.Instance != null)
+		{
+			StartCoroutine(LoadingSceneManager.Instance.LoadingRootDestroy());
+			while(LoadingSceneManager.Instance != null)
+				yield return null;
+		}
+
+		DungeonSceneScriptManager.Instance.m_DungeonPlayEvent.OnLoadComplate(true);
+	}
+
+	private void SpawnPlayer(GameObject prefab, ClientDataManager.Mon_Info info)
+	{
+		if(prefab == null)
+			return;
+
+		GameObject go = Instantiate(prefab) as GameObject;
+		go.transform.parent = CharacterManager.Instance.GetRootInstance().transform;
+
+		Character character = go.GetComponent<Character>();
+		character.UID = info.guid;
+		character.Name = info.wszName;
+		character.MonID = info.nMonID;
+		character.tableID = info.nTableID;
+		character.teamType = CharacterTeam.Type_Player;
+		character.level = info.nLevel;
+		character.SetStatus(info);
+		character.InitCharacterState();
+		go.GetComponent<AICharacter>().enabled = false;
+		go.GetComponent<PlayerController>().enabled = false;
+
+		CharacterManager.Instance.Battle_Player.Add(character);
+	}
+
+	/// <summary>
 	/// Loads and turns on the current section of the stage.
 	/// </summary>
 	public void SectionActive()
 	{
-		throw new System.NotImplementedException("dungeon play");
+		StopCoroutine("ActiveSection");
+		StartCoroutine("ActiveSection");
 	}
 
 	/// <summary>
-	/// Makes the hero with this UID the active player. False when the swap is refused.
+	/// Turns off the last section and on the one of the current step. Its points register
+	/// themselves: the entrance, the exit and the trigger at once, the enemy points a frame later
+	/// with the trigger nearest them. The team goes to the entrance and the section's enemies are
+	/// made hidden at their points: each normal point takes the next type of the step's spawn
+	/// pattern.
+	/// </summary>
+	private IEnumerator ActiveSection()
+	{
+		sectionReady_ = false;
+		if(!state_.Equals(State.Fight))
+			state_ = State.StartEnemySpawn;
+
+		int index = Mathf.Clamp(StageManager.Instance.StageCurStep - 1, 0, sectionList.Count - 1);
+		Section section = sectionList[index];
+
+		if(gameSection_ != null && gameSection_ != section)
+			gameSection_.gameObject.SetActive(false);
+
+		gameSection_ = null;
+		entrancePoint = null;
+		exitPoint = null;
+		currentRespawnTriggerPoint = null;
+		playerPointList.Clear();
+		enemyPointList.Clear();
+		respawnTriggerPointList.Clear();
+
+		section.gameObject.SetActive(true);
+		yield return null;
+		gameSection_ = section;
+
+		while(!section.respawnPoint.TrueForAll(p => p.PointSettingComplete))
+			yield return null;
+
+		List<Character> players = CharacterManager.Instance.Battle_Player;
+		for(int i = 0; i < players.Count; i++)
+		{
+			if(players[i] != null && entrancePoint != null)
+				players[i].Warp(entrancePoint);
+		}
+
+		List<CharacterType> types = SpawnTypes(index);
+		List<RespawnPoint> enemyPoints = new List<RespawnPoint>();
+		int normal = 0;
+		foreach(RespawnPoint point in section.respawnPoint)
+		{
+			switch(point.respawnType)
+			{
+			case RespawnType.Type_Normal:
+			case RespawnType.Type_Special:
+			case RespawnType.Type_Epic:
+				point.CreateCharacter(types[normal % types.Count]);
+				normal++;
+				enemyPoints.Add(point);
+				break;
+			case RespawnType.Type_Boss:
+			case RespawnType.Type_Middle_Boss:
+				point.CreateCharacter(CharacterType.NONE);
+				enemyPoints.Add(point);
+				break;
+			}
+		}
+
+		while(!enemyPoints.TrueForAll(p => p.RespawnActive))
+			yield return null;
+
+		DungeonSceneScriptManager.Instance.m_DungeonPlayEvent.UpdateStageStep();
+		sectionReady_ = true;
+		if(state_.Equals(State.StartEnemySpawn))
+			state_ = State.Fight;
+	}
+
+	/// <summary>
+	/// The attributes of the step's spawn pattern (the last pattern serves the steps past it).
+	/// </summary>
+	private List<CharacterType> SpawnTypes(int index)
+	{
+		List<CharacterType> types = new List<CharacterType>();
+		List<StageTableManager.RespawnPatternSet> patterns = StageManager.Instance.stageTable.respawnPatternsSet;
+		if(patterns != null && patterns.Count > 0)
+		{
+			StageTableManager.RespawnPatternSet pattern = patterns[Mathf.Clamp(index, 0, patterns.Count - 1)];
+			if(pattern.isPowerType)
+				types.Add(CharacterType.POWER);
+			if(pattern.isSpeedType)
+				types.Add(CharacterType.SPEED);
+			if(pattern.isMagicType)
+				types.Add(CharacterType.MAGIC);
+		}
+		if(types.Count == 0)
+			types.Add(CharacterType.POWER);
+		return types;
+	}
+
+	/// <summary>
+	/// Every enemy of the section has spawned (its trigger was crossed) and is dead.
+	/// </summary>
+	public bool CheckSectionClear()
+	{
+		if(!sectionReady_ || gameSection_ == null || currentRespawnTriggerPoint == null)
+			return false;
+
+		foreach(RespawnPoint point in gameSection_.respawnPoint)
+		{
+			Character character = point.RespawnPointCharacter;
+			if(character != null && character.CheckCharacterAlive)
+				return false;
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// Where an auto-playing hero with no enemy in sight walks: the section's trigger until it
+	/// is crossed, the exit once the section is clear. False when it should stay.
+	/// </summary>
+	public bool GetAutoMovePoint(out Vector3 point)
+	{
+		point = Vector3.zero;
+		if(!sectionReady_)
+			return false;
+
+		if(currentRespawnTriggerPoint == null)
+		{
+			if(respawnTriggerPointList.Count == 0)
+				return false;
+			point = respawnTriggerPointList[0].transform.position;
+			return true;
+		}
+
+		if(CheckSectionClear() && exitPoint != null && StageManager.Instance.StageCurStep < StageManager.Instance.StageMaxStep)
+		{
+			point = exitPoint.transform.position;
+			return true;
+		}
+		return false;
+	}
+
+	void Update()
+	{
+		if(!state_.Equals(State.Fight) || !sectionReady_)
+			return;
+
+		if(!CharacterManager.Instance.Battle_Player.Exists(c => c != null && c.CheckCharacterAlive))
+		{
+			state_ = State.Fail;
+			StartCoroutine(SendResult(false));
+			return;
+		}
+
+		if(!CheckSectionClear())
+			return;
+
+		if(StageManager.Instance.StageCurStep >= StageManager.Instance.StageMaxStep)
+		{
+			state_ = State.Success;
+			StartCoroutine(SendResult(true));
+			return;
+		}
+
+		Character player = CharacterManager.Instance.ActivePlayer;
+		if(exitPoint != null && player != null && Vector3.Distance(player.transform.position, exitPoint.transform.position) <= EXIT_DISTANCE)
+		{
+			sectionReady_ = false;
+			StageManager.Instance.NextStep();
+			DungeonSceneScriptManager.Instance.m_DungeonPlayEvent.OnLoadComplate(true);
+		}
+	}
+
+	private IEnumerator SendResult(bool isSuccess)
+	{
+		yield return new WaitForSeconds(RESULT_DELAY);
+		DungeonSceneScriptManager.Instance.m_DungeonPlayEvent.SetGameResult(isSuccess);
+	}
+	#endregion Stage
+
+	#region Characters
+	/// <summary>
+	/// A character has died. An enemy charges the power-up gauge by its rank (and drops its
+	/// gold); a fallen active hero hands over to the next living one.
+	/// </summary>
+	public void OnCharacterDeath(Character character)
+	{
+		DungeonPlayEvent play = DungeonSceneScriptManager.Instance.m_DungeonPlayEvent;
+
+		if(!character.teamType.Equals(CharacterTeam.Type_Player))
+		{
+			if(character.ChargeCount > 0 && play.powerUpFrame != null)
+				play.AddPowerUpCount(character.ChargeCount);
+			if(character.DropGold > 0 && DungeonSceneScriptManager.Instance.m_TimeAttackEvent != null)
+				DungeonSceneScriptManager.Instance.m_TimeAttackEvent.CurrentDropGold += character.DropGold;
+			CheckCurrentRespawnPointAttribute();
+			return;
+		}
+
+		play.UpdatePlayerGauge(character);
+		if(character == CharacterManager.Instance.ActivePlayer)
+		{
+			play.OnBlood(true);
+			StartCoroutine("ChangeDeadActivePlayer");
+		}
+	}
+
+	private IEnumerator ChangeDeadActivePlayer()
+	{
+		yield return new WaitForSeconds(CHANGE_DEAD_PLAYER_DELAY);
+		DungeonSceneScriptManager.Instance.m_DungeonPlayEvent.OnBlood(false);
+
+		System.Guid next;
+		if(state_.Equals(State.Fight) && CharacterManager.Instance.GetChangeAvailablePlayer(out next))
+			ChangeActivePlayer(next, true);
+	}
+
+	/// <summary>
+	/// Makes the hero with this UID the active player: it takes the place of the one on the
+	/// field, which leaves it. Refused (false) outside the fight, for a dead or unknown hero, or
+	/// the one already active. A swap by auto play tells the HUD through the auto callback.
 	/// </summary>
 	public bool ChangeActivePlayer(System.Guid uid, bool isAuto)
 	{
-		throw new System.NotImplementedException("dungeon play");
+		if(!state_.Equals(State.Fight))
+			return false;
+
+		Character next;
+		if(!CharacterManager.Instance.FindHashPlayer(uid, out next) || !next.CheckCharacterAlive)
+			return false;
+
+		Character current = CharacterManager.Instance.ActivePlayer;
+		if(current == next)
+			return false;
+
+		if(current != null)
+		{
+			next.Warp(current.transform.position);
+			next.transform.rotation = current.transform.rotation;
+			current.GetComponent<AICharacter>().enabled = false;
+			current.SetActive(false);
+		}
+		next.SetActive(true);
+		next.InitSwapState();
+		CharacterManager.Instance.ChangeActivePlayer(uid);
+		changeActivePlayerTime_ = Time.time;
+
+		if(isAuto)
+			CharacterManager.Instance.Auto_ChangeActivePlayer(uid);
+
+		return true;
 	}
 
 	/// <summary>
@@ -261,16 +634,25 @@ public class GameManager : MonoBehaviour
 	/// </summary>
 	public bool ChangeControlPlayer(System.Guid uid)
 	{
-		throw new System.NotImplementedException("dungeon play");
+		return ChangeActivePlayer(uid, false);
 	}
 
 	/// <summary>
-	/// Fires the team power-up (chain break) of this skill.
+	/// Fires the team power-up (chain break) of this skill: its effect on the active hero, then
+	/// the skill's properties through the power-up frame.
 	/// </summary>
 	public void InitChainBreakEffect(ChainBreakSkillTableManager.STable skillTable)
 	{
-		throw new System.NotImplementedException("dungeon play");
+		Character player = CharacterManager.Instance.ActivePlayer;
+		PowerUpFrame frame = DungeonSceneScriptManager.Instance.m_DungeonPlayEvent.powerUpFrame;
+		if(player == null || frame == null)
+			return;
+
+		GameObject effect;
+		frame.InitChainBreakEffect(player.gameObject, out effect);
+		frame.PowerUpEffect();
 	}
+	#endregion Characters
 
 	void OnDestroy()
 	{
@@ -279,6 +661,7 @@ public class GameManager : MonoBehaviour
 		timeAttackHubPoint = null;
 		currentRespawnTriggerPoint = null;
 		gameSection_ = null;
+		sectionList = null;
 		playerPointList = null;
 		enemyPointList = null;
 		respawnTriggerPointList = null;

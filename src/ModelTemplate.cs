@@ -42,6 +42,9 @@ public class ModelTemplate
 
 	private static Dictionary<string, ModelTemplate> templates_ = new Dictionary<string, ModelTemplate>();
 
+	private bool loaded_ = false;
+	private TableManager requestedBy_ = null;
+
 	// layer -> state name hash -> data
 	private Dictionary<int, Dictionary<int, List<MagiMecanimEvent>>> events_ = new Dictionary<int, Dictionary<int, List<MagiMecanimEvent>>>();
 	private Dictionary<int, Dictionary<int, List<VisibilityKey>>> visibilityKey_ = new Dictionary<int, Dictionary<int, List<VisibilityKey>>>();
@@ -60,16 +63,19 @@ public class ModelTemplate
 
 		string tableName = mdataFileName.ToLower();
 		ModelTemplate template;
-		if( templates_.TryGetValue( tableName, out template ) )
+		if( !templates_.TryGetValue( tableName, out template ) )
 		{
-			return template;
+			template = new ModelTemplate();
+			templates_.Add( tableName, template );
 		}
 
-		template = new ModelTemplate();
-		templates_.Add( tableName, template );
-
-		TableManager.LoadComplateCB cb = template.TableListLoadComplateCB;
-		TableManager.Instance.AddTable( tableName, cb );
+		// A request of a table manager that has gone since (a new start) is asked again.
+		if( !template.loaded_ && template.requestedBy_ != TableManager.Instance )
+		{
+			template.requestedBy_ = TableManager.Instance;
+			TableManager.LoadComplateCB cb = template.TableListLoadComplateCB;
+			TableManager.Instance.AddTable( tableName, cb );
+		}
 
 		return template;
 	}
@@ -206,6 +212,7 @@ public class ModelTemplate
 			}
 		}
 
+		loaded_ = true;
 		TableManager.Instance.RemoveTable( table.Name );
 	}
 

@@ -66,6 +66,15 @@ public class StageManager : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// The team goes on to the next section.
+	/// </summary>
+	public void NextStep()
+	{
+		if(stageCurStep < stageMaxStep)
+			stageCurStep++;
+	}
+
 	public void ClearStage()
 	{
 		stageTable = null;

@@ -100,8 +100,14 @@ public class AdventureTests : IDisposable
 		Shell shell = Lobby(h, nickName, setup);
 		Tap(shell, "AdventureMode");
 		Tap(shell, "EnterBtn");
-		Assert.True(Harness.RunUntil(() => Shown(Map + "/Stages/Items"), 5f));
+		Assert.True(Harness.RunUntil(MapReady, 5f));
 		return shell;
+	}
+
+	/// <summary>The map is shown and its group filled in (the star count written).</summary>
+	private static bool MapReady()
+	{
+		return Shown(Map + "/Reward/Stars") && Text(Map + "/Reward/Stars") != string.Empty;
 	}
 
 	/// <summary>The map's icon of the group's Nth stage (from 1).</summary>
@@ -132,7 +138,7 @@ public class AdventureTests : IDisposable
 		TapObject(shell, Stage(1).gameObject);
 		Assert.True(Harness.RunUntil(() => Shown(Detail), 5f));
 		Tap(shell, "StageStartBtn");
-		Assert.True(Harness.RunUntil(() => Shown(Ready + "/Enemy/Adventure_Group(Clone)"), 5f));
+		Assert.True(Harness.RunUntil(() => Shown(Ready + "/Enemy/Adventure_Group"), 5f));
 		return shell;
 	}
 
@@ -187,7 +193,8 @@ public class AdventureTests : IDisposable
 				s.ClearStage(a, 2, 90);
 				s.ClearStage(a, 3, 150);
 			});
-			Assert.Equal(1, Count(h, "/dungeon 40004"));
+			// The clears came with the sign-in, once per start.
+			Assert.Equal(2, Count(h, "/dungeon 40004"));
 			Assert.Equal("map_icon_star3", Stage(1).starSp.spriteName);
 			Assert.Equal("map_icon_flag_gold_A", Stage(1).flagSp.spriteName);
 			Assert.Equal("map_icon_star2", Stage(2).starSp.spriteName);
@@ -212,11 +219,26 @@ public class AdventureTests : IDisposable
 	{
 		using (Harness h = new Harness())
 		{
+			// With the normal stages cleared, the map opens at the next stage: the hero tier's first.
 			Shell shell = OpenMap(h, "Bea", (s, a) =>
 			{
 				for (int stage = 1; stage <= 20; stage++)
 					s.ClearStage(a, stage, 100);
 			});
+			Assert.Equal(2, ClientDataManager.Instance.SelectedStageGroup_Type);
+			Assert.Equal("Hero_Adventure_Map", GameObject.Find(Map + "/Map/World").GetComponent<UISprite>().spriteName);
+			Assert.True(OnFire(1));
+			string hero = shell.Execute("show");
+			Assert.Contains("Stars  \"★ 00/30\"", hero);
+			Assert.Contains("LegendTierBtn  sprite:Dropdown_Legend_btn  [disabled]", hero);
+			TapObject(shell, Stage(1).gameObject);
+			Assert.True(Harness.RunUntil(() => Shown(Detail), 5f));
+			Assert.Equal("Hero 1-1", Text(Detail + "/Frame/Title"));
+			Tap(shell, "StageCloseBtn");
+
+			Tap(shell, "NormalTierBtn");
+			Assert.Equal(1, ClientDataManager.Instance.SelectedStageGroup_Type);
+			Assert.Equal("Normal_Adventure_Map", GameObject.Find(Map + "/Map/World").GetComponent<UISprite>().spriteName);
 			Assert.Equal("1-1", Stage(1).numberLb.text);
 			Assert.Contains("Stars  \"★ 20/30\"", shell.Execute("show"));
 
@@ -227,17 +249,6 @@ public class AdventureTests : IDisposable
 			Assert.Equal("1-1", Stage(1).numberLb.text);
 			Tap(shell, "MapLeftBtn");
 			Assert.Equal("2-10", Stage(10).numberLb.text);
-
-			string tiers = shell.Execute("show");
-			Assert.Contains("LegendTierBtn  sprite:Dropdown_Legend_btn  [disabled]", tiers);
-			Tap(shell, "HeroTierBtn");
-			Assert.Equal(2, ClientDataManager.Instance.SelectedStageGroup_Type);
-			Assert.Equal("Hero_Adventure_Map", GameObject.Find(Map + "/Map/World").GetComponent<UISprite>().spriteName);
-			Assert.True(OnFire(1));
-			Assert.Contains("Stars  \"★ 00/30\"", shell.Execute("show"));
-			TapObject(shell, Stage(1).gameObject);
-			Assert.True(Harness.RunUntil(() => Shown(Detail), 5f));
-			Assert.Equal("Hero 1-1", Text(Detail + "/Frame/Title"));
 		}
 	}
 
@@ -283,6 +294,8 @@ public class AdventureTests : IDisposable
 					s.ClearStage(a, stage, 40);
 			});
 			int mails = Account(h).Mails.Count;
+			// The map opens at the next stage, in the next group.
+			Tap(shell, "MapLeftBtn");
 			Assert.Contains("Stars  \"★ 30/30\"", shell.Execute("show"));
 			Tap(shell, "StarRewardBtn");
 			Assert.Contains("Message  \"The star reward was sent to your mailbox.\"", shell.Execute("show"));
@@ -297,7 +310,9 @@ public class AdventureTests : IDisposable
 			shell = Restart(h);
 			Tap(shell, "AdventureMode");
 			Tap(shell, "EnterBtn");
-			Assert.True(Harness.RunUntil(() => Shown(Map + "/Stages/Items"), 5f));
+			Assert.True(Harness.RunUntil(MapReady, 5f));
+			Tap(shell, "MapLeftBtn");
+			Assert.Contains("Stars  \"★ 30/30\"", shell.Execute("show"));
 			Assert.Contains("StarRewardBtn  sprite:map_bt_present_off  [disabled]", shell.Execute("show"));
 			lock (h.Server.Accounts)
 				Assert.NotNull(h.Server.Accounts.Request40003(Account(h), new System.Text.Json.Nodes.JsonObject { ["StageGroupID"] = "1001" })["error"]);
@@ -329,11 +344,37 @@ public class AdventureTests : IDisposable
 			shell = Restart(h);
 			Tap(shell, "AdventureMode");
 			Tap(shell, "EnterBtn");
-			Assert.True(Harness.RunUntil(() => Shown(Map + "/Stages/Items"), 5f));
+			Assert.True(Harness.RunUntil(MapReady, 5f));
 			TapObject(shell, Stage(1).gameObject);
 			Tap(shell, "StageStartBtn");
 			Assert.True(Harness.RunUntil(() => Shown(Ready + "/TeamSetup"), 5f));
 			Assert.Equal(new[] { "Ivo", "Lena", "Mira" }, TeamSlots());
+		}
+	}
+
+	[Fact]
+	public void TheChainBreakListPutsTheTeamsSetFirstAndItsButtonMakesTheTeamOfAnother()
+	{
+		using (Harness h = new Harness())
+		{
+			Shell shell = OpenGameReady(h, "Fin", (s, a) =>
+			{
+				s.AddMonster(a, 104);
+				s.AddMonster(a, 105);
+			});
+			Tap(shell, "ChainListBtn");
+			Assert.True(Harness.RunUntil(() => Shown("UIGameReadyChainBreakFrame(Clone)/Frame/View/Grid/ChainBreak"), 5f));
+			ChainBreakListItem[] rows = GameObject.Find("UIGameReadyChainBreakFrame(Clone)/Frame/View/Grid").GetComponentsInChildren<ChainBreakListItem>();
+			Assert.Equal("Chain Strike", rows[0].titleLb.text);
+			Assert.False(rows[0].teamSetBtn.activeSelf);
+			ChainBreakListItem fury = Array.Find(rows, r => r.titleLb.text == "Chain Fury");
+			Assert.True(fury.teamSetBtn.GetComponent<UIButton>().isEnabled);
+
+			TapObject(shell, fury.teamSetBtn);
+			Assert.True(Harness.RunUntil(() => !Shown("UIGameReadyChainBreakFrame(Clone)/Frame"), 10f));
+			Assert.Equal(new[] { "Kael", "Sora", "Ivo" }, TeamSlots());
+			Assert.Equal("Chain Fury", Text(Ready + "/TeamSetup/ChainBreak/Enable/Name"));
+			Assert.Equal(new[] { 104, 105, 106 }, ServerTeam(h));
 		}
 	}
 
@@ -409,7 +450,7 @@ public class AdventureTests : IDisposable
 			Assert.Equal("2", Text(Ready + "/Start/Ticket/Count"));
 			Tap(shell, "GameStartBtn");
 			Assert.True(Harness.RunUntil(() => GameObject.Find("DungeonRoot") != null, 20f));
-			Assert.Contains("DungeonRoot  \"scene_Dungeon\"", shell.Execute("show"));
+			Assert.NotNull(DungeonSceneScriptManager.Instance);
 			Assert.Equal(1, Count(h, "/dungeon 40001"));
 			Assert.Equal(1, Account(h).Swords);
 			Assert.Equal(1, GoodsManager.Instance.GetGoodsValue(ItemType.Type_Sword));

@@ -113,6 +113,7 @@ namespace UnityEngine
 			}
 			RunInvokes();
 			Broadcast("FixedUpdate");
+			Physics.UpdateTriggers();
 			Broadcast("Update");
 			ResumeCoroutines(false);
 			Broadcast("LateUpdate");

@@ -52,6 +52,62 @@ namespace UnityEngine
 
 	public static class Physics
 	{
+		// Each trigger box and the character controllers that were inside it last frame.
+		private static readonly Dictionary<BoxCollider, List<Collider>> s_Inside = new Dictionary<BoxCollider, List<Collider>>();
+
+		/// <summary>
+		/// Not Unity's API: run once a frame by the engine. Sends OnTriggerEnter(collider) to the
+		/// object of an enabled trigger box for each enabled character controller that has come inside
+		/// it since the last frame.
+		/// </summary>
+		internal static void UpdateTriggers()
+		{
+			List<BoxCollider> boxes = new List<BoxCollider>();
+			List<Collider> movers = new List<Collider>();
+			foreach (GameObject go in Engine.AllObjects())
+			{
+				if (!go.activeInHierarchy)
+					continue;
+				foreach (BoxCollider box in go.GetComponents<BoxCollider>())
+				{
+					if (box.enabled && box.isTrigger)
+						boxes.Add(box);
+				}
+				foreach (CharacterController mover in go.GetComponents<CharacterController>())
+				{
+					if (mover.enabled)
+						movers.Add(mover);
+				}
+			}
+			foreach (BoxCollider box in new List<BoxCollider>(s_Inside.Keys))
+			{
+				if (!boxes.Contains(box))
+					s_Inside.Remove(box);
+			}
+			foreach (BoxCollider box in boxes)
+			{
+				List<Collider> inside;
+				if (!s_Inside.TryGetValue(box, out inside))
+				{
+					inside = new List<Collider>();
+					s_Inside[box] = inside;
+				}
+				inside.RemoveAll(c => !movers.Contains(c));
+				foreach (Collider mover in movers)
+				{
+					if (!box.Contains(mover.transform.position))
+					{
+						inside.Remove(mover);
+						continue;
+					}
+					if (inside.Contains(mover))
+						continue;
+					inside.Add(mover);
+					Engine.Send(box.gameObject, "OnTriggerEnter", mover);
+				}
+			}
+		}
+
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance = float.PositiveInfinity)
 		{
 			RaycastHit[] hits = RaycastAll(ray, distance);
