@@ -3,7 +3,6 @@
 // The map is plain: one section per step of the stage table, each an entrance, a trigger box that
 // starts its enemies, the enemy points of the step's spawn pattern (the last section's boss among
 // them) and an exit.
-using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 
@@ -46,6 +45,7 @@ public static partial class Scenes
 		dungeon.m_MessageBoxEvent = Panel<MessageBoxEvent>(dungeon.m_UIPopupAc, "ui/ui_common/ui_common_messagebox/Panel_MessageBox_UI");
 		dungeon.m_WaitLoadingEvent = Panel<WaitLoadingEvent>(dungeon.m_UIPopupAc, "ui/ui_common/ui_common_etc_panel/Panel_Wait_Loading_UI");
 		dungeon.m_ChatEvent = Panel<ChatManagerEvent>(dungeon.m_UIPopupAc, "ui/ui_lobby/ui_lobby_chat/Panel_Chat_UI");
+		game.chainBreakFrame = Panel<UIChainBreak>(dungeon.m_UIPopupAc, "ui/ui_dungeon/ui_dungeon_play/Panel_Chain_Break_UI");
 
 		BuildMap(root, game);
 	}

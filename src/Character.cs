@@ -182,6 +182,14 @@ public class Character : MonoBehaviour
 	}
 
 	/// <summary>
+	/// A hero of the play team (it has an icon on the HUD), not a summon or a transformation.
+	/// </summary>
+	public bool IsTeamMember
+	{
+		get { return teamType_ == CharacterTeam.Type_Player && monID_ != 0; }
+	}
+
+	/// <summary>
 	/// Setting the id looks up the character row and its skills. STable is null when the id is
 	/// not in the character table; skillTable stays null until both tables are loaded.
 	/// </summary>
@@ -965,6 +973,10 @@ public class Character : MonoBehaviour
 			}
 		}
 
+		if( attacker != null && DungeonTestManager.Instance != null )
+		{
+			DungeonTestManager.Instance.AddDamage( attacker, value );
+		}
 		AddEffectPanel( ESkillType.Attack, 0, value, 0 );
 		OnHit( attacker );
 
@@ -999,7 +1011,7 @@ public class Character : MonoBehaviour
 			return;
 		}
 		DungeonPlayEvent play = DungeonSceneScriptManager.Instance.m_DungeonPlayEvent;
-		if( teamType_ == CharacterTeam.Type_Player )
+		if( IsTeamMember )
 		{
 			play.UpdatePlayerGauge( this );
 		}
@@ -1426,7 +1438,7 @@ public class Character : MonoBehaviour
 			return;
 		}
 		hp_ = Mathf.Clamp( hp_ + Mathf.RoundToInt( value ), 0, maxHP_ );
-		if( teamType_ == CharacterTeam.Type_Player && DungeonSceneScriptManager.Instance != null )
+		if( IsTeamMember && DungeonSceneScriptManager.Instance != null )
 		{
 			DungeonSceneScriptManager.Instance.m_DungeonPlayEvent.UpdatePlayerGauge( this );
 		}

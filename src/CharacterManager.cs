@@ -181,7 +181,8 @@ public class CharacterManager : MonoBehaviour
 
 	/// <summary>
 	/// Gives control to the player with this uid: its PlayerController is turned on and its AI off;
-	/// the previous active player loses its PlayerController.
+	/// the previous active player loses its PlayerController. One off the field comes on in the
+	/// previous one's place.
 	/// </summary>
 	public bool ChangeActivePlayer( Guid uid )
 	{
@@ -197,6 +198,14 @@ public class CharacterManager : MonoBehaviour
 			if( prevController != null )
 			{
 				prevController.enabled = false;
+			}
+
+			// A hero waiting off the field comes onto it where the last active one stood.
+			if( !next.gameObject.activeSelf )
+			{
+				next.Warp( activePlayer_.transform.position );
+				next.SetActive( true );
+				next.InitSwapState();
 			}
 		}
 
@@ -237,14 +246,69 @@ public class CharacterManager : MonoBehaviour
 		return true;
 	}
 
+	/// <summary>
+	/// A power-up's summon: the character of table row useValue comes beside the owner, on its
+	/// side, and fights by itself for the property's duration. A minion is not of the team: it
+	/// has no icon and the other side does not aim at it.
+	/// </summary>
 	public void AddMinion( Character owner, ESkillProperty property )
 	{
-		throw new NotImplementedException( "dungeon play" );
+		Magi.LoadAssetbundle.LoadPrefabComplateCB cb = delegate( string tableName, GameObject o, Guid uid, string name, object[] param )
+		{
+			if( o == null || owner == null )
+			{
+				return;
+			}
+			Character minion = SpawnForm( o, uid, property.useValue, owner );
+			minion.Warp( owner.transform.position + Vector3.right );
+			minion.GetComponent<AICharacter>().enabled = true;
+			Destroy( minion.gameObject, Mathf.Max( property.durationTime, 1.0f ) );
+		};
+		LoadFromTable( property.useValue, Guid.NewGuid(), string.Empty, cb );
 	}
 
+	/// <summary>
+	/// A power-up's transformation: the owner leaves the field and the character of table row
+	/// useValue takes its place as the active player, until PowerUpFrame's release gives control
+	/// back and removes it.
+	/// </summary>
 	public void InitMetamorphosis( Character owner, ESkillProperty property )
 	{
-		throw new NotImplementedException( "dungeon play" );
+		Magi.LoadAssetbundle.LoadPrefabComplateCB cb = delegate( string tableName, GameObject o, Guid uid, string name, object[] param )
+		{
+			if( o == null || owner == null || !owner.CheckCharacterAlive )
+			{
+				return;
+			}
+			Character form = SpawnForm( o, uid, property.useValue, owner );
+			form.Warp( owner.transform.position );
+			battlePlayer_.Add( form );
+			owner.SetActive( false );
+			ChangeActivePlayer( form.UID );
+			if( DungeonSceneScriptManager.Instance != null )
+			{
+				DungeonSceneScriptManager.Instance.m_DungeonPlayEvent.RefreshCharacterInfo();
+			}
+		};
+		LoadFromTable( property.useValue, Guid.NewGuid(), string.Empty, cb );
+	}
+
+	/// <summary>
+	/// A character of the owner's side and level made from a loaded model, not of the team.
+	/// </summary>
+	Character SpawnForm( GameObject prefab, Guid uid, int tableID, Character owner )
+	{
+		GameObject go = Instantiate( prefab ) as GameObject;
+		go.transform.parent = GetRootInstance().transform;
+		Character form = go.GetComponent<Character>();
+		form.UID = uid;
+		form.tableID = tableID;
+		form.teamType = owner.teamType;
+		form.level = owner.level;
+		form.InitCharacterState();
+		go.GetComponent<PlayerController>().enabled = false;
+		go.GetComponent<AICharacter>().enabled = false;
+		return form;
 	}
 	#endregion Battle characters
 

@@ -52,6 +52,11 @@ public class GameManager : MonoBehaviour
 	public int chainBreakTriggerCount = 100;
 
 	/// <summary>
+	/// The chain-break overlay the scene holds; a fired set power-up shows it.
+	/// </summary>
+	[HideInInspector] public UIChainBreak chainBreakFrame;
+
+	/// <summary>
 	/// The stage's sections in step order, inactive until their step comes (the scene's map).
 	/// </summary>
 	[HideInInspector] public List<Section> sectionList = new List<Section>();
@@ -575,7 +580,8 @@ public class GameManager : MonoBehaviour
 			return;
 		}
 
-		play.UpdatePlayerGauge(character);
+		if(character.IsTeamMember)
+			play.UpdatePlayerGauge(character);
 		if(character == CharacterManager.Instance.ActivePlayer)
 		{
 			play.OnBlood(true);
@@ -639,7 +645,8 @@ public class GameManager : MonoBehaviour
 
 	/// <summary>
 	/// Fires the team power-up (chain break) of this skill: its effect on the active hero, then
-	/// the skill's properties through the power-up frame.
+	/// the skill's properties through the power-up frame. A team that makes a set shows the
+	/// chain-break overlay first (time stands still meanwhile); its close fires the properties.
 	/// </summary>
 	public void InitChainBreakEffect(ChainBreakSkillTableManager.STable skillTable)
 	{
@@ -650,7 +657,34 @@ public class GameManager : MonoBehaviour
 
 		GameObject effect;
 		frame.InitChainBreakEffect(player.gameObject, out effect);
+
+		ChainBreakTableManager.STable setTable;
+		if(chainBreakFrame != null && FindTeamSetEffect(out setTable) && setTable.setEffectGroup.Count > 0)
+		{
+			chainBreakFrame.Init(setTable);
+			return;
+		}
 		frame.PowerUpEffect();
+	}
+
+	/// <summary>
+	/// The chain-break set the play team makes (by the sum and the list of its group ids).
+	/// </summary>
+	private bool FindTeamSetEffect(out ChainBreakTableManager.STable setTable)
+	{
+		setTable = null;
+		List<ClientDataManager.Mon_Info> team = new List<ClientDataManager.Mon_Info>();
+		if(ChainBreakTableManager.Instance == null || !ClientDataManager.Instance.GetMyTeamList(ref team))
+			return false;
+
+		int teamGroupID = 0;
+		int[] groupIDArray = new int[ClientDataManager.Instance.TeamSlotMax];
+		for(int i = 0; i < team.Count && i < groupIDArray.Length; i++)
+		{
+			teamGroupID += team[i].nGroupID;
+			groupIDArray[i] = team[i].nGroupID;
+		}
+		return ChainBreakTableManager.Instance.FindTable(teamGroupID, groupIDArray, out setTable);
 	}
 	#endregion Characters
 
@@ -662,6 +696,7 @@ public class GameManager : MonoBehaviour
 		currentRespawnTriggerPoint = null;
 		gameSection_ = null;
 		sectionList = null;
+		chainBreakFrame = null;
 		playerPointList = null;
 		enemyPointList = null;
 		respawnTriggerPointList = null;

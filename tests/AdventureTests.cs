@@ -21,17 +21,6 @@ public class AdventureTests : IDisposable
 		ClientDataManager.Instance = new ClientDataManager();
 	}
 
-	private static bool LobbyReady()
-	{
-		return LobbySceneScriptManager.Instance != null && LobbySceneScriptManager.Instance.LoadComplete;
-	}
-
-	private static bool Shown(string path)
-	{
-		GameObject go = GameObject.Find(path);
-		return go != null && go.activeInHierarchy;
-	}
-
 	private static GameServer.Account Account(Harness h)
 	{
 		return h.Server.Accounts.Find(ClientDataManager.Instance.account_ID);
@@ -53,9 +42,9 @@ public class AdventureTests : IDisposable
 	private static Shell Lobby(Harness h, string nickName, Action<GameServer.Accounts, GameServer.Account> setup)
 	{
 		Shell shell = Start(h);
-		Assert.True(Harness.RunUntil(() => Shown("NickNameInput"), 40f));
+		Assert.True(Harness.RunUntil(() => Harness.Shown("NickNameInput"), 40f));
 		shell.Execute("type NickNameInput " + nickName);
-		Assert.True(Harness.RunUntil(LobbyReady, 40f));
+		Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
 		if (setup != null)
 		{
 			lock (h.Server.Accounts)
@@ -68,7 +57,7 @@ public class AdventureTests : IDisposable
 	private static Shell Restart(Harness h)
 	{
 		Shell shell = Start(h);
-		Assert.True(Harness.RunUntil(LobbyReady, 40f));
+		Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
 		return shell;
 	}
 
@@ -107,7 +96,7 @@ public class AdventureTests : IDisposable
 	/// <summary>The map is shown and its group filled in (the star count written).</summary>
 	private static bool MapReady()
 	{
-		return Shown(Map + "/Reward/Stars") && Text(Map + "/Reward/Stars") != string.Empty;
+		return Harness.Shown(Map + "/Reward/Stars") && Text(Map + "/Reward/Stars") != string.Empty;
 	}
 
 	/// <summary>The map's icon of the group's Nth stage (from 1).</summary>
@@ -136,9 +125,9 @@ public class AdventureTests : IDisposable
 	{
 		Shell shell = OpenMap(h, nickName, setup);
 		TapObject(shell, Stage(1).gameObject);
-		Assert.True(Harness.RunUntil(() => Shown(Detail), 5f));
+		Assert.True(Harness.RunUntil(() => Harness.Shown(Detail), 5f));
 		Tap(shell, "StageStartBtn");
-		Assert.True(Harness.RunUntil(() => Shown(Ready + "/Enemy/Adventure_Group"), 5f));
+		Assert.True(Harness.RunUntil(() => Harness.Shown(Ready + "/Enemy/Adventure_Group"), 5f));
 		return shell;
 	}
 
@@ -207,9 +196,9 @@ public class AdventureTests : IDisposable
 			Assert.Contains("Stars  \"★ 06/30\"", shell.Execute("show"));
 
 			TapObject(shell, Stage(5).gameObject);
-			Assert.False(Shown(Detail));
+			Assert.False(Harness.Shown(Detail));
 			TapObject(shell, Stage(4).gameObject);
-			Assert.True(Harness.RunUntil(() => Shown(Detail), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown(Detail), 5f));
 			Assert.Equal("Stage 1-4", Text(Detail + "/Frame/Title"));
 		}
 	}
@@ -232,7 +221,7 @@ public class AdventureTests : IDisposable
 			Assert.Contains("Stars  \"★ 00/30\"", hero);
 			Assert.Contains("LegendTierBtn  sprite:Dropdown_Legend_btn  [disabled]", hero);
 			TapObject(shell, Stage(1).gameObject);
-			Assert.True(Harness.RunUntil(() => Shown(Detail), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown(Detail), 5f));
 			Assert.Equal("Hero 1-1", Text(Detail + "/Frame/Title"));
 			Tap(shell, "StageCloseBtn");
 
@@ -263,7 +252,7 @@ public class AdventureTests : IDisposable
 					s.ClearStage(a, stage, 100);
 			});
 			TapObject(shell, Stage(5).gameObject);
-			Assert.True(Harness.RunUntil(() => Shown(Detail), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown(Detail), 5f));
 			string detail = shell.Execute("show");
 			Assert.Contains("Title  \"Stage 1-5\"", detail);
 			Assert.Contains("Name  \"Stone Golem\"", detail);
@@ -273,12 +262,12 @@ public class AdventureTests : IDisposable
 			Assert.Contains("Value  \"x250\"", detail);
 			Assert.Contains("Name  \"Kael\"", detail);
 			Assert.Contains("Icon  sprite:gear_shape_01", detail);
-			Assert.True(Shown(Detail + "/Frame/Boss/Grade/Star3"));
-			Assert.False(Shown(Detail + "/Frame/Boss/Grade/Star4"));
+			Assert.True(Harness.Shown(Detail + "/Frame/Boss/Grade/Star3"));
+			Assert.False(Harness.Shown(Detail + "/Frame/Boss/Grade/Star4"));
 			Assert.NotNull(GameObject.Find("LobbyRoot/monster_206").GetComponent<Character>());
 
 			Tap(shell, "StageCloseBtn");
-			Assert.False(Shown(Detail));
+			Assert.False(Harness.Shown(Detail));
 			Assert.Null(GameObject.Find("LobbyRoot/monster_206"));
 		}
 	}
@@ -336,7 +325,7 @@ public class AdventureTests : IDisposable
 			TapOwned(shell, "Ivo");
 			Assert.Equal(new[] { "Ivo", "Lena", "Mira" }, TeamSlots());
 			Assert.True(Owned().Find(i => i.m_Name_Lb.text == "Ivo").selectGroup.activeSelf);
-			Assert.False(Shown(Ready + "/TeamSetup/ChainBreak/Enable"));
+			Assert.False(Harness.Shown(Ready + "/TeamSetup/ChainBreak/Enable"));
 			Assert.Equal(new[] { 106, 102, 103 }, ServerTeam(h));
 			Assert.Equal(1, Count(h, "/monmanage 30009"));
 			Assert.Equal(1, Count(h, "/monmanage 30010"));
@@ -347,7 +336,7 @@ public class AdventureTests : IDisposable
 			Assert.True(Harness.RunUntil(MapReady, 5f));
 			TapObject(shell, Stage(1).gameObject);
 			Tap(shell, "StageStartBtn");
-			Assert.True(Harness.RunUntil(() => Shown(Ready + "/TeamSetup"), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown(Ready + "/TeamSetup"), 5f));
 			Assert.Equal(new[] { "Ivo", "Lena", "Mira" }, TeamSlots());
 		}
 	}
@@ -363,7 +352,7 @@ public class AdventureTests : IDisposable
 				s.AddMonster(a, 105);
 			});
 			Tap(shell, "ChainListBtn");
-			Assert.True(Harness.RunUntil(() => Shown("UIGameReadyChainBreakFrame(Clone)/Frame/View/Grid/ChainBreak"), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("UIGameReadyChainBreakFrame(Clone)/Frame/View/Grid/ChainBreak"), 5f));
 			ChainBreakListItem[] rows = GameObject.Find("UIGameReadyChainBreakFrame(Clone)/Frame/View/Grid").GetComponentsInChildren<ChainBreakListItem>();
 			Assert.Equal("Chain Strike", rows[0].titleLb.text);
 			Assert.False(rows[0].teamSetBtn.activeSelf);
@@ -371,7 +360,7 @@ public class AdventureTests : IDisposable
 			Assert.True(fury.teamSetBtn.GetComponent<UIButton>().isEnabled);
 
 			TapObject(shell, fury.teamSetBtn);
-			Assert.True(Harness.RunUntil(() => !Shown("UIGameReadyChainBreakFrame(Clone)/Frame"), 10f));
+			Assert.True(Harness.RunUntil(() => !Harness.Shown("UIGameReadyChainBreakFrame(Clone)/Frame"), 10f));
 			Assert.Equal(new[] { "Kael", "Sora", "Ivo" }, TeamSlots());
 			Assert.Equal("Chain Fury", Text(Ready + "/TeamSetup/ChainBreak/Enable/Name"));
 			Assert.Equal(new[] { 104, 105, 106 }, ServerTeam(h));
@@ -404,10 +393,10 @@ public class AdventureTests : IDisposable
 		{
 			Shell shell = OpenGameReady(h, "Gus", (s, a) => a.Gold = 1200);
 			Tap(shell, "Items/Damage");
-			Assert.True(Shown(Ready + "/Items/Damage/Select"));
+			Assert.True(Harness.Shown(Ready + "/Items/Damage/Select"));
 			Assert.Equal("Attack +10% in this battle (1,000 gold).", Text(Ready + "/Items/Help"));
 			Tap(shell, "Items/Damage");
-			Assert.False(Shown(Ready + "/Items/Damage/Select"));
+			Assert.False(Harness.Shown(Ready + "/Items/Damage/Select"));
 			Assert.Equal("Switch on items to take into the battle.", Text(Ready + "/Items/Help"));
 
 			Tap(shell, "Items/Damage");

@@ -4,24 +4,13 @@ using Xunit;
 
 public class AttendanceTests
 {
-	private static bool LobbyReady()
-	{
-		return LobbySceneScriptManager.Instance != null && LobbySceneScriptManager.Instance.LoadComplete;
-	}
-
-	private static bool Shown(string path)
-	{
-		GameObject go = GameObject.Find(path);
-		return go != null && go.activeInHierarchy;
-	}
-
 	private static Shell EnterLobby(Harness h, string nickName)
 	{
 		Shell shell = Shell.Start(h.Settings);
-		Assert.True(Harness.RunUntil(() => Shown("NickNameInput") || LobbyReady(), 40f));
+		Assert.True(Harness.RunUntil(() => Harness.Shown("NickNameInput") || Harness.LobbyReady(), 40f));
 		if (nickName != null)
 			Assert.Equal(string.Empty, shell.Execute("type NickNameInput " + nickName));
-		Assert.True(Harness.RunUntil(LobbyReady, 40f));
+		Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
 		return shell;
 	}
 
@@ -61,7 +50,7 @@ public class AttendanceTests
 			h.Server.Now = () => day;
 			Shell shell = EnterLobby(h, "Ola");
 			Engine.Run(2f);
-			Assert.True(Shown("Panel_Attendance_UI(Clone)"));
+			Assert.True(Harness.Shown("Panel_Attendance_UI(Clone)"));
 			Assert.Equal(1, ClientDataManager.Instance.DailyCount);
 			Assert.True(Stamped(1));
 			Assert.False(Stamped(2));
@@ -71,21 +60,21 @@ public class AttendanceTests
 			GameServer.Mail reward = account.Mails.Find(m => m.SenderName == "Attendance");
 			Assert.NotNull(reward);
 			Steps(shell, "tap AttendanceCloseBtn");
-			Assert.False(Shown("Panel_Attendance_UI(Clone)"));
+			Assert.False(Harness.Shown("Panel_Attendance_UI(Clone)"));
 			Steps(shell, "tap MenuBtn", "tap MailMenu", "tap " + Tabs[reward.Category]);
 			Assert.Contains("Title  \"Attendance reward\"", shell.Execute("show"));
 
 			// The same day again: no calendar, no second reward.
 			EnterLobby(h, null);
 			Engine.Run(2f);
-			Assert.False(Shown("Panel_Attendance_UI(Clone)"));
+			Assert.False(Harness.Shown("Panel_Attendance_UI(Clone)"));
 			Assert.Single(account.Mails.FindAll(m => m.SenderName == "Attendance"));
 
 			// The next day: the second cell is today's.
 			day = day.AddDays(1);
 			EnterLobby(h, null);
 			Engine.Run(2f);
-			Assert.True(Shown("Panel_Attendance_UI(Clone)"));
+			Assert.True(Harness.Shown("Panel_Attendance_UI(Clone)"));
 			Assert.Equal(2, ClientDataManager.Instance.DailyCount);
 			Assert.True(Stamped(1));
 			Assert.True(Stamped(2));
@@ -94,7 +83,7 @@ public class AttendanceTests
 
 			// The game menu reopens the calendar as it stands.
 			Steps(shell, "tap AttendanceCloseBtn", "tap MenuBtn", "tap AttendanceMenu");
-			Assert.True(Shown("Panel_Attendance_UI(Clone)"));
+			Assert.True(Harness.Shown("Panel_Attendance_UI(Clone)"));
 			Assert.Equal(28, GameObject.Find("Frame/Items").GetComponentsInChildren<AttendanceItem>(true).Length);
 			Assert.True(Stamped(2));
 		}
@@ -119,7 +108,7 @@ public class AttendanceTests
 			Assert.Contains(string.Format("Date  \"{0:yyyy/MM}/01 ~ ", now), panel);
 			Assert.Contains("Label  \"Day 7\"", panel);
 			Assert.Contains("Text  \"0 days attended. 7 rewards left.\"", panel);
-			Assert.True(Shown("SpecialRewardBtn"));
+			Assert.True(Harness.Shown("SpecialRewardBtn"));
 
 			GameServer.Account account = Account(h);
 			int gold = account.Gold;
@@ -128,9 +117,9 @@ public class AttendanceTests
 			string claimed = shell.Execute("show");
 			Assert.Contains("Message  \"The reward was sent to your mail.\"", claimed);
 			Assert.Contains("Text  \"1 days attended. 6 rewards left.\"", claimed);
-			Assert.True(Shown("Days/Day1/Cover"));
-			Assert.False(Shown("Days/Day2/Cover"));
-			Assert.False(Shown("SpecialRewardBtn"));
+			Assert.True(Harness.Shown("Days/Day1/Cover"));
+			Assert.False(Harness.Shown("Days/Day2/Cover"));
+			Assert.False(Harness.Shown("SpecialRewardBtn"));
 			GameServer.Mail reward = account.Mails.Find(m => m.SenderName == "Special Attendance");
 			Assert.NotNull(reward);
 			Assert.Equal(GameServer.Accounts.RewardGold, reward.RewardType);
@@ -150,9 +139,9 @@ public class AttendanceTests
 			shell = EnterLobby(h, null);
 			Steps(shell, "tap MenuBtn", "tap SpecialAttendanceMenu");
 			Engine.Run(2f);
-			Assert.True(Shown("Days/Day1/Cover"));
+			Assert.True(Harness.Shown("Days/Day1/Cover"));
 			Steps(shell, "tap SpecialRewardBtn");
-			Assert.True(Shown("Days/Day2/Cover"));
+			Assert.True(Harness.Shown("Days/Day2/Cover"));
 			Assert.Equal(2, account.Mails.FindAll(m => m.SenderName == "Special Attendance").Count);
 		}
 	}

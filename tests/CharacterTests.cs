@@ -16,17 +16,6 @@ public class CharacterTests : IDisposable
 		ClientDataManager.Instance = new ClientDataManager();
 	}
 
-	private static bool LobbyReady()
-	{
-		return LobbySceneScriptManager.Instance != null && LobbySceneScriptManager.Instance.LoadComplete;
-	}
-
-	private static bool Shown(string path)
-	{
-		GameObject go = GameObject.Find(path);
-		return go != null && go.activeInHierarchy;
-	}
-
 	private static int Count(Harness h, string entry)
 	{
 		return h.Server.Log.FindAll(l => l == entry).Count;
@@ -49,15 +38,15 @@ public class CharacterTests : IDisposable
 	private static Shell Lobby(Harness h, string nickName, Action<GameServer.Account> setup)
 	{
 		Shell shell = Start(h);
-		Assert.True(Harness.RunUntil(() => Shown("NickNameInput"), 40f));
+		Assert.True(Harness.RunUntil(() => Harness.Shown("NickNameInput"), 40f));
 		shell.Execute("type NickNameInput " + nickName);
-		Assert.True(Harness.RunUntil(LobbyReady, 40f));
+		Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
 		if (setup != null)
 		{
 			lock (h.Server.Accounts)
 				setup(Account(h));
 			shell = Start(h);
-			Assert.True(Harness.RunUntil(LobbyReady, 40f));
+			Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
 		}
 		return shell;
 	}
@@ -80,7 +69,7 @@ public class CharacterTests : IDisposable
 		Shell shell = Lobby(h, nickName, setup);
 		Tap(shell, "MenuBtn");
 		Tap(shell, "CharacterMenu");
-		Assert.True(Harness.RunUntil(() => Shown("Character_List_UI(Clone)"), 5f));
+		Assert.True(Harness.RunUntil(() => Harness.Shown("Character_List_UI(Clone)"), 5f));
 		return shell;
 	}
 
@@ -128,7 +117,7 @@ public class CharacterTests : IDisposable
 	{
 		Shell shell = Characters(h, nickName, setup);
 		TapIcon(shell, "Character_List_UI(Clone)/View", name);
-		Assert.True(Harness.RunUntil(() => Shown("Character_Info_UI(Clone)/Info_Character_Detail_Frame"), 5f));
+		Assert.True(Harness.RunUntil(() => Harness.Shown("Character_Info_UI(Clone)/Info_Character_Detail_Frame"), 5f));
 		return shell;
 	}
 
@@ -166,11 +155,11 @@ public class CharacterTests : IDisposable
 			Assert.Contains("Title  \"Physical Attack\"", detail);
 			Assert.Contains("Icon  sprite:icon_skill_3005", detail);
 			Assert.Contains("Icon  sprite:icon_skill_3006", detail);
-			Assert.False(Shown("Options/Avoid"));
+			Assert.False(Harness.Shown("Options/Avoid"));
 			Tap(shell, "MoreBtn");
-			Assert.True(Shown("Options/Avoid"));
+			Assert.True(Harness.Shown("Options/Avoid"));
 			Assert.NotNull(GameObject.Find("LobbyRoot/hero_103").GetComponent<Character>());
-			Assert.False(Shown("Character_Info_UI(Clone)/LeftBtn"));
+			Assert.False(Harness.Shown("Character_Info_UI(Clone)/LeftBtn"));
 
 			Tap(shell, "RightBtn");
 			Assert.Equal("Lena", GameObject.Find("Character_Info_UI(Clone)/ShortInfo/Name").GetComponent<UILabel>().text);
@@ -187,7 +176,7 @@ public class CharacterTests : IDisposable
 		{
 			Shell shell = Info(h, "Cid", a => SetLevel(a.Monsters.Find(m => m.Code == 106), 5), "Ivo");
 			Tap(shell, "SkillTab");
-			Assert.True(Harness.RunUntil(() => Shown("Info_Character_Skill_Frame/Skills/Skill1/Enable/UpBtn"), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("Info_Character_Skill_Frame/Skills/Skill1/Enable/UpBtn"), 5f));
 			string skills = shell.Execute("show");
 			Assert.Contains("Current  \"Skill Lv.1 (character Lv.5)\"", skills);
 			Assert.Contains("Text  \"100 gold\"", skills);
@@ -211,7 +200,7 @@ public class CharacterTests : IDisposable
 				SetLevel(h.Server.Accounts.AddMonster(a, 111), 10);
 			}, "Lena");
 			Tap(shell, "PowerUpBtn");
-			Assert.True(Harness.RunUntil(() => Shown("Character_PowerUp_Frame(Clone)"), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("Character_PowerUp_Frame(Clone)"), 5f));
 			TapIcon(shell, "Character_PowerUp_Frame(Clone)/View", "Ivo");
 			TapIcon(shell, "Character_PowerUp_Frame(Clone)/View", "Orin");
 			string chosen = shell.Execute("show");
@@ -219,7 +208,7 @@ public class CharacterTests : IDisposable
 			Assert.Contains("Gold  \"200\"", chosen);
 
 			Tap(shell, "PowerUpOkBtn");
-			Assert.True(Harness.RunUntil(() => Shown("Character_Result_UI(Clone)/Result"), 10f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("Character_Result_UI(Clone)/Result"), 10f));
 			string result = shell.Execute("show");
 			Assert.Contains("Title  \"Power-up complete\"", result);
 			Assert.Contains("PowerUp  \"Power-up 1/1\"", result);
@@ -247,10 +236,10 @@ public class CharacterTests : IDisposable
 			}, "Bruno");
 			Assert.Contains("Level  \"Lv.10/10\"", shell.Execute("show"));
 			Tap(shell, "EnchantBtn");
-			Assert.True(Harness.RunUntil(() => Shown("Character_Enchant_Frame(Clone)"), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("Character_Enchant_Frame(Clone)"), 5f));
 			TapIcon(shell, "Character_Enchant_Frame(Clone)/View", "Bruno");
 			Tap(shell, "EnchantOkBtn");
-			Assert.True(Harness.RunUntil(() => Shown("Character_Result_UI(Clone)/Result"), 10f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("Character_Result_UI(Clone)/Result"), 10f));
 			string result = shell.Execute("show");
 			Assert.Contains("Title  \"Enchant complete\"", result);
 			Assert.Contains("Level  \"Lv.10/12 (enchanted)\"", result);
@@ -271,13 +260,13 @@ public class CharacterTests : IDisposable
 				SetLevel(a.Monsters.Find(m => m.Code == 101), 10);
 			}, "Ivo");
 			Tap(shell, "Bottom/RebirthBtn");
-			Assert.True(Harness.RunUntil(() => Shown("Character_Evolution_UI(Clone)/Evolution"), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("Character_Evolution_UI(Clone)/Evolution"), 5f));
 			Tap(shell, "EvolveBtn");
 			Assert.Contains("\"Needs full power-up and level grade x 10.\"", shell.Execute("show"));
 			Assert.Equal(0, Count(h, "/monmanage 30006"));
 			Tap(shell, "MessageConfirmBtn");
 			Tap(shell, "GrowthCloseBtn");
-			Assert.False(Shown("Character_Evolution_UI(Clone)"));
+			Assert.False(Harness.Shown("Character_Evolution_UI(Clone)"));
 
 			Tap(shell, "BackBtn");
 			TapIcon(shell, "Character_List_UI(Clone)/View", "Bruno");
@@ -285,7 +274,7 @@ public class CharacterTests : IDisposable
 			Assert.Contains("RuneValue  \"5/5\"", shell.Execute("show"));
 			Tap(shell, "EvolveBtn");
 			Tap(shell, "GrowthOkBtn");
-			Assert.True(Harness.RunUntil(() => Shown("Character_Result_UI(Clone)/Result"), 10f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("Character_Result_UI(Clone)/Result"), 10f));
 			Assert.Equal(107, Account(h).Monsters[0].Code);
 			Assert.Equal(2000, Account(h).Gold);
 			Assert.Equal(0, Account(h).GoodsCount(31));
@@ -307,10 +296,10 @@ public class CharacterTests : IDisposable
 				mira.TranscendenceExp = 900;
 			}, "Mira");
 			Tap(shell, "Bottom/RebirthBtn");
-			Assert.True(Harness.RunUntil(() => Shown("Character_Rebirth_UI(Clone)/Rebirth"), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("Character_Rebirth_UI(Clone)/Rebirth"), 5f));
 			Tap(shell, "RebornBtn");
 			Tap(shell, "GrowthOkBtn");
-			Assert.True(Harness.RunUntil(() => Shown("Character_Result_UI(Clone)/Result"), 10f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("Character_Result_UI(Clone)/Result"), 10f));
 			Assert.Contains("Level  \"Lv.1/40\"", shell.Execute("show"));
 			GameServer.Monster reborn = Account(h).Monsters[2];
 			Assert.Equal(109, reborn.Code);
@@ -336,7 +325,7 @@ public class CharacterTests : IDisposable
 			Assert.Contains("Text  \"Sell Ivo?\"", sell);
 			Assert.Contains("Price  \"1,000\"", sell);
 			Tap(shell, "SellOkBtn");
-			Assert.True(Harness.RunUntil(() => Shown("Character_List_UI(Clone)"), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("Character_List_UI(Clone)"), 5f));
 			Assert.Contains("Value  \"3/60\"", shell.Execute("show"));
 			Assert.Contains("Value  \"6,000\"", shell.Execute("show"));
 			Assert.Equal(1, Count(h, "/monmanage 30007"));
@@ -353,7 +342,7 @@ public class CharacterTests : IDisposable
 			Shell shell = Lobby(h, "Ivy", null);
 			Tap(shell, "MenuBtn");
 			Tap(shell, "BookMenu");
-			Assert.True(Harness.RunUntil(() => Shown("Panel_Book_UI(Clone)/Main/UIBook_Character_List"), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("Panel_Book_UI(Clone)/Main/UIBook_Character_List"), 5f));
 			GameObject bruno = null, garo = null;
 			foreach (UICharacterIcon icon in GameObject.Find("Panel_Book_UI(Clone)/Main/UIBook_Character_List").GetComponentsInChildren<UICharacterIcon>())
 			{
@@ -367,7 +356,7 @@ public class CharacterTests : IDisposable
 			Assert.True(garo.transform.Find("Unowned").gameObject.activeSelf);
 
 			TapObject(shell, bruno);
-			Assert.True(Harness.RunUntil(() => Shown("UIBook_Character_Detail_Frame(Clone)"), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("UIBook_Character_Detail_Frame(Clone)"), 5f));
 			Assert.Contains("Level  \"Lv.10/10\"", shell.Execute("show"));
 			Assert.NotNull(GameObject.Find("LobbyRoot/hero_101"));
 			Tap(shell, "EvolutionRightBtn");
@@ -375,14 +364,14 @@ public class CharacterTests : IDisposable
 			Tap(shell, "BackBtn");
 
 			Tap(shell, "GearBookTab");
-			Assert.True(Harness.RunUntil(() => Shown("Main/UIBook_Gear_List"), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("Main/UIBook_Gear_List"), 5f));
 			Assert.Contains("Name  \"Light Ring I\"", shell.Execute("show"));
 			Tap(shell, "Shape/Gear1#1");
-			Assert.True(Harness.RunUntil(() => Shown("UIBook_Gear_Detail_Frame(Clone)/Frame"), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("UIBook_Gear_Detail_Frame(Clone)/Frame"), 5f));
 			Assert.Contains("Title  \"HP\"", shell.Execute("show"));
 			Tap(shell, "GearCloseBtn");
 			Tap(shell, "ChainBreakBookTab");
-			Assert.True(Harness.RunUntil(() => Shown("Main/UIBook_ChainBreak_List"), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("Main/UIBook_ChainBreak_List"), 5f));
 			string chains = shell.Execute("show");
 			Assert.Contains("Title  \"Chain Strike\"", chains);
 			Assert.Contains("Need  \"Bruno, Lena, Mira\"", chains);

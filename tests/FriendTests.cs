@@ -5,17 +5,6 @@ using Xunit;
 
 public class FriendTests
 {
-	private static bool LobbyReady()
-	{
-		return LobbySceneScriptManager.Instance != null && LobbySceneScriptManager.Instance.LoadComplete;
-	}
-
-	private static bool Shown(string path)
-	{
-		GameObject go = GameObject.Find(path);
-		return go != null && go.activeInHierarchy;
-	}
-
 	/// <summary>No lobby request queued or awaiting its reply.</summary>
 	private static bool Idle()
 	{
@@ -27,10 +16,10 @@ public class FriendTests
 	private static Shell EnterLobby(Settings settings, string nickName)
 	{
 		Shell shell = Shell.Start(settings);
-		Assert.True(Harness.RunUntil(() => Shown("NickNameInput") || LobbyReady(), 40f));
+		Assert.True(Harness.RunUntil(() => Harness.Shown("NickNameInput") || Harness.LobbyReady(), 40f));
 		if (nickName != null)
 			Assert.Equal(string.Empty, shell.Execute("type NickNameInput " + nickName));
-		Assert.True(Harness.RunUntil(LobbyReady, 40f));
+		Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
 		return shell;
 	}
 
@@ -136,7 +125,7 @@ public class FriendTests
 
 				Shell bea = EnterLobby(second, null);
 				OpenFriends(bea);
-				Assert.True(Shown("AcceptTab/New"));
+				Assert.True(Harness.Shown("AcceptTab/New"));
 				string asked = Do(bea, "tap AcceptTab");
 				Assert.Contains("Name  \"Ann\"", asked);
 				Assert.Contains("\"Accept Ann's friend request?\"", Do(bea, "tap AcceptItem/ActionBtn"));
@@ -194,10 +183,10 @@ public class FriendTests
 
 			string list = OpenFriends(ann);
 			Assert.Contains("Name  \"Bea\"", list);
-			Assert.True(Shown("FriendItem/ActionBtn"));
+			Assert.True(Harness.Shown("FriendItem/ActionBtn"));
 			string sent = Do(ann, "tap FriendItem/ActionBtn");
 			Assert.Contains("\"You sent Bea a friend point.\"", sent);
-			Assert.False(Shown("FriendItem/ActionBtn"));
+			Assert.False(Harness.Shown("FriendItem/ActionBtn"));
 			Assert.StartsWith("23h", GameObject.Find("FriendItem/Time").GetComponent<UILabel>().text);
 			Assert.Equal(points + GameServer.Accounts.FriendPointGift, bea.Own.Point);
 
@@ -205,8 +194,8 @@ public class FriendTests
 			Assert.True(Refused(annOnServer.Request("20009", bea)));
 			ann = EnterLobby(h.Settings, null);
 			OpenFriends(ann);
-			Assert.True(Shown("FriendItem"));
-			Assert.False(Shown("FriendItem/ActionBtn"));
+			Assert.True(Harness.Shown("FriendItem"));
+			Assert.False(Harness.Shown("FriendItem/ActionBtn"));
 			Assert.NotEqual(string.Empty, GameObject.Find("FriendItem/Time").GetComponent<UILabel>().text);
 			Assert.Equal(points + GameServer.Accounts.FriendPointGift, bea.Own.Point);
 		}

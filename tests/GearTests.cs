@@ -20,17 +20,6 @@ public class GearTests : IDisposable
 		ClientDataManager.Instance = new ClientDataManager();
 	}
 
-	private static bool LobbyReady()
-	{
-		return LobbySceneScriptManager.Instance != null && LobbySceneScriptManager.Instance.LoadComplete;
-	}
-
-	private static bool Shown(string path)
-	{
-		GameObject go = GameObject.Find(path);
-		return go != null && go.activeInHierarchy;
-	}
-
 	private static string Text(string path)
 	{
 		return GameObject.Find(path).GetComponent<UILabel>().text;
@@ -88,19 +77,19 @@ public class GearTests : IDisposable
 	private static Shell Bruno(Harness h, string nickName, Action<GameServer.Account> setup, string tab = "GearTab")
 	{
 		Shell shell = Start(h);
-		Assert.True(Harness.RunUntil(() => Shown("NickNameInput"), 40f));
+		Assert.True(Harness.RunUntil(() => Harness.Shown("NickNameInput"), 40f));
 		shell.Execute("type NickNameInput " + nickName);
-		Assert.True(Harness.RunUntil(LobbyReady, 40f));
+		Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
 		if (setup != null)
 		{
 			lock (h.Server.Accounts)
 				setup(Account(h));
 			shell = Start(h);
-			Assert.True(Harness.RunUntil(LobbyReady, 40f));
+			Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
 		}
 		Tap(shell, "MenuBtn");
 		Tap(shell, "CharacterMenu");
-		Assert.True(Harness.RunUntil(() => Shown("Character_List_UI(Clone)"), 5f));
+		Assert.True(Harness.RunUntil(() => Harness.Shown("Character_List_UI(Clone)"), 5f));
 		foreach (UICharacterIcon icon in GameObject.Find("Character_List_UI(Clone)/View").GetComponentsInChildren<UICharacterIcon>())
 		{
 			if (icon.m_Name_Lb.text == "Bruno")
@@ -109,7 +98,7 @@ public class GearTests : IDisposable
 				break;
 			}
 		}
-		Assert.True(Harness.RunUntil(() => Shown("Character_Info_UI(Clone)"), 5f));
+		Assert.True(Harness.RunUntil(() => Harness.Shown("Character_Info_UI(Clone)"), 5f));
 		Tap(shell, tab);
 		return shell;
 	}
@@ -148,7 +137,7 @@ public class GearTests : IDisposable
 		using (Harness h = new Harness())
 		{
 			Shell shell = Bruno(h, "Ada", a => h.Server.Accounts.AddGear(a, 2018));
-			Assert.True(Harness.RunUntil(() => Shown(GearTab), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown(GearTab), 5f));
 			Assert.Equal("Gear 5/60", Text(GearTab + "/Count"));
 			Assert.Equal(new[] { 2013, 2018, 2007, 2002, 2003 }, Listed());
 			Assert.Equal(2001, GameObject.Find(GearTab + "/GearInfo/Slots/LightSlot/GearIcon").GetComponent<UIGearIcon>().GearItemInfo.itemCode);
@@ -169,14 +158,14 @@ public class GearTests : IDisposable
 		{
 			Shell shell = Bruno(h, "Bea", null);
 			TapGear(shell, 2007);
-			Assert.True(Harness.RunUntil(() => Shown(Detail), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown(Detail), 5f));
 			string detail = shell.Execute("show");
 			Assert.Contains("BattlePowerTitle  \"Battle Power if equipped\"", detail);
 			Assert.Contains("Value  \"240 (+120)\"", detail);
 			Assert.Contains("Value  \"30 (+15)\"", detail);
 			Assert.Contains("Label  \"Equip\"", detail);
-			Assert.True(Shown(Detail + "/Frame/Buttons/GearSellBtn"));
-			Assert.False(Shown(Detail + "/Frame/Buttons/GearPromoteBtn"));
+			Assert.True(Harness.Shown(Detail + "/Frame/Buttons/GearSellBtn"));
+			Assert.False(Harness.Shown(Detail + "/Frame/Buttons/GearPromoteBtn"));
 			Tap(shell, "GearDetailCloseBtn");
 
 			Tap(shell, "LightSlot");
@@ -184,7 +173,7 @@ public class GearTests : IDisposable
 			Assert.Contains("State  \"Equipped\"", worn);
 			Assert.Contains("Value  \"120\"", worn);
 			Assert.Contains("Label  \"Unequip\"", worn);
-			Assert.False(Shown(Detail + "/Frame/Buttons/GearSellBtn"));
+			Assert.False(Harness.Shown(Detail + "/Frame/Buttons/GearSellBtn"));
 		}
 	}
 
@@ -218,7 +207,7 @@ public class GearTests : IDisposable
 			Tap(shell, "GearEquipBtn");
 			Assert.Equal(1, Count(h, "/itemmanage 31004"));
 			Assert.Equal(0, Gear(h, 2007).EquipMonsterId);
-			Assert.False(Shown(GearTab + "/GearInfo/Slots/LightSlot/GearIcon"));
+			Assert.False(Harness.Shown(GearTab + "/GearInfo/Slots/LightSlot/GearIcon"));
 			Assert.Equal("0/1", Text(GearTab + "/GearInfo/EquipLimit/Value"));
 			Assert.True(ClientDataManager.Instance.FindMonsterInfo(Account(h).Monsters[0].Id).GetBattlePower() < characterPower);
 		}
@@ -239,7 +228,7 @@ public class GearTests : IDisposable
 			Assert.Null(Gear(h, 2007));
 			Assert.DoesNotContain(2007, Listed());
 			Assert.Equal("5,600", Text("Panel_Main_Bar_UI(Clone)/Goods/Gold/Value"));
-			Assert.False(Shown(Detail));
+			Assert.False(Harness.Shown(Detail));
 		}
 	}
 
@@ -251,7 +240,7 @@ public class GearTests : IDisposable
 			Shell shell = Bruno(h, "Eli", null);
 			TapGear(shell, 2007);
 			Tap(shell, "GearPowerUpBtn");
-			Assert.True(Harness.RunUntil(() => Shown("Gear_PowerUp_Frame(Clone)/Frame"), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("Gear_PowerUp_Frame(Clone)/Frame"), 5f));
 			Assert.Equal(new[] { 2013, 2002, 2003 }, Listed());
 			TapGear(shell, 2002);
 			TapGear(shell, 2003);
@@ -285,14 +274,14 @@ public class GearTests : IDisposable
 				MaxAwake(h.Server.Accounts.AddGear(a, 2014));
 			});
 			TapGear(shell, 2007);
-			Assert.True(Shown(Detail + "/Frame/Buttons/GearComposeBtn"));
+			Assert.True(Harness.Shown(Detail + "/Frame/Buttons/GearComposeBtn"));
 			Tap(shell, "GearComposeBtn");
-			Assert.True(Harness.RunUntil(() => Shown("Gear_Compose_Frame(Clone)/Frame"), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("Gear_Compose_Frame(Clone)/Frame"), 5f));
 			Assert.Equal(new[] { 2013, 2014, 2008 }, Listed());
 			TapGear(shell, 2008);
 			Assert.Equal("1,000", Text("Gear_Compose_Frame(Clone)/Frame/Gold"));
 			Tap(shell, "GearComposeOkBtn");
-			Assert.True(Harness.RunUntil(() => Shown("Gear_Result_UI(Clone)/Result"), 10f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("Gear_Result_UI(Clone)/Result"), 10f));
 			Assert.Equal("Compose complete", Text("Gear_Result_UI(Clone)/Title"));
 			Assert.Equal(2013, GameObject.Find("Gear_Result_UI(Clone)/Icon").GetComponent<UIGearIcon>().GearItemInfo.itemCode);
 			Assert.Equal(1000, Account(h).Gold);
@@ -300,10 +289,10 @@ public class GearTests : IDisposable
 			Assert.Equal(2, Account(h).Gear.FindAll(g => g.Code == 2013).Count);
 
 			Tap(shell, "GearResultOkBtn");
-			Assert.True(Harness.RunUntil(() => Shown(GearTab), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown(GearTab), 5f));
 			TapGear(shell, 2014);
 			Tap(shell, "GearComposeBtn");
-			Assert.True(Harness.RunUntil(() => Shown("Gear_Compose_Frame(Clone)/Frame"), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("Gear_Compose_Frame(Clone)/Frame"), 5f));
 			Tap(shell, "GearComposeOkBtn");
 			Assert.Contains("\"Not enough gold. Buy gold in the shop?\"", shell.Execute("show"));
 			Tap(shell, "MessageCancelBtn");
@@ -328,7 +317,7 @@ public class GearTests : IDisposable
 			Tap(shell, "GearTab");
 			TapGear(shell, 2007);
 			Tap(shell, "GearPromoteBtn");
-			Assert.True(Harness.RunUntil(() => Shown("Gear_Promote_Frame(Clone)/Frame"), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("Gear_Promote_Frame(Clone)/Frame"), 5f));
 			string promote = shell.Execute("show");
 			Assert.Contains("Name  \"Low Power Rune\"", promote);
 			Assert.Contains("Value  \"5/4\"", promote);
@@ -336,7 +325,7 @@ public class GearTests : IDisposable
 			Assert.Contains("Gold  \"2,000\"", promote);
 
 			Tap(shell, "GearPromoteOkBtn");
-			Assert.True(Harness.RunUntil(() => Shown("Gear_Result_UI(Clone)/Result"), 10f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("Gear_Result_UI(Clone)/Result"), 10f));
 			Assert.Equal("Promotion complete", Text("Gear_Result_UI(Clone)/Title"));
 			Assert.Equal(2, Account(h).Gear.FindAll(g => g.Code == 2013).Count);
 			Assert.Equal(1000, Account(h).Gold);
@@ -345,7 +334,7 @@ public class GearTests : IDisposable
 			Assert.Equal(1, GoodsManager.Instance.GetGoodsValue(ItemType.Type_LOW_Power_Rune));
 
 			Tap(shell, "GearResultOkBtn");
-			Assert.True(Harness.RunUntil(() => Shown(GearTab), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown(GearTab), 5f));
 			GameObject original = null;
 			foreach (UIGearIcon icon in GameObject.Find(List).GetComponentsInChildren<UIGearIcon>())
 			{
@@ -370,10 +359,10 @@ public class GearTests : IDisposable
 			int id = Gear(h, 2007).Id;
 			TapGear(shell, 2007);
 			Tap(shell, "GearOptionBtn");
-			Assert.True(Harness.RunUntil(() => Shown("Gear_Option_Change_Frame(Clone)/Frame"), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("Gear_Option_Change_Frame(Clone)/Frame"), 5f));
 			Assert.Equal("40", Text("Gear_Option_Change_Frame(Clone)/Frame/Jewel"));
 			Assert.Equal("HP %", Text("Gear_Option_Change_Frame(Clone)/Frame/Before/Title"));
-			Assert.False(Shown("Gear_Option_Change_Frame(Clone)/Frame/After"));
+			Assert.False(Harness.Shown("Gear_Option_Change_Frame(Clone)/Frame/After"));
 
 			Tap(shell, "GearOptionChangeOkBtn");
 			Assert.Equal(1, Count(h, "/itemmanage 31008"));
@@ -405,7 +394,7 @@ public class GearTests : IDisposable
 				a.Goods[37] = 7;
 			}, "GoodsTab");
 			const string goods = "Character_Info_UI(Clone)/Info_Goods_Manage_Frame";
-			Assert.True(Harness.RunUntil(() => Shown(goods + "/View/Grid/Row"), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown(goods + "/View/Grid/Row"), 5f));
 			Assert.Equal(1, Count(h, "/monmanage 30011"));
 			Assert.Equal(new[] { "1", "2", "5", "6", "3", "4" }, Counts(goods));
 			Assert.Equal(2, GameObject.Find(goods + "/View/Grid").transform.childCount);

@@ -29,6 +29,19 @@ public sealed class Harness : IDisposable
 		return condition();
 	}
 
+	/// <summary>The lobby has loaded and the loading screen is gone.</summary>
+	public static bool LobbyReady()
+	{
+		return LobbySceneScriptManager.Instance != null && LobbySceneScriptManager.Instance.LoadComplete;
+	}
+
+	/// <summary>The object at the path is there and active.</summary>
+	public static bool Shown(string path)
+	{
+		GameObject go = GameObject.Find(path);
+		return go != null && go.activeInHierarchy;
+	}
+
 	public void Dispose()
 	{
 		Server.Dispose();

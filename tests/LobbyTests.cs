@@ -3,25 +3,14 @@ using Xunit;
 
 public class LobbyTests
 {
-	private static bool LobbyReady()
-	{
-		return LobbySceneScriptManager.Instance != null && LobbySceneScriptManager.Instance.LoadComplete;
-	}
-
-	private static bool Shown(string path)
-	{
-		GameObject go = GameObject.Find(path);
-		return go != null && go.activeInHierarchy;
-	}
-
 	/// <summary>From the host's start to the lobby, picking the nickname when the login asks for one.</summary>
 	private static Shell EnterLobby(Harness h, string nickName)
 	{
 		Shell shell = Shell.Start(h.Settings);
-		Assert.True(Harness.RunUntil(() => Shown("NickNameInput") || LobbyReady(), 40f));
+		Assert.True(Harness.RunUntil(() => Harness.Shown("NickNameInput") || Harness.LobbyReady(), 40f));
 		if (nickName != null)
 			Assert.Equal(string.Empty, shell.Execute("type NickNameInput " + nickName));
-		Assert.True(Harness.RunUntil(LobbyReady, 40f));
+		Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
 		return shell;
 	}
 
@@ -60,14 +49,14 @@ public class LobbyTests
 			string arena = shell.Execute("show");
 			Assert.Contains("Lock  sprite:icon_lock", arena);
 			Assert.Contains("EnterBtn  sprite:main_bt_enter  [disabled]", arena);
-			Assert.False(Shown("SideMenu"));
+			Assert.False(Harness.Shown("SideMenu"));
 
 			shell.Execute("tap MenuBtn");
 			Engine.Run(1f);
-			Assert.True(Shown("OptionMenu"));
+			Assert.True(Harness.Shown("OptionMenu"));
 			shell.Execute("tap MenuCloseBtn");
 			Engine.Run(1f);
-			Assert.False(Shown("OptionMenu"));
+			Assert.False(Harness.Shown("OptionMenu"));
 		}
 	}
 
@@ -98,7 +87,7 @@ public class LobbyTests
 					Engine.Run(1f);
 				}
 				Assert.True(Harness.RunUntil(() => Application.loadedLevelName == Scenes.Splash, 5f));
-				Assert.True(Harness.RunUntil(LobbyReady, 60f));
+				Assert.True(Harness.RunUntil(Harness.LobbyReady, 60f));
 				string label = GameObject.Find("AdventureMode/Label").GetComponent<UILabel>().text;
 				Assert.Equal(language == "CountryIcon#1" ? "모험" : "Adventure", label);
 				foreach (string step in new[] { "tap MenuBtn", "tap OptionMenu", "tap SettingTab" })
@@ -145,7 +134,7 @@ public class LobbyTests
 			shell.Execute("tap MessageOkBtn");
 			Assert.True(Harness.RunUntil(() => Application.loadedLevelName == Scenes.Splash, 5f));
 			Assert.Contains("/lobby 20016", h.Server.Log);
-			Assert.True(Harness.RunUntil(() => Shown("NickNameInput"), 40f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("NickNameInput"), 40f));
 		}
 	}
 }

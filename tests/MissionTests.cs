@@ -5,17 +5,6 @@ using Xunit;
 
 public class MissionTests
 {
-	private static bool LobbyReady()
-	{
-		return LobbySceneScriptManager.Instance != null && LobbySceneScriptManager.Instance.LoadComplete;
-	}
-
-	private static bool Shown(string path)
-	{
-		GameObject go = GameObject.Find(path);
-		return go != null && go.activeInHierarchy;
-	}
-
 	private static int Count(Harness h, string entry)
 	{
 		lock (h.Server.Log)
@@ -26,10 +15,10 @@ public class MissionTests
 	private static Shell EnterLobby(Harness h, string nickName)
 	{
 		Shell shell = Shell.Start(h.Settings);
-		Assert.True(Harness.RunUntil(() => Shown("NickNameInput") || LobbyReady(), 40f));
+		Assert.True(Harness.RunUntil(() => Harness.Shown("NickNameInput") || Harness.LobbyReady(), 40f));
 		if (nickName != null)
 			Assert.Equal(string.Empty, shell.Execute("type NickNameInput " + nickName));
-		Assert.True(Harness.RunUntil(LobbyReady, 40f));
+		Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
 		Engine.Run(1f);
 		return shell;
 	}
@@ -40,7 +29,7 @@ public class MissionTests
 		shell.Execute("tap MenuBtn");
 		Engine.Run(1f);
 		Assert.Equal(string.Empty, shell.Execute("tap MissionMenu"));
-		Assert.True(Harness.RunUntil(() => Shown("Panel_Mission_UI(Clone)/Frame"), 5f));
+		Assert.True(Harness.RunUntil(() => Harness.Shown("Panel_Mission_UI(Clone)/Frame"), 5f));
 		Engine.Run(1f);
 	}
 
@@ -104,7 +93,7 @@ public class MissionTests
 
 			shell.Execute("tap CloseBtn");
 			Engine.Run(1f);
-			Assert.False(Shown("Panel_Mission_UI(Clone)"));
+			Assert.False(Harness.Shown("Panel_Mission_UI(Clone)"));
 		}
 	}
 
@@ -124,8 +113,8 @@ public class MissionTests
 			Assert.Contains("Title  \"Log in on 3 days\"", achievements);
 			Assert.Contains("Value  \"1/3\"", achievements);
 			Assert.DoesNotContain("Log in 1 time today", achievements);
-			Assert.True(Shown("Panel_Mission_UI(Clone)/Frame/NormalList"));
-			Assert.False(Shown("Panel_Mission_UI(Clone)/Frame/StickyList"));
+			Assert.True(Harness.Shown("Panel_Mission_UI(Clone)/Frame/NormalList"));
+			Assert.False(Harness.Shown("Panel_Mission_UI(Clone)/Frame/StickyList"));
 
 			shell.Execute("tap StoryTab");
 			Engine.Run(1f);
@@ -170,7 +159,7 @@ public class MissionTests
 			shell.Execute("tap RewardConfirmBtn");
 			shell.Execute("tap CloseBtn");
 			Engine.Run(1f);
-			Assert.False(Shown("Panel_Mission_UI(Clone)"));
+			Assert.False(Harness.Shown("Panel_Mission_UI(Clone)"));
 			OpenMissions(shell);
 			Assert.Contains("HelpText  \"Done\"", shell.Execute("show"));
 			Assert.Contains("Value  \"6,000\"", shell.Execute("show"));
@@ -192,14 +181,14 @@ public class MissionTests
 			Engine.Run(1f);
 			TapRow(shell, "Clear stage 1");
 			Engine.Run(2f);
-			Assert.True(Shown("Panel_Reward_Token_Info_UI(Clone)/Frame"));
+			Assert.True(Harness.Shown("Panel_Reward_Token_Info_UI(Clone)/Frame"));
 			Assert.Equal("Done", Row("Clear stage 1").rewardHelpTextLb.text);
 			Assert.Equal(0, Count(h, "/monmanage 30002"));
 
 			shell.Execute("tap RewardConfirmBtn");
 			shell.Execute("tap CloseBtn");
 			Engine.Run(2f);
-			Assert.False(Shown("Panel_Mission_UI(Clone)"));
+			Assert.False(Harness.Shown("Panel_Mission_UI(Clone)"));
 			Assert.Equal(1, Count(h, "/monmanage 30002"));
 			Assert.Equal(before + 1, ClientDataManager.Instance.GetAllMonster_List_Count());
 			lock (h.Server.Accounts)
@@ -252,8 +241,8 @@ public class MissionTests
 			Shell shell = EnterLobby(h, "Quil");
 			OpenMissions(shell);
 			TapRow(shell, "Explore 1 time");
-			Assert.True(Harness.RunUntil(() => Shown("SleepStartBtn"), 5f));
-			Assert.False(Shown("Panel_Mission_UI(Clone)"));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("SleepStartBtn"), 5f));
+			Assert.False(Harness.Shown("Panel_Mission_UI(Clone)"));
 
 			// Starting a sleep is what the explore mission counts.
 			shell.Execute("tap SleepMenu1");
@@ -272,29 +261,29 @@ public class MissionTests
 		using (Harness h = new Harness())
 		{
 			EnterLobby(h, "Rosa");
-			Assert.False(Shown("Panel_Lobby_Dialogue_UI(Clone)"));
+			Assert.False(Harness.Shown("Panel_Lobby_Dialogue_UI(Clone)"));
 			lock (h.Server.Accounts)
 				// As three adventure runs would.
 				h.Server.Accounts.MissionProgress(Account(h), GameServer.Accounts.CodeAdventure, 3, true);
 
 			Shell shell = EnterLobby(h, null);
-			Assert.True(Harness.RunUntil(() => Shown("DialogueOkBtn"), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("DialogueOkBtn"), 5f));
 			string reminder = shell.Execute("show");
 			Assert.Contains("Text  \"Mission complete: Play adventure 3 times\"", reminder);
 			Assert.Contains("Roselle_Q  sprite:npc_roselle", reminder);
 			Assert.Contains("DialogueOkBtn  sprite:common_bt_noline_blue  [tap]\n          Label  \"Go\"", reminder);
 
 			shell.Execute("tap DialogueOkBtn");
-			Assert.True(Harness.RunUntil(() => Shown("Panel_Mission_UI(Clone)/Frame"), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("Panel_Mission_UI(Clone)/Frame"), 5f));
 			Engine.Run(1f);
-			Assert.False(Shown("DialogueOkBtn"));
+			Assert.False(Harness.Shown("DialogueOkBtn"));
 			string list = shell.Execute("show");
 			Assert.Contains("DailyTab  sprite:common_tab  (on)", list);
 			Assert.Contains("Value  \"3/3\"", list);
 
 			EnterLobby(h, null);
 			Engine.Run(2f);
-			Assert.False(Shown("DialogueOkBtn"));
+			Assert.False(Harness.Shown("DialogueOkBtn"));
 		}
 	}
 
@@ -314,7 +303,7 @@ public class MissionTests
 			}
 
 			Shell shell = EnterLobby(h, null);
-			Assert.True(Harness.RunUntil(() => Shown("DialogueOkBtn"), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("DialogueOkBtn"), 5f));
 			string reminder = shell.Execute("show");
 			Assert.Contains("Natasha_Q  sprite:npc_natasha", reminder);
 			Assert.Contains("is done. Collect the reward?\"", reminder);
@@ -322,8 +311,8 @@ public class MissionTests
 			Assert.DoesNotContain("Roselle_Q", reminder);
 
 			shell.Execute("tap DialogueOkBtn");
-			Assert.True(Harness.RunUntil(() => Shown("Panel_Sleep_UI(Clone)"), 5f));
-			Assert.False(Shown("DialogueOkBtn"));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("Panel_Sleep_UI(Clone)"), 5f));
+			Assert.False(Harness.Shown("DialogueOkBtn"));
 		}
 	}
 }

@@ -3,24 +3,13 @@ using Xunit;
 
 public class ProfileTests
 {
-	private static bool LobbyReady()
-	{
-		return LobbySceneScriptManager.Instance != null && LobbySceneScriptManager.Instance.LoadComplete;
-	}
-
-	private static bool Shown(string path)
-	{
-		GameObject go = GameObject.Find(path);
-		return go != null && go.activeInHierarchy;
-	}
-
 	private static Shell EnterLobby(Harness h, string nickName)
 	{
 		Shell shell = Shell.Start(h.Settings);
-		Assert.True(Harness.RunUntil(() => Shown("NickNameInput") || LobbyReady(), 40f));
+		Assert.True(Harness.RunUntil(() => Harness.Shown("NickNameInput") || Harness.LobbyReady(), 40f));
 		if (nickName != null)
 			Assert.Equal(string.Empty, shell.Execute("type NickNameInput " + nickName));
-		Assert.True(Harness.RunUntil(LobbyReady, 40f));
+		Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
 		return shell;
 	}
 
@@ -55,16 +44,16 @@ public class ProfileTests
 			for (int i = 1; i <= 4; i++)
 				Assert.Equal("icon_hero_10" + i, GameObject.Find("ProfileRow/Slot" + i + "/Character/Icon").GetComponent<UISprite>().spriteName);
 			Assert.Equal("icon_hero_106", GameObject.Find("ProfileRow/Slot5/Character/Icon").GetComponent<UISprite>().spriteName);
-			Assert.True(Shown("ProfileRow/Slot1/Select"));
+			Assert.True(Harness.Shown("ProfileRow/Slot1/Select"));
 
 			Steps(shell, "tap Slot5#1", "tap ProfileChangeBtn");
-			Assert.True(Shown("ProfileRow/Slot5/Select"));
-			Assert.False(Shown("ProfileRow/Slot1/Select"));
+			Assert.True(Harness.Shown("ProfileRow/Slot5/Select"));
+			Assert.False(Harness.Shown("ProfileRow/Slot1/Select"));
 			Assert.Equal("icon_hero_106", ProfileIcon());
 			Assert.Equal(106, account.ProfileNumber);
 
 			Steps(shell, "tap ProfileCloseBtn");
-			Assert.False(Shown("Panel_Profile_UI(Clone)"));
+			Assert.False(Harness.Shown("Panel_Profile_UI(Clone)"));
 
 			EnterLobby(h, null);
 			Assert.Equal("icon_hero_106", ProfileIcon());

@@ -12,17 +12,6 @@ public class ShopTests
 	private const string ShopPanel = "Panel_Shop_UI(Clone)";
 	private const string Result = "Panel_Result_UI(Clone)/ResultFrame(Clone)";
 
-	private static bool LobbyReady()
-	{
-		return LobbySceneScriptManager.Instance != null && LobbySceneScriptManager.Instance.LoadComplete;
-	}
-
-	private static bool Shown(string path)
-	{
-		GameObject go = GameObject.Find(path);
-		return go != null && go.activeInHierarchy;
-	}
-
 	private static string Text(string path)
 	{
 		return GameObject.Find(path).GetComponent<UILabel>().text;
@@ -51,19 +40,19 @@ public class ShopTests
 	private static Shell Shop(Harness h, string nickName, Action<GameServer.Account> setup)
 	{
 		Shell shell = Shell.Start(h.Settings);
-		Assert.True(Harness.RunUntil(() => Shown("NickNameInput"), 40f));
+		Assert.True(Harness.RunUntil(() => Harness.Shown("NickNameInput"), 40f));
 		shell.Execute("type NickNameInput " + nickName);
-		Assert.True(Harness.RunUntil(LobbyReady, 40f));
+		Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
 		if (setup != null)
 		{
 			lock (h.Server.Accounts)
 				setup(Account(h));
 			shell = Shell.Start(h.Settings);
-			Assert.True(Harness.RunUntil(LobbyReady, 40f));
+			Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
 		}
 		Tap(shell, "MenuBtn");
 		Tap(shell, "ShopMenu");
-		Assert.True(Harness.RunUntil(() => Shown(ShopPanel + "/List/Grid/CharacterItem"), 10f));
+		Assert.True(Harness.RunUntil(() => Harness.Shown(ShopPanel + "/List/Grid/CharacterItem"), 10f));
 		return shell;
 	}
 
@@ -80,7 +69,7 @@ public class ShopTests
 	private static void Buy(Shell shell, int row)
 	{
 		Tap(shell, "BuyBtn#" + row);
-		Assert.True(Shown("Panel_Shop_Popup_UI(Clone)/Frame"));
+		Assert.True(Harness.Shown("Panel_Shop_Popup_UI(Clone)/Frame"));
 		Tap(shell, "BuyOkBtn");
 	}
 
@@ -126,14 +115,14 @@ public class ShopTests
 			Shell shell = Shop(h, "Tom", null);
 			Tap(shell, "GoldTab");
 			Buy(shell, 2);
-			Assert.True(Harness.RunUntil(() => Shown("Panel_Reward_Token_Info_UI(Clone)/Frame"), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("Panel_Reward_Token_Info_UI(Clone)/Frame"), 5f));
 			Assert.Contains("Value  \"11,000 Gold\"", shell.Execute("show"));
 			Assert.Equal("16,000", Text("Goods/Gold/Value"));
 			Assert.Equal("10", Text("Goods/Jewel/Value"));
 			Assert.Equal(16000, Account(h).Gold);
 			Assert.Equal(10, Account(h).Cash);
 			Tap(shell, "RewardConfirmBtn");
-			Assert.False(Shown("Panel_Reward_Token_Info_UI(Clone)/Frame"));
+			Assert.False(Harness.Shown("Panel_Reward_Token_Info_UI(Clone)/Frame"));
 		}
 	}
 
@@ -146,7 +135,7 @@ public class ShopTests
 			GameServer.Account account = Account(h);
 			int owned = account.Monsters.Count;
 			Buy(shell, 1);
-			Assert.True(Harness.RunUntil(() => Shown(Result + "/TweenGroup/Title"), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown(Result + "/TweenGroup/Title"), 5f));
 			Assert.Equal(owned + 1, account.Monsters.Count);
 			Assert.Equal(100, account.Cash);
 			int code = account.Monsters[account.Monsters.Count - 1].Code;
@@ -154,16 +143,16 @@ public class ShopTests
 			Assert.Equal(name, Text(Result + "/CharacterInfo/CharacterIcon/Name"));
 			Assert.Equal("New arrival!", Text(Result + "/TweenGroup/Title"));
 			Assert.NotNull(GameObject.Find("LobbyRoot/hero_" + code).GetComponent<Character>());
-			Assert.False(Shown("Panel_Main_Bar_UI(Clone)"));
+			Assert.False(Harness.Shown("Panel_Main_Bar_UI(Clone)"));
 
 			Tap(shell, "ResultOkBtn");
-			Assert.False(Shown("Panel_Result_UI(Clone)"));
+			Assert.False(Harness.Shown("Panel_Result_UI(Clone)"));
 			Assert.Null(GameObject.Find("LobbyRoot/hero_" + code));
-			Assert.True(Harness.RunUntil(() => Shown(ShopPanel + "/List/Grid/CharacterItem"), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown(ShopPanel + "/List/Grid/CharacterItem"), 5f));
 
 			Tap(shell, "MenuBtn");
 			Tap(shell, "CharacterMenu");
-			Assert.True(Harness.RunUntil(() => Shown("Character_List_UI(Clone)"), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("Character_List_UI(Clone)"), 5f));
 			List<string> names = new List<string>();
 			foreach (UICharacterIcon icon in GameObject.Find("Character_List_UI(Clone)/View").GetComponentsInChildren<UICharacterIcon>())
 				names.Add(icon.m_Name_Lb.text);
@@ -180,11 +169,11 @@ public class ShopTests
 			Shell shell = Shop(h, "Vic", null);
 			GameServer.Account account = Account(h);
 			Buy(shell, 1);
-			Assert.True(Harness.RunUntil(() => Shown(Result + "/TweenGroup/Title"), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown(Result + "/TweenGroup/Title"), 5f));
 			DateTime freeTime = account.FreeCharacterTime;
 			Assert.True(freeTime > DateTime.Now.AddHours(23));
 			Tap(shell, "ResultOkBtn");
-			Assert.True(Harness.RunUntil(() => Shown(ShopPanel + "/List/Grid/CharacterItem"), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown(ShopPanel + "/List/Grid/CharacterItem"), 5f));
 
 			// The row counts down to the server's free time (its label is redrawn once a second).
 			string shown = Text(ShopPanel + "/List/Grid/CharacterItem/Bonus");
@@ -192,15 +181,15 @@ public class ShopTests
 			TimeSpan left = TimeSpan.Parse(shown.Substring("Free in ".Length), System.Globalization.CultureInfo.InvariantCulture);
 			Assert.InRange((freeTime - DateTime.Now - left).TotalSeconds, -2.0, 2.0);
 			Assert.Equal("30", Text(ShopPanel + "/List/Grid/CharacterItem/BuyBtn/Price/Value"));
-			Assert.False(Shown(ShopPanel + "/List/Grid/CharacterItem/FreeEdge"));
-			Assert.False(Shown(ShopPanel + "/Tabs/CharacterTab/New"));
-			Assert.True(Shown(ShopPanel + "/Tabs/GearTab/New"));
+			Assert.False(Harness.Shown(ShopPanel + "/List/Grid/CharacterItem/FreeEdge"));
+			Assert.False(Harness.Shown(ShopPanel + "/Tabs/CharacterTab/New"));
+			Assert.True(Harness.Shown(ShopPanel + "/Tabs/GearTab/New"));
 
 			Tap(shell, "BuyBtn#1");
 			Assert.Equal("30", Text("Panel_Shop_Popup_UI(Clone)/Frame/CharacterItem/Price/Value"));
 			int draws = Count(h, "/shop 60002");
 			Tap(shell, "BuyOkBtn");
-			Assert.True(Harness.RunUntil(() => Shown(Result + "/TweenGroup/Title"), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown(Result + "/TweenGroup/Title"), 5f));
 			Assert.Equal(draws + 1, Count(h, "/shop 60002"));
 			Assert.Equal(70, account.Cash);
 			Assert.Equal(freeTime, account.FreeCharacterTime);
@@ -215,7 +204,7 @@ public class ShopTests
 			Shell shell = Shop(h, "Wen", null);
 			Tap(shell, "CashTab");
 			Buy(shell, 1);
-			Assert.False(Shown("Panel_Shop_Popup_UI(Clone)/Frame"));
+			Assert.False(Harness.Shown("Panel_Shop_Popup_UI(Clone)/Frame"));
 			Assert.Contains("Message  \"The payment was not completed. Nothing was bought.\"", shell.Execute("show"));
 			Assert.Equal(0, Count(h, "/shop 60003"));
 			Assert.Equal(100, Account(h).Cash);
@@ -224,14 +213,14 @@ public class ShopTests
 
 			Fenvirio.FenvirioSDK.Billing.Instance.SetPaid(true);
 			Buy(shell, 1);
-			Assert.True(Harness.RunUntil(() => Shown("Panel_Reward_Token_Info_UI(Clone)/Frame"), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("Panel_Reward_Token_Info_UI(Clone)/Frame"), 5f));
 			Assert.Equal(1, Count(h, "/shop 60003"));
 			Assert.Contains("Value  \"Jewels x120\"", shell.Execute("show"));
 			Assert.Equal(220, Account(h).Cash);
 			Assert.Equal("220", Text("Goods/Jewel/Value"));
 			Tap(shell, "RewardConfirmBtn");
 			Assert.Equal("+6 bonus", Text(ShopPanel + "/List/Grid/CashItem/Bonus"));
-			Assert.False(Shown(ShopPanel + "/List/Grid/CashItem/FirstBuy"));
+			Assert.False(Harness.Shown(ShopPanel + "/List/Grid/CashItem/FirstBuy"));
 		}
 	}
 
@@ -243,14 +232,14 @@ public class ShopTests
 			Shell shell = Shop(h, "Xia", null);
 			int draws = Count(h, "/shop 60002");
 			Buy(shell, 2);
-			Assert.False(Shown("Panel_Shop_Popup_UI(Clone)/Frame"));
+			Assert.False(Harness.Shown("Panel_Shop_Popup_UI(Clone)/Frame"));
 			Assert.Contains("Message  \"Not enough jewels. Buy jewels in the shop?\"", shell.Execute("show"));
 			Assert.Equal(draws, Count(h, "/shop 60002"));
 			Assert.Equal(100, Account(h).Cash);
 
 			// Its OK goes to the jewels.
 			Tap(shell, "MessageOkBtn");
-			Assert.True(Harness.RunUntil(() => Shown(ShopPanel + "/List/Grid/CashItem"), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown(ShopPanel + "/List/Grid/CashItem"), 5f));
 			Assert.Contains("CashTab  sprite:common_tab  (on)", shell.Execute("show"));
 		}
 	}
@@ -284,20 +273,20 @@ public class ShopTests
 			int gear = account.Gear.Count;
 			Tap(shell, "GearTab");
 			Buy(shell, 2);
-			Assert.True(Harness.RunUntil(() => Shown("OpenAllBtn"), 10f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("OpenAllBtn"), 10f));
 			Assert.Equal(gear + 11, account.Gear.Count);
 			Assert.Equal(5000, account.Gold);
 			Assert.Equal(11, GameObject.Find(Result + "/Bundle").GetComponentsInChildren<UIGearIcon>().Length);
-			Assert.False(Shown(Result + "/Buttons"));
+			Assert.False(Harness.Shown(Result + "/Buttons"));
 			Assert.Equal("Tap a card to turn it over.", Text(Result + "/Bundle/Help"));
 
 			Tap(shell, "OpenAllBtn");
 			foreach (UIGearIcon icon in GameObject.Find(Result + "/Bundle").GetComponentsInChildren<UIGearIcon>())
 				Assert.True(icon.CheckLoadComplete);
-			Assert.True(Shown(Result + "/Buttons/ResultOkBtn"));
+			Assert.True(Harness.Shown(Result + "/Buttons/ResultOkBtn"));
 			Tap(shell, "ResultOkBtn");
-			Assert.False(Shown("Panel_Result_UI(Clone)"));
-			Assert.True(Harness.RunUntil(() => Shown(ShopPanel + "/List/Grid/GearItem"), 5f));
+			Assert.False(Harness.Shown("Panel_Result_UI(Clone)"));
+			Assert.True(Harness.RunUntil(() => Harness.Shown(ShopPanel + "/List/Grid/GearItem"), 5f));
 			Assert.Equal("5,000", Text("Goods/Gold/Value"));
 		}
 	}
@@ -308,16 +297,16 @@ public class ShopTests
 		using (Harness h = new Harness())
 		{
 			Shell shell = Shell.Start(h.Settings);
-			Assert.True(Harness.RunUntil(() => Shown("NickNameInput"), 40f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("NickNameInput"), 40f));
 			shell.Execute("type NickNameInput Abe");
-			Assert.True(Harness.RunUntil(LobbyReady, 40f));
+			Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
 			lock (h.Server.Accounts)
 			{
 				Account(h).Mails.RemoveAll(m => m.Category == GameServer.Accounts.MailItem);
 				h.Server.Accounts.SendMail(Account(h), GameServer.Accounts.MailTypeEvolve, GameServer.Accounts.MailItem, string.Empty, 0, GameServer.Accounts.BoxCharacterLow, 1);
 			}
 			shell = Shell.Start(h.Settings);
-			Assert.True(Harness.RunUntil(LobbyReady, 40f));
+			Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
 			GameServer.Account account = Account(h);
 			int owned = account.Monsters.Count;
 
@@ -325,13 +314,13 @@ public class ShopTests
 			Tap(shell, "MailMenu");
 			Tap(shell, "Item_Btn");
 			shell.Execute("tap MailAcceptBtn");
-			Assert.True(Harness.RunUntil(() => Shown(Result + "/TweenGroup/Title"), 5f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown(Result + "/TweenGroup/Title"), 5f));
 			Assert.Equal(owned + 1, account.Monsters.Count);
 			Assert.Equal(CharacterName(account.Monsters[owned].Code), Text(Result + "/CharacterInfo/CharacterIcon/Name"));
-			Assert.False(Shown(Result + "/Buttons/ResultMoreBtn"));
+			Assert.False(Harness.Shown(Result + "/Buttons/ResultMoreBtn"));
 
 			Tap(shell, "ResultOkBtn");
-			Assert.True(Shown("Panel_Mail_UI(Clone)/Frame"));
+			Assert.True(Harness.Shown("Panel_Mail_UI(Clone)/Frame"));
 		}
 	}
 }

@@ -3,17 +3,6 @@ using Xunit;
 
 public class SleepTests
 {
-	private static bool LobbyReady()
-	{
-		return LobbySceneScriptManager.Instance != null && LobbySceneScriptManager.Instance.LoadComplete;
-	}
-
-	private static bool Shown(string path)
-	{
-		GameObject go = GameObject.Find(path);
-		return go != null && go.activeInHierarchy;
-	}
-
 	private static string Text(string path)
 	{
 		return GameObject.Find(path).GetComponent<UILabel>().text;
@@ -28,15 +17,15 @@ public class SleepTests
 	private static Shell OpenSleep(Harness h, string nickName)
 	{
 		Shell shell = Shell.Start(h.Settings);
-		Assert.True(Harness.RunUntil(() => Shown("NickNameInput"), 40f));
+		Assert.True(Harness.RunUntil(() => Harness.Shown("NickNameInput"), 40f));
 		shell.Execute("type NickNameInput " + nickName);
-		Assert.True(Harness.RunUntil(LobbyReady, 40f));
+		Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
 		foreach (string step in new[] { "tap SleepMode", "tap EnterBtn" })
 		{
 			shell.Execute(step);
 			Engine.Run(1f);
 		}
-		Assert.True(Harness.RunUntil(() => Shown("SleepStartBtn"), 5f));
+		Assert.True(Harness.RunUntil(() => Harness.Shown("SleepStartBtn"), 5f));
 		return shell;
 	}
 
@@ -45,7 +34,7 @@ public class SleepTests
 	{
 		shell.Execute("tap SleepMenu1");
 		shell.Execute("tap SleepStartBtn");
-		Assert.True(Harness.RunUntil(() => Shown("SleepMenu1/Timer"), 5f));
+		Assert.True(Harness.RunUntil(() => Harness.Shown("SleepMenu1/Timer"), 5f));
 	}
 
 	[Fact]
@@ -59,17 +48,17 @@ public class SleepTests
 			string running = shell.Execute("show");
 			Assert.Contains("Value  \"1/5\"", running);
 			Assert.Contains("Timer  \"00:59:5", running);
-			Assert.False(Shown("SleepStartBtn"));
+			Assert.False(Harness.Shown("SleepStartBtn"));
 
 			shell.Execute("wait 3600");
-			Assert.True(Harness.RunUntil(() => Shown("RewardConfirmBtn"), 10f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("RewardConfirmBtn"), 10f));
 			string reward = shell.Execute("show");
 			Assert.Contains("Value  \"1,000 Gold\"", reward);
 			Assert.Contains("Value  \"6,000\"", reward);
 			shell.Execute("tap RewardConfirmBtn");
 			shell.Execute("wait 60");
-			Assert.False(Shown("Panel_Reward_Token_Info_UI(Clone)/Frame"));
-			Assert.True(Shown("SleepStartBtn"));
+			Assert.False(Harness.Shown("Panel_Reward_Token_Info_UI(Clone)/Frame"));
+			Assert.True(Harness.Shown("SleepStartBtn"));
 			Assert.Equal(1, Count(h, "/lobby 20025"));
 			Assert.Equal(6000, h.Server.Accounts.Find(ClientDataManager.Instance.account_ID).Gold);
 		}
@@ -83,7 +72,7 @@ public class SleepTests
 			Shell shell = OpenSleep(h, "Tam");
 			StartNap(shell);
 			shell.Execute("wait 3600");
-			Assert.True(Harness.RunUntil(() => Shown("RewardConfirmBtn"), 10f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("RewardConfirmBtn"), 10f));
 			shell.Execute("tap RewardConfirmBtn");
 			Engine.Run(1f);
 
@@ -114,7 +103,7 @@ public class SleepTests
 			Assert.True(Harness.RunUntil(() => Count(h, "/lobby 20024") == 1 && !LobbySceneScriptManager.Instance.m_WWW_Lobby_Server.GetWWWSendPost, 5f));
 			Engine.Run(1f);
 			Assert.Equal(0, ClientDataManager.Instance.OwnSleepEnter);
-			Assert.True(Shown("SleepStartBtn"));
+			Assert.True(Harness.Shown("SleepStartBtn"));
 			Assert.Contains("Value  \"3/5\"", shell.Execute("show"));
 			Assert.Equal(0, h.Server.Accounts.Find(ClientDataManager.Instance.account_ID).SleepEnter);
 		}
@@ -130,7 +119,7 @@ public class SleepTests
 			LobbySceneScriptManager.Instance.m_WWW_Lobby_Server.SendSleepReward(1);
 			Assert.True(Harness.RunUntil(() => Count(h, "/lobby 20025") == 1 && !LobbySceneScriptManager.Instance.m_WWW_Lobby_Server.GetWWWSendPost, 5f));
 			Engine.Run(1f);
-			Assert.False(Shown("Panel_Reward_Token_Info_UI(Clone)/Frame"));
+			Assert.False(Harness.Shown("Panel_Reward_Token_Info_UI(Clone)/Frame"));
 			Assert.Contains("Value  \"5,000\"", shell.Execute("show"));
 			Assert.Equal(1, h.Server.Accounts.Find(ClientDataManager.Instance.account_ID).SleepEnter);
 			Assert.Equal(5000, h.Server.Accounts.Find(ClientDataManager.Instance.account_ID).Gold);
@@ -155,11 +144,11 @@ public class SleepTests
 				Engine.Run(1f);
 			}
 			Assert.True(Harness.RunUntil(() => Application.loadedLevelName == Scenes.Splash, 5f));
-			Assert.True(Harness.RunUntil(() => LobbyReady() && Shown("DialogueOkBtn"), 60f));
+			Assert.True(Harness.RunUntil(() => Harness.LobbyReady() && Harness.Shown("DialogueOkBtn"), 60f));
 			Assert.Contains("Text  \"낮잠 완료! 보상을 받을까요?\"", shell.Execute("show"));
 
 			shell.Execute("tap DialogueOkBtn");
-			Assert.True(Harness.RunUntil(() => Shown("RewardConfirmBtn"), 10f));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("RewardConfirmBtn"), 10f));
 			Assert.Contains("Value  \"1,000 골드\"", shell.Execute("show"));
 			Assert.Equal(1, Count(h, "/lobby 20025"));
 		}

@@ -1,8 +1,8 @@
 // The server stand-in's adventure result (40002): a stage won pays the exp and gold of its row of
-// data/table/stage_reward.txt to the account (rank exp and gold) and to the team that played (each
-// member's exp), and a reward drawn from the same row: a gear of a grade drawn by the row's grade
-// chances, else the row's goods; its clear time is kept (Adventure.cs, the stage map's stars). A
-// stage lost pays nothing.
+// data/table/stage_reward.txt to the account (rank exp and gold; each rank gained gives 5 swords)
+// and to the team that played (each member's exp), and a reward drawn from the same row: a gear of
+// a grade drawn by the row's grade chances, else the row's goods; its clear time is kept
+// (Adventure.cs, the stage map's stars). A stage lost pays nothing.
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
@@ -13,6 +13,8 @@ namespace GameServer
 	{
 		// As the client's ClientDataManager.ItemMaxGrade: the grades of the fProbItem columns.
 		private const int GearGradeMax = 6;
+		// As the client's ClientDataManager.SowrdTicketLevelUpValue: the swords each rank gained gives.
+		private const int RankUpSwords = 5;
 
 		private readonly Random dungeonRandom_ = new Random(40002);
 
@@ -46,7 +48,10 @@ namespace GameServer
 				int exp = IntCell(reward, "nExp");
 				int gold = IntCell(reward, "nGold");
 				account.Gold += gold;
+				Regenerate(account);
+				int rank = RankLevel(account.RankExp);
 				account.RankExp += exp;
+				account.Swords += RankUpSwords * (RankLevel(account.RankExp) - rank);
 				foreach (Monster monster in TeamMonsters(account, Field(request, "MonIDList")))
 				{
 					monster.Exp += exp;
