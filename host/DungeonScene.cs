@@ -39,6 +39,7 @@ public static partial class Scenes
 
 		dungeon.m_DungeonPlayEvent = Panel<DungeonPlayEvent>(dungeon.m_UIAc, "ui/ui_dungeon/ui_dungeon_play/Panel_Dungeon_Play_UI");
 		dungeon.m_AdventureResultEvent = Panel<AdventureResultEvent>(dungeon.m_UIAc, "ui/ui_dungeon/ui_dungeon_result/Panel_Adventure_Result_UI");
+		dungeon.m_InfinityResultEvent = Panel<InfinityResultEvent>(dungeon.m_UIAc, "ui/ui_dungeon/ui_dungeon_result/Panel_Infinity_Result_UI");
 		dungeon.m_GamePauseEvent = Panel<GamePauseEvent>(dungeon.m_UIPopupAc, "ui/ui_dungeon/ui_dungeon_play/Panel_Game_Pause_UI");
 		dungeon.m_RewardBoxEffect = Panel<UIRewardBoxEffect>(dungeon.m_UIPopupAc, "ui/ui_common/ui_common_reward_panel/UIRewardBox");
 		dungeon.m_RewardTokenInfo = Panel<UIRewardTokenInfo>(dungeon.m_UIPopupAc, "ui/ui_common/ui_common_reward_panel/Panel_Reward_Token_Info_UI");

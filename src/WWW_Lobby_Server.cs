@@ -2712,24 +2712,93 @@ public class WWW_Lobby_Server : MonoBehaviour
 		LobbySceneScriptManager.Instance.m_DungeonSelectEvent.RespStageGroupReward();
 	}
 	
+	/// <summary>
+	/// message: {"ticket"}. Sets the time attack mode and opens its team setup.
+	/// </summary>
 	private void SetTimeAttackInfo( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "time attack" );
+		MagiDebug.Log("SetTimeAttackInfo");
+		
+		if( result.ContainsKey("message") && result["message"] != null )
+		{
+			Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+			
+			int ticket = 0;
+			if( hashtable_message.ContainsKey("ticket") && hashtable_message["ticket"] != null && int.TryParse( hashtable_message["ticket"].ToString(), out ticket ) )
+				ClientDataManager.Instance.OwnTimeAttackTicket = ticket;
+		}
+		
+		ClientDataManager.Instance.SelectGameMode = ClientDataManager.GameMode.TimeAttackMode;
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( false );
+		LobbySceneScriptManager.Instance.OpenGameReady();
 	}
 	
+	/// <summary>
+	/// message: {"used_option", "used_gold", "issue_key"}, as the adventure entry.
+	/// </summary>
 	private void SetTimeAttackEnter( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "time attack" );
+		MagiDebug.Log("SetTimeAttackEnter");
+		
+		SetEventDungeonEnter( result, ClientDataManager.GameMode.TimeAttackMode );
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( false );
+		LobbySceneScriptManager.Instance.m_GameReadyEvent.RespTimeAttackConnect();
 	}
 	
+	/// <summary>
+	/// message: {"ticket", "dayofweek"} (1 Monday … 7 Sunday). Sets the boss attack mode and opens the boss day frame.
+	/// </summary>
 	private void SetBossAttackInfo( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "boss attack" );
+		MagiDebug.Log("SetBossAttackInfo");
+		
+		if( result.ContainsKey("message") && result["message"] != null )
+		{
+			Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+			
+			int ticket = 0;
+			if( hashtable_message.ContainsKey("ticket") && hashtable_message["ticket"] != null && int.TryParse( hashtable_message["ticket"].ToString(), out ticket ) )
+				ClientDataManager.Instance.BossAttackTicket = ticket;
+			int dayofweek = 0;
+			if( hashtable_message.ContainsKey("dayofweek") && hashtable_message["dayofweek"] != null && int.TryParse( hashtable_message["dayofweek"].ToString(), out dayofweek ) )
+				ClientDataManager.Instance.BossAttackDay = dayofweek;
+		}
+		
+		ClientDataManager.Instance.SelectGameMode = ClientDataManager.GameMode.BossAttackMode;
+		LobbySceneScriptManager.Instance.m_EventDungeonSelectEvent.OpenBossAttackFrame();
 	}
 	
+	/// <summary>
+	/// message: {"used_option", "used_gold", "issue_key"}, as the adventure entry.
+	/// </summary>
 	private void SetBossAttackEnter( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "boss attack" );
+		MagiDebug.Log("SetBossAttackEnter");
+		
+		SetEventDungeonEnter( result, ClientDataManager.GameMode.BossAttackMode );
+		ClientDataManager.Instance.BossAttackTicket--;
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( false );
+		LobbySceneScriptManager.Instance.m_GameReadyEvent.RespBossAttackConnect();
+	}
+	
+	private void SetEventDungeonEnter( Hashtable result, ClientDataManager.GameMode mode )
+	{
+		if( result.ContainsKey("message") && result["message"] != null )
+		{
+			Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+			
+			if( hashtable_message.ContainsKey("used_option") && hashtable_message["used_option"] != null )
+				BattleItemManager.Instance.RespBattleItemState( mode, (ArrayList)hashtable_message["used_option"] );
+			
+			int used_gold = 0;
+			if( hashtable_message.ContainsKey("used_gold") && hashtable_message["used_gold"] != null && int.TryParse( hashtable_message["used_gold"].ToString(), out used_gold ) )
+				GoodsManager.Instance.AddGoodsValue( ItemType.Type_Gold, -used_gold );
+			
+			if( hashtable_message.ContainsKey("issue_key") && hashtable_message["issue_key"] != null )
+				ClientDataManager.Instance.IssueCode = hashtable_message["issue_key"].ToString();
+		}
 	}
 	
 	private void SetArenaInfo( Hashtable result, params object[] param )
@@ -2762,14 +2831,75 @@ public class WWW_Lobby_Server : MonoBehaviour
 		throw new NotImplementedException( "arena" );
 	}
 	
+	/// <summary>
+	/// message: {"infinite": the account's floor, "friend_list": the friends as SetFriendHash reads
+	/// them, each with its floor}. Opens the tower.
+	/// </summary>
 	private void SetInfinityInfo( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "infinity" );
+		MagiDebug.Log("SetInfinityInfo");
+		
+		if( result.ContainsKey("message") && result["message"] != null )
+		{
+			Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+			
+			int floor = 0;
+			if( hashtable_message.ContainsKey("infinite") && hashtable_message["infinite"] != null && int.TryParse( hashtable_message["infinite"].ToString(), out floor ) )
+				ClientDataManager.Instance.InfinityFloor = floor;
+			
+			if( hashtable_message.ContainsKey("friend_list") && hashtable_message["friend_list"] != null )
+			{
+				Hashtable friendHash = new Hashtable();
+				friendHash.Add( "message", MiniJsonExtensions.toJson( (ArrayList)hashtable_message["friend_list"] ) );
+				ClientDataManager.Instance.Clear_Game_Friend_List();
+				ClientDataManager.Instance.SetFriendHash( friendHash );
+			}
+		}
+		
+		// From the side menu (param[0] true: the floor is open at the player's rank) straight to the
+		// team setup of the refreshed floor's stage; else the tower.
+		if( param != null && param.Length > 0 && (bool)param[0] )
+		{
+			InfinityTableManager.STable infinityTable = null;
+			if( InfinityTableManager.Instance.FindTable( ClientDataManager.Instance.InfinityFloor, out infinityTable ) )
+				ClientDataManager.Instance.SelectedStage = infinityTable.stageID;
+			
+			LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( false );
+			System.Action goToGameReady = delegate
+			{
+				LobbySceneScriptManager.Instance.OpenGameReady( false );
+			};
+			LobbySceneScriptManager.Instance.SetCameraFade( goToGameReady );
+			return;
+		}
+		
+		LobbySceneScriptManager.Instance.m_InfinityEvent.OpenInfinity();
 	}
 	
+	/// <summary>
+	/// message: {"used_option": [battle item types paid], "used_gold", "issue_key"}, as the adventure entry.
+	/// </summary>
 	private void SetInfinityEnter( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "infinity" );
+		MagiDebug.Log("SetInfinityEnter");
+		
+		if( result.ContainsKey("message") && result["message"] != null )
+		{
+			Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+			
+			if( hashtable_message.ContainsKey("used_option") && hashtable_message["used_option"] != null )
+				BattleItemManager.Instance.RespBattleItemState( ClientDataManager.GameMode.InfinityMode, (ArrayList)hashtable_message["used_option"] );
+			
+			int used_gold = 0;
+			if( hashtable_message.ContainsKey("used_gold") && hashtable_message["used_gold"] != null && int.TryParse( hashtable_message["used_gold"].ToString(), out used_gold ) )
+				GoodsManager.Instance.AddGoodsValue( ItemType.Type_Gold, -used_gold );
+			
+			if( hashtable_message.ContainsKey("issue_key") && hashtable_message["issue_key"] != null )
+				ClientDataManager.Instance.IssueCode = hashtable_message["issue_key"].ToString();
+		}
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( false );
+		LobbySceneScriptManager.Instance.m_GameReadyEvent.RespInfinityConnect();
 	}
 	
 	private void SetExpeditionCheck( Hashtable result, params object[] param )

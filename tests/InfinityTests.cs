@@ -1,0 +1,168 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The infinity tower from the host's start: a new account at rank 10 (the tower opens at rank
+/// 10, floor 1 at level 10, floor 2 at 12) opens the tower at its floor, is refused a locked
+/// floor and clears floor 1 on auto play with team 4.
+/// </summary>
+public class InfinityTests : IDisposable
+{
+	private const string Tower = "Panel_Infinity_UI(Clone)";
+	private const string Floor = Tower + "/FloorInfo";
+
+	public void Dispose()
+	{
+		ClientDataManager.Instance = new ClientDataManager();
+	}
+
+	private static GameServer.Account Account(Harness h)
+	{
+		return h.Server.Accounts.Find(ClientDataManager.Instance.account_ID);
+	}
+
+	private static void Tap(Shell shell, string path)
+	{
+		Assert.Equal(string.Empty, shell.Execute("tap " + path));
+		Engine.Run(1f);
+	}
+
+	private static string Text(string path)
+	{
+		return GameObject.Find(path).GetComponent<UILabel>().text;
+	}
+
+	/// <summary>A new account at rank 10, with setup's changes, signed in again.</summary>
+	private static Shell Lobby(Harness h, string nickName, Action<GameServer.Account> setup)
+	{
+		ClientDataManager.Instance = new ClientDataManager();
+		Shell shell = Shell.Start(h.Settings);
+		Assert.True(Harness.RunUntil(() => Harness.Shown("NickNameInput"), 40f));
+		shell.Execute("type NickNameInput " + nickName);
+		Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
+		lock (h.Server.Accounts)
+		{
+			Account(h).RankExp = 950;
+			if (setup != null)
+				setup(Account(h));
+		}
+		return Restart(h);
+	}
+
+	private static Shell Restart(Harness h)
+	{
+		ClientDataManager.Instance = new ClientDataManager();
+		Shell shell = Shell.Start(h.Settings);
+		Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
+		return shell;
+	}
+
+	private static void OpenTower(Shell shell)
+	{
+		Tap(shell, "InfinityMode");
+		Tap(shell, "EnterBtn");
+		Assert.True(Harness.RunUntil(() => Harness.Shown(Floor + "/Title"), 10f));
+	}
+
+	[Fact]
+	public void TheTowerOpensAtTheAccountsFloorWithItsBossRewardAndFriends()
+	{
+		using (Harness h = new Harness())
+		{
+			Shell shell = Lobby(h, "Ivo", a =>
+			{
+				a.InfinityFloor = 2;
+				GameServer.Account ashwin = h.Server.Accounts.FindByNickName("Ashwin");
+				ashwin.InfinityFloor = 2;
+				a.Friends[ashwin.AccountId] = DateTime.MinValue;
+			});
+			OpenTower(shell);
+			string screen = shell.Execute("show");
+			Console.WriteLine(screen);
+			Assert.Single(h.Server.Log.FindAll(l => l == "/infinite 51003"));
+
+			// Floor 1 cleared, floor 2 current (selected, scrolled to: 0.75 of five floors), floor 3 on locked.
+			Assert.Contains("Title  \"Floor 1\"\n                Cleared  \"Cleared\"", screen);
+			Assert.Equal(3, screen.Split(new string[] { "Lock  sprite:infinity_lock" }, StringSplitOptions.None).Length - 1);
+			Assert.Equal(0.75f, GameObject.Find(Tower + "/Tower/ScrollBar").GetComponent<UIScrollBar>().value, 3);
+
+			// The current floor's boss, reward and the friend on it; its open level (12) is above rank 10.
+			Assert.Equal("Floor 2", Text(Floor + "/Title"));
+			Assert.Equal("Stone Golem", Text(Floor + "/Boss/Name"));
+			Assert.Equal("Jewels x10", Text(Floor + "/Reward/Goods/Value"));
+			Assert.Equal("Ashwin", Text(Floor + "/Friend/View/List/Grid/FriendItem/Name"));
+			Assert.True(Harness.Shown(Floor + "/EnterBtn"));
+			Assert.Equal("Opens at Lv 12", Text(Floor + "/EnterBtn/Label"));
+			Assert.Contains("EnterBtn  sprite:btn_enter  [disabled]", screen);
+		}
+	}
+
+	[Fact]
+	public void ALockedFloorRefusesToEnter()
+	{
+		using (Harness h = new Harness())
+		{
+			Shell shell = Lobby(h, "Lux", null);
+			OpenTower(shell);
+			Tap(shell, "Tower/List/Grid/Floor#3");
+			Assert.True(Harness.RunUntil(() => Harness.Shown(Floor + "/Title") && Text(Floor + "/Title") == "Floor 3", 10f));
+			string screen = shell.Execute("show");
+			Console.WriteLine(screen);
+			Assert.Contains("Lv.9", screen);
+			Assert.False(Harness.Shown(Floor + "/EnterBtn"));
+			Assert.Equal("no active object: FloorInfo/EnterBtn\n", shell.Execute("tap FloorInfo/EnterBtn"));
+			Engine.Run(2f);
+			Assert.Empty(h.Server.Log.FindAll(l => l == "/infinite 51001"));
+			Assert.Equal(1, Account(h).InfinityFloor);
+		}
+	}
+
+	[Fact]
+	public void ClearingTheCurrentFloorOnAutoPlayMovesTheTowerToTheNextFloor()
+	{
+		using (Harness h = new Harness())
+		{
+			Shell shell = Lobby(h, "Rey", a =>
+			{
+				for (int s = 0; s < 3; s++)
+					a.Teams[3, s] = a.Teams[0, s];
+			});
+			OpenTower(shell);
+			Assert.Equal("Floor 1", Text(Floor + "/Title"));
+			Tap(shell, "FloorInfo/EnterBtn");
+			Assert.True(Harness.RunUntil(() => Harness.Shown("Panel_GameReady_UI(Clone)"), 10f));
+			Console.WriteLine(shell.Execute("show"));
+			Tap(shell, "FreeStartBtn");
+			Assert.True(Harness.RunUntil(() => Harness.Shown("Panel_Infinity_Result_UI/Icons/BackBtn"), 240f));
+			Engine.Run(3f);
+			Console.WriteLine(shell.Execute("show"));
+			Assert.Equal(2, Account(h).InfinityFloor);
+			Tap(shell, "BackBtn");
+			Assert.True(Harness.RunUntil(() => Harness.Shown(Floor + "/Title"), 40f));
+			Assert.Equal("Floor 2", Text(Floor + "/Title"));
+			Console.WriteLine(shell.Execute("show"));
+
+			// The floor stays after a restart.
+			shell = Restart(h);
+			OpenTower(shell);
+			Assert.Equal("Floor 2", Text(Floor + "/Title"));
+			Assert.Equal(2, ClientDataManager.Instance.InfinityFloor);
+		}
+	}
+
+	[Fact]
+	public void TheLobbySideMenuEntersTheOpenFloorsTeamSetup()
+	{
+		using (Harness h = new Harness())
+		{
+			Shell shell = Lobby(h, "Sia", null);
+			Tap(shell, "InfinityMode");
+			Tap(shell, "SideEnterBtn");
+			Assert.True(Harness.RunUntil(() => Harness.Shown("Panel_GameReady_UI(Clone)/Start/Free/FreeStartBtn"), 10f));
+			Assert.Single(h.Server.Log.FindAll(l => l == "/infinite 51003"));
+			Assert.Equal(201, ClientDataManager.Instance.SelectedStage);
+			Console.WriteLine(shell.Execute("show"));
+		}
+	}
+}
