@@ -2,7 +2,9 @@
 // battle's managers and camera, the HUD, pause, result and common popups, and the stage's map.
 // The map is plain: one section per step of the stage table, each an entrance, a trigger box that
 // starts its enemies, the enemy points of the step's spawn pattern (the last section's boss among
-// them) and an exit.
+// them) and an exit; a match (arena, expedition) has one section with the two teams' points, the
+// time attack its entrance and a hub with the points of its waves, the boss attack a point past
+// the trigger for each boss of the day.
 using System.IO;
 using UnityEngine;
 
@@ -13,6 +15,8 @@ public static partial class Scenes
 	private const float TriggerZ = 8f;
 	private const float EnemyZ = 14f;
 	private const float ExitZ = 24f;
+	// Seconds a boss of the boss attack takes to come out once its turn comes.
+	private const float BossRespawnDelay = 2f;
 
 	private static void BuildDungeon()
 	{
@@ -40,6 +44,12 @@ public static partial class Scenes
 		dungeon.m_DungeonPlayEvent = Panel<DungeonPlayEvent>(dungeon.m_UIAc, "ui/ui_dungeon/ui_dungeon_play/Panel_Dungeon_Play_UI");
 		dungeon.m_AdventureResultEvent = Panel<AdventureResultEvent>(dungeon.m_UIAc, "ui/ui_dungeon/ui_dungeon_result/Panel_Adventure_Result_UI");
 		dungeon.m_InfinityResultEvent = Panel<InfinityResultEvent>(dungeon.m_UIAc, "ui/ui_dungeon/ui_dungeon_result/Panel_Infinity_Result_UI");
+		dungeon.m_TimeAttackResultEvent = Panel<TimeAttackResultEvent>(dungeon.m_UIAc, "ui/ui_dungeon/ui_dungeon_result/Panel_TimeAttack_Result_UI");
+		dungeon.m_BossAttackResultEvent = Panel<BossAttackResultEvent>(dungeon.m_UIAc, "ui/ui_dungeon/ui_dungeon_result/Panel_BossAttack_Result_UI");
+		dungeon.m_ArenaPlayEvent = Panel<ArenaPlayEvent>(dungeon.m_UIAc, "ui/ui_dungeon/ui_dungeon_play/Panel_Arena_Play_UI");
+		dungeon.m_ExpeditionPlayEvent = Panel<ExpeditionPlayEvent>(dungeon.m_UIAc, "ui/ui_dungeon/ui_dungeon_play/Panel_Expedition_Play_UI");
+		dungeon.m_ExpeditionResultEvent = Panel<ExpeditionResultEvent>(dungeon.m_UIAc, "ui/ui_dungeon/ui_dungeon_result/Panel_Expedition_Result_UI");
+		dungeon.m_ArenaResultEvent = Panel<ArenaResultEvent>(dungeon.m_UIAc, "ui/ui_dungeon/ui_dungeon_result/Panel_Arena_Result_UI");
 		dungeon.m_GamePauseEvent = Panel<GamePauseEvent>(dungeon.m_UIPopupAc, "ui/ui_dungeon/ui_dungeon_play/Panel_Game_Pause_UI");
 		dungeon.m_RewardBoxEffect = Panel<UIRewardBoxEffect>(dungeon.m_UIPopupAc, "ui/ui_common/ui_common_reward_panel/UIRewardBox");
 		dungeon.m_RewardTokenInfo = Panel<UIRewardTokenInfo>(dungeon.m_UIPopupAc, "ui/ui_common/ui_common_reward_panel/Panel_Reward_Token_Info_UI");
@@ -64,6 +74,11 @@ public static partial class Scenes
 			return;
 
 		GameObject map = Child(root, "Map");
+		if (stage.category == StageTableManager.Category.PVP33 || stage.category == StageTableManager.Category.PVP_TEST || stage.category == StageTableManager.Category.EXPEDITION)
+		{
+			BuildMatchMap(map, game);
+			return;
+		}
 		for (int s = 0; s < stage.sectionNum; s++)
 		{
 			bool last = s == stage.sectionNum - 1;
@@ -73,9 +88,19 @@ public static partial class Scenes
 			game.sectionList.Add(go.AddComponent<Section>());
 
 			Point(go, "Entrance", RespawnType.Type_Entrance, 0, 0f, 0f);
+			if (stage.category == StageTableManager.Category.TIME_ATTACK)
+			{
+				TimeAttack(go, PatternKinds(stage, s), root.GetComponent<DungeonSceneScriptManager>());
+				continue;
+			}
 			BoxCollider box = Point(go, "Trigger", RespawnType.Type_Respawn_Trigger, 0, 0f, TriggerZ).gameObject.AddComponent<BoxCollider>();
 			box.isTrigger = true;
 			box.size = new Vector3(20f, 4f, 2f);
+			if (stage.category == StageTableManager.Category.BOSS_ATTACK)
+			{
+				BossAttack(go, root.GetComponent<DungeonSceneScriptManager>());
+				continue;
+			}
 
 			int kinds = PatternKinds(stage, s);
 			for (int i = 0; i < kinds * 2; i++)
@@ -91,6 +116,51 @@ public static partial class Scenes
 			}
 			Point(go, "Exit", RespawnType.Type_Exit, 0, 0f, ExitZ);
 		}
+	}
+
+	/// <summary>
+	/// A match (arena, expedition): one section, the player team's entrance and a point for each
+	/// opponent across from it.
+	/// </summary>
+	private static void BuildMatchMap(GameObject map, GameManager game)
+	{
+		GameObject go = Child(map, "Section1");
+		go.SetActive(false);
+		game.sectionList.Add(go.AddComponent<Section>());
+		Point(go, "Entrance", RespawnType.Type_Entrance, 0, 0f, 0f);
+		for (int i = 0; i < 3; i++)
+			Point(go, "Enemy" + (i + 1), RespawnType.Type_Enemy, 0, i * 2f - 2f, EnemyZ);
+	}
+
+	/// <summary>
+	/// The time attack's section past its entrance: the hub, whose points send the waves (two
+	/// normal enemies for each attribute of the pattern, then an elite), and the time attack's HUD.
+	/// </summary>
+	private static void TimeAttack(GameObject section, int kinds, DungeonSceneScriptManager dungeon)
+	{
+		Point(section, "Hub", RespawnType.Type_TimeAttack_Hub, 0, 0f, TriggerZ);
+		for (int i = 0; i < kinds * 2; i++)
+			Point(section, "Normal" + (i + 1), RespawnType.Type_TimeAttack_Normal, 0, (i % kinds) * 2f - kinds + 1f, EnemyZ + (i / kinds) * 2f);
+		Point(section, "Elite", RespawnType.Type_TimeAttack_Elit, 1, 0f, EnemyZ + 4f);
+		dungeon.m_TimeAttackEvent = Panel<TimeAttackPlayEvent>(dungeon.m_UIAc, "ui/ui_dungeon/ui_dungeon_play/Panel_TimeAttack_Play_UI");
+	}
+
+	/// <summary>
+	/// The boss attack's bosses past the trigger: a point for each boss of the day, one after the
+	/// other (GameManager gives them the day's bosses), and the HUD's gauges, one a boss.
+	/// </summary>
+	private static void BossAttack(GameObject section, DungeonSceneScriptManager dungeon)
+	{
+		BossAttackTableManager.STable day;
+		int count = BossAttackTableManager.Instance.FindTable(ClientDataManager.Instance.BossAttackDay, out day) ? Mathf.Max(1, day.bossIDList.Count) : 1;
+		for (int i = 0; i < count; i++)
+			Point(section, "Boss" + (i + 1), i < count - 1 ? RespawnType.Type_Middle_Boss : RespawnType.Type_Boss, i, 0f, EnemyZ + i * 2f).respawnDelayTime = BossRespawnDelay;
+
+		dungeon.m_BossAttackEvent = Panel<BossAttackPlayEvent>(dungeon.m_UIAc, "ui/ui_dungeon/ui_dungeon_play/Panel_BossAttack_Play_UI");
+		UIBossAttackGauge[] gauges = dungeon.m_BossAttackEvent.bossGaugeGroup;
+		for (int i = count; i < gauges.Length; i++)
+			gauges[i].gaugeSl.gameObject.SetActive(false);
+		System.Array.Resize(ref dungeon.m_BossAttackEvent.bossGaugeGroup, Mathf.Min(count, gauges.Length));
 	}
 
 	private static int PatternKinds(StageTableManager.CTable stage, int section)

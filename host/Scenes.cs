@@ -184,6 +184,8 @@ public static partial class Scenes
 			Panel(ClientDataManager.Panel_Type.Panel_Dungeon_Select, "ui/ui_lobby/ui_lobby_adventureselect/Panel_DungeonSelect_UI", false),
 			Panel(ClientDataManager.Panel_Type.Panel_GameReady, "ui/ui_lobby/ui_lobby_gameready/Panel_GameReady_UI", false),
 			Panel(ClientDataManager.Panel_Type.Panel_Infinity, "ui/ui_lobby/ui_lobby_infinity/Panel_Infinity_UI", false),
+			Panel(ClientDataManager.Panel_Type.Panel_Arena, "ui/ui_lobby/ui_lobby_arena/Panel_Arena_UI", false),
+			Panel(ClientDataManager.Panel_Type.Panel_Expedition, "ui/ui_lobby/ui_lobby_expedition/Panel_Expedition_UI", false),
 			Panel(ClientDataManager.Panel_Type.Panel_EventDungeonSelect, "ui/ui_lobby/ui_lobby_eventselect/Panel_EventDungeonSelect_UI", false),
 		};
 	}

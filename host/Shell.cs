@@ -58,9 +58,13 @@ public class Shell
 		}
 	}
 
+	// The modal layer while show runs, for the objects it covers.
+	private static GameObject shownBlocker_;
+
 	private static string Show()
 	{
 		StringBuilder sb = new StringBuilder("scene: " + Application.loadedLevelName + "\n");
+		shownBlocker_ = TopBlocker();
 		foreach (GameObject go in Engine.AllObjects())
 		{
 			if (ReferenceEquals(go.transform.parent, null) && go.activeInHierarchy)
@@ -112,7 +116,7 @@ public class Shell
 		}
 		else if (Tappable(go))
 		{
-			line.Append("  [tap]");
+			line.Append(shownBlocker_ != null && Depth(go) < Depth(shownBlocker_) ? "  [covered]" : "  [tap]");
 			any = true;
 		}
 		return any;
@@ -151,10 +155,41 @@ public class Shell
 		string error = FindOne(path, out go);
 		if (error != null)
 			return error;
+		GameObject blocker = TopBlocker();
+		if (blocker != null && Depth(go) < Depth(blocker))
+			return "covered by " + Engine.PathOf(blocker) + "\n";
 		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 		return string.Empty;
+	}
+
+	/// <summary>
+	/// NGUI hands a touch to the topmost collider under it: the active full-screen collider widget
+	/// (a BoxCollider beside a UIWidget, as a modal layer holds) on the deepest panel takes a tap on
+	/// an object whose own panel lies below that depth. Null when no such layer is up.
+	/// </summary>
+	private static GameObject TopBlocker()
+	{
+		GameObject top = null;
+		int topDepth = int.MinValue;
+		foreach (GameObject go in Engine.AllObjects())
+		{
+			BoxCollider box = go.GetComponent<BoxCollider>();
+			if (box != null && box.enabled && !box.isTrigger && go.activeInHierarchy && go.GetComponent<UIWidget>() != null && Depth(go) > topDepth)
+			{
+				top = go;
+				topDepth = Depth(go);
+			}
+		}
+		return top;
+	}
+
+	/// <summary>The depth of the nearest panel at or above the object (0 for none).</summary>
+	private static int Depth(GameObject go)
+	{
+		UIPanel panel = go.GetComponentInParent<UIPanel>();
+		return panel != null ? panel.depth : 0;
 	}
 
 	/// <summary>

@@ -92,9 +92,13 @@ public class CharacterManager : MonoBehaviour
 		get { return activePlayer_ != null ? activePlayer_.UID : Guid.Empty; }
 	}
 
+	/// <summary>
+	/// The opponent on the field in a match (GameManager sets it).
+	/// </summary>
 	public Character ActiveEnemy
 	{
 		get { return activeEnemy_; }
+		set { activeEnemy_ = value; }
 	}
 
 	public Guid ActiveEnemyUID

@@ -780,6 +780,13 @@ public class ClientDataManager
         m_nInfinity_Cur_Floor = nInfinite;
     }
 
+    if (hashTable.ContainsKey("expedition"))
+      int.TryParse(hashTable["expedition"].ToString(), out nExpeditionLv);
+    if (hashTable.ContainsKey("expedition_count"))
+      int.TryParse(hashTable["expedition_count"].ToString(), out resetCount);
+    m_nSelectExpedition_Lv = nExpeditionLv;
+    m_ExpeditionResetCount = resetCount;
+
     if (hashTable.ContainsKey("free_lottery_char_diff_time"))
     {
       DateTime.TryParse(hashTable["free_lottery_char_diff_time"].ToString(), out nItemLotteryTime);

@@ -14,6 +14,12 @@ using System.Collections.Generic;
 /// The section's trigger starts its enemy groups; once they are all dead the team walks to the
 /// exit and the next step's section follows. The last section cleared is a Success, the whole team
 /// dead a Fail; either goes to the HUD's SetGameResult.
+///
+/// A match stage (arena, expedition: IsMatchStage) has one section, with player and enemy points
+/// and no trigger: the opponent's team (ClientDataManager.GetEnemyTeamList) loads with the
+/// player's, stands at the enemy points and fights as AI enemies, one on the field at a time as
+/// the player's heroes do (CharacterManager.ActiveEnemy; a fallen one hands over to the next).
+/// The whole enemy team dead is a Success; the player's team dead or the mode's time over a Fail.
 /// </summary>
 public class GameManager : MonoBehaviour
 {
@@ -80,6 +86,13 @@ public class GameManager : MonoBehaviour
 	private List<RespawnPoint> playerPointList = new List<RespawnPoint>();
 	private List<RespawnPoint> enemyPointList = new List<RespawnPoint>();
 	private List<RespawnPoint> respawnTriggerPointList = new List<RespawnPoint>();
+	// Boss attack: the points of the day's bosses, in the order they come out.
+	private List<RespawnPoint> bossPointList = new List<RespawnPoint>();
+
+	/// <summary>
+	/// Seconds a boss attack lasts; the bosses not all down by then lose it.
+	/// </summary>
+	public float bossAttackTimeLimit = 180.0f;
 
 	/// <summary>
 	/// Skill table ID to the Time.time its cooldown started.
@@ -137,6 +150,20 @@ public class GameManager : MonoBehaviour
 	{
 		Time.timeScale = 1.0f;
 		StartCoroutine("StartStage");
+	}
+
+	/// <summary>
+	/// The stage is a fight against another player's team (arena, expedition).
+	/// </summary>
+	public bool IsMatchStage
+	{
+		get
+		{
+			if(StageManager.Instance == null || StageManager.Instance.stageTable == null)
+				return false;
+			StageTableManager.Category category = StageManager.Instance.stageTable.category;
+			return category.Equals(StageTableManager.Category.PVP33) || category.Equals(StageTableManager.Category.PVP_TEST) || category.Equals(StageTableManager.Category.EXPEDITION);
+		}
 	}
 
 	public State GetState()
@@ -306,6 +333,9 @@ public class GameManager : MonoBehaviour
 		while(StageManager.Instance == null || StageManager.Instance.stageTable == null || !ClientDataManager.Instance.Check_Load_Table_Dungeon_UI())
 			yield return null;
 
+		if(StageManager.Instance.stageTable.category.Equals(StageTableManager.Category.BOSS_ATTACK))
+			SetBossAttackBosses(StageManager.Instance.stageTable);
+
 		// Time attack preloads its enemies first; its pooling calls LoadingWaitNextState.
 		if(StageManager.Instance.stageTable.category.Equals(StageTableManager.Category.TIME_ATTACK))
 			StartCoroutine(DungeonSceneScriptManager.Instance.m_TimeAttackEvent.LoadCharacterPooling());
@@ -318,20 +348,32 @@ public class GameManager : MonoBehaviour
 		List<ClientDataManager.Mon_Info> team = new List<ClientDataManager.Mon_Info>();
 		ClientDataManager.Instance.GetMyTeamList(ref team);
 
+		// A match loads the opponent's team too, as enemies.
+		List<ClientDataManager.Mon_Info> enemyTeam = new List<ClientDataManager.Mon_Info>();
+		if(IsMatchStage)
+			ClientDataManager.Instance.GetEnemyTeamList(ref enemyTeam);
+
 		int loaded = 0;
-		for(int i = 0; i < team.Count; i++)
+		for(int i = 0; i < team.Count + enemyTeam.Count; i++)
 		{
-			ClientDataManager.Mon_Info info = team[i];
+			bool isEnemy = i >= team.Count;
+			ClientDataManager.Mon_Info info = isEnemy ? enemyTeam[i - team.Count] : team[i];
 			Magi.LoadAssetbundle.LoadPrefabComplateCB cb = delegate(string tableName, GameObject o, System.Guid uid, string name, object[] param)
 			{
-				SpawnPlayer(o, info);
+				SpawnPlayer(o, info, isEnemy ? CharacterTeam.Type_MatchEnemy : CharacterTeam.Type_Player);
 				loaded++;
 			};
 			CharacterManager.Instance.LoadFromTable(info.nTableID, info.guid, info.wszName, cb);
 		}
 
-		while(loaded < team.Count)
+		while(loaded < team.Count + enemyTeam.Count)
 			yield return null;
+
+		List<Character> enemies = CharacterManager.Instance.Battle_Enemy;
+		enemies.Sort(delegate(Character a, Character b) { return enemyTeam.FindIndex(m => m.guid.Equals(a.UID)).CompareTo(enemyTeam.FindIndex(m => m.guid.Equals(b.UID))); });
+		// The HUD's icons (the expedition's) read the opponent to come on the field as soon as it
+		// opens, before the section brings it on.
+		CharacterManager.Instance.ActiveEnemy = enemies.Find(c => c.CheckCharacterAlive);
 
 		// The team keeps its slot order; the first is the active hero, the others wait off the
 		// field.
@@ -354,7 +396,10 @@ public class GameManager : MonoBehaviour
 		DungeonSceneScriptManager.Instance.m_DungeonPlayEvent.OnLoadComplate(true);
 	}
 
-	private void SpawnPlayer(GameObject prefab, ClientDataManager.Mon_Info info)
+	/// <summary>
+	/// A team member as a character of the given side (an opponent's off the field until its turn).
+	/// </summary>
+	private void SpawnPlayer(GameObject prefab, ClientDataManager.Mon_Info info, CharacterTeam teamType)
 	{
 		if(prefab == null)
 			return;
@@ -367,14 +412,23 @@ public class GameManager : MonoBehaviour
 		character.Name = info.wszName;
 		character.MonID = info.nMonID;
 		character.tableID = info.nTableID;
-		character.teamType = CharacterTeam.Type_Player;
+		character.teamType = teamType;
 		character.level = info.nLevel;
 		character.SetStatus(info);
 		character.InitCharacterState();
+		// The expedition carries each member's HP left (percent) from fight to fight.
+		if(StageManager.Instance.stageTable.category.Equals(StageTableManager.Category.EXPEDITION))
+			character.HP = Mathf.CeilToInt(character.maxHP * info.nBattleHP / 100f);
 		go.GetComponent<AICharacter>().enabled = false;
 		go.GetComponent<PlayerController>().enabled = false;
 
-		CharacterManager.Instance.Battle_Player.Add(character);
+		if(teamType.Equals(CharacterTeam.Type_Player))
+		{
+			CharacterManager.Instance.Battle_Player.Add(character);
+			return;
+		}
+		character.SetActive(false);
+		CharacterManager.Instance.Battle_Enemy.Add(character);
 	}
 
 	/// <summary>
@@ -437,6 +491,8 @@ public class GameManager : MonoBehaviour
 			case RespawnType.Type_Normal:
 			case RespawnType.Type_Special:
 			case RespawnType.Type_Epic:
+			case RespawnType.Type_TimeAttack_Normal:
+			case RespawnType.Type_TimeAttack_Elit:
 				point.CreateCharacter(types[normal % types.Count]);
 				normal++;
 				enemyPoints.Add(point);
@@ -451,6 +507,19 @@ public class GameManager : MonoBehaviour
 
 		while(!enemyPoints.TrueForAll(p => p.RespawnActive))
 			yield return null;
+
+		StartEventDungeon(enemyPoints);
+
+		// A match's opponents stand at the enemy points, the first living one on the field.
+		if(IsMatchStage)
+		{
+			List<Character> enemies = CharacterManager.Instance.Battle_Enemy;
+			for(int i = 0; i < enemies.Count && enemyPointList.Count > 0; i++)
+				enemies[i].Warp(enemyPointList[i % enemyPointList.Count]);
+			Character first = enemies.Find(c => c != null && c.CheckCharacterAlive);
+			if(first != null)
+				ChangeActiveEnemy(first);
+		}
 
 		DungeonSceneScriptManager.Instance.m_DungeonPlayEvent.UpdateStageStep();
 		sectionReady_ = true;
@@ -485,6 +554,8 @@ public class GameManager : MonoBehaviour
 	/// </summary>
 	public bool CheckSectionClear()
 	{
+		if(sectionReady_ && gameSection_ != null && IsMatchStage)
+			return CharacterManager.Instance.CheckStageClear();
 		if(!sectionReady_ || gameSection_ == null || currentRespawnTriggerPoint == null)
 			return false;
 
@@ -535,6 +606,16 @@ public class GameManager : MonoBehaviour
 			return;
 		}
 
+		if(IsMatchStage && IsMatchTimeOver())
+		{
+			state_ = State.Fail;
+			StartCoroutine(SendResult(false));
+			return;
+		}
+
+		if(UpdateEventDungeon())
+			return;
+
 		if(!CheckSectionClear())
 			return;
 
@@ -552,6 +633,132 @@ public class GameManager : MonoBehaviour
 			StageManager.Instance.NextStep();
 			DungeonSceneScriptManager.Instance.m_DungeonPlayEvent.OnLoadComplate(true);
 		}
+	}
+
+	/// <summary>
+	/// The arena's or expedition's countdown has run out.
+	/// </summary>
+	private bool IsMatchTimeOver()
+	{
+		DungeonSceneScriptManager dungeon = DungeonSceneScriptManager.Instance;
+		return (dungeon.m_ArenaPlayEvent != null && dungeon.m_ArenaPlayEvent.IsTimeOver) || (dungeon.m_ExpeditionPlayEvent != null && dungeon.m_ExpeditionPlayEvent.IsTimeOver);
+	}
+
+	/// <summary>
+	/// Boss attack: the bosses of the day (bossattack.txt) take the stage's boss places, the last
+	/// as its boss and the ones before it as its middle bosses (the map has a point for each).
+	/// </summary>
+	private void SetBossAttackBosses(StageTableManager.CTable stage)
+	{
+		BossAttackTableManager.STable day;
+		if(BossAttackTableManager.Instance == null || !BossAttackTableManager.Instance.FindTable(ClientDataManager.Instance.BossAttackDay, out day) || day.bossIDList.Count == 0)
+			return;
+
+		List<int> bosses = day.bossIDList;
+		stage.bossID = bosses[bosses.Count - 1];
+		int[] middle = new int[stage.middleBossIDGroup.Length];
+		for(int i = 0; i < middle.Length; i++)
+			middle[i] = bosses[Mathf.Min(i, Mathf.Max(0, bosses.Count - 2))];
+		stage.middleBossIDGroup = middle;
+	}
+
+	/// <summary>
+	/// Time attack: the hub sends out its first wave. Boss attack: a gauge for each boss; none is
+	/// the HUD's boss until it comes out.
+	/// </summary>
+	private void StartEventDungeon(List<RespawnPoint> enemyPoints)
+	{
+		switch(StageManager.Instance.stageTable.category)
+		{
+		case StageTableManager.Category.TIME_ATTACK:
+			if(timeAttackHubPoint != null)
+				StartTimeAttackWave(false);
+			break;
+		case StageTableManager.Category.BOSS_ATTACK:
+			bossPointList = enemyPoints.FindAll(p => p.RespawnPointCharacter != null);
+			CharacterManager.Instance.Boss = null;
+			if(DungeonSceneScriptManager.Instance.m_BossAttackEvent != null)
+			{
+				DungeonSceneScriptManager.Instance.m_BossAttackEvent.InitFrame(bossPointList);
+				DungeonSceneScriptManager.Instance.m_BossAttackEvent.SetActive(true);
+			}
+			break;
+		}
+	}
+
+	/// <summary>
+	/// Time attack: the hub's points take their enemies (refill: the fallen ones again, through
+	/// the pool) at full strength for the stage's level, and the hub sends them out group by group.
+	/// </summary>
+	private void StartTimeAttackWave(bool refill)
+	{
+		List<CharacterType> types = SpawnTypes(0);
+		List<RespawnPoint> points = timeAttackHubPoint.nearRespawnPointList;
+		for(int i = 0; i < points.Count; i++)
+		{
+			if(refill)
+			{
+				CharacterPoolManager.Instance.AddCharacterPool(points[i].RespawnPointCharacter);
+				points[i].CreateCharacter(types[i % types.Count]);
+			}
+			if(points[i].RespawnPointCharacter != null)
+				points[i].RespawnPointCharacter.InitCharacterState();
+		}
+		timeAttackHubPoint.StartTimeAttackRespawn();
+	}
+
+	/// <summary>
+	/// Every enemy of the time attack's wave is down and gone from the field.
+	/// </summary>
+	private bool CheckTimeAttackWaveDown()
+	{
+		foreach(RespawnPoint point in timeAttackHubPoint.nearRespawnPointList)
+		{
+			Character character = point.RespawnPointCharacter;
+			if(character == null || character.CheckCharacterAlive || character.gameObject.activeSelf)
+				return false;
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// The event dungeons' own course; true when the sections' course below does not apply. The
+	/// time attack has none: it ends at its time, a success with whatever gold it won, and sends a
+	/// new wave whenever the last is down. The boss attack is lost when its time runs out; the
+	/// boss out on the field is the HUD's boss (its gauge uncovers), none while the next one
+	/// waits to come out.
+	/// </summary>
+	private bool UpdateEventDungeon()
+	{
+		switch(StageManager.Instance.stageTable.category)
+		{
+		case StageTableManager.Category.TIME_ATTACK:
+			if(DungeonSceneScriptManager.Instance.m_TimeAttackEvent.IsTimeOver)
+			{
+				state_ = State.Success;
+				StartCoroutine(SendResult(true));
+				return true;
+			}
+			if(timeAttackHubPoint != null && CheckTimeAttackWaveDown())
+				StartTimeAttackWave(true);
+			return true;
+
+		case StageTableManager.Category.BOSS_ATTACK:
+			if(DungeonSceneScriptManager.Instance.m_DungeonPlayEvent.PlayTime > bossAttackTimeLimit)
+			{
+				state_ = State.Fail;
+				StartCoroutine(SendResult(false));
+				return true;
+			}
+			Character boss = CharacterManager.Instance.Boss;
+			if(boss == null || !boss.CheckCharacterAlive || !boss.gameObject.activeInHierarchy)
+			{
+				RespawnPoint point = bossPointList.Find(p => p.RespawnPointCharacter.CheckCharacterAlive && p.RespawnPointCharacter.gameObject.activeInHierarchy);
+				CharacterManager.Instance.Boss = point != null ? point.RespawnPointCharacter : null;
+			}
+			break;
+		}
+		return false;
 	}
 
 	private IEnumerator SendResult(bool isSuccess)
@@ -574,9 +781,11 @@ public class GameManager : MonoBehaviour
 		{
 			if(character.ChargeCount > 0 && play.powerUpFrame != null)
 				play.AddPowerUpCount(character.ChargeCount);
-			if(character.DropGold > 0 && DungeonSceneScriptManager.Instance.m_TimeAttackEvent != null)
+			if(character.DropGold > 0 && DungeonSceneScriptManager.Instance.m_TimeAttackEvent != null && state_.Equals(State.Fight))
 				DungeonSceneScriptManager.Instance.m_TimeAttackEvent.CurrentDropGold += character.DropGold;
 			CheckCurrentRespawnPointAttribute();
+			if(IsMatchStage && character == CharacterManager.Instance.ActiveEnemy)
+				StartCoroutine("ChangeDeadActiveEnemy");
 			return;
 		}
 
@@ -597,6 +806,32 @@ public class GameManager : MonoBehaviour
 		System.Guid next;
 		if(state_.Equals(State.Fight) && CharacterManager.Instance.GetChangeAvailablePlayer(out next))
 			ChangeActivePlayer(next, true);
+	}
+
+	/// <summary>
+	/// A match: the next living opponent comes on where the fallen one stood.
+	/// </summary>
+	private IEnumerator ChangeDeadActiveEnemy()
+	{
+		yield return new WaitForSeconds(CHANGE_DEAD_PLAYER_DELAY);
+
+		Character next = CharacterManager.Instance.Battle_Enemy.Find(c => c != null && c.CheckCharacterAlive);
+		if(state_.Equals(State.Fight) && next != null)
+			ChangeActiveEnemy(next);
+	}
+
+	/// <summary>
+	/// A match: this opponent takes the field (in the last active one's place) and fights by itself.
+	/// </summary>
+	private void ChangeActiveEnemy(Character next)
+	{
+		Character current = CharacterManager.Instance.ActiveEnemy;
+		if(current != null && current != next)
+			next.Warp(current.transform.position);
+		next.SetActive(true);
+		next.InitSwapState();
+		next.GetComponent<AICharacter>().enabled = true;
+		CharacterManager.Instance.ActiveEnemy = next;
 	}
 
 	/// <summary>

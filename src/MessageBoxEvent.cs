@@ -169,9 +169,11 @@ public class MessageBoxEvent : MonoBehaviour
 		}
 			break;
 		case Type.Type_Expedition_Reset:
-			throw new System.NotImplementedException("expedition reset");
+			LobbySceneScriptManager.Instance.m_WWW_Lobby_Server.SendExpeditionReset();
+			break;
 		case Type.Type_Expedition_Shop_Reset:
-			throw new System.NotImplementedException("expedition shop reset");
+			LobbySceneScriptManager.Instance.m_WWW_Lobby_Server.SendExpeditionShopReset();
+			break;
 		// param[0] is the clicked UICharacterIcon.
 		case Type.Type_PowerUp_Check_Team:
 			LobbySceneScriptManager.Instance.m_CharacterManagerEvent.uiCharacterPowerUpFrame.OnAddPlayerGroup((UICharacterIcon)param[0]);

@@ -40,6 +40,23 @@ public class TutorialManager : MonoBehaviour
     // Dialogue portraits already loaded, by prefab path.
     private Dictionary<string, TweenSprite> npcGroup = new Dictionary<string, TweenSprite>();
 
+    // The panels of this scene by name (ui/ui_tutorial/panel_tutorial_<name>_ui), loaded on first use.
+    private const string PanelPath = "ui/ui_tutorial/panel_tutorial_{0}_ui";
+    private Dictionary<string, GameObject> panelGroup = new Dictionary<string, GameObject>();
+
+    // The step a CLEAR row moves to once the server has kept it.
+    private int clearStep = 0;
+    // A panel prefab is on its way.
+    private bool isPanelLoading = false;
+    // The rows to go back to when the skip is called off.
+    private Queue<EventSequenceTableManager.EventSequence> skipReturnQueue = null;
+
+    // A SELECT row's szPrefab ends with the name of the object to tap; while the tap is pending,
+    // each such object is lifted above the tutorial's touch blocker by a panel of greater depth.
+    private string selectTargetName = string.Empty;
+    private int selectTargetDepth = 0;
+    private List<UIPanel> selectTargetPanelList = new List<UIPanel>();
+
     // =================================== Unity 메세지 ===================================
 
     void Awake()
@@ -57,6 +74,9 @@ public class TutorialManager : MonoBehaviour
         selectEventSequence = null;
         currentOpenTutorialPanel = null;
         npcGroup = null;
+        panelGroup = null;
+        skipReturnQueue = null;
+        selectTargetPanelList = null;
     }
 
     // ======================================= 상태 =======================================
@@ -238,28 +258,82 @@ public class TutorialManager : MonoBehaviour
     // ======================================= 진행 =======================================
 
     /// <summary>
-    /// Runs the current row when its situation matches the screen on top.
+    /// Runs the next row when its trigger (situation) is the screen on top, or is Everywhere.
+    /// Nothing happens while a row still runs.
     /// </summary>
     public void CheckTutorial()
     {
-        throw new System.NotImplementedException("tutorial");
+        // A row whose panel went with its scene (the scene was left by its tap) is over.
+        if (currentEventSequence != null && !isPanelLoading && currentOpenTutorialPanel == null)
+        {
+            ClosePanel();
+        }
+
+        if (!isTutorialProgress || currentEventSequence != null || eventSequenceQueue.Count.Equals(0))
+        {
+            return;
+        }
+
+        ClientDataManager.Panel_Type situation = eventSequenceQueue.Peek().situation;
+        if (situation.Equals(ClientDataManager.Panel_Type.Panel_None) || situation.Equals(ClientDataManager.Instance.CurrentTopPanel))
+        {
+            StartEventSequence(eventSequenceQueue.Dequeue());
+        }
     }
 
     /// <summary>
-    /// Runs the current row with a condition the caller worked out (an IF row's screen check, or
-    /// the dungeon result).
+    /// Runs the next row with a condition the caller worked out (an IF row's screen check, or
+    /// the dungeon result): true runs it whatever its trigger, and the dungeon waits on it while
+    /// CheckTutorialSituation holds; false leaves it to wait for its trigger.
     /// </summary>
     public void CheckTutorial(bool isCondition)
     {
-        throw new System.NotImplementedException("tutorial");
+        isTutorialSituation = false;
+        if (!isTutorialProgress)
+        {
+            return;
+        }
+
+        // An IF row ends here, whatever the condition.
+        if (currentEventSequence != null && currentEventSequence.method.Equals(EventSequenceTableManager.EventMethod.IF))
+        {
+            ClosePanel();
+        }
+
+        if (!isCondition)
+        {
+            CheckTutorial();
+            return;
+        }
+
+        if (currentEventSequence == null && eventSequenceQueue.Count > 0)
+        {
+            isTutorialSituation = true;
+            StartEventSequence(eventSequenceQueue.Dequeue());
+        }
     }
 
     /// <summary>
-    /// Ends the running row and starts the next one.
+    /// Ends the running row and starts the next one. After a CLEAR row the next step begins.
     /// </summary>
     public void ClearEventSequence()
     {
-        throw new System.NotImplementedException("tutorial");
+        if (!isTutorialProgress)
+        {
+            return;
+        }
+
+        isTutorialSituation = false;
+        EventSequenceTableManager.EventSequence finished = currentEventSequence;
+        ClosePanel();
+
+        if (finished != null && finished.method.Equals(EventSequenceTableManager.EventMethod.CLEAR))
+        {
+            TutorialInit(clearStep, true);
+            return;
+        }
+
+        CheckTutorial();
     }
 
     /// <summary>
@@ -267,31 +341,97 @@ public class TutorialManager : MonoBehaviour
     /// </summary>
     public void SelectEventSequenceDisable()
     {
-        throw new System.NotImplementedException("tutorial");
+        if (selectEventSequence == null)
+        {
+            return;
+        }
+
+        LowerSelectTarget();
+        if (currentOpenTutorialPanel != null)
+        {
+            currentOpenTutorialPanel.SendMessage("ClosePanel", SendMessageOptions.DontRequireReceiver);
+        }
     }
 
     /// <summary>
-    /// Jumps to the running row's skip target.
+    /// Jumps to the running row's skip target, a row of the same sequence.
     /// </summary>
     public void SkipEventSequence()
     {
-        throw new System.NotImplementedException("tutorial");
+        if (!CheckSkipExist())
+        {
+            return;
+        }
+
+        List<EventSequenceTableManager.EventSequence> eventList;
+        EventSequenceTableManager.Instance.GetEventList(currentTutorialTable.eventID, out eventList);
+        int skipID = currentEventSequence.skipID;
+        int index = eventList.FindIndex(a => { return a.id.Equals(skipID); });
+        if (index < 0)
+        {
+            return;
+        }
+
+        skipReturnQueue = new Queue<EventSequenceTableManager.EventSequence>();
+        skipReturnQueue.Enqueue(currentEventSequence);
+        foreach (EventSequenceTableManager.EventSequence eventSequence in eventSequenceQueue)
+        {
+            skipReturnQueue.Enqueue(eventSequence);
+        }
+
+        ClosePanel();
+        eventSequenceQueue = new Queue<EventSequenceTableManager.EventSequence>(eventList.GetRange(index, eventList.Count - index));
+        CheckTutorial();
     }
 
     /// <summary>
-    /// Ends the tutorial's progress (the SKIP confirm's close button).
+    /// The SKIP confirm's close button: the skip is called off and the row it came from runs again.
     /// </summary>
     public void ClearTutorialProgress()
     {
-        throw new System.NotImplementedException("tutorial");
+        if (skipReturnQueue == null)
+        {
+            return;
+        }
+
+        ClosePanel();
+        eventSequenceQueue = skipReturnQueue;
+        skipReturnQueue = null;
+        CheckTutorial();
     }
 
     /// <summary>
-    /// The message of the content-unlock reply.
+    /// The message of the content-unlock reply: {"contents":[ids], "tutorial_step":step}, the
+    /// contents now open and the step the server moved on to.
     /// </summary>
     public void SetContentsClose(Hashtable result)
     {
-        throw new System.NotImplementedException("tutorial");
+        if (result == null)
+        {
+            return;
+        }
+
+        if (result.ContainsKey("tutorial_step"))
+        {
+            int.TryParse(result["tutorial_step"].ToString(), out clearStep);
+        }
+
+        ArrayList contents = result["contents"] as ArrayList;
+        if (contents == null || contents.Count.Equals(0))
+        {
+            return;
+        }
+
+        List<int> unlockContents = new List<int>();
+        foreach (object content in contents)
+        {
+            unlockContents.Add(System.Convert.ToInt32(content));
+        }
+
+        LoadPanel("opencontents", delegate(GameObject panel)
+        {
+            panel.GetComponent<TutorialOpenContentsEvent>().OpenFrame(unlockContents);
+        });
     }
 
     /// <summary>
@@ -300,6 +440,215 @@ public class TutorialManager : MonoBehaviour
     /// </summary>
     public void RespClear()
     {
-        throw new System.NotImplementedException("tutorial");
+        GameObject panel;
+        if (panelGroup.TryGetValue("clear", out panel) && panel != null)
+        {
+            panel.GetComponent<TutorialClearEvent>().RespClear();
+        }
+    }
+
+    void Update()
+    {
+        // Objects to tap may come later than the guide (a list filled after the screen opens).
+        if (selectEventSequence != null && currentOpenTutorialPanel != null && currentOpenTutorialPanel.activeInHierarchy)
+        {
+            RaiseSelectTarget();
+        }
+    }
+
+    /// <summary>
+    /// Opens the row's panel (szEventType) in this scene, loading it first if needed.
+    /// </summary>
+    private void StartEventSequence(EventSequenceTableManager.EventSequence eventSequence)
+    {
+        currentEventSequence = eventSequence;
+
+        string panelName;
+        switch (eventSequence.method)
+        {
+            case EventSequenceTableManager.EventMethod.IF:
+                panelName = "delay";
+                break;
+            case EventSequenceTableManager.EventMethod.SKIP:
+                panelName = "confirm";
+                break;
+            case EventSequenceTableManager.EventMethod.NONE:
+            case EventSequenceTableManager.EventMethod.INSERT:
+            case EventSequenceTableManager.EventMethod.END:
+                // No panel offers these: the row passes.
+                ClearEventSequence();
+                return;
+            default:
+                panelName = eventSequence.method.ToString().ToLower();
+                break;
+        }
+
+        LoadPanel(panelName, delegate(GameObject panel)
+        {
+            if (currentEventSequence == eventSequence)
+            {
+                OpenEventPanel(panel, eventSequence);
+            }
+        });
+    }
+
+    private void OpenEventPanel(GameObject panel, EventSequenceTableManager.EventSequence eventSequence)
+    {
+        currentOpenTutorialPanel = panel;
+        panel.SetActive(true);
+
+        switch (eventSequence.method)
+        {
+            case EventSequenceTableManager.EventMethod.DIALOGUE:
+            case EventSequenceTableManager.EventMethod.SELECT:
+            case EventSequenceTableManager.EventMethod.SELECT_GUIDE:
+            case EventSequenceTableManager.EventMethod.TITLE:
+            case EventSequenceTableManager.EventMethod.GUIDE:
+            case EventSequenceTableManager.EventMethod.SKIP:
+                // The fight stops under these panels; their ClosePanel starts it again.
+                if (ClientDataManager.Instance.SelectSceneMode.Equals(ClientDataManager.SceneMode.Dungeon))
+                {
+                    Time.timeScale = 0.0f;
+                    GameManager.Instance.GamePause = true;
+                }
+                break;
+        }
+
+        switch (eventSequence.method)
+        {
+            case EventSequenceTableManager.EventMethod.INTRO:
+                {
+                    TutorialIntroEvent intro = panel.GetComponent<TutorialIntroEvent>();
+                    intro.StartCoroutine(intro.OpenIntro(eventSequence));
+                }
+                break;
+            case EventSequenceTableManager.EventMethod.OUTRO:
+                panel.GetComponent<TutorialOutroEvent>().OpenOutro();
+                break;
+            case EventSequenceTableManager.EventMethod.DIALOGUE:
+                panel.GetComponent<TutorialDialogueEvent>().OpenDialogue(eventSequence);
+                break;
+            case EventSequenceTableManager.EventMethod.SELECT:
+                selectEventSequence = eventSequence;
+                selectTargetName = eventSequence.prefabPath.Substring(eventSequence.prefabPath.LastIndexOf('/') + 1);
+                selectTargetDepth = panel.GetComponent<UIPanel>().depth + 1;
+                panel.GetComponent<TutorialSelectEvent>().OpenTutorialSelect(eventSequence);
+                RaiseSelectTarget();
+                break;
+            case EventSequenceTableManager.EventMethod.SELECT_GUIDE:
+                panel.GetComponent<TutorialSelectGuideEvent>().OpenTutorialSelectGuide(eventSequence);
+                break;
+            case EventSequenceTableManager.EventMethod.GAIN:
+                {
+                    List<RewardKeyPair> gainList;
+                    TutorialAddIn.Instance.TutorialGain(eventSequence, out gainList);
+                    if (gainList.Count.Equals(0))
+                    {
+                        ClearEventSequence();
+                        return;
+                    }
+
+                    TutorialGainEvent gain = panel.GetComponent<TutorialGainEvent>();
+                    gain.StartCoroutine(gain.OpenFrame(eventSequence, gainList));
+                }
+                break;
+            case EventSequenceTableManager.EventMethod.DELAY:
+            case EventSequenceTableManager.EventMethod.IF:
+                panel.GetComponent<TutorialDelayEvent>().DelayInit(eventSequence, eventSequence.method.Equals(EventSequenceTableManager.EventMethod.IF));
+                break;
+            case EventSequenceTableManager.EventMethod.TITLE:
+                panel.GetComponent<TutorialTitleEvent>().OpenTitleFrame(eventSequence);
+                break;
+            case EventSequenceTableManager.EventMethod.MESSAGE:
+                panel.GetComponent<TutorialMessageEvent>().OpenFrame(eventSequence);
+                break;
+            case EventSequenceTableManager.EventMethod.SKIP:
+                panel.GetComponent<TutorialConfirmEvent>().OpenFrame(eventSequence, currentTutorialTable);
+                break;
+            case EventSequenceTableManager.EventMethod.GUIDE:
+                panel.GetComponent<TutorialGuideEvent>().OpenGuide();
+                break;
+            case EventSequenceTableManager.EventMethod.FADEOUT:
+                panel.GetComponent<TutorialFadeOutEvent>().OpenFrame();
+                break;
+            case EventSequenceTableManager.EventMethod.FLASH:
+                panel.GetComponent<TutorialFlashEvent>().OpenFrame();
+                break;
+            case EventSequenceTableManager.EventMethod.CLEAR:
+                // fValue names the step to go to (the end of the tutorial, for a skip); 0 is the next.
+                clearStep = eventSequence.value > 0.0f ? (int)eventSequence.value : tutorialStep + 1;
+                panel.GetComponent<TutorialClearEvent>().SendClear(eventSequence, currentTutorialTable, clearStep);
+                break;
+        }
+    }
+
+    /// <summary>
+    /// Closes the running row's panel without running the next.
+    /// </summary>
+    private void ClosePanel()
+    {
+        LowerSelectTarget();
+        selectEventSequence = null;
+        currentEventSequence = null;
+
+        if (currentOpenTutorialPanel != null)
+        {
+            currentOpenTutorialPanel.SendMessage("ClosePanel", SendMessageOptions.DontRequireReceiver);
+        }
+    }
+
+    /// <summary>
+    /// Calls open with this scene's panel of that name, instantiating it under the scene's popups.
+    /// </summary>
+    private void LoadPanel(string panelName, System.Action<GameObject> open)
+    {
+        GameObject panel;
+        if (panelGroup.TryGetValue(panelName, out panel) && panel != null)
+        {
+            open(panel);
+            return;
+        }
+
+        isPanelLoading = true;
+        Magi.LoadAssetbundle.LoadPrefabComplateCB cb = LoadPanelCompleteCB;
+        PrefabManager.Instance.LoadPrefab(string.Empty, string.Format(PanelPath, panelName), System.Guid.Empty, cb, panelName, open);
+    }
+
+    private void LoadPanelCompleteCB(string tableName, GameObject o, System.Guid uid, string name, params object[] param)
+    {
+        bool isLobby = ClientDataManager.Instance.SelectSceneMode.Equals(ClientDataManager.SceneMode.Lobby);
+        GameObject parent = isLobby ? LobbySceneScriptManager.Instance.m_UIPopupAc : DungeonSceneScriptManager.Instance.m_UIPopupAc;
+        GameObject panel = NGUITools.AddChild(parent, o);
+        panelGroup[(string)param[0]] = panel;
+        isPanelLoading = false;
+        ((System.Action<GameObject>)param[1])(panel);
+    }
+
+    private void RaiseSelectTarget()
+    {
+        bool isLobby = ClientDataManager.Instance.SelectSceneMode.Equals(ClientDataManager.SceneMode.Lobby);
+        GameObject root = isLobby ? LobbySceneScriptManager.Instance.m_Root : DungeonSceneScriptManager.Instance.m_Root;
+        foreach (Transform target in root.GetComponentsInChildren<Transform>())
+        {
+            if (target.name.Equals(selectTargetName) && target.GetComponent<UIPanel>() == null)
+            {
+                UIPanel panel = target.gameObject.AddComponent<UIPanel>();
+                panel.depth = selectTargetDepth;
+                selectTargetPanelList.Add(panel);
+            }
+        }
+    }
+
+    private void LowerSelectTarget()
+    {
+        for (int i = 0; i < selectTargetPanelList.Count; ++i)
+        {
+            if (selectTargetPanelList[i] != null)
+            {
+                Destroy(selectTargetPanelList[i]);
+            }
+        }
+
+        selectTargetPanelList.Clear();
     }
 }

@@ -91,6 +91,8 @@ public class WWW_Lobby_Server : MonoBehaviour
 		Type_Expedition_Check			= 70005,
 		Type_Expedition_Shop_Info		= 70006,
 		Type_Expedition_Shop_Buy		= 70007,
+		Type_Expedition_Shop_Reset		= 70008,
+		Type_Expedition_Reset			= 70009,
 
 		Type_Content_Unlock				= 90001,
 		Type_Tutorial_Step				= 90002,
@@ -375,7 +377,11 @@ public class WWW_Lobby_Server : MonoBehaviour
 					SetExpeditionEnter( hashTable_, param );
 					break;
 				case WWW_Lobby_Type.Type_Expedition_Shop_Info:
+				case WWW_Lobby_Type.Type_Expedition_Shop_Reset:
 					SetExpeditionShopInfo( hashTable_, param );
+					break;
+				case WWW_Lobby_Type.Type_Expedition_Reset:
+					SetExpeditionReset( hashTable_, param );
 					break;
 				case WWW_Lobby_Type.Type_Expedition_Shop_Buy:
 					SetExpeditionShopBuy( hashTable_, param );
@@ -1354,6 +1360,7 @@ public class WWW_Lobby_Server : MonoBehaviour
 		Hashtable postData = new Hashtable ();
 		postData.Add ("pno",pno);
 		postData.Add ("AccID",AccID);
+		postData.Add ("Level", string.Format( "{0}", ClientDataManager.Instance.BossAttackLevel ));
 		postData.Add ("option_info", BattleItemManager.Instance.InitBattleItemState(ClientDataManager.GameMode.BossAttackMode));
 		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/dungeon"), postData );
 	}
@@ -1612,6 +1619,36 @@ public class WWW_Lobby_Server : MonoBehaviour
 		postData.Add ("ProductID", string.Format( "{0}", productID ));
 		postData.Add ("SlotNo", string.Format( "{0}", slotNo ));
 		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/expedition"), postData, productID, slotNo );
+	}
+	
+	/// <summary>
+	/// A new line-up of the medal shop for jewels (Type_Expedition_Shop_Reset, 30 × the refreshes so far + 1).
+	/// </summary>
+	public void SendExpeditionShopReset()
+	{
+		SendExpedition( WWW_Lobby_Type.Type_Expedition_Shop_Reset );
+	}
+	
+	/// <summary>
+	/// Spends one of the expedition's resets (Type_Expedition_Reset): back to the first stage with full HP.
+	/// </summary>
+	public void SendExpeditionReset()
+	{
+		SendExpedition( WWW_Lobby_Type.Type_Expedition_Reset );
+	}
+	
+	private void SendExpedition( WWW_Lobby_Type type )
+	{
+		MagiDebug.Log("SendExpedition " + type);
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( true );
+		
+		m_WWW_Lobby_Type = type;
+		
+		Dictionary<string, string> postData = new Dictionary<string, string> ();
+		postData.Add ("pno", ((int)m_WWW_Lobby_Type).ToString());
+		postData.Add ("AccID", string.Format( "{0}", ClientDataManager.Instance.account_ID ));
+		POST( string.Format("{0}{1}", OptionManager.Instance.GetGameServerPath(), "/expedition"), postData );
 	}
 	
 	public void SendShopList( ShopCategory category )
@@ -2801,34 +2838,172 @@ public class WWW_Lobby_Server : MonoBehaviour
 		}
 	}
 	
+	/// <summary>
+	/// message: the arena as SetArenaOwnInfo reads it. Opens the arena; from the side menu
+	/// (param[0] true) after a fade, loading its panel first if need be.
+	/// </summary>
 	private void SetArenaInfo( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "arena" );
+		MagiDebug.Log("SetArenaInfo");
+		
+		if( result.ContainsKey("message") && result["message"] != null )
+			ClientDataManager.Instance.SetArenaOwnInfo( MiniJsonExtensions.hashtableFromJson( result["message"].ToString() ) );
+		
+		if( param != null && param.Length > 0 && (bool)param[0] )
+		{
+			LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( false );
+			System.Action goToArena = delegate
+			{
+				LobbySceneScriptManager.Instance.OpenArena( true );
+			};
+			LobbySceneScriptManager.Instance.SetCameraFade( goToArena );
+			return;
+		}
+		
+		LobbySceneScriptManager.Instance.m_ArenaEvent.OpenArena();
 	}
 	
+	/// <summary>
+	/// message: the entry as the event dungeons' ("used_option", "used_gold", "issue_key"), the
+	/// tickets left ("pvp_ticket", "pvp_ticket_dt"), the opponent ("enemy": "user_id", "nickname",
+	/// "point", "rank", "profile_number") and its team ("monster_list", "item_list"), which becomes
+	/// the enemy team. Opens the match screen.
+	/// </summary>
 	private void SetArenaEnter( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "arena" );
+		MagiDebug.Log("SetArenaEnter");
+		
+		SetEventDungeonEnter( result, ClientDataManager.GameMode.ArenaMode );
+		
+		if( result.ContainsKey("message") && result["message"] != null )
+		{
+			Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+			
+			int ticket = ClientDataManager.Instance.OwnArenaTicket;
+			DateTime dt = ClientDataManager.Instance.OwnArenaTicketChargeTime;
+			if( hashtable_message.ContainsKey("pvp_ticket") && hashtable_message["pvp_ticket"] != null )
+				int.TryParse( hashtable_message["pvp_ticket"].ToString(), out ticket );
+			if( hashtable_message.ContainsKey("pvp_ticket_dt") && hashtable_message["pvp_ticket_dt"] != null )
+				DateTime.TryParse( hashtable_message["pvp_ticket_dt"].ToString(), out dt );
+			ClientDataManager.Instance.Set_Arena_Enter_Ticket( ticket, dt );
+			
+			ClientDataManager.Instance.Clear_Enemy_Team_Info();
+			SetArenaTeam( hashtable_message );
+			
+			if( hashtable_message.ContainsKey("enemy") && hashtable_message["enemy"] != null )
+			{
+				Hashtable enemy = (Hashtable)hashtable_message["enemy"];
+				ClientDataManager.Instance.SetArenaEnemyInfo( ArenaInt( enemy, "point" ), ArenaInt( enemy, "rank" ), enemy["nickname"].ToString(), ArenaInt( enemy, "profile_number" ), ArenaInt( enemy, "user_id" ) );
+			}
+		}
+		
+		LobbySceneScriptManager.Instance.m_GameReadyEvent.RespArenaConnect();
 	}
 	
+	/// <summary>
+	/// A ranker's monsters ("monster_list") with the gear they wear ("item_list"), added to the
+	/// enemy list (the gear first, for the monsters' stats).
+	/// </summary>
+	private void SetArenaTeam( Hashtable hashtable_message )
+	{
+		if( hashtable_message.ContainsKey("item_list") && hashtable_message["item_list"] != null )
+			ClientDataManager.Instance.SetGearInfoList( (ArrayList)hashtable_message["item_list"], CharacterTeam.Type_MatchEnemy );
+		if( hashtable_message.ContainsKey("monster_list") && hashtable_message["monster_list"] != null )
+			ClientDataManager.Instance.SetMonInfoList( (ArrayList)hashtable_message["monster_list"], CharacterTeam.Type_MatchEnemy );
+	}
+	
+	/// <summary>A number of the reply, 0 when it is missing.</summary>
+	private static int ArenaInt( Hashtable hash, string key )
+	{
+		int value = 0;
+		if( hash.ContainsKey(key) && hash[key] != null )
+			int.TryParse( hash[key].ToString(), out value );
+		return value;
+	}
+	
+	/// <summary>
+	/// message: {"reward_id"}. The weekly reward went to the mailbox; the arena offers it no more.
+	/// </summary>
 	private void SetArenaReward( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "arena" );
+		MagiDebug.Log("SetArenaReward");
+		
+		ClientDataManager.Instance.GetArenaOwnInfo().isRewardEnable = false;
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( false );
+		LobbySceneScriptManager.Instance.m_MessageBoxEvent.SetWarningMessage( MagiStringUtil.GetString( 10004001 ) );
 	}
 	
+	/// <summary>
+	/// message: {"ranker_list": [{"user_id", "nickname", "point", "rank"}], "is_complete": no one
+	/// past the page}. The page's rankers replace the list shown.
+	/// </summary>
 	private void SetArenaRankerList( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "arena" );
+		MagiDebug.Log("SetArenaRankerList");
+		
+		bool isComplete = true;
+		ClientDataManager.Instance.Clear_Arena_Ranker_List();
+		if( result.ContainsKey("message") && result["message"] != null )
+		{
+			Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+			
+			if( hashtable_message.ContainsKey("ranker_list") && hashtable_message["ranker_list"] != null )
+			{
+				foreach( Hashtable ranker in (ArrayList)hashtable_message["ranker_list"] )
+					ClientDataManager.Instance.Add_Arena_Ranker_Info( ArenaInt( ranker, "user_id" ), ranker["nickname"].ToString(), ArenaInt( ranker, "point" ), ArenaInt( ranker, "rank" ) );
+				ClientDataManager.Instance.ArenaRankerListSort();
+			}
+			if( hashtable_message.ContainsKey("is_complete") && hashtable_message["is_complete"] != null )
+				bool.TryParse( hashtable_message["is_complete"].ToString(), out isComplete );
+		}
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( false );
+		LobbySceneScriptManager.Instance.m_ArenaEvent.RespArenaTopRankerList( isComplete );
 	}
 	
+	/// <summary>
+	/// message: the ranker's (param[0]) arena team, "monster_list" (codes and ids, in slot order).
+	/// Opens its team frame; param[1] (back from a match result) opens the arena under it first.
+	/// </summary>
 	private void SetArenaRankerTeamInfo( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "arena" );
+		MagiDebug.Log("SetArenaRankerTeamInfo");
+		
+		List<int> codes = new List<int>();
+		List<int> ids = new List<int>();
+		if( result.ContainsKey("message") && result["message"] != null )
+		{
+			Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+			
+			if( hashtable_message.ContainsKey("monster_list") && hashtable_message["monster_list"] != null )
+			{
+				foreach( Hashtable mon in (ArrayList)hashtable_message["monster_list"] )
+				{
+					codes.Add( ArenaInt( mon, "monster_code" ) );
+					ids.Add( ArenaInt( mon, "monster_id" ) );
+				}
+			}
+		}
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( false );
+		LobbySceneScriptManager.Instance.m_ArenaEvent.OpenTeamInfo( codes.ToArray(), ids.ToArray(), (bool)param[1] );
 	}
 	
+	/// <summary>
+	/// message: one character of the ranker's team ("monster_list") and its gear ("item_list"),
+	/// appended to the enemy list, whose order follows the team frame's first clicks. Opens its
+	/// detail.
+	/// </summary>
 	private void SetArenaRankerDetailInfo( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "arena" );
+		MagiDebug.Log("SetArenaRankerDetailInfo");
+		
+		if( result.ContainsKey("message") && result["message"] != null )
+			SetArenaTeam( MiniJsonExtensions.hashtableFromJson( result["message"].ToString() ) );
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( false );
+		LobbySceneScriptManager.Instance.m_ArenaEvent.OpenTeamDetailInfo( ClientDataManager.Instance.EnemyList.Count - 1 );
 	}
 	
 	/// <summary>
@@ -2902,34 +3077,156 @@ public class WWW_Lobby_Server : MonoBehaviour
 		LobbySceneScriptManager.Instance.m_GameReadyEvent.RespInfinityConnect();
 	}
 	
+	/// <summary>
+	/// message: {"expedition" (the marker), "expedition_count" (resets left), "point_max" (best arena
+	/// score), "expedition_medal"}, as Set_Expedition_Info reads it. From the side menu (param[0]
+	/// true, the marker at a stage) on to the stage's opponent and team setup; else the map opens.
+	/// </summary>
 	private void SetExpeditionCheck( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "expedition" );
+		MagiDebug.Log("SetExpeditionCheck");
+		
+		ClientDataManager.Instance.Set_Expedition_Info( MiniJsonExtensions.hashtableFromJson( result["message"].ToString() ) );
+		
+		if( (bool)param[0] )
+			SendExpeditionInfo( ClientDataManager.Instance.SelectedExpeditionStageLv, true );
+		else
+			LobbySceneScriptManager.Instance.expeditionEvent.OpenStageSelectExpedition();
 	}
 	
+	/// <summary>
+	/// message: the current stage's opponent {"user_name", "profile", "rank", "point", "MonInfo",
+	/// "ItemInfo"}: its team as the enemy list (each with the HP it has left) and the gear they wear.
+	/// Opens the stage popup, or (param[1] true) the stage's team setup.
+	/// </summary>
 	private void SetExpeditionInfo( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "expedition" );
+		MagiDebug.Log("SetExpeditionInfo");
+		
+		Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+		
+		ClientDataManager.Instance.Clear_Enemy_Team_Info();
+		if( hashtable_message.ContainsKey("ItemInfo") && hashtable_message["ItemInfo"] != null )
+			ClientDataManager.Instance.SetGearInfoList( (ArrayList)hashtable_message["ItemInfo"], CharacterTeam.Type_MatchEnemy );
+		if( hashtable_message.ContainsKey("MonInfo") && hashtable_message["MonInfo"] != null )
+			ClientDataManager.Instance.SetMonInfoList( (ArrayList)hashtable_message["MonInfo"], CharacterTeam.Type_MatchEnemy );
+		
+		int profile = 0;
+		int rank = 0;
+		int point = 0;
+		int.TryParse( hashtable_message["profile"].ToString(), out profile );
+		int.TryParse( hashtable_message["rank"].ToString(), out rank );
+		int.TryParse( hashtable_message["point"].ToString(), out point );
+		ClientDataManager.Instance.Set_Expedition_Match_Info( hashtable_message["user_name"].ToString(), profile, rank, point );
+		
+		if( (bool)param[1] )
+		{
+			ExpeditionTableManager.CTable expeditionTable = null;
+			if( ExpeditionTableManager.Instance.FindTableByID( (int)param[0], out expeditionTable ) )
+				ClientDataManager.Instance.SelectedStage = expeditionTable.nStageID;
+			ClientDataManager.Instance.SelectGameMode = ClientDataManager.GameMode.ExpeditionMode;
+			System.Action goToGameReady = delegate
+			{
+				LobbySceneScriptManager.Instance.OpenGameReady( false );
+			};
+			LobbySceneScriptManager.Instance.SetCameraFade( goToGameReady );
+			return;
+		}
+		
+		LobbySceneScriptManager.Instance.expeditionEvent.ReceiveOpenStageInfoExpedition();
 	}
 	
+	/// <summary>
+	/// message: as the check, with "medal" (the box's medals). The marker moves past the box.
+	/// </summary>
 	private void SetExpeditionGetReward( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "expedition" );
+		MagiDebug.Log("SetExpeditionGetReward");
+		
+		Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+		ClientDataManager.Instance.Set_Expedition_Info( hashtable_message );
+		
+		int medal = 0;
+		int.TryParse( hashtable_message["medal"].ToString(), out medal );
+		LobbySceneScriptManager.Instance.expeditionEvent.ReceiveGetReward( medal );
 	}
 	
+	/// <summary>
+	/// message: {"used_option", "used_gold", "issue_key"}, as the adventure entry.
+	/// </summary>
 	private void SetExpeditionEnter( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "expedition" );
+		MagiDebug.Log("SetExpeditionEnter");
+		
+		SetEventDungeonEnter( result, ClientDataManager.GameMode.ExpeditionMode );
+		
+		LobbySceneScriptManager.Instance.m_WaitLoadingEvent.SetFrame( false );
+		LobbySceneScriptManager.Instance.m_GameReadyEvent.RespExpeditionConnect();
 	}
 	
+	/// <summary>
+	/// message: {"product_id" (the pointshop row on sale), "reset_count" (refreshes today),
+	/// "reset_time" (seconds to the next line-up), "sold_out": [a bool a slot], "expedition_medal",
+	/// "cash"}. Also the reply of a refresh, which spent the jewels.
+	/// </summary>
 	private void SetExpeditionShopInfo( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "expedition shop" );
+		MagiDebug.Log("SetExpeditionShopInfo");
+		
+		Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+		ClientDataManager.Instance.SetGoods( hashtable_message );
+		
+		int productID = 0;
+		int reset = 0;
+		int timer = 0;
+		int medal = 0;
+		int.TryParse( hashtable_message["product_id"].ToString(), out productID );
+		int.TryParse( hashtable_message["reset_count"].ToString(), out reset );
+		int.TryParse( hashtable_message["reset_time"].ToString(), out timer );
+		int.TryParse( hashtable_message["expedition_medal"].ToString(), out medal );
+		GoodsManager.Instance.SetGoodsInfo( ItemType.Type_Expedition_Medal, medal );
+		
+		ArrayList soldList = (ArrayList)hashtable_message["sold_out"];
+		bool[] soldOut = new bool[ soldList.Count ];
+		for( int i = 0 ; i < soldList.Count ; ++i )
+			soldOut[ i ] = (bool)soldList[ i ];
+		
+		LobbySceneScriptManager.Instance.expeditionEvent.uiExpeditionShop.RespShopInfo( productID, reset, timer, soldOut );
 	}
 	
+	/// <summary>
+	/// message: {"reward_id" (the bought character's or gear's id, else 0), "expedition_medal", the
+	/// goods totals "cash", "gold", "ticket", "point", and "item_type"/"item_count" for other goods}.
+	/// The shop marks the slot sold and takes the medals off.
+	/// </summary>
 	private void SetExpeditionShopBuy( Hashtable result, params object[] param )
 	{
-		throw new NotImplementedException( "expedition shop" );
+		MagiDebug.Log("SetExpeditionShopBuy");
+		
+		Hashtable hashtable_message = MiniJsonExtensions.hashtableFromJson( result["message"].ToString() );
+		ClientDataManager.Instance.SetGoods( hashtable_message );
+		
+		int itemType = 0;
+		int itemCount = 0;
+		if( hashtable_message.ContainsKey("item_type") && int.TryParse( hashtable_message["item_type"].ToString(), out itemType ) && int.TryParse( hashtable_message["item_count"].ToString(), out itemCount ) )
+			GoodsManager.Instance.SetGoodsInfo( (ItemType)itemType, itemCount );
+		
+		int rewardID = 0;
+		int.TryParse( hashtable_message["reward_id"].ToString(), out rewardID );
+		LobbySceneScriptManager.Instance.expeditionEvent.uiExpeditionShop.RespShopBuy( rewardID );
+	}
+	
+	/// <summary>
+	/// message: as the check, after a reset. Every character's expedition slot and HP start over and
+	/// the map is drawn again.
+	/// </summary>
+	private void SetExpeditionReset( Hashtable result, params object[] param )
+	{
+		MagiDebug.Log("SetExpeditionReset");
+		
+		ClientDataManager.Instance.Set_Expedition_Info( MiniJsonExtensions.hashtableFromJson( result["message"].ToString() ) );
+		ClientDataManager.Instance.Reset_Expedition_Info();
+		LobbySceneScriptManager.Instance.expeditionEvent.ReceiveSetAllStageItemFromTable();
 	}
 	
 	/// <summary>

@@ -42,9 +42,7 @@ public class AdventureTests : IDisposable
 	private static Shell Lobby(Harness h, string nickName, Action<GameServer.Accounts, GameServer.Account> setup)
 	{
 		Shell shell = Start(h);
-		Assert.True(Harness.RunUntil(() => Harness.Shown("NickNameInput"), 40f));
-		shell.Execute("type NickNameInput " + nickName);
-		Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
+		Harness.SignIn(shell, nickName);
 		if (setup != null)
 		{
 			lock (h.Server.Accounts)

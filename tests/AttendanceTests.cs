@@ -7,10 +7,10 @@ public class AttendanceTests
 	private static Shell EnterLobby(Harness h, string nickName)
 	{
 		Shell shell = Shell.Start(h.Settings);
-		Assert.True(Harness.RunUntil(() => Harness.Shown("NickNameInput") || Harness.LobbyReady(), 40f));
 		if (nickName != null)
-			Assert.Equal(string.Empty, shell.Execute("type NickNameInput " + nickName));
-		Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
+			Harness.SignIn(shell, nickName);
+		else
+			Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
 		return shell;
 	}
 
@@ -50,17 +50,13 @@ public class AttendanceTests
 			h.Server.Now = () => day;
 			Shell shell = EnterLobby(h, "Ola");
 			Engine.Run(2f);
-			Assert.True(Harness.Shown("Panel_Attendance_UI(Clone)"));
+			// A new account's first lobby is the tutorial's, which holds the calendar back; the day counts all the same.
+			Assert.False(Harness.Shown("Panel_Attendance_UI(Clone)"));
 			Assert.Equal(1, ClientDataManager.Instance.DailyCount);
-			Assert.True(Stamped(1));
-			Assert.False(Stamped(2));
-			Assert.Contains("Title  \"Attendance\"", shell.Execute("show"));
 
 			GameServer.Account account = Account(h);
 			GameServer.Mail reward = account.Mails.Find(m => m.SenderName == "Attendance");
 			Assert.NotNull(reward);
-			Steps(shell, "tap AttendanceCloseBtn");
-			Assert.False(Harness.Shown("Panel_Attendance_UI(Clone)"));
 			Steps(shell, "tap MenuBtn", "tap MailMenu", "tap " + Tabs[reward.Category]);
 			Assert.Contains("Title  \"Attendance reward\"", shell.Execute("show"));
 

@@ -38,9 +38,7 @@ public class CharacterTests : IDisposable
 	private static Shell Lobby(Harness h, string nickName, Action<GameServer.Account> setup)
 	{
 		Shell shell = Start(h);
-		Assert.True(Harness.RunUntil(() => Harness.Shown("NickNameInput"), 40f));
-		shell.Execute("type NickNameInput " + nickName);
-		Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
+		Harness.SignIn(shell, nickName);
 		if (setup != null)
 		{
 			lock (h.Server.Accounts)
@@ -138,7 +136,8 @@ public class CharacterTests : IDisposable
 			Assert.Equal(new[] { "Ivo", "Mira", "Lena", "Bruno" }, Names("Character_List_UI(Clone)/View"));
 			Tap(shell, "TypeSortBtn");
 			Assert.Equal(new[] { "Bruno", "Lena", "Mira", "Ivo" }, Names("Character_List_UI(Clone)/View"));
-			Assert.DoesNotContain(h.Server.Log, l => l.StartsWith("/monmanage"));
+			// Only the list the tutorial's skip asked for at the sign-in.
+			Assert.Equal(new[] { "/monmanage 30001" }, h.Server.Log.FindAll(l => l.StartsWith("/monmanage")));
 		}
 	}
 
@@ -375,7 +374,8 @@ public class CharacterTests : IDisposable
 			string chains = shell.Execute("show");
 			Assert.Contains("Title  \"Chain Strike\"", chains);
 			Assert.Contains("Need  \"Bruno, Lena, Mira\"", chains);
-			Assert.DoesNotContain(h.Server.Log, l => l.StartsWith("/monmanage"));
+			// Only the list the tutorial's skip asked for at the sign-in.
+			Assert.Equal(new[] { "/monmanage 30001" }, h.Server.Log.FindAll(l => l.StartsWith("/monmanage")));
 		}
 	}
 }

@@ -13,9 +13,7 @@ public class ChatTests
 	private static Shell EnterLobby(Settings settings, string nickName)
 	{
 		Shell shell = Shell.Start(settings);
-		Assert.True(Harness.RunUntil(() => Harness.Shown("NickNameInput") || Harness.LobbyReady(), 40f));
-		Assert.Equal(string.Empty, shell.Execute("type NickNameInput " + nickName));
-		Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
+		Harness.SignIn(shell, nickName);
 		return shell;
 	}
 

@@ -71,9 +71,7 @@ public class DungeonTests : IDisposable
 	{
 		ClientDataManager.Instance = new ClientDataManager();
 		Shell shell = Shell.Start(h.Settings);
-		Assert.True(Harness.RunUntil(() => Shown("NickNameInput"), 40f));
-		shell.Execute("type NickNameInput " + nickName);
-		Assert.True(Harness.RunUntil(LobbyReady, 40f));
+		Harness.SignIn(shell, nickName);
 		if (setup != null)
 		{
 			lock (h.Server.Accounts)

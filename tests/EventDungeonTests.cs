@@ -42,9 +42,7 @@ public class EventDungeonTests : IDisposable
 	private static Shell OpenEventSelect(Harness h, string nickName, Action<GameServer.Account> setup)
 	{
 		Shell shell = Start(h);
-		Assert.True(Harness.RunUntil(() => Harness.Shown("NickNameInput"), 40f));
-		shell.Execute("type NickNameInput " + nickName);
-		Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
+		Harness.SignIn(shell, nickName);
 		lock (h.Server.Accounts)
 		{
 			Account(h).RankExp = 950;
@@ -180,5 +178,117 @@ public class EventDungeonTests : IDisposable
 			lock (h.Server.Accounts)
 				Assert.NotNull(h.Server.Accounts.Request40009(Account(h), new System.Text.Json.Nodes.JsonObject())["error"]);
 		}
+	}
+	/// <summary>From the team setup into the fight.</summary>
+	private static void StartFight(Shell shell)
+	{
+		Assert.True(Harness.RunUntil(() => Harness.Shown("Panel_GameReady_UI(Clone)"), 5f));
+		Tap(shell, "LimitStartBtn");
+		Assert.True(Harness.RunUntil(() => GameManager.Instance != null && GameManager.Instance.GetState(GameManager.State.Fight), 60f));
+	}
+
+	[Fact]
+	public void ATimeAttackOnAutoPlayEndsAtNinetySecondsAndTheAccountKeepsTheGoldShown()
+	{
+		using (Harness h = new Harness())
+		{
+			Shell shell = OpenEventSelect(h, "Kai", a => a.Monsters.ForEach(m => m.Level = 15));
+			Tap(shell, "TimeAttackMode");
+			Tap(shell, "EventEnterBtn");
+			StartFight(shell);
+			int gold;
+			lock (h.Server.Accounts)
+				gold = Account(h).Gold;
+			Assert.Contains("Time  \"01 : 30 : 00\"", shell.Execute("show"));
+
+			// The waves' gold counts up; its first milestone (timeattackscore.txt) shows its title.
+			Assert.True(Harness.RunUntil(() => Harness.Shown("UIAc/UITimeAttackEffect/Title"), 80f));
+			Assert.Contains("Title  \"1,000 Gold!\"", shell.Execute("show"));
+
+			Assert.True(Harness.RunUntil(() => DungeonSceneScriptManager.Instance.m_DungeonPlayEvent.PlayTime >= 88f, 90f));
+			Assert.False(Harness.Shown("Panel_TimeAttack_Result_UI"));
+			Assert.True(Harness.RunUntil(() => Harness.Shown("Panel_TimeAttack_Result_UI/Icons/HomeBtn"), 10f));
+			// Over at 90 seconds (and the two the last blow plays).
+			Assert.InRange(DungeonSceneScriptManager.Instance.m_DungeonPlayEvent.PlayTime, 90f, 92.5f);
+			string result = shell.Execute("show");
+			Console.WriteLine(result);
+			int won = DungeonSceneScriptManager.Instance.m_TimeAttackEvent.CurrentDropGold;
+			Assert.True(won >= 1000);
+			Assert.Contains("Value  \"" + won + " Gold\"", result);
+			Assert.Contains("Tickets  \"Tickets left: 2\"", result);
+			lock (h.Server.Accounts)
+				Assert.Equal(gold + won, Account(h).Gold);
+			Tap(shell, "HomeBtn");
+			Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
+		}
+	}
+
+	[Fact]
+	public void ABossAttackOnTodaysBossAtLevelOneEndsInAResult()
+	{
+		using (Harness h = new Harness())
+		{
+			Shell shell = OpenEventSelect(h, "Lea", a => a.Monsters.ForEach(m => m.Level = 15));
+			OpenBossDays(shell);
+			Tap(shell, "BossEnterBtn");
+			Tap(shell, "Levels/Level1");
+			StartFight(shell);
+
+			// One gauge for each of today's bosses, covered until its boss comes out.
+			BossAttackTableManager.STable day;
+			Assert.True(BossAttackTableManager.Instance.FindTable(ClientDataManager.Instance.BossAttackDay, out day));
+			string fight = shell.Execute("show");
+			Console.WriteLine(fight);
+			for (int i = 0; i < 3; i++)
+				Assert.Equal(i < day.bossIDList.Count, Harness.Shown("Panel_BossAttack_Play_UI/Gauges/Boss" + (i + 1) + "/Cover"));
+			foreach (int boss in day.bossIDList)
+			{
+				CharacterTableManager.CTable row;
+				Assert.True(CharacterTableManager.Instance.FindTable(boss, out row));
+				Assert.Contains("Name  \"" + MagiStringUtil.GetString(row.destString) + "\"", fight);
+			}
+
+			// A win pays the first level's reward of today's row.
+			BossAttackTableManager.BossAttackStagePair level = day.bossAttackStageGroup[0];
+			int[] before = Owned(h, level.rewardTypeGroup);
+			Assert.True(Harness.RunUntil(() => Harness.Shown("Panel_BossAttack_Result_UI/Icons/HomeBtn"), 200f));
+			string result = shell.Execute("show");
+			Console.WriteLine(result);
+			Assert.Contains("Title  \"Stage Clear\"", result);
+			Assert.Contains("Level  \"Level 1\"", result);
+			Assert.Contains("AreaTitle  \"" + MagiStringUtil.GetString(day.titleStringID) + "\"", result);
+			int[] after = Owned(h, level.rewardTypeGroup);
+			for (int i = 0; i < before.Length; i++)
+				Assert.Equal(before[i] + level.rewardCount, after[i]);
+		}
+	}
+
+	[Fact]
+	public void ABossAttackNotWonInTimeIsLostAndPaysNothing()
+	{
+		using (Harness h = new Harness())
+		{
+			Shell shell = OpenEventSelect(h, "Max", null);
+			OpenBossDays(shell);
+			Tap(shell, "BossEnterBtn");
+			Tap(shell, "Levels/Level1");
+			StartFight(shell);
+			GameManager.Instance.bossAttackTimeLimit = 5f;
+			BossAttackTableManager.STable day;
+			Assert.True(BossAttackTableManager.Instance.FindTable(ClientDataManager.Instance.BossAttackDay, out day));
+			int[] before = Owned(h, day.bossAttackStageGroup[0].rewardTypeGroup);
+			Assert.True(Harness.RunUntil(() => Harness.Shown("Panel_BossAttack_Result_UI/Icons/HomeBtn"), 20f));
+			Assert.Contains("Title  \"Stage Failed\"", shell.Execute("show"));
+			Assert.InRange(DungeonSceneScriptManager.Instance.m_DungeonPlayEvent.PlayTime, 5f, 8f);
+			Assert.Equal(1, Count(h, "/dungeon 40010"));
+			Assert.Equal(before, Owned(h, day.bossAttackStageGroup[0].rewardTypeGroup));
+		}
+	}
+
+	/// <summary>The account's count of each reward type (2: its gold).</summary>
+	private static int[] Owned(Harness h, int[] types)
+	{
+		lock (h.Server.Accounts)
+			return Array.ConvertAll(types, t => t == 2 ? Account(h).Gold : Account(h).GoodsCount(t));
 	}
 }

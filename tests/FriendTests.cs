@@ -16,10 +16,10 @@ public class FriendTests
 	private static Shell EnterLobby(Settings settings, string nickName)
 	{
 		Shell shell = Shell.Start(settings);
-		Assert.True(Harness.RunUntil(() => Harness.Shown("NickNameInput") || Harness.LobbyReady(), 40f));
 		if (nickName != null)
-			Assert.Equal(string.Empty, shell.Execute("type NickNameInput " + nickName));
-		Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
+			Harness.SignIn(shell, nickName);
+		else
+			Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
 		return shell;
 	}
 

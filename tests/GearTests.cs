@@ -77,9 +77,7 @@ public class GearTests : IDisposable
 	private static Shell Bruno(Harness h, string nickName, Action<GameServer.Account> setup, string tab = "GearTab")
 	{
 		Shell shell = Start(h);
-		Assert.True(Harness.RunUntil(() => Harness.Shown("NickNameInput"), 40f));
-		shell.Execute("type NickNameInput " + nickName);
-		Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
+		Harness.SignIn(shell, nickName);
 		if (setup != null)
 		{
 			lock (h.Server.Accounts)
@@ -147,7 +145,8 @@ public class GearTests : IDisposable
 			Assert.Equal(new[] { 2013, 2007, 2002, 2003, 2018 }, Listed());
 			Tap(shell, "GradeSortBtn");
 			Assert.Equal(new[] { 2013, 2018, 2007, 2002, 2003 }, Listed());
-			Assert.DoesNotContain(h.Server.Log, l => l.StartsWith("/itemmanage"));
+			// Only the list the tutorial's skip asked for at the sign-in.
+			Assert.Equal(new[] { "/itemmanage 31001" }, h.Server.Log.FindAll(l => l.StartsWith("/itemmanage")));
 		}
 	}
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using UnityEngine;
+using Xunit;
 
 /// <summary>A server stand-in on a free loopback port, and host settings pointed at it with a fresh home folder.</summary>
 public sealed class Harness : IDisposable
@@ -33,6 +34,22 @@ public sealed class Harness : IDisposable
 	public static bool LobbyReady()
 	{
 		return LobbySceneScriptManager.Instance != null && LobbySceneScriptManager.Instance.LoadComplete;
+	}
+
+	/// <summary>
+	/// From the login: types the nickname of a new account, waits for the lobby and skips the
+	/// tutorial the account starts in, as a player does (the dialogue's Skip, then OK).
+	/// </summary>
+	public static void SignIn(Shell shell, string nickName)
+	{
+		Assert.True(RunUntil(() => Shown("NickNameInput"), 40f));
+		Assert.Equal(string.Empty, shell.Execute("type NickNameInput " + nickName));
+		Assert.True(RunUntil(LobbyReady, 40f));
+		Assert.True(RunUntil(() => Shown("Panel_Tutorial_Dialogue_UI/Dialogue/NextBtn"), 20f));
+		Assert.Equal(string.Empty, shell.Execute("tap Panel_Tutorial_Dialogue_UI/Dialogue/SkipBtn"));
+		Assert.True(RunUntil(() => Shown("Panel_Tutorial_Confirm_UI/Frame/OkCancel/OkBtn"), 5f));
+		Assert.Equal(string.Empty, shell.Execute("tap Panel_Tutorial_Confirm_UI/Frame/OkCancel/OkBtn"));
+		Assert.True(RunUntil(() => !TutorialManager.Instance.CheckTutorialProgress, 20f));
 	}
 
 	/// <summary>The object at the path is there and active.</summary>

@@ -38,9 +38,7 @@ public class InfinityTests : IDisposable
 	{
 		ClientDataManager.Instance = new ClientDataManager();
 		Shell shell = Shell.Start(h.Settings);
-		Assert.True(Harness.RunUntil(() => Harness.Shown("NickNameInput"), 40f));
-		shell.Execute("type NickNameInput " + nickName);
-		Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
+		Harness.SignIn(shell, nickName);
 		lock (h.Server.Accounts)
 		{
 			Account(h).RankExp = 950;

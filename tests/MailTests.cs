@@ -7,10 +7,10 @@ public class MailTests
 	private static Shell EnterLobby(Harness h, string nickName)
 	{
 		Shell shell = Shell.Start(h.Settings);
-		Assert.True(Harness.RunUntil(() => Harness.Shown("NickNameInput") || Harness.LobbyReady(), 40f));
 		if (nickName != null)
-			Assert.Equal(string.Empty, shell.Execute("type NickNameInput " + nickName));
-		Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
+			Harness.SignIn(shell, nickName);
+		else
+			Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
 		return shell;
 	}
 

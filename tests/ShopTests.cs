@@ -40,9 +40,7 @@ public class ShopTests
 	private static Shell Shop(Harness h, string nickName, Action<GameServer.Account> setup)
 	{
 		Shell shell = Shell.Start(h.Settings);
-		Assert.True(Harness.RunUntil(() => Harness.Shown("NickNameInput"), 40f));
-		shell.Execute("type NickNameInput " + nickName);
-		Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
+		Harness.SignIn(shell, nickName);
 		if (setup != null)
 		{
 			lock (h.Server.Accounts)
@@ -297,9 +295,7 @@ public class ShopTests
 		using (Harness h = new Harness())
 		{
 			Shell shell = Shell.Start(h.Settings);
-			Assert.True(Harness.RunUntil(() => Harness.Shown("NickNameInput"), 40f));
-			shell.Execute("type NickNameInput Abe");
-			Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
+			Harness.SignIn(shell, "Abe");
 			lock (h.Server.Accounts)
 			{
 				Account(h).Mails.RemoveAll(m => m.Category == GameServer.Accounts.MailItem);

@@ -17,9 +17,7 @@ public class SleepTests
 	private static Shell OpenSleep(Harness h, string nickName)
 	{
 		Shell shell = Shell.Start(h.Settings);
-		Assert.True(Harness.RunUntil(() => Harness.Shown("NickNameInput"), 40f));
-		shell.Execute("type NickNameInput " + nickName);
-		Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
+		Harness.SignIn(shell, nickName);
 		foreach (string step in new[] { "tap SleepMode", "tap EnterBtn" })
 		{
 			shell.Execute(step);

@@ -150,6 +150,8 @@ namespace GameServer
 				["sleep_enter"] = account.SleepEnter,
 				["sleep_time"] = Time(account.SleepTime),
 				["infinite"] = account.InfinityFloor,
+				["expedition"] = account.ExpeditionLevel,
+				["expedition_count"] = account.ExpeditionResets,
 				["free_lottery_char_diff_time"] = Time(account.FreeCharacterTime),
 				["free_lottery_item_diff_time"] = Time(account.FreeGearTime),
 				["tutorial_step"] = account.TutorialStep,
@@ -200,7 +202,7 @@ namespace GameServer
 			account.Cash = 100;
 			account.Point = 20;
 			account.ProfileNumber = StartCharacters[0];
-			account.TutorialStep = server_.TutorialStep;
+			account.TutorialStep = FirstTutorialStep;
 			account.SleepTime = now;
 			account.FreeCharacterTime = now;
 			account.FreeGearTime = now;

@@ -143,6 +143,13 @@ namespace GameServer
 			if (account.Gear.Count >= GearMax)
 				return Error("gear storage full");
 
+			account.Swords -= AdventureSwords;
+			return PayBattleItems(account, request);
+		}
+
+		/// <summary>Pays the battle items of option_info in gold while the gold lasts, leaving the others out, and keys the entry.</summary>
+		private JsonObject PayBattleItems(Account account, JsonObject request)
+		{
 			JsonArray used = new JsonArray();
 			int gold = 0;
 			JsonArray options = request["option_info"] as JsonArray;
@@ -160,7 +167,6 @@ namespace GameServer
 				}
 			}
 			account.Gold -= gold;
-			account.Swords -= AdventureSwords;
 			account.IssueKey = Convert.ToHexString(RandomNumberGenerator.GetBytes(8));
 			return new JsonObject
 			{

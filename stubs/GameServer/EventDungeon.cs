@@ -15,6 +15,8 @@ namespace GameServer
 		public DateTime EventTicketDay;
 		/// <summary>The event dungeon entered last (0 none, 4 time attack, 5 boss attack: the client's GameMode).</summary>
 		public int EventEntered;
+		/// <summary>The level (1 … 6) of the boss attack entered last.</summary>
+		public int BossAttackLevel;
 	}
 
 	public partial class Accounts
@@ -23,6 +25,8 @@ namespace GameServer
 		public const int EventTicketMax = 3;
 		/// <summary>The most gold a time attack pays (its last milestone, timeattackscore.txt).</summary>
 		private const int TimeAttackGoldMax = 10000;
+		/// <summary>The levels of each day's boss attack (bossattack.txt).</summary>
+		private const int BossAttackLevels = 6;
 
 		/// <summary>The boss of the day as bossattack.txt's rows number it: 1 Monday … 7 Sunday.</summary>
 		public int BossAttackDay()
@@ -80,23 +84,27 @@ namespace GameServer
 			return new JsonObject { ["ticket"] = account.BossAttackTickets, ["dayofweek"] = BossAttackDay() };
 		}
 
-		/// <summary>40009: enters today's boss attack for a ticket; refused without one or with an empty first slot.</summary>
+		/// <summary>40009: enters today's boss attack at a level (Level, 1 … 6) for a ticket; refused without one, at another level or with an empty first slot.</summary>
 		public JsonObject Request40009(Account account, JsonObject request)
 		{
 			FillEventTickets(account);
 			if (account.BossAttackTickets <= 0)
 				return Error("no boss attack tickets");
+			int level = NumberField(request, "Level");
+			if (level < 1 || level > BossAttackLevels)
+				return Error("no such boss attack level");
 			JsonObject reply = EventEnter(account, request);
 			if (reply["error"] != null)
 				return reply;
 			account.BossAttackTickets--;
 			account.EventEntered = 5;
+			account.BossAttackLevel = level;
 			return reply;
 		}
 
 		/// <summary>
-		/// 40010: the boss attack's end. A win (IsWin "1" or "true") pays the first level's reward of
-		/// today's row (the request names no level) to the account: reward [{rewardType, rewardValue}].
+		/// 40010: the boss attack's end. A win (IsWin "1" or "true") pays the reward of today's row at
+		/// the level entered to the account: reward [{rewardType, rewardValue}].
 		/// </summary>
 		public JsonObject Request40010(Account account, JsonObject request)
 		{
@@ -110,9 +118,10 @@ namespace GameServer
 				Dictionary<string, string> row = TableRows("bossattack").Find(r => IntCell(r, "nID") == BossAttackDay());
 				if (row != null)
 				{
-					int count = IntCell(row, "nRewardCount01");
+					string level = account.BossAttackLevel.ToString("00");
+					int count = IntCell(row, "nRewardCount" + level);
 					string types;
-					row.TryGetValue("szRewardType01", out types);
+					row.TryGetValue("szRewardType" + level, out types);
 					foreach (string cell in (types ?? string.Empty).Split('#'))
 					{
 						int type;
@@ -134,30 +143,7 @@ namespace GameServer
 		{
 			if (account.Teams[0, 0] == 0)
 				return Error("no character in the first slot");
-			JsonArray used = new JsonArray();
-			int gold = 0;
-			JsonArray options = request["option_info"] as JsonArray;
-			if (options != null)
-			{
-				foreach (JsonNode option in options)
-				{
-					int type;
-					if (option == null || !int.TryParse(option.ToString(), out type) || type < 0 || type >= BattleItemGold.Length)
-						continue;
-					if (account.Gold - gold < BattleItemGold[type])
-						continue;
-					gold += BattleItemGold[type];
-					used.Add(type.ToString());
-				}
-			}
-			account.Gold -= gold;
-			account.IssueKey = Convert.ToHexString(System.Security.Cryptography.RandomNumberGenerator.GetBytes(8));
-			return new JsonObject
-			{
-				["used_option"] = used,
-				["used_gold"] = gold,
-				["issue_key"] = account.IssueKey,
-			};
+			return PayBattleItems(account, request);
 		}
 	}
 }

@@ -1,6 +1,6 @@
 // Stand-in for the game server, the patch server and the chat server, as its own console program on
 // 127.0.0.1. Usage: GameServer [--port N] [--data DIR] [--version V] [--maintenance START END]
-// [--tutorial-step N] (a new account's tutorial step) [--sword-seconds N] (seconds for one sword to come back)
+// [--sword-seconds N] (seconds for one sword to come back)
 using System;
 using System.Globalization;
 using System.Threading;
@@ -23,7 +23,6 @@ namespace GameServer
 						server.MaintenanceStart = DateTime.Parse(args[++i], CultureInfo.InvariantCulture);
 						server.MaintenanceEnd = DateTime.Parse(args[++i], CultureInfo.InvariantCulture);
 						break;
-					case "--tutorial-step": server.TutorialStep = int.Parse(args[++i]); break;
 					case "--sword-seconds": server.SwordRechargeSeconds = int.Parse(args[++i]); break;
 				}
 			}

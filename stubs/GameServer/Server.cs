@@ -27,8 +27,6 @@ namespace GameServer
 		/// <summary>A maintenance window: set, the version check answers that the server is shut down.</summary>
 		public DateTime? MaintenanceStart;
 		public DateTime? MaintenanceEnd;
-		/// <summary>The tutorial step a new account starts at. 100 has no row in data/table/tutorial.txt, so the tutorial counts as done.</summary>
-		public int TutorialStep = 100;
 		/// <summary>Seconds for one sword to come back.</summary>
 		public int SwordRechargeSeconds = 600;
 		/// <summary>The server's clock; a test may replace it.</summary>

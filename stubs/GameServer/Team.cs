@@ -31,7 +31,7 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// 30009: MonID leaves TeamNo, whichever slot it holds (the client may name a stale one). A
+		/// 30009: MonID (or the one in SlotNo) leaves TeamNo, whichever slot it holds (the client may name a stale one). A
 		/// team keeps its last member, but for the expedition's.
 		/// </summary>
 		public JsonObject Request30009(Account account, JsonObject request)
@@ -40,6 +40,10 @@ namespace GameServer
 			int team = NumberField(request, "TeamNo") - 1;
 			if (team < 0 || team >= account.Teams.GetLength(0))
 				return Error("no such team");
+			// The dungeon takes a fallen expedition member out by its slot (1..3), naming no MonID.
+			int slotNo = NumberField(request, "SlotNo");
+			if (Field(request, "MonID").Length == 0 && slotNo >= 1 && slotNo <= account.Teams.GetLength(1))
+				id = account.Teams[team, slotNo - 1];
 			int slot = -1;
 			int members = 0;
 			for (int s = 0; s < account.Teams.GetLength(1); s++)
