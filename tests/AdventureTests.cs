@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 /// <summary>
 /// The adventure's stage map and team setup, from the host's start. A new account has stage
@@ -19,11 +20,6 @@ public class AdventureTests : IDisposable
 	public void Dispose()
 	{
 		ClientDataManager.Instance = new ClientDataManager();
-	}
-
-	private static GameServer.Account Account(Harness h)
-	{
-		return h.Server.Accounts.Find(ClientDataManager.Instance.account_ID);
 	}
 
 	private static int Count(Harness h, string entry)
@@ -57,12 +53,6 @@ public class AdventureTests : IDisposable
 		Shell shell = Start(h);
 		Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
 		return shell;
-	}
-
-	private static void Tap(Shell shell, string path)
-	{
-		Assert.Equal(string.Empty, shell.Execute("tap " + path));
-		Engine.Run(1f);
 	}
 
 	/// <summary>Taps the object by its path, numbered (#N) among others of the same path.</summary>
@@ -112,11 +102,6 @@ public class AdventureTests : IDisposable
 	{
 		Transform fire = Stage(n).transform.Find("UI_stage_fire(Clone)");
 		return fire != null && fire.gameObject.activeInHierarchy;
-	}
-
-	private static string Text(string path)
-	{
-		return GameObject.Find(path).GetComponent<UILabel>().text;
 	}
 
 	private static Shell OpenGameReady(Harness h, string nickName, Action<GameServer.Accounts, GameServer.Account> setup)

@@ -2,6 +2,7 @@ using System;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 /// <summary>
 /// The arena from the host's start: a new account at rank 5 (the arena opens there) sees its tier,
@@ -16,22 +17,6 @@ public class ArenaTests : IDisposable
 	public void Dispose()
 	{
 		ClientDataManager.Instance = new ClientDataManager();
-	}
-
-	private static GameServer.Account Account(Harness h)
-	{
-		return h.Server.Accounts.Find(ClientDataManager.Instance.account_ID);
-	}
-
-	private static void Tap(Shell shell, string path)
-	{
-		Assert.Equal(string.Empty, shell.Execute("tap " + path));
-		Engine.Run(1f);
-	}
-
-	private static string Text(string path)
-	{
-		return GameObject.Find(path).GetComponent<UILabel>().text;
 	}
 
 	/// <summary>A new account at rank 5 with team 3 as team 1, with setup's changes, signed in again.</summary>

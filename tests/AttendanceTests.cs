@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 public class AttendanceTests
 {
@@ -21,11 +22,6 @@ public class AttendanceTests
 			Assert.Equal(string.Empty, shell.Execute(step));
 			Engine.Run(1f);
 		}
-	}
-
-	private static GameServer.Account Account(Harness h)
-	{
-		return h.Server.Accounts.Find(ClientDataManager.Instance.account_ID);
 	}
 
 	/// <summary>Whether calendar cell day (1-based, as numbered on it) is stamped.</summary>

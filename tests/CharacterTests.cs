@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 /// <summary>
 /// The character manager and the collection book, from the host's start. A new account owns
@@ -19,11 +20,6 @@ public class CharacterTests : IDisposable
 	private static int Count(Harness h, string entry)
 	{
 		return h.Server.Log.FindAll(l => l == entry).Count;
-	}
-
-	private static GameServer.Account Account(Harness h)
-	{
-		return h.Server.Accounts.Find(ClientDataManager.Instance.account_ID);
 	}
 
 	private static GameServer.Monster Monster(Harness h, int code)
@@ -54,12 +50,6 @@ public class CharacterTests : IDisposable
 	{
 		ClientDataManager.Instance = new ClientDataManager();
 		return Shell.Start(h.Settings);
-	}
-
-	private static void Tap(Shell shell, string path)
-	{
-		Assert.Equal(string.Empty, shell.Execute("tap " + path));
-		Engine.Run(1f);
 	}
 
 	private static Shell Characters(Harness h, string nickName, Action<GameServer.Account> setup)

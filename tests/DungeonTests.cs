@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 /// <summary>
 /// The dungeon scene from the host's start: a new account (Bruno, Lena and Mira in team 1, 3
@@ -31,22 +32,6 @@ public class DungeonTests : IDisposable
 	{
 		GameObject go = GameObject.Find(path);
 		return go != null && go.activeInHierarchy;
-	}
-
-	private static string Text(string path)
-	{
-		return GameObject.Find(path).GetComponent<UILabel>().text;
-	}
-
-	private static GameServer.Account Account(Harness h)
-	{
-		return h.Server.Accounts.Find(ClientDataManager.Instance.account_ID);
-	}
-
-	private static void Tap(Shell shell, string path)
-	{
-		Assert.Equal(string.Empty, shell.Execute("tap " + path));
-		Engine.Run(1f);
 	}
 
 	/// <summary>Taps the object by its path, numbered (#N) among others of the same path.</summary>

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 /// <summary>
 /// The event dungeons (time attack, boss attack), from the host's start. The lobby's event icon
@@ -16,11 +17,6 @@ public class EventDungeonTests : IDisposable
 		ClientDataManager.Instance = new ClientDataManager();
 	}
 
-	private static GameServer.Account Account(Harness h)
-	{
-		return h.Server.Accounts.Find(ClientDataManager.Instance.account_ID);
-	}
-
 	private static int Count(Harness h, string entry)
 	{
 		return h.Server.Log.FindAll(l => l == entry).Count;
@@ -30,12 +26,6 @@ public class EventDungeonTests : IDisposable
 	{
 		ClientDataManager.Instance = new ClientDataManager();
 		return Shell.Start(h.Settings);
-	}
-
-	private static void Tap(Shell shell, string path)
-	{
-		Assert.Equal(string.Empty, shell.Execute("tap " + path));
-		Engine.Run(1f);
 	}
 
 	/// <summary>A new account at rank 10, signed in again, on the event dungeon screen; setup changes its server state first.</summary>

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 /// <summary>
 /// The expedition from the host's start: a new account at rank 5 (the expedition opens at rank 5;
@@ -16,22 +17,6 @@ public class ExpeditionTests : IDisposable
 	public void Dispose()
 	{
 		ClientDataManager.Instance = new ClientDataManager();
-	}
-
-	private static GameServer.Account Account(Harness h)
-	{
-		return h.Server.Accounts.Find(ClientDataManager.Instance.account_ID);
-	}
-
-	private static void Tap(Shell shell, string path)
-	{
-		Assert.Equal(string.Empty, shell.Execute("tap " + path));
-		Engine.Run(1f);
-	}
-
-	private static string Text(string path)
-	{
-		return GameObject.Find(path).GetComponent<UILabel>().text;
 	}
 
 	private static string Message()

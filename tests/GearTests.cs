@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 /// <summary>
 /// The gear and goods tabs of a character, from the host's start. A new account owns Bruno (101,
@@ -20,19 +21,9 @@ public class GearTests : IDisposable
 		ClientDataManager.Instance = new ClientDataManager();
 	}
 
-	private static string Text(string path)
-	{
-		return GameObject.Find(path).GetComponent<UILabel>().text;
-	}
-
 	private static int Count(Harness h, string entry)
 	{
 		return h.Server.Log.FindAll(l => l == entry).Count;
-	}
-
-	private static GameServer.Account Account(Harness h)
-	{
-		return h.Server.Accounts.Find(ClientDataManager.Instance.account_ID);
 	}
 
 	private static GameServer.Gear Gear(Harness h, int code)
@@ -45,12 +36,6 @@ public class GearTests : IDisposable
 	{
 		ClientDataManager.Instance = new ClientDataManager();
 		return Shell.Start(h.Settings);
-	}
-
-	private static void Tap(Shell shell, string path)
-	{
-		Assert.Equal(string.Empty, shell.Execute("tap " + path));
-		Engine.Run(1f);
 	}
 
 	/// <summary>Taps the object by its path, numbered (#N) among others of the same path.</summary>

@@ -52,6 +52,25 @@ public sealed class Harness : IDisposable
 		Assert.True(RunUntil(() => !TutorialManager.Instance.CheckTutorialProgress, 20f));
 	}
 
+	/// <summary>The server's account of the signed-in player.</summary>
+	public static GameServer.Account Account(Harness h)
+	{
+		return h.Server.Accounts.Find(ClientDataManager.Instance.account_ID);
+	}
+
+	/// <summary>Taps the object at the path through the host, which must take it, and runs a second of frames.</summary>
+	public static void Tap(Shell shell, string path)
+	{
+		Assert.Equal(string.Empty, shell.Execute("tap " + path));
+		Engine.Run(1f);
+	}
+
+	/// <summary>The text of the label at the path.</summary>
+	public static string Text(string path)
+	{
+		return GameObject.Find(path).GetComponent<UILabel>().text;
+	}
+
 	/// <summary>The object at the path is there and active.</summary>
 	public static bool Shown(string path)
 	{

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 /// <summary>
 /// The infinity tower from the host's start: a new account at rank 10 (the tower opens at rank
@@ -15,22 +16,6 @@ public class InfinityTests : IDisposable
 	public void Dispose()
 	{
 		ClientDataManager.Instance = new ClientDataManager();
-	}
-
-	private static GameServer.Account Account(Harness h)
-	{
-		return h.Server.Accounts.Find(ClientDataManager.Instance.account_ID);
-	}
-
-	private static void Tap(Shell shell, string path)
-	{
-		Assert.Equal(string.Empty, shell.Execute("tap " + path));
-		Engine.Run(1f);
-	}
-
-	private static string Text(string path)
-	{
-		return GameObject.Find(path).GetComponent<UILabel>().text;
 	}
 
 	/// <summary>A new account at rank 10, with setup's changes, signed in again.</summary>

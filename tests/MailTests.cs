@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 public class MailTests
 {
@@ -23,19 +24,9 @@ public class MailTests
 		}
 	}
 
-	private static string Text(string path)
-	{
-		return GameObject.Find(path).GetComponent<UILabel>().text;
-	}
-
 	private static int Count(Harness h, string line)
 	{
 		return h.Server.Log.FindAll(l => l == line).Count;
-	}
-
-	private static GameServer.Account Account(Harness h)
-	{
-		return h.Server.Accounts.Find(ClientDataManager.Instance.account_ID);
 	}
 
 	/// <summary>The plain (goods) mails of a category: what claiming all of that tab takes.</summary>

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 public class MissionTests
 {
@@ -62,11 +63,6 @@ public class MissionTests
 			}
 		}
 		Assert.Fail("no mission row with a button: " + title);
-	}
-
-	private static GameServer.Account Account(Harness h)
-	{
-		return h.Server.Accounts.Find(ClientDataManager.Instance.account_ID);
 	}
 
 	[Fact]

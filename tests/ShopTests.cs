@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 /// <summary>
 /// The shop, from the host's start. A new account has 5,000 gold, 100 jewels, 3 swords, 20 friend
@@ -12,25 +13,9 @@ public class ShopTests
 	private const string ShopPanel = "Panel_Shop_UI(Clone)";
 	private const string Result = "Panel_Result_UI(Clone)/ResultFrame(Clone)";
 
-	private static string Text(string path)
-	{
-		return GameObject.Find(path).GetComponent<UILabel>().text;
-	}
-
 	private static int Count(Harness h, string entry)
 	{
 		return h.Server.Log.FindAll(l => l == entry).Count;
-	}
-
-	private static GameServer.Account Account(Harness h)
-	{
-		return h.Server.Accounts.Find(ClientDataManager.Instance.account_ID);
-	}
-
-	private static void Tap(Shell shell, string path)
-	{
-		Assert.Equal(string.Empty, shell.Execute("tap " + path));
-		Engine.Run(1f);
 	}
 
 	/// <summary>

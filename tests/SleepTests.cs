@@ -1,13 +1,9 @@
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 public class SleepTests
 {
-	private static string Text(string path)
-	{
-		return GameObject.Find(path).GetComponent<UILabel>().text;
-	}
-
 	private static int Count(Harness h, string entry)
 	{
 		return h.Server.Log.FindAll(l => l == entry).Count;

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 /// <summary>
 /// The tutorial from the host's start (data/table/tutorial.txt and event.txt): a new account starts
@@ -15,11 +16,6 @@ public class TutorialTests : IDisposable
 	public void Dispose()
 	{
 		ClientDataManager.Instance = new ClientDataManager();
-	}
-
-	private static GameServer.Account Account(Harness h)
-	{
-		return h.Server.Accounts.Find(ClientDataManager.Instance.account_ID);
 	}
 
 	private static Shell Start(Harness h)
