@@ -22,18 +22,6 @@ public class AdventureTests : IDisposable
 		ClientDataManager.Instance = new ClientDataManager();
 	}
 
-	private static int Count(Harness h, string entry)
-	{
-		return h.Server.Log.FindAll(l => l == entry).Count;
-	}
-
-	/// <summary>A start as a new run of the program: the game's data manager, a plain object that outlives scenes, begins empty.</summary>
-	private static Shell Start(Harness h)
-	{
-		ClientDataManager.Instance = new ClientDataManager();
-		return Shell.Start(h.Settings);
-	}
-
 	/// <summary>A new account in the lobby; setup changes its state on the server, and the next start signs into it again.</summary>
 	private static Shell Lobby(Harness h, string nickName, Action<GameServer.Accounts, GameServer.Account> setup)
 	{
@@ -53,23 +41,6 @@ public class AdventureTests : IDisposable
 		Shell shell = Start(h);
 		Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
 		return shell;
-	}
-
-	/// <summary>Taps the object by its path, numbered (#N) among others of the same path.</summary>
-	private static void TapObject(Shell shell, GameObject target)
-	{
-		string path = Engine.PathOf(target);
-		int index = 0, count = 0;
-		foreach (GameObject go in Engine.AllObjects())
-		{
-			if (go.activeInHierarchy && Engine.PathOf(go) == path)
-			{
-				count++;
-				if (go == target)
-					index = count;
-			}
-		}
-		Tap(shell, count > 1 ? path + "#" + index : path);
 	}
 
 	private static Shell OpenMap(Harness h, string nickName, Action<GameServer.Accounts, GameServer.Account> setup)

@@ -37,14 +37,6 @@ public class ArenaTests : IDisposable
 		return Restart(h);
 	}
 
-	private static Shell Restart(Harness h)
-	{
-		ClientDataManager.Instance = new ClientDataManager();
-		Shell shell = Shell.Start(h.Settings);
-		Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
-		return shell;
-	}
-
 	private static void OpenArena(Shell shell)
 	{
 		Tap(shell, "ArenaMode");

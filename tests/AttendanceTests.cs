@@ -5,25 +5,6 @@ using static Harness;
 
 public class AttendanceTests
 {
-	private static Shell EnterLobby(Harness h, string nickName)
-	{
-		Shell shell = Shell.Start(h.Settings);
-		if (nickName != null)
-			Harness.SignIn(shell, nickName);
-		else
-			Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
-		return shell;
-	}
-
-	private static void Steps(Shell shell, params string[] steps)
-	{
-		foreach (string step in steps)
-		{
-			Assert.Equal(string.Empty, shell.Execute(step));
-			Engine.Run(1f);
-		}
-	}
-
 	/// <summary>Whether calendar cell day (1-based, as numbered on it) is stamped.</summary>
 	private static bool Stamped(int day)
 	{

@@ -17,11 +17,6 @@ public class CharacterTests : IDisposable
 		ClientDataManager.Instance = new ClientDataManager();
 	}
 
-	private static int Count(Harness h, string entry)
-	{
-		return h.Server.Log.FindAll(l => l == entry).Count;
-	}
-
 	private static GameServer.Monster Monster(Harness h, int code)
 	{
 		return Account(h).Monsters.Find(m => m.Code == code);
@@ -45,13 +40,6 @@ public class CharacterTests : IDisposable
 		return shell;
 	}
 
-	/// <summary>A start as a new run of the program: the game's data manager, a plain object that outlives scenes, begins empty.</summary>
-	private static Shell Start(Harness h)
-	{
-		ClientDataManager.Instance = new ClientDataManager();
-		return Shell.Start(h.Settings);
-	}
-
 	private static Shell Characters(Harness h, string nickName, Action<GameServer.Account> setup)
 	{
 		Shell shell = Lobby(h, nickName, setup);
@@ -59,23 +47,6 @@ public class CharacterTests : IDisposable
 		Tap(shell, "CharacterMenu");
 		Assert.True(Harness.RunUntil(() => Harness.Shown("Character_List_UI(Clone)"), 5f));
 		return shell;
-	}
-
-	/// <summary>Taps the object by its path, numbered (#N) among others of the same path.</summary>
-	private static void TapObject(Shell shell, GameObject target)
-	{
-		string path = Engine.PathOf(target);
-		int index = 0, count = 0;
-		foreach (GameObject go in Engine.AllObjects())
-		{
-			if (go.activeInHierarchy && Engine.PathOf(go) == path)
-			{
-				count++;
-				if (go == target)
-					index = count;
-			}
-		}
-		Tap(shell, count > 1 ? path + "#" + index : path);
 	}
 
 	/// <summary>The names on the active character icons under the object, in order.</summary>

@@ -34,23 +34,6 @@ public class DungeonTests : IDisposable
 		return go != null && go.activeInHierarchy;
 	}
 
-	/// <summary>Taps the object by its path, numbered (#N) among others of the same path.</summary>
-	private static void TapObject(Shell shell, GameObject target)
-	{
-		string path = Engine.PathOf(target);
-		int index = 0, count = 0;
-		foreach (GameObject go in Engine.AllObjects())
-		{
-			if (go.activeInHierarchy && Engine.PathOf(go) == path)
-			{
-				count++;
-				if (go == target)
-					index = count;
-			}
-		}
-		Tap(shell, count > 1 ? path + "#" + index : path);
-	}
-
 	/// <summary>A new account in the lobby; setup changes its state on the server before the start that signs into it again.</summary>
 	private static Shell Lobby(Harness h, string nickName, Action<GameServer.Accounts, GameServer.Account> setup)
 	{

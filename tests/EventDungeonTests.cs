@@ -17,17 +17,6 @@ public class EventDungeonTests : IDisposable
 		ClientDataManager.Instance = new ClientDataManager();
 	}
 
-	private static int Count(Harness h, string entry)
-	{
-		return h.Server.Log.FindAll(l => l == entry).Count;
-	}
-
-	private static Shell Start(Harness h)
-	{
-		ClientDataManager.Instance = new ClientDataManager();
-		return Shell.Start(h.Settings);
-	}
-
 	/// <summary>A new account at rank 10, signed in again, on the event dungeon screen; setup changes its server state first.</summary>
 	private static Shell OpenEventSelect(Harness h, string nickName, Action<GameServer.Account> setup)
 	{

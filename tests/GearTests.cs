@@ -21,38 +21,9 @@ public class GearTests : IDisposable
 		ClientDataManager.Instance = new ClientDataManager();
 	}
 
-	private static int Count(Harness h, string entry)
-	{
-		return h.Server.Log.FindAll(l => l == entry).Count;
-	}
-
 	private static GameServer.Gear Gear(Harness h, int code)
 	{
 		return Account(h).Gear.Find(g => g.Code == code);
-	}
-
-	/// <summary>A start as a new run of the program: the game's data manager, a plain object that outlives scenes, begins empty.</summary>
-	private static Shell Start(Harness h)
-	{
-		ClientDataManager.Instance = new ClientDataManager();
-		return Shell.Start(h.Settings);
-	}
-
-	/// <summary>Taps the object by its path, numbered (#N) among others of the same path.</summary>
-	private static void TapObject(Shell shell, GameObject target)
-	{
-		string path = Engine.PathOf(target);
-		int index = 0, count = 0;
-		foreach (GameObject go in Engine.AllObjects())
-		{
-			if (go.activeInHierarchy && Engine.PathOf(go) == path)
-			{
-				count++;
-				if (go == target)
-					index = count;
-			}
-		}
-		Tap(shell, count > 1 ? path + "#" + index : path);
 	}
 
 	/// <summary>

@@ -71,6 +71,66 @@ public sealed class Harness : IDisposable
 		return GameObject.Find(path).GetComponent<UILabel>().text;
 	}
 
+	/// <summary>The times the server logged the entry.</summary>
+	public static int Count(Harness h, string entry)
+	{
+		return h.Server.Log.FindAll(l => l == entry).Count;
+	}
+
+	/// <summary>A fresh client state and the host started on the harness's settings.</summary>
+	public static Shell Start(Harness h)
+	{
+		ClientDataManager.Instance = new ClientDataManager();
+		return Shell.Start(h.Settings);
+	}
+
+	/// <summary>Taps that very object: its path and, where several active objects share the path, its number.</summary>
+	public static void TapObject(Shell shell, GameObject target)
+	{
+		string path = Engine.PathOf(target);
+		int index = 0, count = 0;
+		foreach (GameObject go in Engine.AllObjects())
+		{
+			if (go.activeInHierarchy && Engine.PathOf(go) == path)
+			{
+				count++;
+				if (go == target)
+					index = count;
+			}
+		}
+		Tap(shell, count > 1 ? path + "#" + index : path);
+	}
+
+	/// <summary>The game started again on the same home folder, up to the lobby.</summary>
+	public static Shell Restart(Harness h)
+	{
+		ClientDataManager.Instance = new ClientDataManager();
+		Shell shell = Shell.Start(h.Settings);
+		Assert.True(RunUntil(LobbyReady, 40f));
+		return shell;
+	}
+
+	/// <summary>The host started and signed in as a new account of that nickname (null: the account the home folder keeps), up to the lobby.</summary>
+	public static Shell EnterLobby(Harness h, string nickName)
+	{
+		Shell shell = Shell.Start(h.Settings);
+		if (nickName != null)
+			SignIn(shell, nickName);
+		else
+			Assert.True(RunUntil(LobbyReady, 40f));
+		return shell;
+	}
+
+	/// <summary>Runs host commands, each of which must succeed, with a second of frames after each.</summary>
+	public static void Steps(Shell shell, params string[] steps)
+	{
+		foreach (string step in steps)
+		{
+			Assert.Equal(string.Empty, shell.Execute(step));
+			Engine.Run(1f);
+		}
+	}
+
 	/// <summary>The object at the path is there and active.</summary>
 	public static bool Shown(string path)
 	{

@@ -33,14 +33,6 @@ public class InfinityTests : IDisposable
 		return Restart(h);
 	}
 
-	private static Shell Restart(Harness h)
-	{
-		ClientDataManager.Instance = new ClientDataManager();
-		Shell shell = Shell.Start(h.Settings);
-		Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
-		return shell;
-	}
-
 	private static void OpenTower(Shell shell)
 	{
 		Tap(shell, "InfinityMode");

@@ -1,19 +1,9 @@
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 public class LobbyTests
 {
-	/// <summary>From the host's start to the lobby, picking the nickname when the login asks for one.</summary>
-	private static Shell EnterLobby(Harness h, string nickName)
-	{
-		Shell shell = Shell.Start(h.Settings);
-		if (nickName != null)
-			Harness.SignIn(shell, nickName);
-		else
-			Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
-		return shell;
-	}
-
 	[Fact]
 	public void ANewPlayerPicksANicknameAndTheNextStartSignsIntoTheSameAccount()
 	{

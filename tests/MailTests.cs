@@ -5,25 +5,6 @@ using static Harness;
 
 public class MailTests
 {
-	private static Shell EnterLobby(Harness h, string nickName)
-	{
-		Shell shell = Shell.Start(h.Settings);
-		if (nickName != null)
-			Harness.SignIn(shell, nickName);
-		else
-			Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
-		return shell;
-	}
-
-	private static void Steps(Shell shell, params string[] steps)
-	{
-		foreach (string step in steps)
-		{
-			Assert.Equal(string.Empty, shell.Execute(step));
-			Engine.Run(1f);
-		}
-	}
-
 	private static int Count(Harness h, string line)
 	{
 		return h.Server.Log.FindAll(l => l == line).Count;

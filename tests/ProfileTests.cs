@@ -1,27 +1,9 @@
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 public class ProfileTests
 {
-	private static Shell EnterLobby(Harness h, string nickName)
-	{
-		Shell shell = Shell.Start(h.Settings);
-		if (nickName != null)
-			Harness.SignIn(shell, nickName);
-		else
-			Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
-		return shell;
-	}
-
-	private static void Steps(Shell shell, params string[] steps)
-	{
-		foreach (string step in steps)
-		{
-			Assert.Equal(string.Empty, shell.Execute(step));
-			Engine.Run(1f);
-		}
-	}
-
 	private static string ProfileIcon()
 	{
 		return GameObject.Find("Top/ProfileBtn").GetComponent<UISprite>().spriteName;

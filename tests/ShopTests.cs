@@ -13,11 +13,6 @@ public class ShopTests
 	private const string ShopPanel = "Panel_Shop_UI(Clone)";
 	private const string Result = "Panel_Result_UI(Clone)/ResultFrame(Clone)";
 
-	private static int Count(Harness h, string entry)
-	{
-		return h.Server.Log.FindAll(l => l == entry).Count;
-	}
-
 	/// <summary>
 	/// A new account in the shop at its hire tab; setup changes the account on the server first, and
 	/// a new start signs into it again.

@@ -4,11 +4,6 @@ using static Harness;
 
 public class SleepTests
 {
-	private static int Count(Harness h, string entry)
-	{
-		return h.Server.Log.FindAll(l => l == entry).Count;
-	}
-
 	/// <summary>From the host's start to the sleep screen of a new account (3 swords of 5, 5,000 gold).</summary>
 	private static Shell OpenSleep(Harness h, string nickName)
 	{

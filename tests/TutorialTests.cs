@@ -18,12 +18,6 @@ public class TutorialTests : IDisposable
 		ClientDataManager.Instance = new ClientDataManager();
 	}
 
-	private static Shell Start(Harness h)
-	{
-		ClientDataManager.Instance = new ClientDataManager();
-		return Shell.Start(h.Settings);
-	}
-
 	/// <summary>Taps PATH once the condition holds; the tap must reach it.</summary>
 	private static void TapWhen(Shell shell, Func<bool> ready, string path)
 	{

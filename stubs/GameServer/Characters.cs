@@ -494,7 +494,8 @@ namespace GameServer
 			return skill_.ContainsKey(skillLevel);
 		}
 
-		private static string Cell(Dictionary<int, Dictionary<string, string>> table, int key, string column)
+		// Cell, Int and Long serve the gear tables too.
+		internal static string Cell(Dictionary<int, Dictionary<string, string>> table, int key, string column)
 		{
 			Dictionary<string, string> row;
 			string value;
@@ -503,14 +504,14 @@ namespace GameServer
 			return string.Empty;
 		}
 
-		private static int Int(Dictionary<int, Dictionary<string, string>> table, int key, string column)
+		internal static int Int(Dictionary<int, Dictionary<string, string>> table, int key, string column)
 		{
 			int value;
 			int.TryParse(Cell(table, key, column), NumberStyles.Integer, CultureInfo.InvariantCulture, out value);
 			return value;
 		}
 
-		private static long Long(Dictionary<int, Dictionary<string, string>> table, int key, string column)
+		internal static long Long(Dictionary<int, Dictionary<string, string>> table, int key, string column)
 		{
 			long value;
 			long.TryParse(Cell(table, key, column), NumberStyles.Integer, CultureInfo.InvariantCulture, out value);

@@ -3,8 +3,8 @@
 // Costs, exp and codes come from the same data tables the client reads.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Text.Json.Nodes;
+using static GameServer.CharacterTables;
 
 namespace GameServer
 {
@@ -410,29 +410,6 @@ namespace GameServer
 		public int MaterialValue(int grade)
 		{
 			return Int(advance_, grade, "nMaterialValue");
-		}
-
-		private static string Cell(Dictionary<int, Dictionary<string, string>> table, int key, string column)
-		{
-			Dictionary<string, string> row;
-			string value;
-			if (table.TryGetValue(key, out row) && row.TryGetValue(column, out value))
-				return value;
-			return string.Empty;
-		}
-
-		private static int Int(Dictionary<int, Dictionary<string, string>> table, int key, string column)
-		{
-			int value;
-			int.TryParse(Cell(table, key, column), NumberStyles.Integer, CultureInfo.InvariantCulture, out value);
-			return value;
-		}
-
-		private static long Long(Dictionary<int, Dictionary<string, string>> table, int key, string column)
-		{
-			long value;
-			long.TryParse(Cell(table, key, column), NumberStyles.Integer, CultureInfo.InvariantCulture, out value);
-			return value;
 		}
 	}
 }
