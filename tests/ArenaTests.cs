@@ -129,17 +129,24 @@ public class ArenaTests : IDisposable
 		using (Harness h = new Harness())
 		{
 			// 1190 points, near the top of tier 2 (to 1199).
-			Shell shell = Lobby(h, "Cy", a => a.ArenaPoint = 1190);
+			Shell shell = Lobby(h, "Cy", a =>
+			{
+				a.ArenaPoint = 1190;
+				a.Gold = 1500;
+			});
 			OpenArena(shell);
 			Tap(shell, "ReadyBtn");
 			Assert.True(Harness.RunUntil(() => Harness.Shown("Panel_GameReady_UI(Clone)/Start/Limit/LimitStartBtn"), 10f));
+			Tap(shell, "Items/Damage");
 			Tap(shell, "LimitStartBtn");
 			// Ashwin (1250) is nearest.
 			Assert.True(Harness.RunUntil(() => Harness.Shown("Panel_ArenaMatch_UI(Clone)/Info/Name"), 10f));
 			Engine.Run(3f);
-			Console.WriteLine(shell.Execute("show"));
 			Assert.Equal("Ashwin", Text("Panel_ArenaMatch_UI(Clone)/Info/Name"));
 			Assert.Equal(9, Account(h).PvpTickets);
+			// The attack item took 1,000 gold.
+			Assert.Equal(500, Account(h).Gold);
+			Assert.True(BattleItemManager.Instance.GetBattleItemState(BattleItemType.Type_Add_Damage, ClientDataManager.GameMode.ArenaMode));
 			Tap(shell, "MatchStartBtn");
 			Assert.True(Harness.RunUntil(() => Harness.Shown("Panel_Arena_Play_UI/Time"), 60f));
 			Console.WriteLine(shell.Execute("show"));

@@ -6,7 +6,7 @@ using static Harness;
 /// <summary>
 /// The infinity tower from the host's start: a new account at rank 10 (the tower opens at rank
 /// 10, floor 1 at level 10, floor 2 at 12) opens the tower at its floor, is refused a locked
-/// floor and clears floor 1 on auto play with team 4.
+/// floor and clears floor 2 on auto play with team 4 and a battle item.
 /// </summary>
 public class InfinityTests : IDisposable
 {
@@ -94,35 +94,42 @@ public class InfinityTests : IDisposable
 	}
 
 	[Fact]
-	public void ClearingTheCurrentFloorOnAutoPlayMovesTheTowerToTheNextFloor()
+	public void ClearingTheCurrentFloorOnAutoPlayMovesTheTowerToTheNextFloorAndPaysItsReward()
 	{
 		using (Harness h = new Harness())
 		{
+			// Floor 2 (open at level 12) pays 10 jewels.
 			Shell shell = Lobby(h, "Rey", a =>
 			{
+				a.RankExp = 1150;
+				a.InfinityFloor = 2;
+				a.Gold = 1500;
+				a.Monsters.ForEach(m => m.Level = 15);
 				for (int s = 0; s < 3; s++)
 					a.Teams[3, s] = a.Teams[0, s];
 			});
+			int jewels = Account(h).Cash;
 			OpenTower(shell);
-			Assert.Equal("Floor 1", Text(Floor + "/Title"));
+			Assert.Equal("Floor 2", Text(Floor + "/Title"));
 			Tap(shell, "FloorInfo/EnterBtn");
 			Assert.True(Harness.RunUntil(() => Harness.Shown("Panel_GameReady_UI(Clone)"), 10f));
-			Console.WriteLine(shell.Execute("show"));
+			Tap(shell, "Items/Damage");
 			Tap(shell, "FreeStartBtn");
 			Assert.True(Harness.RunUntil(() => Harness.Shown("Panel_Infinity_Result_UI/Icons/BackBtn"), 240f));
 			Engine.Run(3f);
-			Console.WriteLine(shell.Execute("show"));
-			Assert.Equal(2, Account(h).InfinityFloor);
+			Assert.Equal(3, Account(h).InfinityFloor);
+			// The attack item took 1,000 gold; the clear paid the jewels.
+			Assert.Equal(500, Account(h).Gold);
+			Assert.Equal(jewels + 10, Account(h).Cash);
 			Tap(shell, "BackBtn");
 			Assert.True(Harness.RunUntil(() => Harness.Shown(Floor + "/Title"), 40f));
-			Assert.Equal("Floor 2", Text(Floor + "/Title"));
-			Console.WriteLine(shell.Execute("show"));
+			Assert.Equal("Floor 3", Text(Floor + "/Title"));
 
 			// The floor stays after a restart.
 			shell = Restart(h);
 			OpenTower(shell);
-			Assert.Equal("Floor 2", Text(Floor + "/Title"));
-			Assert.Equal(2, ClientDataManager.Instance.InfinityFloor);
+			Assert.Equal("Floor 3", Text(Floor + "/Title"));
+			Assert.Equal(3, ClientDataManager.Instance.InfinityFloor);
 		}
 	}
 

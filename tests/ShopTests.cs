@@ -246,13 +246,20 @@ public class ShopTests
 	{
 		using (Harness h = new Harness())
 		{
-			Shell shell = Shop(h, "Zed", a => a.Gold = 50000);
+			// Room for the eleven gear in the storage, which counts no worn gear.
+			Shell shell = Shop(h, "Zed", a =>
+			{
+				a.Gold = 50000;
+				while (a.UnwornGearCount() < GameServer.Accounts.GearMax - 11)
+					h.Server.Accounts.AddGear(a, 2002);
+			});
 			GameServer.Account account = Account(h);
 			int gear = account.Gear.Count;
 			Tap(shell, "GearTab");
 			Buy(shell, 2);
 			Assert.True(Harness.RunUntil(() => Harness.Shown("OpenAllBtn"), 10f));
 			Assert.Equal(gear + 11, account.Gear.Count);
+			Assert.Equal(GameServer.Accounts.GearMax, account.UnwornGearCount());
 			Assert.Equal(5000, account.Gold);
 			Assert.Equal(11, GameObject.Find(Result + "/Bundle").GetComponentsInChildren<UIGearIcon>().Length);
 			Assert.False(Harness.Shown(Result + "/Buttons"));

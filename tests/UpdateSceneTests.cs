@@ -39,18 +39,25 @@ public class UpdateSceneTests
 	}
 
 	[Fact]
-	public void MaintenanceShowsTheWindowAndDownloadsNothing()
+	public void MaintenanceShowsTheWindowAndDownloadsNothingWhileTheClockIsInsideIt()
 	{
 		using (Harness h = new Harness())
 		{
 			h.Server.MaintenanceStart = new DateTime(2026, 12, 14, 2, 0, 0);
 			h.Server.MaintenanceEnd = new DateTime(2026, 12, 14, 6, 30, 0);
-			Shell shell = Shell.Start(h.Settings);
+			// Before the window the game goes on to the login.
+			DateTime now = new DateTime(2026, 12, 14, 1, 59, 0);
+			h.Server.Now = () => now;
+			Shell.Start(h.Settings);
+			Assert.True(Harness.RunUntil(() => Application.loadedLevelName == Scenes.Login, 30f));
+			int requests = h.Server.Log.Count;
+
+			now = now.AddMinutes(1);
+			Shell shell = Harness.Start(h);
 			Assert.True(Harness.RunUntil(BoxShown, 20f));
 			Engine.Run(3f);
-
 			Assert.Contains("\"The server is under maintenance from 2026/12/14 02:00 to 2026/12/14 06:30.\"", shell.Execute("show"));
-			Assert.Equal(new[] { "/login 10005" }, h.Server.Log);
+			Assert.Equal(new[] { "/login 10005" }, h.Server.Log.GetRange(requests, h.Server.Log.Count - requests));
 		}
 	}
 

@@ -140,7 +140,7 @@ namespace GameServer
 				return Error("not enough swords");
 			if (account.Monsters.Count >= CharacterMax)
 				return Error("character storage full");
-			if (account.Gear.Count >= GearMax)
+			if (account.UnwornGearCount() >= GearMax)
 				return Error("gear storage full");
 
 			account.Swords -= AdventureSwords;

@@ -5,7 +5,6 @@
 // ranking (50005), a ranker's team (50006) and one of its characters with its gear (50007).
 using System;
 using System.Collections.Generic;
-using System.Security.Cryptography;
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -163,8 +162,8 @@ namespace GameServer
 		/// <summary>
 		/// 50002: enters a match with team 3 for a ticket, refused with an empty first slot or no
 		/// ticket. The opponent is the ranker with an arena team nearest the account's points; the
-		/// reply names it (enemy), its team and their gear, the tickets left and an issue key (the
-		/// arena takes no battle items).
+		/// reply names it (enemy), its team and their gear, the tickets left, the battle items paid as the
+		/// adventure's and an issue key.
 		/// </summary>
 		public JsonObject Request50002(Account account, JsonObject request)
 		{
@@ -184,17 +183,11 @@ namespace GameServer
 			if (opponent == null)
 				return Error("no opponent");
 			account.PvpTickets--;
-			account.IssueKey = Convert.ToHexString(RandomNumberGenerator.GetBytes(8));
 			account.ArenaOpponent = opponent.AccountId;
-			JsonObject reply = new JsonObject
-			{
-				["used_option"] = new JsonArray(),
-				["used_gold"] = 0,
-				["issue_key"] = account.IssueKey,
-				["pvp_ticket"] = account.PvpTickets,
-				["pvp_ticket_dt"] = Time(account.PvpTicketTime.AddSeconds(PvpRechargeSeconds)),
-				["enemy"] = RankerJson(opponent),
-			};
+			JsonObject reply = PayBattleItems(account, request);
+			reply["pvp_ticket"] = account.PvpTickets;
+			reply["pvp_ticket_dt"] = Time(account.PvpTicketTime.AddSeconds(PvpRechargeSeconds));
+			reply["enemy"] = RankerJson(opponent);
 			AddTeamJson(reply, opponent, ArenaTeamOf(opponent));
 			return reply;
 		}

@@ -163,7 +163,7 @@ namespace GameServer
 				return Error("no character in team 2");
 			if (account.Monsters.Count >= CharacterMax)
 				return Error("character storage full");
-			if (account.Gear.Count >= GearMax)
+			if (account.UnwornGearCount() >= GearMax)
 				return Error("gear storage full");
 			return PayBattleItems(account, request);
 		}
@@ -295,7 +295,7 @@ namespace GameServer
 				return Error("not enough medals");
 			if (type == 1 && account.Monsters.Count >= CharacterMax)
 				return Error("character storage full");
-			if (type == 2 && account.Gear.Count >= GearMax)
+			if (type == 2 && account.UnwornGearCount() >= GearMax)
 				return Error("gear storage full");
 			account.Goods[MedalType] -= price;
 			account.MedalShopSold.Add(slot);

@@ -2,7 +2,6 @@
 // of its floor (51001), the floor moving on after a clear (51002) and the tower info (51003).
 using System;
 using System.Collections.Generic;
-using System.Security.Cryptography;
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -33,7 +32,7 @@ namespace GameServer
 			};
 		}
 
-		/// <summary>51001: enters the account's floor, refused below its open level, past the last floor or with an empty first slot of team 4; answers an issue key.</summary>
+		/// <summary>51001: enters the account's floor, refused below its open level, past the last floor or with an empty first slot of team 4; pays its battle items as the adventure's and answers an issue key.</summary>
 		public JsonObject Request51001(Account account, JsonObject request)
 		{
 			Dictionary<string, string> row = InfinityRow(account.InfinityFloor);
@@ -43,16 +42,10 @@ namespace GameServer
 				return Error("floor not open at this rank");
 			if (account.Teams[InfinityTeam, 0] == 0)
 				return Error("no character in the first slot");
-			account.IssueKey = Convert.ToHexString(RandomNumberGenerator.GetBytes(8));
-			return new JsonObject
-			{
-				["used_option"] = new JsonArray(),
-				["used_gold"] = 0,
-				["issue_key"] = account.IssueKey,
-			};
+			return PayBattleItems(account, request);
 		}
 
-		/// <summary>51002: the result of the account's floor (its stage, with the entry's issue key); a clear moves the floor on and pays its gold reward. Answers the floor.</summary>
+		/// <summary>51002: the result of the account's floor (its stage, with the entry's issue key); a clear moves the floor on and pays its reward. Answers the floor.</summary>
 		public JsonObject Request51002(Account account, JsonObject request)
 		{
 			Dictionary<string, string> row = InfinityRow(account.InfinityFloor);
@@ -71,8 +64,7 @@ namespace GameServer
 			int reached;
 			if (!int.TryParse(Field(request, "SectionNum"), out reached) || reached <= sections)
 				return new JsonObject { ["infinite"] = account.InfinityFloor };
-			if (IntCell(row, "nItemType") == SleepRewardType)
-				account.Gold += IntCell(row, "nItemValue");
+			AddGoods(account, IntCell(row, "nItemType"), IntCell(row, "nItemValue"));
 			account.InfinityFloor++;
 			return new JsonObject { ["infinite"] = account.InfinityFloor };
 		}

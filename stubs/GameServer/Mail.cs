@@ -146,7 +146,7 @@ namespace GameServer
 					reply["MonInfo"] = MonsterJson(account, AddMonster(account, mail.RewardCount));
 					break;
 				case RewardGear:
-					if (account.Gear.Count >= GearMax)
+					if (account.UnwornGearCount() >= GearMax)
 						return Error("gear storage full");
 					reply["ItemInfo"] = GearJson(AddGear(account, mail.RewardCount));
 					break;
@@ -163,7 +163,7 @@ namespace GameServer
 				case BoxGearHigh:
 				case BoxGearNonEvo:
 				case BoxGearSpecial:
-					if (account.Gear.Count >= GearMax)
+					if (account.UnwornGearCount() >= GearMax)
 						return Error("gear storage full");
 					reply["ItemInfo"] = GearJson(AddGear(account, DrawFromBox("item", mail.RewardType, 0, int.MaxValue)));
 					break;

@@ -129,7 +129,7 @@ namespace GameServer
 			}
 			else if (IsGearReward(type))
 			{
-				if (account.Gear.Count >= GearMax)
+				if (account.UnwornGearCount() >= GearMax)
 					return Error("gear inventory full");
 				if (type != 22)
 					value = Draw(Path.Combine(server_.DataPath, "table", "item.txt"), "nGrade", DrawGrade(type), 0, int.MaxValue);

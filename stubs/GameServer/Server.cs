@@ -24,7 +24,7 @@ namespace GameServer
 		public string ClientVersion = "1.0.0";
 		/// <summary>The patch revision it hands out (line 0 of patchRevisionInfo.txt, and each bundle's version).</summary>
 		public int PatchVersion = 1;
-		/// <summary>A maintenance window: set, the version check answers that the server is shut down.</summary>
+		/// <summary>A maintenance window: while the clock is inside it, the version check answers that the server is shut down.</summary>
 		public DateTime? MaintenanceStart;
 		public DateTime? MaintenanceEnd;
 		/// <summary>Seconds for one sword to come back.</summary>
@@ -223,7 +223,7 @@ namespace GameServer
 				cryptKey_ = Convert.ToHexString(RandomNumberGenerator.GetBytes(16));
 				iv_ = Convert.ToHexString(RandomNumberGenerator.GetBytes(8));
 			}
-			bool shutdown = MaintenanceStart.HasValue && MaintenanceEnd.HasValue;
+			bool shutdown = MaintenanceStart.HasValue && MaintenanceEnd.HasValue && Now() >= MaintenanceStart.Value && Now() < MaintenanceEnd.Value;
 			JsonObject shutdownInfo = new JsonObject { ["is_shutdown"] = shutdown ? 1 : 0 };
 			if (shutdown)
 			{

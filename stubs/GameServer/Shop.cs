@@ -180,7 +180,7 @@ namespace GameServer
 				return Error("no such product");
 			bool isCharacter = product.Category == ShopCharacter;
 			int count = product.ItemCount + product.BonusCount;
-			if (isCharacter ? account.Monsters.Count + count > CharacterMax : account.Gear.Count + count > GearMax)
+			if (isCharacter ? account.Monsters.Count + count > CharacterMax : account.UnwornGearCount() + count > GearMax)
 				return Error("storage full");
 			Regenerate(account);
 			DateTime now = server_.Now();
