@@ -148,6 +148,7 @@ public class GameLoginScene : MonoBehaviour
 		int.TryParse(message["platform_id"].ToString(), out platformID);
 
 		ClientDataManager.Instance.account_ID = accountID;
+		ClientDataManager.Instance.OwnUserNo = accountID;
 		ClientDataManager.Instance.SessionCode = message["session_key"].ToString();
 
 		int storedID;
@@ -191,6 +192,13 @@ public class GameLoginScene : MonoBehaviour
 		ClientDataManager.Instance.SetStageClearHash(result);
 		ClientDataManager.Instance.Sort_Stage_Clear_Info();
 		ClientDataManager.Instance.SetNextScene("scene_lobby", ClientDataManager.Panel_Type.Panel_Lobby);
+	}
+
+	/// <summary>A refused request's message: in the nickname frame's help line while it is open, the frame staying open to try again.</summary>
+	public void ShowError(string message)
+	{
+		if (nickNameFrame != null && nickNameFrame.gameObject.activeSelf)
+			nickNameFrame.helpTextLb.text = message;
 	}
 
 	private void OpenNickNameFrame()

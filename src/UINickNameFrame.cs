@@ -54,6 +54,7 @@ public class UINickNameFrame : MonoBehaviour
     public void CloseFrame()
     {
         nickNameInput.value = string.Empty;
+        helpTextLb.text = MagiStringUtil.GetString(1000193);
         tweenScale.ResetToBeginning();
         this.gameObject.SetActive(false);
     }
@@ -63,9 +64,12 @@ public class UINickNameFrame : MonoBehaviour
         GameLoginScene.Instance.SendNickName(nickNameInput.value);
     }
     //------------------------------------------------------------------------------
+    /// <summary>Back to the start, as the lobby's logout: the next sign-in asks for the nickname again.</summary>
     public void OnCancel()
     {
         CloseFrame();
+        FenvirioSDKManager.Instance.Logout();
+        GameLoginScene.Instance.StartCoroutine(ClientManager.Instance.LoadStartScene());
     }
     //------------------------------------------------------------------------------
     void OnDestroy()

@@ -132,9 +132,9 @@ public class AdventureTests : IDisposable
 		{
 			Shell shell = OpenMap(h, "Ada", (s, a) =>
 			{
-				s.ClearStage(a, 1, 50);
-				s.ClearStage(a, 2, 90);
-				s.ClearStage(a, 3, 150);
+				s.ClearStage(a, 10001, 50);
+				s.ClearStage(a, 10002, 90);
+				s.ClearStage(a, 10003, 150);
 			});
 			// The clears came with the sign-in, once per start.
 			Assert.Equal(2, Count(h, "/dungeon 40004"));
@@ -165,7 +165,7 @@ public class AdventureTests : IDisposable
 			// With the normal stages cleared, the map opens at the next stage: the hero tier's first.
 			Shell shell = OpenMap(h, "Bea", (s, a) =>
 			{
-				for (int stage = 1; stage <= 20; stage++)
+				for (int stage = 10001; stage <= 10020; stage++)
 					s.ClearStage(a, stage, 100);
 			});
 			Assert.Equal(2, ClientDataManager.Instance.SelectedStageGroup_Type);
@@ -179,19 +179,20 @@ public class AdventureTests : IDisposable
 			Assert.Equal("Hero 1-1", Text(Detail + "/Frame/Title"));
 			Tap(shell, "StageCloseBtn");
 
+			// The normal tier opens at the group of its last cleared stage.
 			Tap(shell, "NormalTierBtn");
 			Assert.Equal(1, ClientDataManager.Instance.SelectedStageGroup_Type);
 			Assert.Equal("Normal_Adventure_Map", GameObject.Find(Map + "/Map/World").GetComponent<UISprite>().spriteName);
-			Assert.Equal("1-1", Stage(1).numberLb.text);
+			Assert.Equal("2-1", Stage(1).numberLb.text);
 			Assert.Contains("Stars  \"★ 20/30\"", shell.Execute("show"));
 
+			Tap(shell, "MapLeftBtn");
+			Assert.Equal("1-1", Stage(1).numberLb.text);
+			Assert.Equal(new Vector3(0, 0, 0), GameObject.Find(Map + "/Map").transform.localPosition);
 			Tap(shell, "MapRightBtn");
 			Assert.Equal("2-1", Stage(1).numberLb.text);
-			Assert.Equal(new Vector3(-1280, 0, 0), GameObject.Find(Map + "/Map").transform.localPosition);
 			Tap(shell, "MapRightBtn");
-			Assert.Equal("1-1", Stage(1).numberLb.text);
-			Tap(shell, "MapLeftBtn");
-			Assert.Equal("2-10", Stage(10).numberLb.text);
+			Assert.Equal("1-10", Stage(10).numberLb.text);
 		}
 	}
 
@@ -202,7 +203,7 @@ public class AdventureTests : IDisposable
 		{
 			Shell shell = OpenMap(h, "Cid", (s, a) =>
 			{
-				for (int stage = 1; stage <= 4; stage++)
+				for (int stage = 10001; stage <= 10004; stage++)
 					s.ClearStage(a, stage, 100);
 			});
 			TapObject(shell, Stage(5).gameObject);
@@ -233,7 +234,7 @@ public class AdventureTests : IDisposable
 		{
 			Shell shell = OpenMap(h, "Dot", (s, a) =>
 			{
-				for (int stage = 1; stage <= 10; stage++)
+				for (int stage = 10001; stage <= 10010; stage++)
 					s.ClearStage(a, stage, 40);
 			});
 			int mails = Account(h).Mails.Count;
@@ -334,6 +335,7 @@ public class AdventureTests : IDisposable
 			Assert.Equal(new[] { "Bruno", "", "" }, TeamSlots());
 			Tap(shell, "TeamSlot1");
 			Assert.Equal(1, Count(h, "/monmanage 30009"));
+			Assert.Contains("Message  \"last team member\"", shell.Execute("show"));
 			Assert.Equal(new[] { "Bruno", "", "" }, TeamSlots());
 			Assert.True(Owned().Find(i => i.m_Name_Lb.text == "Bruno").selectGroup.activeSelf);
 			Assert.Equal(new[] { 101, 0, 0 }, ServerTeam(h));

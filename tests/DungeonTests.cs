@@ -116,7 +116,7 @@ public class DungeonTests : IDisposable
 			Assert.Equal(20, account.RankExp);
 			foreach (GameServer.Monster member in new[] { account.FindMonster(account.Teams[0, 0]), account.FindMonster(account.Teams[0, 1]), account.FindMonster(account.Teams[0, 2]) })
 				Assert.Equal(20, member.Exp);
-			Assert.True(account.StageClears.ContainsKey(1));
+			Assert.True(account.StageClears.ContainsKey(10001));
 			Assert.Equal(5100, GoodsManager.Instance.GetGoodsValue(ItemType.Type_Gold));
 
 			// The drawn reward opens and goes to the account; then home and the map.
@@ -141,7 +141,7 @@ public class DungeonTests : IDisposable
 		{
 			Shell shell = Lobby(h, "Tor", (s, a) =>
 			{
-				for (int stage = 1; stage <= 9; stage++)
+				for (int stage = 10001; stage <= 10009; stage++)
 					s.ClearStage(a, stage, 50);
 			});
 			EnterStage(shell, 10);
@@ -160,7 +160,7 @@ public class DungeonTests : IDisposable
 			GameServer.Account account = Account(h);
 			Assert.Equal(5000, account.Gold);
 			Assert.Equal(0, account.RankExp);
-			Assert.False(account.StageClears.ContainsKey(10));
+			Assert.False(account.StageClears.ContainsKey(10010));
 		}
 	}
 

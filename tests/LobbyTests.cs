@@ -9,7 +9,13 @@ public class LobbyTests
 	{
 		using (Harness h = new Harness())
 		{
-			string lobby = EnterLobby(h, "Nia").Execute("show");
+			// A nickname another account has is refused in the frame, which stays open to try again.
+			Shell start = Shell.Start(h.Settings);
+			Assert.True(RunUntil(() => Shown("NickNameInput"), 40f));
+			Steps(start, "type NickNameInput Ashwin");
+			Assert.Equal("nickname taken", Text("NickNameFrame_UI/Frame/Help"));
+			SignIn(start, "Nia");
+			string lobby = start.Execute("show");
 			Assert.Contains("Name  \"Nia\"", lobby);
 			Assert.Contains("Level  \"Lv.1\"", lobby);
 			Assert.Contains("Value  \"5,000\"", lobby);
@@ -17,7 +23,7 @@ public class LobbyTests
 
 			Assert.Contains("Name  \"Nia\"", EnterLobby(h, null).Execute("show"));
 			Assert.Equal(2, h.Server.Log.FindAll(l => l == "/login 10001").Count);
-			Assert.Single(h.Server.Log.FindAll(l => l == "/login 10002"));
+			Assert.Equal(2, Count(h, "/login 10002"));
 		}
 	}
 
@@ -62,11 +68,9 @@ public class LobbyTests
 				Engine.Run(1f);
 			}
 			shell = EnterLobby(h, null);
-			foreach (string step in new[] { "tap MenuBtn", "tap OptionMenu", "tap SettingTab" })
-			{
-				shell.Execute(step);
-				Engine.Run(1f);
-			}
+			Steps(shell, "tap MenuBtn", "tap OptionMenu");
+			Assert.Equal(Account(h).AccountId.ToString(), Text("Panel_Game_Option_UI(Clone)/Frame/Info/Number"));
+			Steps(shell, "tap SettingTab");
 			Assert.Equal("OFF", GameObject.Find("BgmBtn/Label").GetComponent<UILabel>().text);
 
 			foreach (string language in new[] { "CountryIcon#1", "CountryIcon#2" })

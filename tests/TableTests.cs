@@ -45,8 +45,8 @@ public class TableTests
 			Assert.Equal(new[] { 3007, 3008 }, hero.skillID);
 
 			int group, next, type;
-			Assert.True(StageSelectTableManager.Instance.FindNextStageTable(1, 1001, 3, out group, out next, out type));
-			Assert.Equal(4, next);
+			Assert.True(StageSelectTableManager.Instance.FindNextStageTable(1, 1001, 10003, out group, out next, out type));
+			Assert.Equal(10004, next);
 
 			long span;
 			Assert.Equal(100, RankTableManager.Instance.GetMaxExp(2, out span));
