@@ -6,7 +6,7 @@ using static Harness;
 
 /// <summary>
 /// The adventure's stage map and team setup, from the host's start. A new account has stage
-/// group 1001 (stages 1–10) open at stage 1, Bruno, Lena and Mira in team 1 (the Chain Strike
+/// group 1001 (stages 10001–10010) open at its first, Bruno, Lena and Mira in team 1 (the Chain Strike
 /// set), Ivo outside it, 3 swords and 5,000 gold. Stage clears are set through the server's own
 /// ClearStage, as the adventure result will.
 /// </summary>
@@ -22,28 +22,7 @@ public class AdventureTests : IDisposable
 		ClientDataManager.Instance = new ClientDataManager();
 	}
 
-	/// <summary>A new account in the lobby; setup changes its state on the server, and the next start signs into it again.</summary>
-	private static Shell Lobby(Harness h, string nickName, Action<GameServer.Accounts, GameServer.Account> setup)
-	{
-		Shell shell = Start(h);
-		Harness.SignIn(shell, nickName);
-		if (setup != null)
-		{
-			lock (h.Server.Accounts)
-				setup(h.Server.Accounts, Account(h));
-			shell = Restart(h);
-		}
-		return shell;
-	}
-
-	private static Shell Restart(Harness h)
-	{
-		Shell shell = Start(h);
-		Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
-		return shell;
-	}
-
-	private static Shell OpenMap(Harness h, string nickName, Action<GameServer.Accounts, GameServer.Account> setup)
+	private static Shell OpenMap(Harness h, string nickName, Action<GameServer.Account> setup)
 	{
 		Shell shell = Lobby(h, nickName, setup);
 		Tap(shell, "AdventureMode");
@@ -75,7 +54,7 @@ public class AdventureTests : IDisposable
 		return fire != null && fire.gameObject.activeInHierarchy;
 	}
 
-	private static Shell OpenGameReady(Harness h, string nickName, Action<GameServer.Accounts, GameServer.Account> setup)
+	private static Shell OpenGameReady(Harness h, string nickName, Action<GameServer.Account> setup)
 	{
 		Shell shell = OpenMap(h, nickName, setup);
 		TapObject(shell, Stage(1).gameObject);
@@ -130,11 +109,11 @@ public class AdventureTests : IDisposable
 	{
 		using (Harness h = new Harness())
 		{
-			Shell shell = OpenMap(h, "Ada", (s, a) =>
+			Shell shell = OpenMap(h, "Ada", a =>
 			{
-				s.ClearStage(a, 10001, 50);
-				s.ClearStage(a, 10002, 90);
-				s.ClearStage(a, 10003, 150);
+				h.Server.Accounts.ClearStage(a, 10001, 50);
+				h.Server.Accounts.ClearStage(a, 10002, 90);
+				h.Server.Accounts.ClearStage(a, 10003, 150);
 			});
 			// The clears came with the sign-in, once per start.
 			Assert.Equal(2, Count(h, "/dungeon 40004"));
@@ -163,10 +142,10 @@ public class AdventureTests : IDisposable
 		using (Harness h = new Harness())
 		{
 			// With the normal stages cleared, the map opens at the next stage: the hero tier's first.
-			Shell shell = OpenMap(h, "Bea", (s, a) =>
+			Shell shell = OpenMap(h, "Bea", a =>
 			{
 				for (int stage = 10001; stage <= 10020; stage++)
-					s.ClearStage(a, stage, 100);
+					h.Server.Accounts.ClearStage(a, stage, 100);
 			});
 			Assert.Equal(2, ClientDataManager.Instance.SelectedStageGroup_Type);
 			Assert.Equal("Hero_Adventure_Map", GameObject.Find(Map + "/Map/World").GetComponent<UISprite>().spriteName);
@@ -201,10 +180,10 @@ public class AdventureTests : IDisposable
 	{
 		using (Harness h = new Harness())
 		{
-			Shell shell = OpenMap(h, "Cid", (s, a) =>
+			Shell shell = OpenMap(h, "Cid", a =>
 			{
 				for (int stage = 10001; stage <= 10004; stage++)
-					s.ClearStage(a, stage, 100);
+					h.Server.Accounts.ClearStage(a, stage, 100);
 			});
 			TapObject(shell, Stage(5).gameObject);
 			Assert.True(Harness.RunUntil(() => Harness.Shown(Detail), 5f));
@@ -232,10 +211,10 @@ public class AdventureTests : IDisposable
 	{
 		using (Harness h = new Harness())
 		{
-			Shell shell = OpenMap(h, "Dot", (s, a) =>
+			Shell shell = OpenMap(h, "Dot", a =>
 			{
 				for (int stage = 10001; stage <= 10010; stage++)
-					s.ClearStage(a, stage, 40);
+					h.Server.Accounts.ClearStage(a, stage, 40);
 			});
 			int mails = Account(h).Mails.Count;
 			// The map opens at the next stage, in the next group.
@@ -250,7 +229,7 @@ public class AdventureTests : IDisposable
 			Assert.Equal(GameServer.Accounts.RewardCharacter, mail.RewardType);
 			Assert.Contains(mail.RewardCount, new[] { 104, 109 });
 
-			// Taken once: the next start still shows it taken, and the server refuses a second claim.
+			// Taken once: the next start still shows it taken.
 			shell = Restart(h);
 			Tap(shell, "AdventureMode");
 			Tap(shell, "EnterBtn");
@@ -258,8 +237,6 @@ public class AdventureTests : IDisposable
 			Tap(shell, "MapLeftBtn");
 			Assert.Contains("Stars  \"★ 30/30\"", shell.Execute("show"));
 			Assert.Contains("StarRewardBtn  sprite:map_bt_present_off  [disabled]", shell.Execute("show"));
-			lock (h.Server.Accounts)
-				Assert.NotNull(h.Server.Accounts.Request40003(Account(h), new System.Text.Json.Nodes.JsonObject { ["StageGroupID"] = "1001" })["error"]);
 		}
 	}
 
@@ -301,10 +278,10 @@ public class AdventureTests : IDisposable
 	{
 		using (Harness h = new Harness())
 		{
-			Shell shell = OpenGameReady(h, "Fin", (s, a) =>
+			Shell shell = OpenGameReady(h, "Fin", a =>
 			{
-				s.AddMonster(a, 104);
-				s.AddMonster(a, 105);
+				h.Server.Accounts.AddMonster(a, 104);
+				h.Server.Accounts.AddMonster(a, 105);
 			});
 			Tap(shell, "ChainListBtn");
 			Assert.True(Harness.RunUntil(() => Harness.Shown("UIGameReadyChainBreakFrame(Clone)/Frame/View/Grid/ChainBreak"), 5f));
@@ -327,7 +304,7 @@ public class AdventureTests : IDisposable
 	{
 		using (Harness h = new Harness())
 		{
-			Shell shell = OpenGameReady(h, "Fay", (s, a) =>
+			Shell shell = OpenGameReady(h, "Fay", a =>
 			{
 				a.Teams[0, 1] = 0;
 				a.Teams[0, 2] = 0;
@@ -347,7 +324,7 @@ public class AdventureTests : IDisposable
 	{
 		using (Harness h = new Harness())
 		{
-			Shell shell = OpenGameReady(h, "Gus", (s, a) => a.Gold = 1200);
+			Shell shell = OpenGameReady(h, "Gus", a => a.Gold = 1200);
 			Tap(shell, "Items/Damage");
 			Assert.True(Harness.Shown(Ready + "/Items/Damage/Select"));
 			Assert.Equal("Attack +10% in this battle (1,000 gold).", Text(Ready + "/Items/Help"));

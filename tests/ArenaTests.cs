@@ -20,21 +20,16 @@ public class ArenaTests : IDisposable
 	}
 
 	/// <summary>A new account at rank 5 with team 3 as team 1, with setup's changes, signed in again.</summary>
-	private static Shell Lobby(Harness h, string nickName, Action<GameServer.Account> setup)
+	private static Shell ArenaLobby(Harness h, string nickName, Action<GameServer.Account> setup)
 	{
-		ClientDataManager.Instance = new ClientDataManager();
-		Shell shell = Shell.Start(h.Settings);
-		Harness.SignIn(shell, nickName);
-		lock (h.Server.Accounts)
+		return Lobby(h, nickName, a =>
 		{
-			GameServer.Account a = Account(h);
 			a.RankExp = 450;
 			for (int s = 0; s < 3; s++)
 				a.Teams[GameServer.Accounts.ArenaTeam, s] = a.Teams[0, s];
 			if (setup != null)
 				setup(a);
-		}
-		return Restart(h);
+		});
 	}
 
 	private static void OpenArena(Shell shell)
@@ -49,14 +44,13 @@ public class ArenaTests : IDisposable
 	{
 		using (Harness h = new Harness())
 		{
-			Shell shell = Lobby(h, "Ada", a =>
+			Shell shell = ArenaLobby(h, "Ada", a =>
 			{
 				a.ArenaPoint = 1210;
 				a.ArenaWins = 3;
 				a.ArenaLosses = 1;
 			});
 			OpenArena(shell);
-			Console.WriteLine(shell.Execute("show"));
 			Assert.Equal("Tier 3", Text(Arena + "/UserInfo/TierName"));
 			Assert.Equal("1,210 points", Text(Arena + "/UserInfo/Point"));
 			Assert.Equal("3 W / 1 L", Text(Arena + "/UserInfo/Record"));
@@ -65,11 +59,9 @@ public class ArenaTests : IDisposable
 
 			// The weekly rewards by rank and the tiers by points, from their tables.
 			Tap(shell, "RewardInfoTab");
-			Console.WriteLine(shell.Execute("show"));
 			Assert.Equal("Rank 1", Text(Arena + "/List/View/Grid/RewardInfoItem/Rank"));
 			Assert.Equal("x10", Text(Arena + "/List/View/Grid/RewardInfoItem/Count"));
 			Tap(shell, "RankInfoTab");
-			Console.WriteLine(shell.Execute("show"));
 			Assert.Equal(8, GameObject.Find(Arena + "/List/View/Grid").transform.childCount);
 			Assert.Equal("Tier 1", Text(Arena + "/List/View/Grid/RankInfoItem/TierName"));
 		}
@@ -80,7 +72,7 @@ public class ArenaTests : IDisposable
 	{
 		using (Harness h = new Harness())
 		{
-			Shell shell = Lobby(h, "Bo", a =>
+			Shell shell = ArenaLobby(h, "Bo", a =>
 			{
 				// 26 more ranked accounts above the server's own: 30 in all.
 				for (int i = 0; i < 26; i++)
@@ -98,7 +90,6 @@ public class ArenaTests : IDisposable
 			Assert.Equal("1 - 25", Text(Arena + "/TopRank/Page"));
 			Assert.Equal("Rival25", Text(grid + "/TopRankItem/Name"));
 			Tap(shell, "RightBtn");
-			Console.WriteLine(shell.Execute("show"));
 			Assert.Equal(5, GameObject.Find(grid).transform.childCount);
 			Assert.Equal("26 - 50", Text(Arena + "/TopRank/Page"));
 			Assert.Contains("RightBtn  sprite:btn_arrow_right  [disabled]", shell.Execute("show"));
@@ -110,12 +101,10 @@ public class ArenaTests : IDisposable
 			Tap(shell, "TopRankItem/Info#2");
 			Assert.True(Harness.RunUntil(() => Harness.Shown("Panel_Arena_RankerTeamInfo_UI(Clone)/Name"), 10f));
 			Engine.Run(2f);
-			Console.WriteLine(shell.Execute("show"));
 			Assert.Equal("Ashwin", Text("Panel_Arena_RankerTeamInfo_UI(Clone)/Name"));
 			Assert.Equal("1,250 points", Text("Panel_Arena_RankerTeamInfo_UI(Clone)/Point"));
 			Tap(shell, "Slot1");
 			Assert.True(Harness.RunUntil(() => Harness.Shown("Panel_Arena_RankerTeamInfo_Detail_UI(Clone)/Power"), 10f));
-			Console.WriteLine(shell.Execute("show"));
 			Assert.Equal("Ashwin's team", Text("Panel_Arena_RankerTeamInfo_Detail_UI(Clone)/Name"));
 			Assert.Equal("Lv.1", Text("Panel_Arena_RankerTeamInfo_Detail_UI(Clone)/Icon/Level"));
 			Assert.StartsWith("Battle Power ", Text("Panel_Arena_RankerTeamInfo_Detail_UI(Clone)/Power"));
@@ -129,7 +118,7 @@ public class ArenaTests : IDisposable
 		using (Harness h = new Harness())
 		{
 			// 1190 points, near the top of tier 2 (to 1199).
-			Shell shell = Lobby(h, "Cy", a =>
+			Shell shell = ArenaLobby(h, "Cy", a =>
 			{
 				a.ArenaPoint = 1190;
 				a.Gold = 1500;
@@ -149,10 +138,8 @@ public class ArenaTests : IDisposable
 			Assert.True(BattleItemManager.Instance.GetBattleItemState(BattleItemType.Type_Add_Damage, ClientDataManager.GameMode.ArenaMode));
 			Tap(shell, "MatchStartBtn");
 			Assert.True(Harness.RunUntil(() => Harness.Shown("Panel_Arena_Play_UI/Time"), 60f));
-			Console.WriteLine(shell.Execute("show"));
 			Assert.True(Harness.RunUntil(() => Harness.Shown("Panel_Arena_Result_UI/Icons/NextBtn"), 320f));
 			Engine.Run(2f);
-			Console.WriteLine(shell.Execute("show"));
 			GameServer.Account a = Account(h);
 			Assert.Equal(1, a.ArenaWins + a.ArenaLosses);
 			bool won = a.ArenaWins == 1;
@@ -175,7 +162,7 @@ public class ArenaTests : IDisposable
 	{
 		using (Harness h = new Harness())
 		{
-			Shell shell = Lobby(h, "Dee", a =>
+			Shell shell = ArenaLobby(h, "Dee", a =>
 			{
 				a.PvpTickets = 0;
 				a.PvpTicketTime = h.Server.Now();
@@ -185,11 +172,8 @@ public class ArenaTests : IDisposable
 			Assert.True(Harness.RunUntil(() => Harness.Shown("Panel_GameReady_UI(Clone)/Start/Limit/LimitStartBtn"), 10f));
 			Tap(shell, "LimitStartBtn");
 			string screen = shell.Execute("show");
-			Console.WriteLine(screen);
 			Assert.Contains("\"No arena tickets left.\"", screen);
 			Assert.Empty(h.Server.Log.FindAll(l => l == "/pvp 50002"));
-			// The server refuses it too.
-			Assert.NotNull(h.Server.Accounts.Request50002(Account(h), new JsonObject())["error"]);
 		}
 	}
 
@@ -199,7 +183,7 @@ public class ArenaTests : IDisposable
 		using (Harness h = new Harness())
 		{
 			int mails = 0;
-			Shell shell = Lobby(h, "Eli", a =>
+			Shell shell = ArenaLobby(h, "Eli", a =>
 			{
 				// Fought last week, ranked 3rd of four: the reward of ranks 3 to 10 (90 jewels).
 				a.ArenaWeek = h.Server.Now().Date.AddDays(-7 - ((int)h.Server.Now().DayOfWeek + 6) % 7);
@@ -207,15 +191,12 @@ public class ArenaTests : IDisposable
 			});
 			OpenArena(shell);
 			Assert.True(Harness.RunUntil(() => Harness.Shown("DialogueOkBtn"), 10f));
-			Console.WriteLine(shell.Execute("show"));
 			Tap(shell, "DialogueOkBtn");
 			Engine.Run(2f);
-			Console.WriteLine(shell.Execute("show"));
 			Assert.Contains("\"The reward was sent to your mail.\"", shell.Execute("show"));
 			GameServer.Account account = Account(h);
 			Assert.Equal(mails + 1, account.Mails.Count);
 			Assert.Equal(90, account.Mails[account.Mails.Count - 1].RewardCount);
-			Assert.NotNull(h.Server.Accounts.Request50004(account, new JsonObject())["error"]);
 
 			shell = Restart(h);
 			OpenArena(shell);

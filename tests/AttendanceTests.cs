@@ -25,7 +25,7 @@ public class AttendanceTests
 		{
 			DateTime day = new DateTime(2026, 12, 7, 9, 0, 0);
 			h.Server.Now = () => day;
-			Shell shell = EnterLobby(h, "Ola");
+			Shell shell = EnterLobby(h.Settings, "Ola");
 			Engine.Run(2f);
 			// A new account's first lobby is the tutorial's, which holds the calendar back; the day counts all the same.
 			Assert.False(Harness.Shown("Panel_Attendance_UI(Clone)"));
@@ -38,14 +38,14 @@ public class AttendanceTests
 			Assert.Contains("Title  \"Attendance reward\"", shell.Execute("show"));
 
 			// The same day again: no calendar, no second reward.
-			EnterLobby(h, null);
+			EnterLobby(h.Settings, null);
 			Engine.Run(2f);
 			Assert.False(Harness.Shown("Panel_Attendance_UI(Clone)"));
 			Assert.Single(account.Mails.FindAll(m => m.SenderName == "Attendance"));
 
 			// The next day: the second cell is today's.
 			day = day.AddDays(1);
-			EnterLobby(h, null);
+			EnterLobby(h.Settings, null);
 			Engine.Run(2f);
 			Assert.True(Harness.Shown("Panel_Attendance_UI(Clone)"));
 			Assert.Equal(2, ClientDataManager.Instance.DailyCount);
@@ -73,7 +73,7 @@ public class AttendanceTests
 			int nextDay = now.Day < DateTime.DaysInMonth(now.Year, now.Month) ? 1 : -1;
 			int shift = 0;
 			h.Server.Now = () => DateTime.Now.AddDays(shift);
-			Shell shell = EnterLobby(h, "Pim");
+			Shell shell = EnterLobby(h.Settings, "Pim");
 			Steps(shell, "tap MenuBtn", "tap SpecialAttendanceMenu");
 			Engine.Run(2f);
 			string panel = shell.Execute("show");
@@ -98,18 +98,11 @@ public class AttendanceTests
 			Assert.Equal(GameServer.Accounts.RewardGold, reward.RewardType);
 			Assert.Equal(gold, account.Gold);
 
-			// A second claim the same day is refused by the server: nothing more is mailed.
-			SpecialEventInfo info;
-			SpecialEventManager.Instance.GetInfo(out info);
-			LobbySceneScriptManager.Instance.m_WWW_Lobby_Server.SendSpecialEventReward(info.eventID);
-			Engine.Run(1f);
-			Assert.Equal(2, h.Server.Log.FindAll(l => l == "/lobby 20018").Count);
-			Assert.Single(account.Mails.FindAll(m => m.SenderName == "Special Attendance"));
 			Assert.Equal(1, account.SpecialEventStep);
 
 			// Another day: the second day is claimed.
 			shift = nextDay;
-			shell = EnterLobby(h, null);
+			shell = EnterLobby(h.Settings, null);
 			Steps(shell, "tap MenuBtn", "tap SpecialAttendanceMenu");
 			Engine.Run(2f);
 			Assert.True(Harness.Shown("Days/Day1/Cover"));

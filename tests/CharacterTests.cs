@@ -22,24 +22,6 @@ public class CharacterTests : IDisposable
 		return Account(h).Monsters.Find(m => m.Code == code);
 	}
 
-	/// <summary>
-	/// A new account in the lobby; setup changes its state on the server, and the next start signs
-	/// into it again.
-	/// </summary>
-	private static Shell Lobby(Harness h, string nickName, Action<GameServer.Account> setup)
-	{
-		Shell shell = Start(h);
-		Harness.SignIn(shell, nickName);
-		if (setup != null)
-		{
-			lock (h.Server.Accounts)
-				setup(Account(h));
-			shell = Start(h);
-			Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
-		}
-		return shell;
-	}
-
 	private static Shell Characters(Harness h, string nickName, Action<GameServer.Account> setup)
 	{
 		Shell shell = Lobby(h, nickName, setup);

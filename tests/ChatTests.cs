@@ -10,13 +10,6 @@ using Xunit;
 
 public class ChatTests
 {
-	private static Shell EnterLobby(Settings settings, string nickName)
-	{
-		Shell shell = Shell.Start(settings);
-		Harness.SignIn(shell, nickName);
-		return shell;
-	}
-
 	/// <summary>
 	/// Runs frames until the condition holds, for up to five seconds of real time: chat lines come
 	/// over a real socket, not with the frames.
@@ -104,7 +97,7 @@ public class ChatTests
 		using (Harness h = new Harness())
 		using (OtherUser ben = new OtherUser(h, 900, "Ben", 1))
 		{
-			Shell ann = EnterLobby(h.Settings, "Ann");
+			Shell ann = Harness.EnterLobby(h.Settings, "Ann");
 			OpenChat(ann);
 
 			Assert.Equal(string.Empty, ann.Execute("type ChatInput hello Ben"));
@@ -127,7 +120,7 @@ public class ChatTests
 		using (OtherUser ben = new OtherUser(h, 900, "Ben", 1))
 		using (OtherUser cai = new OtherUser(h, 901, "Cai", 7))
 		{
-			Shell ann = EnterLobby(h.Settings, "Ann");
+			Shell ann = Harness.EnterLobby(h.Settings, "Ann");
 			OpenChat(ann);
 			Assert.Equal(string.Empty, ann.Execute("tap ChannelBtn"));
 			Engine.Run(1f);
@@ -154,7 +147,7 @@ public class ChatTests
 		using (Harness h = new Harness())
 		using (OtherUser ben = new OtherUser(h, 900, "Ben", 1))
 		{
-			Shell ann = EnterLobby(h.Settings, "Ann");
+			Shell ann = Harness.EnterLobby(h.Settings, "Ann");
 			OpenChat(ann);
 
 			Assert.Equal(string.Empty, ann.Execute("type ChatInput you Idiot, stupid"));

@@ -34,23 +34,6 @@ public class DungeonTests : IDisposable
 		return go != null && go.activeInHierarchy;
 	}
 
-	/// <summary>A new account in the lobby; setup changes its state on the server before the start that signs into it again.</summary>
-	private static Shell Lobby(Harness h, string nickName, Action<GameServer.Accounts, GameServer.Account> setup)
-	{
-		ClientDataManager.Instance = new ClientDataManager();
-		Shell shell = Shell.Start(h.Settings);
-		Harness.SignIn(shell, nickName);
-		if (setup != null)
-		{
-			lock (h.Server.Accounts)
-				setup(h.Server.Accounts, Account(h));
-			ClientDataManager.Instance = new ClientDataManager();
-			shell = Shell.Start(h.Settings);
-			Assert.True(Harness.RunUntil(LobbyReady, 40f));
-		}
-		return shell;
-	}
-
 	private static void OpenMap(Shell shell)
 	{
 		Tap(shell, "AdventureMode");
@@ -139,10 +122,10 @@ public class DungeonTests : IDisposable
 	{
 		using (Harness h = new Harness())
 		{
-			Shell shell = Lobby(h, "Tor", (s, a) =>
+			Shell shell = Lobby(h, "Tor", a =>
 			{
 				for (int stage = 10001; stage <= 10009; stage++)
-					s.ClearStage(a, stage, 50);
+					h.Server.Accounts.ClearStage(a, stage, 50);
 			});
 			EnterStage(shell, 10);
 			Assert.Contains("StageSection  \"Stage 1-10  1/2\"", shell.Execute("show"));

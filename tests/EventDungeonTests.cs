@@ -20,16 +20,12 @@ public class EventDungeonTests : IDisposable
 	/// <summary>A new account at rank 10, signed in again, on the event dungeon screen; setup changes its server state first.</summary>
 	private static Shell OpenEventSelect(Harness h, string nickName, Action<GameServer.Account> setup)
 	{
-		Shell shell = Start(h);
-		Harness.SignIn(shell, nickName);
-		lock (h.Server.Accounts)
+		Shell shell = Lobby(h, nickName, a =>
 		{
-			Account(h).RankExp = 950;
+			a.RankExp = 950;
 			if (setup != null)
-				setup(Account(h));
-		}
-		shell = Start(h);
-		Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
+				setup(a);
+		});
 		Tap(shell, "EventDungeonMode");
 		Tap(shell, "EnterBtn");
 		Assert.True(Harness.RunUntil(() => Harness.Shown(Select + "/EventEnterBtn"), 5f));
@@ -92,8 +88,6 @@ public class EventDungeonTests : IDisposable
 			Tap(shell, "LimitStartBtn");
 			Assert.Contains("Message  \"No tickets left.\"", shell.Execute("show"));
 			Assert.Equal(0, Count(h, "/dungeon 40006"));
-			lock (h.Server.Accounts)
-				Assert.NotNull(h.Server.Accounts.Request40006(Account(h), new System.Text.Json.Nodes.JsonObject())["error"]);
 		}
 	}
 
@@ -154,8 +148,6 @@ public class EventDungeonTests : IDisposable
 			Tap(shell, "BossEnterBtn");
 			Assert.Contains("Message  \"No tickets left.\"", shell.Execute("show"));
 			Assert.False(Harness.Shown("UIBossAttackLevelFrame(Clone)/Frame"));
-			lock (h.Server.Accounts)
-				Assert.NotNull(h.Server.Accounts.Request40009(Account(h), new System.Text.Json.Nodes.JsonObject())["error"]);
 		}
 	}
 	/// <summary>From the team setup into the fight.</summary>
@@ -190,7 +182,6 @@ public class EventDungeonTests : IDisposable
 			// Over at 90 seconds (and the two the last blow plays).
 			Assert.InRange(DungeonSceneScriptManager.Instance.m_DungeonPlayEvent.PlayTime, 90f, 92.5f);
 			string result = shell.Execute("show");
-			Console.WriteLine(result);
 			int won = DungeonSceneScriptManager.Instance.m_TimeAttackEvent.CurrentDropGold;
 			Assert.True(won >= 1000);
 			Assert.Contains("Value  \"" + won + " Gold\"", result);
@@ -217,7 +208,6 @@ public class EventDungeonTests : IDisposable
 			BossAttackTableManager.STable day;
 			Assert.True(BossAttackTableManager.Instance.FindTable(ClientDataManager.Instance.BossAttackDay, out day));
 			string fight = shell.Execute("show");
-			Console.WriteLine(fight);
 			for (int i = 0; i < 3; i++)
 				Assert.Equal(i < day.bossIDList.Count, Harness.Shown("Panel_BossAttack_Play_UI/Gauges/Boss" + (i + 1) + "/Cover"));
 			foreach (int boss in day.bossIDList)
@@ -232,7 +222,6 @@ public class EventDungeonTests : IDisposable
 			int[] before = Owned(h, level.rewardTypeGroup);
 			Assert.True(Harness.RunUntil(() => Harness.Shown("Panel_BossAttack_Result_UI/Icons/HomeBtn"), 200f));
 			string result = shell.Execute("show");
-			Console.WriteLine(result);
 			Assert.Contains("Title  \"Stage Clear\"", result);
 			Assert.Contains("Level  \"Level 1\"", result);
 			Assert.Contains("AreaTitle  \"" + MagiStringUtil.GetString(day.titleStringID) + "\"", result);

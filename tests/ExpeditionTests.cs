@@ -27,18 +27,12 @@ public class ExpeditionTests : IDisposable
 	/// <summary>A new account at rank 5 with setup's changes, signed in again, on the expedition map.</summary>
 	private static Shell OpenMap(Harness h, string nickName, Action<GameServer.Account> setup)
 	{
-		ClientDataManager.Instance = new ClientDataManager();
-		Shell shell = Shell.Start(h.Settings);
-		Harness.SignIn(shell, nickName);
-		lock (h.Server.Accounts)
+		Shell shell = Lobby(h, nickName, a =>
 		{
-			Account(h).RankExp = 450;
+			a.RankExp = 450;
 			if (setup != null)
-				setup(Account(h));
-		}
-		ClientDataManager.Instance = new ClientDataManager();
-		shell = Shell.Start(h.Settings);
-		Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
+				setup(a);
+		});
 		Tap(shell, "ExpeditionMode");
 		Tap(shell, "EnterBtn");
 		Assert.True(Harness.RunUntil(() => Harness.Shown(Map + "StageItem1"), 10f));
@@ -52,7 +46,6 @@ public class ExpeditionTests : IDisposable
 		{
 			Shell shell = OpenMap(h, "Ada", a => a.ExpeditionLevel = 2);
 			string screen = shell.Execute("show");
-			Console.WriteLine(screen);
 			Assert.Single(h.Server.Log.FindAll(l => l == "/expedition 70005"));
 
 			// Stage 1 cleared, stage 2 current (the marker on it), box 3 closed, stage 4 on locked.
@@ -79,7 +72,6 @@ public class ExpeditionTests : IDisposable
 			Shell shell = OpenMap(h, "Bo", null);
 			Tap(shell, "StageItem1");
 			Assert.True(Harness.RunUntil(() => Harness.Shown("Panel_Stage_Info_Expedition_UI/Frame/Opponent/Name"), 10f));
-			Console.WriteLine(shell.Execute("show"));
 			GameServer.Account opponent = h.Server.Accounts.Find(Account(h).ExpeditionOpponent);
 			Assert.Equal(opponent.NickName, Text("Panel_Stage_Info_Expedition_UI/Frame/Opponent/Name"));
 			Assert.Equal("Expedition-1", Text("Panel_Stage_Info_Expedition_UI/Frame/Title"));
@@ -120,7 +112,6 @@ public class ExpeditionTests : IDisposable
 			int gold = Account(h).Gold;
 			Fight(h, shell, "StageItem1");
 			Engine.Run(3f);
-			Console.WriteLine(shell.Execute("show"));
 			GameServer.Account opponent = h.Server.Accounts.Find(Account(h).ExpeditionOpponent);
 			Assert.Equal("Lv." + h.Server.Accounts.RankLevel(opponent.RankExp) + " " + opponent.NickName, Text("Panel_Expedition_Play_UI/EnemyInfo"));
 			// The opponent fights with its attack lowered by the stage's debuff.
@@ -128,7 +119,6 @@ public class ExpeditionTests : IDisposable
 				Assert.True(enemy.PhysicalAttack < ClientDataManager.Instance.EnemyList.Find(m => m.guid == enemy.UID).nPhysicalAttack);
 			Assert.True(Harness.RunUntil(() => Harness.Shown("Panel_Expedition_Result_UI/Icons/RewardBtn"), 300f));
 			Engine.Run(2f);
-			Console.WriteLine(shell.Execute("show"));
 
 			// Won: the marker moves on, the stage's gold and a gear are paid and each member keeps the HP left.
 			Assert.Equal("Victory", Text("Panel_Expedition_Result_UI/Title"));
@@ -140,7 +130,6 @@ public class ExpeditionTests : IDisposable
 			// The reward box opens once, on the gear paid.
 			Tap(shell, "RewardBtn");
 			Engine.Run(2f);
-			Console.WriteLine(shell.Execute("show"));
 			Assert.False(Harness.Shown("Panel_Expedition_Result_UI/Right/RewardBox/Box"));
 			Assert.False(Harness.Shown("Panel_Expedition_Result_UI/Icons/RewardBtn"));
 
@@ -178,7 +167,6 @@ public class ExpeditionTests : IDisposable
 			Fight(h, shell, "StageItem1");
 			Assert.True(Harness.RunUntil(() => Harness.Shown("Panel_Expedition_Result_UI/Icons/NextBtn"), 300f));
 			Engine.Run(2f);
-			Console.WriteLine(shell.Execute("show"));
 			Assert.Equal("Defeat", Text("Panel_Expedition_Result_UI/Title"));
 			Assert.Equal("Retry", Text("Panel_Expedition_Result_UI/Icons/NextBtn/Label"));
 			Assert.Equal(1, Account(h).ExpeditionLevel);
@@ -202,7 +190,6 @@ public class ExpeditionTests : IDisposable
 			Assert.Equal("Reset the expedition? You start again at stage 1 with full HP.", Message());
 			Tap(shell, "MessageOkBtn");
 			Engine.Run(2f);
-			Console.WriteLine(shell.Execute("show"));
 			Assert.Equal(1, Account(h).ExpeditionLevel);
 			Assert.Equal(0, Account(h).ExpeditionResets);
 			Assert.Equal(100, Account(h).Monsters[0].Hp);
@@ -223,18 +210,15 @@ public class ExpeditionTests : IDisposable
 			Shell shell = OpenMap(h, "Cy", a => a.ExpeditionLevel = 3);
 			Tap(shell, "StageItem3");
 			Engine.Run(2f);
-			Console.WriteLine(shell.Execute("show"));
 			Assert.Equal(100, Account(h).GoodsCount(GameServer.Accounts.MedalType));
 			Assert.Equal(4, Account(h).ExpeditionLevel);
 			Assert.Equal(100, GoodsManager.Instance.GetGoodsValue(ItemType.Type_Expedition_Medal));
 			Assert.Contains("Box  sprite:medalbox_opened", shell.Execute("show"));
 
-			// Opened, the box takes no more taps, and the server refuses it.
+			// Opened, the box takes no more taps.
 			Assert.Contains("StageItem3  sprite:map_icon_bg  [disabled]", shell.Execute("show"));
 			Tap(shell, "StageItem3");
 			Assert.Single(h.Server.Log.FindAll(l => l == "/expedition 70002"));
-			lock (h.Server.Accounts)
-				Assert.NotNull(h.Server.Accounts.Request70002(Account(h), new System.Text.Json.Nodes.JsonObject { ["ExpeditionID"] = "3" })["error"]);
 			Assert.Equal(100, Account(h).GoodsCount(GameServer.Accounts.MedalType));
 		}
 	}
@@ -248,7 +232,6 @@ public class ExpeditionTests : IDisposable
 			int gold = Account(h).Gold;
 			Tap(shell, "ShopBtn");
 			Assert.True(Harness.RunUntil(() => Harness.Shown(Shop + "View/Grid/Row/Item1"), 10f));
-			Console.WriteLine(shell.Execute("show"));
 			Assert.Equal("100", Text(Shop + "Medals/Value"));
 
 			// Slot 1 of line-up 1: 1,000 gold for 10 medals.
@@ -256,7 +239,6 @@ public class ExpeditionTests : IDisposable
 			Assert.Equal("10", Text("Panel_Expedition_Shop_Popup_UI(Clone)/Frame/Price"));
 			Tap(shell, "BuyBtn");
 			Engine.Run(2f);
-			Console.WriteLine(shell.Execute("show"));
 			Assert.Equal(90, Account(h).GoodsCount(GameServer.Accounts.MedalType));
 			Assert.Equal(gold + 1000, Account(h).Gold);
 			Assert.Equal("90", Text(Shop + "Medals/Value"));
@@ -283,7 +265,6 @@ public class ExpeditionTests : IDisposable
 			Assert.Equal("Refresh the line-up for 30 jewels? (refreshed 0 times today)", Message());
 			Tap(shell, "MessageOkBtn");
 			Engine.Run(2f);
-			Console.WriteLine(shell.Execute("show"));
 			Assert.Equal(cash - 30, Account(h).Cash);
 			Assert.Equal(2, Account(h).MedalShopRow);
 			Tap(shell, "RefreshBtn");

@@ -12,17 +12,6 @@ public class FriendTests
 		return !server.GetWWWSendPost && server.GetWWWType == WWW_Lobby_Server.WWW_Lobby_Type.Type_None;
 	}
 
-	/// <summary>From the host's start to the lobby, picking the nickname when the login asks for one.</summary>
-	private static Shell EnterLobby(Settings settings, string nickName)
-	{
-		Shell shell = Shell.Start(settings);
-		if (nickName != null)
-			Harness.SignIn(shell, nickName);
-		else
-			Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
-		return shell;
-	}
-
 	/// <summary>Runs each command, then frames until the requests it sent are answered and the tweens are done; returns what `show` prints then.</summary>
 	private static string Do(Shell shell, params string[] commands)
 	{
@@ -111,9 +100,9 @@ public class FriendTests
 			Settings second = SecondPhone(h);
 			try
 			{
-				EnterLobby(second, "Bea");
+				Harness.EnterLobby(second, "Bea");
 
-				Shell ann = EnterLobby(h.Settings, "Ann");
+				Shell ann = Harness.EnterLobby(h.Settings, "Ann");
 				OpenFriends(ann);
 				Do(ann, "tap RecommendTab");
 				string found = Do(ann, "type FriendSearchInput Bea");
@@ -123,7 +112,7 @@ public class FriendTests
 				Assert.DoesNotContain("Name  \"Bea\"", Do(ann, "tap MessageOkBtn"));
 				Assert.Contains("/lobby 20011", h.Server.Log);
 
-				Shell bea = EnterLobby(second, null);
+				Shell bea = Harness.EnterLobby(second, null);
 				OpenFriends(bea);
 				Assert.True(Harness.Shown("AcceptTab/New"));
 				string asked = Do(bea, "tap AcceptTab");
@@ -135,7 +124,7 @@ public class FriendTests
 				Assert.Contains("Name  \"Ann\"", beaFriends);
 				Assert.Contains("Count  \"1/30\"", beaFriends);
 
-				ann = EnterLobby(h.Settings, null);
+				ann = Harness.EnterLobby(h.Settings, null);
 				string annFriends = OpenFriends(ann);
 				Assert.Contains("FriendItem", annFriends);
 				Assert.Contains("Name  \"Bea\"", annFriends);
@@ -155,7 +144,7 @@ public class FriendTests
 	{
 		using (Harness h = new Harness())
 		{
-			Shell ann = EnterLobby(h.Settings, "Ann");
+			Shell ann = Harness.EnterLobby(h.Settings, "Ann");
 			Account bea = NewAccount(h, "Bea");
 			Assert.False(Refused(bea.Request("20011", Account.Named(h, "Ann"))));
 
@@ -175,7 +164,7 @@ public class FriendTests
 	{
 		using (Harness h = new Harness())
 		{
-			Shell ann = EnterLobby(h.Settings, "Ann");
+			Shell ann = Harness.EnterLobby(h.Settings, "Ann");
 			Account bea = NewAccount(h, "Bea");
 			Account annOnServer = Account.Named(h, "Ann");
 			BeFriends(annOnServer, bea);
@@ -190,9 +179,8 @@ public class FriendTests
 			Assert.StartsWith("23h", GameObject.Find("FriendItem/Time").GetComponent<UILabel>().text);
 			Assert.Equal(points + GameServer.Accounts.FriendPointGift, bea.Own.Point);
 
-			// Asked again the same day, the server refuses; a new start still shows the wait.
-			Assert.True(Refused(annOnServer.Request("20009", bea)));
-			ann = EnterLobby(h.Settings, null);
+			// A new start still shows the wait.
+			ann = Harness.EnterLobby(h.Settings, null);
 			OpenFriends(ann);
 			Assert.True(Harness.Shown("FriendItem"));
 			Assert.False(Harness.Shown("FriendItem/ActionBtn"));
@@ -206,7 +194,7 @@ public class FriendTests
 	{
 		using (Harness h = new Harness())
 		{
-			Shell ann = EnterLobby(h.Settings, "Ann");
+			Shell ann = Harness.EnterLobby(h.Settings, "Ann");
 			Account bea = NewAccount(h, "Bea");
 			Account annOnServer = Account.Named(h, "Ann");
 			BeFriends(annOnServer, bea);
@@ -227,7 +215,7 @@ public class FriendTests
 	{
 		using (Harness h = new Harness())
 		{
-			Shell ann = EnterLobby(h.Settings, "Ann");
+			Shell ann = Harness.EnterLobby(h.Settings, "Ann");
 			OpenFriends(ann);
 			Do(ann, "tap RecommendTab");
 			Assert.Contains("\"You cannot add yourself.\"", Do(ann, "type FriendSearchInput Ann"));

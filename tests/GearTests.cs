@@ -32,15 +32,7 @@ public class GearTests : IDisposable
 	/// </summary>
 	private static Shell Bruno(Harness h, string nickName, Action<GameServer.Account> setup, string tab = "GearTab")
 	{
-		Shell shell = Start(h);
-		Harness.SignIn(shell, nickName);
-		if (setup != null)
-		{
-			lock (h.Server.Accounts)
-				setup(Account(h));
-			shell = Start(h);
-			Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
-		}
+		Shell shell = Lobby(h, nickName, setup);
 		Tap(shell, "MenuBtn");
 		Tap(shell, "CharacterMenu");
 		Assert.True(Harness.RunUntil(() => Harness.Shown("Character_List_UI(Clone)"), 5f));

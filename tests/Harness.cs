@@ -74,7 +74,8 @@ public sealed class Harness : IDisposable
 	/// <summary>The times the server logged the entry.</summary>
 	public static int Count(Harness h, string entry)
 	{
-		return h.Server.Log.FindAll(l => l == entry).Count;
+		lock (h.Server.Log)
+			return h.Server.Log.FindAll(l => l == entry).Count;
 	}
 
 	/// <summary>A fresh client state and the host started on the harness's settings.</summary>
@@ -110,15 +111,27 @@ public sealed class Harness : IDisposable
 		return shell;
 	}
 
-	/// <summary>The host started and signed in as a new account of that nickname (null: the account the home folder keeps), up to the lobby.</summary>
-	public static Shell EnterLobby(Harness h, string nickName)
+	/// <summary>The host started on the settings and signed in as a new account of that nickname (null: the account the home folder keeps), up to the lobby.</summary>
+	public static Shell EnterLobby(Settings settings, string nickName)
 	{
-		Shell shell = Shell.Start(h.Settings);
+		Shell shell = Shell.Start(settings);
 		if (nickName != null)
 			SignIn(shell, nickName);
 		else
 			Assert.True(RunUntil(LobbyReady, 40f));
 		return shell;
+	}
+
+	/// <summary>A new account of that nickname in the lobby; setup changes its state on the server, and the next start signs into it again.</summary>
+	public static Shell Lobby(Harness h, string nickName, Action<GameServer.Account> setup)
+	{
+		Shell shell = Start(h);
+		SignIn(shell, nickName);
+		if (setup == null)
+			return shell;
+		lock (h.Server.Accounts)
+			setup(Account(h));
+		return Restart(h);
 	}
 
 	/// <summary>Runs host commands, each of which must succeed, with a second of frames after each.</summary>

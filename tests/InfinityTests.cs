@@ -19,18 +19,14 @@ public class InfinityTests : IDisposable
 	}
 
 	/// <summary>A new account at rank 10, with setup's changes, signed in again.</summary>
-	private static Shell Lobby(Harness h, string nickName, Action<GameServer.Account> setup)
+	private static Shell TowerLobby(Harness h, string nickName, Action<GameServer.Account> setup)
 	{
-		ClientDataManager.Instance = new ClientDataManager();
-		Shell shell = Shell.Start(h.Settings);
-		Harness.SignIn(shell, nickName);
-		lock (h.Server.Accounts)
+		return Lobby(h, nickName, a =>
 		{
-			Account(h).RankExp = 950;
+			a.RankExp = 950;
 			if (setup != null)
-				setup(Account(h));
-		}
-		return Restart(h);
+				setup(a);
+		});
 	}
 
 	private static void OpenTower(Shell shell)
@@ -45,7 +41,7 @@ public class InfinityTests : IDisposable
 	{
 		using (Harness h = new Harness())
 		{
-			Shell shell = Lobby(h, "Ivo", a =>
+			Shell shell = TowerLobby(h, "Ivo", a =>
 			{
 				a.InfinityFloor = 2;
 				GameServer.Account ashwin = h.Server.Accounts.FindByNickName("Ashwin");
@@ -54,7 +50,6 @@ public class InfinityTests : IDisposable
 			});
 			OpenTower(shell);
 			string screen = shell.Execute("show");
-			Console.WriteLine(screen);
 			Assert.Single(h.Server.Log.FindAll(l => l == "/infinite 51003"));
 
 			// Floor 1 cleared, floor 2 current (selected, scrolled to: 0.75 of five floors), floor 3 on locked.
@@ -78,12 +73,11 @@ public class InfinityTests : IDisposable
 	{
 		using (Harness h = new Harness())
 		{
-			Shell shell = Lobby(h, "Lux", null);
+			Shell shell = TowerLobby(h, "Lux", null);
 			OpenTower(shell);
 			Tap(shell, "Tower/List/Grid/Floor#3");
 			Assert.True(Harness.RunUntil(() => Harness.Shown(Floor + "/Title") && Text(Floor + "/Title") == "Floor 3", 10f));
 			string screen = shell.Execute("show");
-			Console.WriteLine(screen);
 			Assert.Contains("Lv.9", screen);
 			Assert.False(Harness.Shown(Floor + "/EnterBtn"));
 			Assert.Equal("no active object: FloorInfo/EnterBtn\n", shell.Execute("tap FloorInfo/EnterBtn"));
@@ -99,7 +93,7 @@ public class InfinityTests : IDisposable
 		using (Harness h = new Harness())
 		{
 			// Floor 2 (open at level 12) pays 10 jewels.
-			Shell shell = Lobby(h, "Rey", a =>
+			Shell shell = TowerLobby(h, "Rey", a =>
 			{
 				a.RankExp = 1150;
 				a.InfinityFloor = 2;
@@ -138,13 +132,12 @@ public class InfinityTests : IDisposable
 	{
 		using (Harness h = new Harness())
 		{
-			Shell shell = Lobby(h, "Sia", null);
+			Shell shell = TowerLobby(h, "Sia", null);
 			Tap(shell, "InfinityMode");
 			Tap(shell, "SideEnterBtn");
 			Assert.True(Harness.RunUntil(() => Harness.Shown("Panel_GameReady_UI(Clone)/Start/Free/FreeStartBtn"), 10f));
 			Assert.Single(h.Server.Log.FindAll(l => l == "/infinite 51003"));
 			Assert.Equal(201, ClientDataManager.Instance.SelectedStage);
-			Console.WriteLine(shell.Execute("show"));
 		}
 	}
 }

@@ -21,7 +21,7 @@ public class LobbyTests
 			Assert.Contains("Value  \"5,000\"", lobby);
 			Assert.Contains("Value  \"3/5\"", lobby);
 
-			Assert.Contains("Name  \"Nia\"", EnterLobby(h, null).Execute("show"));
+			Assert.Contains("Name  \"Nia\"", EnterLobby(h.Settings, null).Execute("show"));
 			Assert.Equal(2, h.Server.Log.FindAll(l => l == "/login 10001").Count);
 			Assert.Equal(2, Count(h, "/login 10002"));
 		}
@@ -32,7 +32,7 @@ public class LobbyTests
 	{
 		using (Harness h = new Harness())
 		{
-			Shell shell = EnterLobby(h, "Oli");
+			Shell shell = EnterLobby(h.Settings, "Oli");
 			shell.Execute("tap SleepMode");
 			Engine.Run(1f);
 			Assert.Contains("Title  \"Sleep\"", shell.Execute("show"));
@@ -61,13 +61,13 @@ public class LobbyTests
 	{
 		using (Harness h = new Harness())
 		{
-			Shell shell = EnterLobby(h, "Pia");
+			Shell shell = EnterLobby(h.Settings, "Pia");
 			foreach (string step in new[] { "tap MenuBtn", "tap OptionMenu", "tap SettingTab", "tap BgmBtn" })
 			{
 				shell.Execute(step);
 				Engine.Run(1f);
 			}
-			shell = EnterLobby(h, null);
+			shell = EnterLobby(h.Settings, null);
 			Steps(shell, "tap MenuBtn", "tap OptionMenu");
 			Assert.Equal(Account(h).AccountId.ToString(), Text("Panel_Game_Option_UI(Clone)/Frame/Info/Number"));
 			Steps(shell, "tap SettingTab");
@@ -98,7 +98,7 @@ public class LobbyTests
 	{
 		using (Harness h = new Harness())
 		{
-			Shell shell = EnterLobby(h, "Quin");
+			Shell shell = EnterLobby(h.Settings, "Quin");
 			Assert.Contains("Value  \"3/5\"", shell.Execute("show"));
 			shell.Execute("wait 600");
 			Assert.Contains("Value  \"4/5\"", shell.Execute("show"));
@@ -116,7 +116,7 @@ public class LobbyTests
 	{
 		using (Harness h = new Harness())
 		{
-			Shell shell = EnterLobby(h, "Rex");
+			Shell shell = EnterLobby(h.Settings, "Rex");
 			foreach (string step in new[] { "tap MenuBtn", "tap OptionMenu", "tap LogoutBtn" })
 			{
 				shell.Execute(step);

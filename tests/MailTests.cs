@@ -21,7 +21,7 @@ public class MailTests
 	{
 		using (Harness h = new Harness())
 		{
-			Shell shell = EnterLobby(h, "Mia");
+			Shell shell = EnterLobby(h.Settings, "Mia");
 			GameServer.Account account = Account(h);
 			Assert.Equal("3/5", Text("Goods/Sword/Value"));
 			Steps(shell, "tap MenuBtn", "tap MailMenu");
@@ -86,11 +86,12 @@ public class MailTests
 	{
 		using (Harness h = new Harness())
 		{
-			EnterLobby(h, "Nel");
+			Shell shell = Lobby(h, "Nel", a =>
+			{
+				while (a.Monsters.Count < GameServer.Accounts.CharacterMax)
+					h.Server.Accounts.AddMonster(a, 101);
+			});
 			GameServer.Account account = Account(h);
-			while (account.Monsters.Count < GameServer.Accounts.CharacterMax)
-				h.Server.Accounts.AddMonster(account, 101);
-			Shell shell = EnterLobby(h, null);
 			Assert.Equal(GameServer.Accounts.CharacterMax, ClientDataManager.Instance.GetAllMonster_List_Count());
 
 			Steps(shell, "tap MenuBtn", "tap MailMenu", "tap Gift_Btn");

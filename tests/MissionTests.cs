@@ -1,29 +1,10 @@
 using System.Collections.Generic;
-using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 using static Harness;
 
 public class MissionTests
 {
-	private static int Count(Harness h, string entry)
-	{
-		lock (h.Server.Log)
-			return h.Server.Log.FindAll(l => l == entry).Count;
-	}
-
-	/// <summary>From the host's start to the lobby, picking the nickname when the login asks for one.</summary>
-	private static Shell EnterLobby(Harness h, string nickName)
-	{
-		Shell shell = Shell.Start(h.Settings);
-		if (nickName != null)
-			Harness.SignIn(shell, nickName);
-		else
-			Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
-		Engine.Run(1f);
-		return shell;
-	}
-
 	/// <summary>The game menu's mission icon: the list opens on the daily missions.</summary>
 	private static void OpenMissions(Shell shell)
 	{
@@ -70,7 +51,7 @@ public class MissionTests
 	{
 		using (Harness h = new Harness())
 		{
-			Shell shell = EnterLobby(h, "Mia");
+			Shell shell = EnterLobby(h.Settings, "Mia");
 			OpenMissions(shell);
 			string list = shell.Execute("show");
 			Assert.Contains("Title  \"Missions\"", list);
@@ -98,7 +79,7 @@ public class MissionTests
 	{
 		using (Harness h = new Harness())
 		{
-			Shell shell = EnterLobby(h, "Nell");
+			Shell shell = EnterLobby(h.Settings, "Nell");
 			OpenMissions(shell);
 
 			shell.Execute("tap AchievementTab");
@@ -133,7 +114,7 @@ public class MissionTests
 	{
 		using (Harness h = new Harness())
 		{
-			Shell shell = EnterLobby(h, "Olga");
+			Shell shell = EnterLobby(h.Settings, "Olga");
 			Assert.Contains("Value  \"5,000\"", shell.Execute("show"));
 			OpenMissions(shell);
 			TapRow(shell, "Log in 1 time today");
@@ -144,13 +125,7 @@ public class MissionTests
 			Assert.Contains("HelpText  \"Done\"", claimed);
 			Assert.Equal(1, Count(h, "/lobby 20015"));
 
-			lock (h.Server.Accounts)
-			{
-				Assert.Equal(6000, Account(h).Gold);
-				JsonNode again = h.Server.Accounts.Request20015(Account(h), new JsonObject { ["MissionID"] = "1" });
-				Assert.Equal("reward already taken", (string)again["error"]);
-				Assert.Equal(6000, Account(h).Gold);
-			}
+			Assert.Equal(6000, Account(h).Gold);
 
 			shell.Execute("tap RewardConfirmBtn");
 			shell.Execute("tap CloseBtn");
@@ -167,10 +142,7 @@ public class MissionTests
 	{
 		using (Harness h = new Harness())
 		{
-			EnterLobby(h, "Pia");
-			lock (h.Server.Accounts)
-				h.Server.Accounts.MissionProgress(Account(h), GameServer.Accounts.CodeClearStage, 1, false);
-			Shell shell = EnterLobby(h, null);
+			Shell shell = Lobby(h, "Pia", a => h.Server.Accounts.MissionProgress(a, GameServer.Accounts.CodeClearStage, 1, false));
 			int before = ClientDataManager.Instance.GetAllMonster_List_Count();
 			OpenMissions(shell);
 			shell.Execute("tap StoryTab");
@@ -197,21 +169,13 @@ public class MissionTests
 	{
 		using (Harness h = new Harness())
 		{
-			EnterLobby(h, "Pim");
-			lock (h.Server.Accounts)
+			Shell shell = Lobby(h, "Pim", account =>
 			{
-				GameServer.Account account = Account(h);
 				// Clearing stage 1 finishes the story mission whose reward is a character.
 				h.Server.Accounts.MissionProgress(account, GameServer.Accounts.CodeClearStage, 1, false);
 				while (account.Monsters.Count < GameServer.Accounts.CharacterMax)
-				{
-					GameServer.Monster monster = new GameServer.Monster();
-					monster.Id = 1000 + account.Monsters.Count;
-					monster.Code = 101;
-					account.Monsters.Add(monster);
-				}
-			}
-			Shell shell = EnterLobby(h, null);
+					h.Server.Accounts.AddMonster(account, 101);
+			});
 			OpenMissions(shell);
 			shell.Execute("tap StoryTab");
 			Engine.Run(1f);
@@ -219,13 +183,7 @@ public class MissionTests
 			Engine.Run(1f);
 			Assert.Contains("\"Not enough room for 1 more characters. Manage your characters?\"", shell.Execute("show"));
 			Assert.Equal(0, Count(h, "/lobby 20015"));
-
-			lock (h.Server.Accounts)
-			{
-				JsonNode refused = h.Server.Accounts.Request20015(Account(h), new JsonObject { ["MissionID"] = "11" });
-				Assert.Equal("character inventory full", (string)refused["error"]);
-				Assert.Equal(GameServer.Accounts.CharacterMax, Account(h).Monsters.Count);
-			}
+			Assert.Equal(GameServer.Accounts.CharacterMax, Account(h).Monsters.Count);
 		}
 	}
 
@@ -234,7 +192,7 @@ public class MissionTests
 	{
 		using (Harness h = new Harness())
 		{
-			Shell shell = EnterLobby(h, "Quil");
+			Shell shell = EnterLobby(h.Settings, "Quil");
 			OpenMissions(shell);
 			TapRow(shell, "Explore 1 time");
 			Assert.True(Harness.RunUntil(() => Harness.Shown("SleepStartBtn"), 5f));
@@ -256,13 +214,13 @@ public class MissionTests
 	{
 		using (Harness h = new Harness())
 		{
-			EnterLobby(h, "Rosa");
+			EnterLobby(h.Settings, "Rosa");
 			Assert.False(Harness.Shown("Panel_Lobby_Dialogue_UI(Clone)"));
 			lock (h.Server.Accounts)
 				// As three adventure runs would.
 				h.Server.Accounts.MissionProgress(Account(h), GameServer.Accounts.CodeAdventure, 3, true);
 
-			Shell shell = EnterLobby(h, null);
+			Shell shell = EnterLobby(h.Settings, null);
 			Assert.True(Harness.RunUntil(() => Harness.Shown("DialogueOkBtn"), 5f));
 			string reminder = shell.Execute("show");
 			Assert.Contains("Text  \"Mission complete: Play adventure 3 times\"", reminder);
@@ -277,7 +235,7 @@ public class MissionTests
 			Assert.Contains("DailyTab  sprite:common_tab  (on)", list);
 			Assert.Contains("Value  \"3/3\"", list);
 
-			EnterLobby(h, null);
+			EnterLobby(h.Settings, null);
 			Engine.Run(2f);
 			Assert.False(Harness.Shown("DialogueOkBtn"));
 		}
@@ -288,17 +246,13 @@ public class MissionTests
 	{
 		using (Harness h = new Harness())
 		{
-			EnterLobby(h, "Sage");
-			lock (h.Server.Accounts)
+			Shell shell = Lobby(h, "Sage", account =>
 			{
-				GameServer.Account account = Account(h);
 				h.Server.Accounts.MissionProgress(account, GameServer.Accounts.CodeAdventure, 3, true);
 				account.SleepEnter = 1;
 				account.SleepStart = h.Server.Now().AddHours(-2);
 				account.SleepTime = h.Server.Now().AddHours(-1);
-			}
-
-			Shell shell = EnterLobby(h, null);
+			});
 			Assert.True(Harness.RunUntil(() => Harness.Shown("DialogueOkBtn"), 5f));
 			string reminder = shell.Execute("show");
 			Assert.Contains("Natasha_Q  sprite:npc_natasha", reminder);

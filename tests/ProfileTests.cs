@@ -14,7 +14,7 @@ public class ProfileTests
 	{
 		using (Harness h = new Harness())
 		{
-			Shell shell = EnterLobby(h, "Quy");
+			Shell shell = EnterLobby(h.Settings, "Quy");
 			Assert.Equal("icon_hero_101", ProfileIcon());
 			// The grade 1 character 106 raised to its level cap (grade × 10).
 			GameServer.Account account = h.Server.Accounts.Find(ClientDataManager.Instance.account_ID);
@@ -37,7 +37,7 @@ public class ProfileTests
 			Steps(shell, "tap ProfileCloseBtn");
 			Assert.False(Harness.Shown("Panel_Profile_UI(Clone)"));
 
-			EnterLobby(h, null);
+			EnterLobby(h.Settings, null);
 			Assert.Equal("icon_hero_106", ProfileIcon());
 		}
 	}

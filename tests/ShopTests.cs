@@ -19,15 +19,7 @@ public class ShopTests
 	/// </summary>
 	private static Shell Shop(Harness h, string nickName, Action<GameServer.Account> setup)
 	{
-		Shell shell = Shell.Start(h.Settings);
-		Harness.SignIn(shell, nickName);
-		if (setup != null)
-		{
-			lock (h.Server.Accounts)
-				setup(Account(h));
-			shell = Shell.Start(h.Settings);
-			Assert.True(Harness.RunUntil(Harness.LobbyReady, 40f));
-		}
+		Shell shell = Lobby(h, nickName, setup);
 		Tap(shell, "MenuBtn");
 		Tap(shell, "ShopMenu");
 		Assert.True(Harness.RunUntil(() => Harness.Shown(ShopPanel + "/List/Grid/CharacterItem"), 10f));

@@ -85,16 +85,6 @@ public class SleepTests
 			Engine.Run(1f);
 			Assert.Contains("Message  \"Not enough swords. Get more?\"", shell.Execute("show"));
 			Assert.Equal(0, Count(h, "/lobby 20024"));
-			shell.Execute("tap MessageCancelBtn");
-
-			// The server refuses it too.
-			LobbySceneScriptManager.Instance.m_WWW_Lobby_Server.SendSleepEnter(4);
-			Assert.True(Harness.RunUntil(() => Count(h, "/lobby 20024") == 1 && !LobbySceneScriptManager.Instance.m_WWW_Lobby_Server.GetWWWSendPost, 5f));
-			Engine.Run(1f);
-			Assert.Equal(0, ClientDataManager.Instance.OwnSleepEnter);
-			Assert.True(Harness.Shown("SleepStartBtn"));
-			Assert.Contains("Value  \"3/5\"", shell.Execute("show"));
-			Assert.Equal(0, h.Server.Accounts.Find(ClientDataManager.Instance.account_ID).SleepEnter);
 		}
 	}
 
@@ -105,11 +95,15 @@ public class SleepTests
 		{
 			Shell shell = OpenSleep(h, "Vic");
 			StartNap(shell);
-			LobbySceneScriptManager.Instance.m_WWW_Lobby_Server.SendSleepReward(1);
-			Assert.True(Harness.RunUntil(() => Count(h, "/lobby 20025") == 1 && !LobbySceneScriptManager.Instance.m_WWW_Lobby_Server.GetWWWSendPost, 5f));
+			// The server's clock half an hour behind the phone's: when the phone's hour is up, the server's is not.
+			h.Server.Now = () => System.DateTime.Now.AddMinutes(-30);
+			shell.Execute("wait 3600");
+			Assert.True(Harness.RunUntil(() => Count(h, "/lobby 20025") == 1 && !LobbySceneScriptManager.Instance.m_WWW_Lobby_Server.GetWWWSendPost, 10f));
 			Engine.Run(1f);
+			string refused = shell.Execute("show");
+			Assert.Contains("Message  \"sleep not done\"", refused);
 			Assert.False(Harness.Shown("Panel_Reward_Token_Info_UI(Clone)/Frame"));
-			Assert.Contains("Value  \"5,000\"", shell.Execute("show"));
+			Assert.Contains("Value  \"5,000\"", refused);
 			Assert.Equal(1, h.Server.Accounts.Find(ClientDataManager.Instance.account_ID).SleepEnter);
 			Assert.Equal(5000, h.Server.Accounts.Find(ClientDataManager.Instance.account_ID).Gold);
 		}

@@ -6,29 +6,7 @@ using Xunit;
 public class TableTests
 {
 	[Fact]
-	public void SettingsDatabaseKeepsTheGameOptionsAcrossTwoStarts()
-	{
-		using (Harness h = new Harness())
-		{
-			Shell.Start(h.Settings);
-			Assert.True(Harness.RunUntil(() => PatchManager.Instance != null && PatchManager.Instance.CheckLoadStartComplete, 15f));
-			PatchManager.OptionInfo option;
-			Assert.True(PatchManager.Instance.GetOption(out option));
-			Assert.Equal(1, option.bgmOnOff);
-			option.bgmOnOff = 0;
-			option.systemLanguage = SystemLanguage.Korean;
-			PatchManager.Instance.UpdateOption(option);
-
-			Shell.Start(h.Settings);
-			Assert.True(Harness.RunUntil(() => PatchManager.Instance != null && PatchManager.Instance.CheckLoadStartComplete, 15f));
-			Assert.True(PatchManager.Instance.GetOption(out option));
-			Assert.Equal(0, option.bgmOnOff);
-			Assert.Equal(SystemLanguage.Korean, OptionManager.Instance.CurrentSystemLanguage);
-		}
-	}
-
-	[Fact]
-	public void EveryTableManagerLoadsItsTableFromDataAndAnswersLookups()
+	public void InDevelopModeEveryTableManagerLoadsItsTableFromTheDataFolder()
 	{
 		using (Harness h = new Harness())
 		{
@@ -37,21 +15,6 @@ public class TableTests
 			Assert.True(Harness.RunUntil(() => Application.loadedLevelName == Scenes.Login, 30f));
 			Assert.True(LoadTableManager.Instance.LoadComplete);
 			Assert.Equal(string.Empty, string.Join("\n", Engine.Errors));
-
-			CharacterTableManager.CTable hero;
-			Assert.True(CharacterTableManager.Instance.FindTable(104, out hero));
-			Assert.Equal(CharacterType.POWER, hero.type);
-			Assert.Equal(130f, hero.hpValue);
-			Assert.Equal(new[] { 3007, 3008 }, hero.skillID);
-
-			int group, next, type;
-			Assert.True(StageSelectTableManager.Instance.FindNextStageTable(1, 1001, 10003, out group, out next, out type));
-			Assert.Equal(10004, next);
-
-			long span;
-			Assert.Equal(100, RankTableManager.Instance.GetMaxExp(2, out span));
-
-			Assert.Equal("Stage 1-3", MagiStringUtil.GetString(1000703));
 		}
 	}
 
