@@ -177,8 +177,10 @@ public class WWW_Lobby_Server : MonoBehaviour
 		if ( www.error == null )
 		{
 			Hashtable hashTable_ = null;
+			// The chain-break rebuild's clear of a team's last member is refused by design: not shown.
+			bool isShowError = !( m_WWW_Lobby_Type == WWW_Lobby_Type.Type_Team_Slot_Clear && param.Length > 2 && (bool)param[2] );
 			
-			if ( WWW_Error.Instance.CheckWWWtext( www.text, out hashTable_, true ) )
+			if ( WWW_Error.Instance.CheckWWWtext( www.text, out hashTable_, isShowError ) )
 			{
 				WWW_Lobby_Type type = m_WWW_Lobby_Type;
 				m_WWW_Lobby_Type = WWW_Lobby_Type.Type_None;

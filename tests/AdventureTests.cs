@@ -296,6 +296,7 @@ public class AdventureTests : IDisposable
 			Assert.Equal(new[] { "Kael", "Sora", "Ivo" }, TeamSlots());
 			Assert.Equal("Chain Fury", Text(Ready + "/TeamSetup/ChainBreak/Enable/Name"));
 			Assert.Equal(new[] { 104, 105, 106 }, ServerTeam(h));
+			Assert.False(Harness.Shown("Panel_MessageBox_UI(Clone)"));
 		}
 	}
 
