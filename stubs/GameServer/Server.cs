@@ -223,7 +223,8 @@ namespace GameServer
 				cryptKey_ = Convert.ToHexString(RandomNumberGenerator.GetBytes(16));
 				iv_ = Convert.ToHexString(RandomNumberGenerator.GetBytes(8));
 			}
-			bool shutdown = MaintenanceStart.HasValue && MaintenanceEnd.HasValue && Now() >= MaintenanceStart.Value && Now() < MaintenanceEnd.Value;
+			DateTime now = Now();
+			bool shutdown = MaintenanceStart.HasValue && MaintenanceEnd.HasValue && now >= MaintenanceStart.Value && now < MaintenanceEnd.Value;
 			JsonObject shutdownInfo = new JsonObject { ["is_shutdown"] = shutdown ? 1 : 0 };
 			if (shutdown)
 			{
