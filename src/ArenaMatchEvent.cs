@@ -88,7 +88,7 @@ public class ArenaMatchEvent : MonoBehaviour
         // An empty enemy team skips loading, and the info group is shown at once.
         if (enemyTeamInfo_List.Count.Equals(0) == false)
         {
-            StartCoroutine(SetEnemyTeamCharacter(enemyTeamInfo_List));
+            yield return StartCoroutine(SetEnemyTeamCharacter(enemyTeamInfo_List));
 
             // Holds the reveal until the last character's load callback has set isCreateComplete.
             while (isCreateComplete == false)
@@ -99,7 +99,8 @@ public class ArenaMatchEvent : MonoBehaviour
         uiArenaMatchInfo.infoGroup.SetActive(true);
         // The characters were created hidden, so the team appears together with the info group.
         for (int i = 0; i < createEnemyCharacterList.Count; i++)
-            createEnemyCharacterList[i].SetActive(true);
+            if (createEnemyCharacterList[i] != null)
+                createEnemyCharacterList[i].SetActive(true);
 
         progressLb.text = MagiStringUtil.GetString(1120065);
         yield return new WaitForSeconds(0.5F);
@@ -122,6 +123,7 @@ public class ArenaMatchEvent : MonoBehaviour
             {
                 MagiDebug.LogError(string.Format("character table not found. {0}", enemyList[i].nTableID));
                 // A missing table row stops loading for the rest of the team.
+                isCreateComplete = true;
                 yield break;
             }
 
@@ -147,7 +149,11 @@ public class ArenaMatchEvent : MonoBehaviour
     void LoadPrefabComplateCB_Char(string tableName, GameObject go, System.Guid uid, string name, params object[] param)
     {
         if (go == null)
+        {
+            createEnemyCharacterList.Add(null);
+            isCreateComplete = true;
             return;
+        }
 
         GameObject obj_ = NGUITools.AddChild(LobbySceneScriptManager.Instance.m_Root, go, true);
 
