@@ -170,6 +170,7 @@ public class ArenaRankerTeamInfo : MonoBehaviour
 		for (int i = 0; i < characterTables.Length; i++)
 		{
 			Magi.LoadAssetbundle.LoadPrefabComplateCB loadComplateCB = new Magi.LoadAssetbundle.LoadPrefabComplateCB(LoadCharacterCompleteCB);
+			isCreateComplete = false;
 
 			CharacterManager.Instance.LoadFromTable(
 				characterTables[i].id,
@@ -185,7 +186,8 @@ public class ArenaRankerTeamInfo : MonoBehaviour
 		// A short pause, then the whole team is shown at once.
 		yield return new WaitForSeconds(0.1F);
 		for (int i = 0; i < characterTables.Length; i++)
-			CharacterObjectList[i].SetActive(true);
+			if (CharacterObjectList[i] != null)
+				CharacterObjectList[i].SetActive(true);
 	}
 
 	/// <summary>
@@ -209,7 +211,11 @@ public class ArenaRankerTeamInfo : MonoBehaviour
 	void LoadCharacterCompleteCB(string tableName, GameObject go, System.Guid uid, string name, params object[] param)
 	{
 		if (go == null)
+		{
+			CharacterObjectList.Add(null);
+			isCreateComplete = true;
 			return;
+		}
 
 		GameObject obj_ = NGUITools.AddChild(LobbySceneScriptManager.Instance.m_Root, go, true);
 
