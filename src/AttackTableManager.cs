@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Magi;
 
 public class AttackTableManager : MonoBehaviour {
@@ -155,6 +156,8 @@ public class AttackTableManager : MonoBehaviour {
 		
 		// Field counts include the keyword itself, e.g. "EnemyRising#2.5#45" has 3 and "BigDamage"
 		// has 1. A wrong count returns false.
+		try
+		{
 		switch (tmp[0])
 		{
 			case "EnemyPush":
@@ -166,9 +169,9 @@ public class AttackTableManager : MonoBehaviour {
 				method = new CharacterAttackTable.SMethodEnemyPush();
 				method.method = tmp[0];
 				CharacterAttackTable.SMethodEnemyPush tmp_EnemyPush = (method as CharacterAttackTable.SMethodEnemyPush);
-				// Non-numeric text throws FormatException here instead of returning false, and
-				// that aborts the whole table load.
-				tmp_EnemyPush.damageDist = Convert.ToSingle(tmp[1]);
+				// Non-numeric text throws FormatException here, which is caught below and
+				// returns false.
+				tmp_EnemyPush.damageDist = Convert.ToSingle(tmp[1], CultureInfo.InvariantCulture);
 				break;
 				
 			case "EnemyRising":
@@ -180,8 +183,8 @@ public class AttackTableManager : MonoBehaviour {
 				method = new CharacterAttackTable.SMethodEnemyRising();
 				method.method = tmp[0];
 				CharacterAttackTable.SMethodEnemyRising tmp_EnemyRising = (method as CharacterAttackTable.SMethodEnemyRising);
-				tmp_EnemyRising.risingDist = Convert.ToSingle(tmp[1]);
-				tmp_EnemyRising.risingAngle = Convert.ToSingle(tmp[2]);
+				tmp_EnemyRising.risingDist = Convert.ToSingle(tmp[1], CultureInfo.InvariantCulture);
+				tmp_EnemyRising.risingAngle = Convert.ToSingle(tmp[2], CultureInfo.InvariantCulture);
 				break;
 				
 			case "Shoot":
@@ -194,8 +197,8 @@ public class AttackTableManager : MonoBehaviour {
 				method.method = tmp[0];
 				CharacterAttackTable.SMethodShoot tmp_Shoot = (method as CharacterAttackTable.SMethodShoot);
 
-				tmp_Shoot.frame = Convert.ToSingle(tmp[1]);
-				tmp_Shoot.shootID = Convert.ToInt32(tmp[2]);
+				tmp_Shoot.frame = Convert.ToSingle(tmp[1], CultureInfo.InvariantCulture);
+				tmp_Shoot.shootID = Convert.ToInt32(tmp[2], CultureInfo.InvariantCulture);
 				break;
 
 			case "HitPause":
@@ -208,7 +211,7 @@ public class AttackTableManager : MonoBehaviour {
 				method.method = tmp[0];
 				CharacterAttackTable.SHitPause tmp_HitPause = (method as CharacterAttackTable.SHitPause);
 				
-                tmp_HitPause.duration = Convert.ToSingle(tmp[1]);
+                tmp_HitPause.duration = Convert.ToSingle(tmp[1], CultureInfo.InvariantCulture);
 				break;
 
 			case "BigDamage":
@@ -220,6 +223,14 @@ public class AttackTableManager : MonoBehaviour {
 				method = new CharacterAttackTable.SMethodBigDamage();
 				method.method = tmp[0];
 				break;
+
+			default:
+				return false;
+		}
+		}
+		catch (FormatException)
+		{
+			return false;
 		}
 		
 		return true;
