@@ -56,7 +56,7 @@ public class BossAttackLevelEvent : MonoBehaviour
             }
         }
 
-        if( areaLb != null ) areaLb.text = MagiStringUtil.GetString( bossAttackTable.titleStringID );
+        if( areaLb != null && bossAttackTable != null ) areaLb.text = MagiStringUtil.GetString( bossAttackTable.titleStringID );
         
         tweenScale.gameObject.SetActive( true ); 
         tweenScale.PlayForward();
