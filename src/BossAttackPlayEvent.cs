@@ -21,8 +21,8 @@ public class UIBossAttackGauge
 	
 	public bool CheckEqualsRespawnCharacter(Character boss)
 	{
-		// Only Init sets respawnPoint, so call this after Init.
-		return respawnPoint.RespawnPointCharacter.Equals(boss);
+		// Only Init sets respawnPoint, so this returns false before Init.
+		return respawnPoint != null && respawnPoint.RespawnPointCharacter.Equals(boss);
 	}
 
 	public void Init(RespawnPoint point)
