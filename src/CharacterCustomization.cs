@@ -13,6 +13,8 @@ public class CharacterCustomization : MonoBehaviour
 	
 	private Dictionary<string, GameObject>	currentConfiguration_ = new Dictionary<string, GameObject>();
 	
+	private HashSet<System.Guid> pendingLoads_ = new HashSet<System.Guid>();
+	
 	private void OnDestroy()
 	{
 		foreach(GameObject it in currentConfiguration_.Values)
@@ -20,6 +22,7 @@ public class CharacterCustomization : MonoBehaviour
 			Destroy(it);
 		}
 		
+		pendingLoads_.Clear();
 		currentConfiguration_ = null;
 		partsFileName_ = null;
 		partsFileNameTemp_ = null;
@@ -94,6 +97,7 @@ public class CharacterCustomization : MonoBehaviour
 	{
 		// Parts from the previous set are destroyed before new loads start.
 		ClearParts();
+		this.pendingLoads_.Clear();
 		
 		this.partsFileName_ = partsFileName;
 		
@@ -109,6 +113,11 @@ public class CharacterCustomization : MonoBehaviour
 	/// </summary>
 	private void LoadPrefabComplateCB(string tableName, GameObject go, System.Guid uid, string name, params object[] param)
 	{
+		if(!this.pendingLoads_.Remove(uid))
+		{
+			return;
+		}
+		
 		if(go == null)
 		{
 			return;
@@ -126,6 +135,7 @@ public class CharacterCustomization : MonoBehaviour
 		// The file name goes in as the extra parameter so the callback can key the part by it.
 		Magi.LoadAssetbundle.LoadPrefabComplateCB loadPrefabComplate = new Magi.LoadAssetbundle.LoadPrefabComplateCB(LoadPrefabComplateCB);
 		System.Guid uid = System.Guid.NewGuid();
+		this.pendingLoads_.Add(uid);
 		PrefabManager.Instance.LoadPrefab(string.Empty, filename, uid, loadPrefabComplate, filename);
 	}
 }
