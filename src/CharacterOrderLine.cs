@@ -58,8 +58,14 @@ public class CharacterOrderLine : MonoBehaviour {
 		}
 
 		// This has to come after orderGameObject_ is assigned. SetTargetGameObject returns early
-		// while it is null, so a null order object leaves the previous target fields as they were.
+		// while it is null, so for a null order object the target fields are cleared here instead.
 		SetTargetGameObject(null);
+		if(orderGameObject_ == null) {
+			targetGameObject_ = null;
+			if(targetPointMeshRender_ != null) {
+				targetPointMeshRender_.enabled = false;
+			}
+		}
 
 		ClearTrail();
 		SetEnable(orderGameObject_ != null);
