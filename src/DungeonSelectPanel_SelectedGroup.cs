@@ -124,6 +124,10 @@ public class DungeonSelectPanel_SelectedGroup : MonoBehaviour
     {
         if(go == null)
             return;
+
+        // A panel closed while loading must not show the model.
+        if(!gameObject.activeInHierarchy)
+            return;
         
         // The loaded model goes under the lobby root. Its scale is multiplied by 360 and then used
         // below.
@@ -168,6 +172,7 @@ public class DungeonSelectPanel_SelectedGroup : MonoBehaviour
 
         // bossObj is set only here, so LateUpdate starts pinning the model once loading has
         // finished.
+        DestroyBossObj();
         bossObj = obj;
 
         character.UID = uid;
