@@ -438,7 +438,7 @@ public class FriendEvent : MonoBehaviour
             return;
         }
 
-        if (ClientDataManager.Instance.Check_Game_Friend_Recommend_Friend_Same(searchNameInput.value))
+        if (ClientDataManager.Instance.Check_Game_Friend_Recommend_Friend_Same(item.ItemRecommendFriendInfo.wszName))
         {
             LobbySceneScriptManager.Instance.m_MessageBoxEvent.SetWarningMessage(MagiStringUtil.GetString(1109052));
             return;
