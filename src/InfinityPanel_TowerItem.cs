@@ -32,6 +32,8 @@ public class InfinityPanel_TowerItem : MonoBehaviour
     private InfinityTableManager.STable infinityTable;
     // 인피니티 친구 데이터
     private List<ClientDataManager.Game_Friend_Info> infinityFriendList = new List<ClientDataManager.Game_Friend_Info>();
+    // 생성된 친구 아이콘
+    private List<GameObject> friendIconList = new List<GameObject>();
 
     private bool isRewardComplete = false;
     private bool isEnterEnable = false;
@@ -120,6 +122,15 @@ public class InfinityPanel_TowerItem : MonoBehaviour
 
         titleLb.text = MagiStringUtil.GetReplaceString(1112066, "#@Floor@#", infinityTable.floorID.ToString());
 
+        for (int i = 0; i < friendIconList.Count; ++i)
+        {
+            if (friendIconList[i] != null)
+            {
+                Destroy(friendIconList[i]);
+            }
+        }
+        friendIconList.Clear();
+
         // The out call replaces infinityFriendList with this floor's friends.
         if (ClientDataManager.Instance.FIndGameFriend_InfinityFloor(infinityTable.floorID, out infinityFriendList) == true)
         {
@@ -140,6 +151,7 @@ public class InfinityPanel_TowerItem : MonoBehaviour
                 // with a lower depth, so earlier friends draw on top. At most 5 are shown.
                 friendIconSp.spriteName = infinityFriendList[i].wszIconName;
                 friendGo = NGUITools.AddChild(friendGroup, friendIconSp.gameObject);
+                friendIconList.Add(friendGo);
                 friendIcon = friendGo.GetComponent<UISprite>();
                 friendGo.transform.localPosition = friendIconSp.transform.localPosition + Vector3.left * (10 * i);
                 friendIcon.depth -= i;
