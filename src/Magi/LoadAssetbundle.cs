@@ -100,7 +100,9 @@ namespace Magi
 						TextAsset textAsset2 = assetBundle.Load( name, typeof(TextAsset) ) as TextAsset;
 
 						// It does not have an expansion method of data in TextAsset.
-						stream = new MemoryStream( textAsset2.bytes );
+						if( textAsset2 != null ){
+							stream = new MemoryStream( textAsset2.bytes );
+						}
 					}
 					break;
 			}
