@@ -42,6 +42,7 @@ namespace Magi
 
             try
             {
+                sqlConnection_ = new SQLiteDB();
                 sqlConnection_.Open(filename);
 
                 sqlLog_ += "Database created! filename:" + filename;
