@@ -684,6 +684,8 @@ public class MailEvent : MonoBehaviour
 			yield break;
 
 		for (int i = 0; i < mailList.Count; i++) {
+			while(LobbySceneScriptManager.Instance.m_WWW_Lobby_Server.GetWWWSendPost)
+				yield return null;
 			SendAcceptMail(mailList[i]);
 			// Polls about once per frame until the reply handler sets the flag.
 			while(!this.isRespAcceptMail)
