@@ -174,7 +174,7 @@ public class MissionEvent : MonoBehaviour
 		
 		for(int i=0; i<mToggle.Length; i++)
 		{
-			if( 0.Equals((int)currentMissionMode) )
+			if( i.Equals((int)currentMissionMode) )
 				mToggle[i].toggle.value = true;
 			else
 				mToggle[i].toggle.value = false;
