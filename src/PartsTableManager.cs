@@ -79,13 +79,17 @@ public class PartsTableManager : MonoBehaviour {
 
 		TableManager.Instance.RemoveTable(table.Name);
 
-		foreach (var cb in loadComplateDB_[characterParts.name]) {
+		List<LoadComplateCB> waiting;
+		if (!loadComplateDB_.TryGetValue(characterParts.name, out waiting)) {
+			return;
+		}
+		foreach (var cb in waiting) {
 			cb(characterParts);
 		}
 
 		// The key stays with an empty list. Later requests are answered from table_ first, so the
 		// list is not used again.
-		loadComplateDB_[characterParts.name].Clear();
+		waiting.Clear();
 	}
 
 	void OnDestroy() {
