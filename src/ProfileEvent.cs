@@ -88,13 +88,14 @@ public class ProfileEvent : MonoBehaviour {
         CharacterIcon_Profile iconGroup = obj.GetComponent<CharacterIcon_Profile>();
 
         // Clicking the highlighted icon again does nothing and plays no sound.
-        if (currentSelectProfile.Equals(iconGroup))
+        if (iconGroup == currentSelectProfile)
         {
             return;
         }
 		NGUITools.PlaySound(iconGroup.audioClip);
 
-        currentSelectProfile.SetSelect();
+        if (null != currentSelectProfile)
+            currentSelectProfile.SetSelect();
 		currentSelectProfile
 			= iconGroup;
 		currentSelectProfile.SetSelect();
