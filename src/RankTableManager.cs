@@ -113,7 +113,7 @@ public class RankTableManager : MonoBehaviour
     /// </summary>
     public long Get_Level_MaxExp(int nLevel_)
     {
-        if (table_.Count < (nLevel_ - 1) || (nLevel_ - 2) < 0)
+        if (table_.Count < nLevel_ || (nLevel_ - 2) < 0)
             return 0;
 
         return table_[nLevel_ - 1].i64Exp - table_[nLevel_ - 2].i64Exp;
@@ -177,6 +177,7 @@ public class RankTableManager : MonoBehaviour
             // A total above every threshold clamps to the last row. The span needs at least two
             // rows.
             nLevel = table_[nRankSum - 1].nRank;
+            bLevelUp = !ClientDataManager.Instance.OwnRankLevel.Equals(nLevel);
             nExp = 0;
             nMaxExp = table_[nRankSum - 1].i64Exp - table_[nRankSum - 2].i64Exp;
             bFinal = true;
