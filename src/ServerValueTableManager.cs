@@ -83,7 +83,7 @@ public class ServerValueTableManager : MonoBehaviour
 
     public long Get_Level_MaxExp(int nLevel_)
     {
-        if (table_.Length < (nLevel_ - 1) || (nLevel_ - 2) < 0)
+        if (table_.Length < nLevel_ || (nLevel_ - 2) < 0)
             return 0;
 
         return table_[nLevel_ - 1].i64Exp - table_[nLevel_ - 2].i64Exp;
