@@ -271,7 +271,7 @@ public class SpecialAttendanceEvent : MonoBehaviour
 			return a.id.Equals( SpecialEventManager.Instance.GetRewardStep );
 		});
 
-		if( _idx > -1 )
+		if( _idx > -1 && _idx < dailyIconGroup.Length )
 		{
 			dailyIconGroup[_idx].ActiveCover();
 		}
