@@ -393,9 +393,8 @@ public class StageSelectTableManager : MonoBehaviour
                 {
                     if (value.nStageID.Count > 0)
                     {
-                        // Moving backward into another section enters at its last slot, index
-                        // m_nStageMax - 1.
-                        int iIdx_Last = value.nStageID.Count - 1;
+                        // Moving backward into another section enters at its last filled slot.
+                        int iIdx_Last = Mathf.Max(0, value.nStageID.FindLastIndex(a => a > 0));
                         nPrevStageID = value.nStageID[iIdx_Last];
                         nPrevStageGroupID = value.nStageGroupID;
                         nPrevStageType = value.nGroup;
@@ -497,7 +496,7 @@ public class StageSelectTableManager : MonoBehaviour
 
         stageGroup = list.Count - 1;
 
-        stageLevel = list[stageGroup].nStageID.Count - 1;
+        stageLevel = Mathf.Max(0, list[stageGroup].nStageID.FindLastIndex(a => a > 0));
 
         return list[stageGroup].nStageID[stageLevel];
     }
