@@ -231,6 +231,9 @@ public class StageTableManager : MonoBehaviour
 
         RespawnPatternSet sepawnPatternSet;
 
+        if (null == stage_table_)
+            stage_table_ = new Dictionary<int, CTable>();
+
         foreach (int key in table.Line.Keys)
         {
             CTable tempTable = new CTable();
