@@ -74,7 +74,7 @@ public class TextureManager : MonoBehaviour
 	
 	public bool Add (string textureName, Texture texture)
 	{
-        var loadName = textureName.ToLower();
+        var loadName = textureName;
 
 		foreach(STexture sp in addingTexture_[loadName])
 		{
