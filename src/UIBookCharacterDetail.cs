@@ -28,6 +28,7 @@ public class UIBookCharacterDetail : MonoBehaviour {
 	Vector3 lastDragPlayerPosition;
 	bool isMouseDown = false;
 	int awakePoint;
+	Guid pendingLoadUid = Guid.Empty;
 
 	void LateUpdate() {
 		if (character != null) {
@@ -89,6 +90,7 @@ public class UIBookCharacterDetail : MonoBehaviour {
 
 	public void CloseFrame() {
 		uiCharacterDetailInfo.CloseFrame();
+		pendingLoadUid = Guid.Empty;
 		DestroyCharacter();
 		gameObject.SetActive(false);
 	}
@@ -168,7 +170,8 @@ public class UIBookCharacterDetail : MonoBehaviour {
 		// new character
 		LoadPrefabComplateCB loadComplateCallback = new LoadPrefabComplateCB(LoadCharacterCompleteCB);
 		// Each load gets a new Guid, which comes back as uid in LoadCharacterCompleteCB.
-		CharacterManager.Instance.LoadFromTable(characterTable.id, Guid.NewGuid(), string.Empty, loadComplateCallback);
+		pendingLoadUid = Guid.NewGuid();
+		CharacterManager.Instance.LoadFromTable(characterTable.id, pendingLoadUid, string.Empty, loadComplateCallback);
 	}
 
 	void DestroyCharacter() {
@@ -228,9 +231,10 @@ public class UIBookCharacterDetail : MonoBehaviour {
 	void LoadCharacterCompleteCB(string tableName, GameObject go, Guid uid, string name, params object[] param) {
 		// A failed load leaves no model, because CreateCharacter already destroyed the previous
 		// one.
-		if (go == null) {
+		if (go == null || uid != pendingLoadUid) {
 			return;
 		}
+		pendingLoadUid = Guid.Empty;
 
 		GameObject _go = NGUITools.AddChild(LobbySceneScriptManager.Instance.m_Root, go);
 		// For example, a prefab scale of 1 becomes 360, and a table scale of 1 gives model.scale 1
@@ -269,6 +273,7 @@ public class UIBookCharacterDetail : MonoBehaviour {
 	}
 
 	void OnDestroy() {
+		pendingLoadUid = Guid.Empty;
 		leftBtn = null;
 		rightBtn = null;
 		leftSelectBtn = null;
