@@ -89,13 +89,14 @@ public class UICharacterDetailInfo : MonoBehaviour
     }
 
     /// <summary>
-    /// Preview mode sets no characterInfo, so the level slider and awakening sprites keep their
+    /// Preview mode clears characterInfo, and the level slider and awakening sprites keep their
     /// previous state.
     /// </summary>
     public void OpenFrame(CharacterTableManager.CTable selectTable, int level, int awakePoint)
     {
         if(!gameObject.activeSelf) gameObject.SetActive(true);
 
+        characterInfo = new ClientDataManager.Mon_Info();
         characterTable = selectTable;
 
         UpdateCharacterInfo(level, awakePoint);
