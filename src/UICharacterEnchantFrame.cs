@@ -35,6 +35,10 @@ public class UICharacterEnchantFrame : MonoBehaviour
 	/// 0 means nothing is selected, so a nMonID of 0 can never be picked.
 	/// </summary>
 	private int addMonID = 0;
+	/// <summary>
+	/// The material ID sent with the last enchant request.
+	/// </summary>
+	private int sentMonID = 0;
 	
 	private List<UICharacterIcon> characterItemList = new List<UICharacterIcon>();
 	
@@ -129,16 +133,17 @@ public class UICharacterEnchantFrame : MonoBehaviour
 				}
 			}
 		}
+		sentMonID = addMonID;
 		LobbySceneScriptManager.Instance.m_WWW_Lobby_Server.SendCharacterEnchant(characterInfo.nMonID, addMonID);
 	}
 	
 	/// <summary>
-	/// Uses addMonID as it is when the answer arrives. It must not change between
-	/// SendCharacterEnchant and this call, which OnClear and CloseFrame would do.
+	/// Uses the material ID recorded when SendCharacterEnchant was called, so later changes
+	/// to addMonID by OnClear or CloseFrame do not affect it.
 	/// </summary>
 	public void RespEnchantResult()
 	{
-		ClientDataManager.Instance.DeleteMonsterList_Item(addMonID);
+		ClientDataManager.Instance.DeleteMonsterList_Item(sentMonID);
 		ClientDataManager.Instance.SetEnchantLevel(characterInfo.guid);
 		LobbySceneScriptManager.Instance.m_CharacterManagerEvent.OpenCharacterResultFrame(CharacterManagerResultType.Type_Enchant);
 	}
