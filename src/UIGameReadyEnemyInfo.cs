@@ -37,12 +37,15 @@ public class UIEnemyAdventure
             bossInfo.SetItem(monsterTable, table.level);
         }
 
-        SetAppearMonsterType(table);
+        if (table != null)
+        {
+            SetAppearMonsterType(table);
 
-        // The stage's power is cached so Refresh can re-rate it against the team without another
-        // table lookup.
-        battlePower     = table.battlePower;
-        battlePowerLb.text = MagiStringUtil.GetReplaceString(UIGameReadyEnemyInfo.GetBattlePowerStringID(battlePower), "#@Title@#", MagiStringUtil.GetString(1103404), "#@Value@#", string.Format("{0:n0}", battlePower));
+            // The stage's power is cached so Refresh can re-rate it against the team without another
+            // table lookup.
+            battlePower     = table.battlePower;
+            battlePowerLb.text = MagiStringUtil.GetReplaceString(UIGameReadyEnemyInfo.GetBattlePowerStringID(battlePower), "#@Title@#", MagiStringUtil.GetString(1103404), "#@Value@#", string.Format("{0:n0}", battlePower));
+        }
 
         SetActive(true);
     }
