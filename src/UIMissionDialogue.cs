@@ -76,7 +76,10 @@ public class UIMissionDialogue : MonoBehaviour {
         // The count is formatted with group separators, for example 1,500, put into the mission
         // string, and the result goes into the frame string's title slot.
         textLb.text     = MagiStringUtil.GetReplaceString(1110014, "#@Title@#", MagiStringUtil.GetReplaceString(missionInfo.missionTable.missionString, "#@Number@#", string.Format("{0:n0}", clearValue)));
-		yield return new WaitForSeconds(0.03f);
+		float waitEndTime = Time.realtimeSinceStartup + 0.03f;
+		while(Time.realtimeSinceStartup < waitEndTime) {
+			yield return null;
+		}
 		if(null != npcTweenSprite) {
 			npcTweenSprite.TweenOn();
 		}
