@@ -233,8 +233,11 @@ public class UIResultFrame : MonoBehaviour
             backEffect.transform.localPosition = tempEffectObj.transform.localPosition;
 
             // The character was loaded hidden. Here it is shown and put into its summon state.
-            character.SetActive(true);
-            character.SetStateSummon();
+            if (character != null)
+            {
+                character.SetActive(true);
+                character.SetStateSummon();
+            }
         }
         else
         {
@@ -470,7 +473,12 @@ public class UIResultFrame : MonoBehaviour
     /// </summary>
     private void LoadCharacterCompleteCB(string tableName, GameObject go, System.Guid uid, string name, params object[] param)
     {
-        if (go == null) return;
+        if (go == null)
+        {
+            character = null;
+            isCharacterLoadComplete = true;
+            return;
+        }
 
         GameObject characterObj = NGUITools.AddChild(LobbySceneScriptManager.Instance.m_Root, go, true);
         characterObj.transform.localScale *= 360;
