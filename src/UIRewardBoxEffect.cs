@@ -64,6 +64,9 @@ public class UIRewardBoxEffect : MonoBehaviour
         // isSwitch is passed on to the reward list as isOnMail.
         isOnMail = isSwitch;
 
+        closeIconSp.SetActive(true);
+        openGroup.SetActive(false);
+
         tweenPos.PlayForward();
     }
 
