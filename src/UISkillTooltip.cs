@@ -44,6 +44,7 @@ public class UISkillTooltip : MonoBehaviour
 		if(SkillPowerUpTableManager.Instance.FindTable(skillLevel, out levelTable) == false)
 		{
 			MagiDebug.LogError(string.Format("SkillLevelTable not found. {0}", skillLevel));
+			return;
 		}
 		
 		//스킬 해설 설정. ex) "100%의 근접공격력으로 [00f0ff]"물리"[ffffff]피해, [00f0ff]받는피해[ffffff]감소, [00f0ff]범위[ffffff]확장 [00e442](1.5m,1m,0)[ffffff], 추가 [00e442](0.1m,0m,0.1m)[ffffff] 증가"
