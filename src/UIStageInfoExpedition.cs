@@ -183,6 +183,7 @@ public class UIStageInfoExpedition : MonoBehaviour
 		ExpeditionTableManager.CTable ctable;
 		if (!ExpeditionTableManager.Instance.FindTableByID (currentStageItemID, out ctable)) {
 			MagiDebug.LogError (string.Format ("Expedition table not found. {0}", currentStageItemID));
+			return;
 		}
 
 		//---------------
