@@ -123,6 +123,7 @@ public class UIStageItemExpedition : MonoBehaviour
 		// cannot be clicked.
 		this.gameObject.GetComponent<UIButton>().isEnabled = true;
 		clearGroup.SetActive (false);
+		lockObj.SetActive (false);
 		basicInfoGroup.SetActive (false);
 		rewardGroup.SetActive (false);
 		switch (info.itemIconStateType) 
