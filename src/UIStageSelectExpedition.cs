@@ -300,7 +300,7 @@ public class UIStageSelectExpedition : MonoBehaviour
     {
         // Moves the marker only when the selected level has a stage item. A level above the item
         // count leaves the marker where it was.
-        if (this.uiStageItemExpeditionList.Count >= ClientDataManager.Instance.SelectedExpeditionStageLv)
+        if (ClientDataManager.Instance.SelectedExpeditionStageLv > 0 && this.uiStageItemExpeditionList.Count >= ClientDataManager.Instance.SelectedExpeditionStageLv)
         {
             int index = ClientDataManager.Instance.SelectedExpeditionStageLv - 1;
             UIStageItemExpedition uiStageItem = this.uiStageItemExpeditionList[index];
