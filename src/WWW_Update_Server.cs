@@ -154,9 +154,9 @@ public class WWW_Update_Server : MonoBehaviour
             Hashtable hashTable_;
             if (WWW_Error.Instance.CheckWWWtext(www.text, out hashTable_, false))
             {
-                // The type is copied before it is reset to Type_None, so the switch still
+                // The type is taken from the finished post, so the switch still
                 // dispatches on the request that just finished.
-                WWW_Update_Type www_Type = m_WWW_Update_Type;
+                WWW_Update_Type www_Type = post.type_;
                 m_WWW_Update_Type = WWW_Update_Type.Type_None;
                 switch (www_Type)
                 {
@@ -180,6 +180,7 @@ public class WWW_Update_Server : MonoBehaviour
         // The timed-out post is still at the head, because WaitForRequest never reached its
         // Dequeue.
         WWWPOST postBox = wwwPostQueue_.Dequeue();
+        m_bIs_WWW_Request = true;
         RetryServerConnect(postBox);
     }
 
@@ -189,7 +190,7 @@ public class WWW_Update_Server : MonoBehaviour
         // retry, and it passes the failed post along.
         wwwPostQueue_.Clear();
 
-        switch (m_WWW_Update_Type)
+        switch (post.type_)
         {
 			case WWW_Update_Type.Type_Download_Log: break;
 			case WWW_Update_Type.Type_Version_Check: GameResourceUpdateScene.Instance.UpdateMessageBox(
