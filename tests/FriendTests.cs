@@ -227,4 +227,20 @@ public class FriendTests
 			Assert.DoesNotContain("RecommendItem", none);
 		}
 	}
+
+	[Fact]
+	public void ARecommendedPlayerIsAskedWhateverNameTheSearchBoxStillHolds()
+	{
+		using (Harness h = new Harness())
+		{
+			Shell ann = Harness.EnterLobby(h.Settings, "Ann");
+			BeFriends(Account.Named(h, "Ann"), NewAccount(h, "Bea"));
+			OpenFriends(ann);
+			Do(ann, "tap RecommendTab");
+			Assert.Contains("\"That player is already your friend.\"", Do(ann, "type FriendSearchInput Bea"));
+			Do(ann, "tap MessageConfirmBtn");
+
+			Assert.Contains("\"Send a friend request to ", Do(ann, "tap RecommendItem/ActionBtn#1"));
+		}
+	}
 }
