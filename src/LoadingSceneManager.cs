@@ -60,8 +60,8 @@ public class LoadingSceneManager : MonoBehaviour {
 	void Start(  ) {
 		SetPanel( );
 
-		// The first entry, and demo mode, start loading at once. Otherwise only the full banner is
-		// shown here, and loading waits for an outside LoadingStart call.
+		// The first entry shows only the full banner, and loading waits for the banner's close to
+		// call LoadingStart; in demo mode, and on every later entry, loading starts at once.
 		if( !ClientDataManager.Instance.First_LoginEnter ) {
 			if( OptionManager.Instance.demoVersion ) {
 				LoadingStart( );
@@ -86,7 +86,7 @@ public class LoadingSceneManager : MonoBehaviour {
 	}
 	
 	IEnumerator StartLoadScene(  ) {
-		// Set before loading, so every later loading screen takes the banner path in Start.
+		// Set before loading, so every later loading screen skips the banner in Start.
 		ClientDataManager.Instance.First_LoginEnter = true;
 		
 		MagiUtil.GarbageCollect( );
