@@ -1,234 +1,192 @@
 using UnityEngine;
-using System;
 
-/// <summary>
-/// Serializable so the panel's references can be assigned in the inspector.
-/// </summary>
-[Serializable]
-public class UISideAdventure
+public class SideMenuFrame : MonoBehaviour 
 {
-	public GameObject obj;
+	EIcon currentSelectMenu = EIcon.Type_None;
 	public UILabel titleLb;
-	public UILabel areaLb;
-	public UILabel bossLb;
-	public UISprite bossIconSp;
-	
-	public void SetActive(bool isSwitch)
-	{
-		obj.SetActive(isSwitch);
-	}
-	
-	public void SetAdventureMenu()
-	{
-		// Updates SelectedStage, so it must come before the lookup. A missing stage leaves the
-		// previous labels.
-		ClientDataManager.Instance.Set_Find_DungeonGroup_Next_Stage();
+	public UISideAdventure adventureGroup;
+	public UISideArena arenaGroup;
+	public UISideSleep sleepGroup;
 
-		StageTableManager.CTable stageTable;
-		if(StageTableManager.Instance.FindStageIDTable(ClientDataManager.Instance.SelectedStage, out stageTable) == false)
-		{
-			return;
-		}
-		
-		titleLb.text = MagiStringUtil.GetReplaceString(1004002, "#@Title@#", MagiStringUtil.GetString(StageSelectTableManager.Instance.GetDungeonTypeStringID(ClientDataManager.Instance.SelectedStageGroup_Type)));
-		areaLb.text = MagiStringUtil.GetString(stageTable.nDest);
-		
-		bossLb.text = MagiStringUtil.GetString(1004003);
-		CharacterTableManager.CTable characterTable;
-		// A missing boss keeps the previous icon.
-		if(CharacterTableManager.Instance.FindTable(stageTable.bossID, out characterTable))
-		{
-			bossIconSp.spriteName = characterTable.IconName;
-		}
+	void ClearMenu(EIcon eIcon)
+	{
+		// The adventure group serves both adventure and infinity, and the arena group serves both
+		// arena and expedition. Every other group is hidden.
+		adventureGroup.SetActive(eIcon.Equals(EIcon.Type_Adventure)||eIcon.Equals(EIcon.Type_Infinity));
+		arenaGroup.SetActive(eIcon.Equals(EIcon.Type_Arena)||eIcon.Equals(EIcon.Type_Expedition));
+		sleepGroup.SetActive(eIcon.Equals(EIcon.Type_Sleep));
 	}
-	
+
 	/// <summary>
-	/// Returns false when the floor or its stage is missing, leaving the labels unchanged.
+	/// Only toggles when the state differs, so repeated calls with the same value do nothing.
 	/// </summary>
-	public bool SetInfinityMenu()
-	{
-		InfinityTableManager.STable infinityTable;
-		if(InfinityTableManager.Instance.FindTable(ClientDataManager.Instance.InfinityFloor, out infinityTable) == false)
-		{
-			return false;
-		}
-		
-		StageTableManager.CTable stageTable;
-		if(StageTableManager.Instance.FindStageIDTable(infinityTable.stageID, out stageTable) == false)
-		{
-			return false;
-		}
-		
-		titleLb.text = string.Empty;
-		areaLb.text = MagiStringUtil.GetReplaceString(1112083, "#@Floor@#", infinityTable.floorID.ToString());
-		
-		bossLb.text = MagiStringUtil.GetString(1004005);
-		CharacterTableManager.CTable characterTable;
-		if(CharacterTableManager.Instance.FindTable(stageTable.bossID, out characterTable))
-		{
-			bossIconSp.spriteName = characterTable.IconName;
-		}
-		return true;
-	}
-	
-	public void OnDestroy()
-	{
-		obj = null;
-		titleLb = null;
-		areaLb = null;
-		bossLb = null;
-		bossIconSp = null;
-	}
-}
-
-[Serializable]
-public class UISideArena
-{
-	public GameObject obj;
-	public UISprite rankSp;
-	public UILabel ranktitleLb;
-	public UILabel rankValueLb;
-	public UISprite rankValueBgSp;
-	
 	public void SetActive(bool isSwitch)
 	{
-		obj.SetActive(isSwitch);
-	}
-	
-	public void SetArenaMenu()
-	{
-		ClientDataManager.Arene_Own_Info own = ClientDataManager.Instance.GetArenaOwnInfo();
-		PvpTierTableManager.STable stable;
-		// No matching tier leaves the panel as it was.
-		if(PvpTierTableManager.Instance.FindPvpTierTable_Point(own.nArenaPoint, out stable) == true)
+		if (!gameObject.activeSelf.Equals(isSwitch))
 		{
-			rankSp.spriteName = stable.szIconName;
-			rankSp.width = rankSp.height = 130;
-			ranktitleLb.text = MagiStringUtil.GetString(stable.nStringID);
-			// Adds group separators, so 12345 shows as 12,345 in cultures using commas.
-			rankValueLb.text = string.Format("{0:n0}", own.nArenaPoint);
-			// The background is 30 pixels wider than the text, so a 70 wide label gets 100.
-			rankValueBgSp.width = rankValueLb.width + 30;
+			gameObject.SetActive(isSwitch);
 		}
 	}
-	
-    /// <summary>
-    /// Returns false when the selected stage level does not exist. The icon comes from the arena
-    /// max point and the stage number from the selected level; both lookups share one table
-    /// variable.
-    /// </summary>
-    public bool SetExpeditionMenu()
-    {
-        if (ExpeditionTableManager.Instance.CheckExistStep(ClientDataManager.Instance.SelectedExpeditionStageLv) == false)
-        {
-            return false;
-        }
 
-        ExpeditionTableManager.CTable table;
-		if(ExpeditionTableManager.Instance.FindExpeditionClass(ClientDataManager.Instance.GetArenaOwnInfo().nMaxPoint, out table) == true)
-		{
-            rankSp.spriteName = table.szIconName;
-			rankSp.MakePixelPerfect();
-		}
-        if (ExpeditionTableManager.Instance.FindTableByID(ClientDataManager.Instance.SelectedExpeditionStageLv, out table) == true)
-        {
-            rankValueLb.text = MagiStringUtil.GetReplaceString(1004019, "#@Value@#", table.nStageNo.ToString());
-            rankValueBgSp.width = rankValueLb.width + 30;
-        }
-
-        // The reset notice shows only when the reset count is nonzero.
-        ranktitleLb.text = ClientDataManager.Instance.OwnExpeditionResetCount.Equals(0) ? string.Empty : MagiStringUtil.GetString(1004020);
-        return true;
-    }
-
-	public void OnDestroy()
+	/// <summary>
+	/// isActive is a request. For expedition and infinity, the menu setup's return value decides
+	/// visibility, and false is never overridden. The event dungeon always hides the frame, with
+	/// all groups hidden and the title left unchanged.
+	/// </summary>
+	public void Init(EIcon eIcon, bool isActive = true)
 	{
-		obj = null;
-		rankSp = null;
-		ranktitleLb = null;
-		rankValueLb = null;
-		rankValueBgSp = null;
+		currentSelectMenu = eIcon;
+		ClearMenu(eIcon);
+		switch (eIcon)
+		{
+		case EIcon.Type_Adventure:
+			titleLb.text = MagiStringUtil.GetString(1004013);
+			adventureGroup.SetAdventureMenu();
+			break;
+		case EIcon.Type_Expedition:
+			titleLb.text = MagiStringUtil.GetString(1004018);
+			// The setup only runs when the caller asked for an active frame.
+			isActive = isActive ? arenaGroup.SetExpeditionMenu() : isActive;
+			break;
+		case EIcon.Type_Arena:
+			titleLb.text = MagiStringUtil.GetString(1004014);
+			arenaGroup.SetArenaMenu();
+			break;
+		case EIcon.Type_Infinity:
+			titleLb.text = MagiStringUtil.GetString(1004013);
+			isActive = isActive ? adventureGroup.SetInfinityMenu() : isActive;
+			break;
+		case EIcon.Type_Sleep:
+			titleLb.text = MagiStringUtil.GetString(1004016);
+			sleepGroup.SetMenu();
+			break;
+		case EIcon.Type_EventDungeonSelect:
+			isActive = false;
+			break;
+
+		}
+		SetActive(isActive);
 	}
-}
 
-[Serializable]
-public class UISideSleep
-{
-    public GameObject obj;
-    public UILabel titleLb;
-    public GameObject rewardGroup;
-    public GameObject startGroup;
-    public GameObject progressGroup;
+	/// <summary>
+	/// Starts the mode chosen in Init. A mode not listed here does nothing.
+	/// </summary>
+	public void OnMenuEnter()
+	{
+		switch (currentSelectMenu)
+		{
+		case EIcon.Type_Adventure:
+			if (TutorialManager.Instance.CheckTutorialProgress)
+				TutorialManager.Instance.ClearSelectEventSequence();
 
-    public void SetActive(bool isSwitch)
-    {
-        obj.SetActive(isSwitch);
-    }
-
-    /// <summary>
-    /// Sets the menu.
-    /// </summary>
-    public void SetMenu()
-    {
-        // Three states: nothing entered shows start, entered and still running shows progress,
-        // entered and past OwnSleepTime shows the reward. OwnSleepEnter is also the sleep table
-        // key. The side effect is hidden only while running.
-        if (ClientDataManager.Instance.OwnSleepEnter > 0)
-        {
-            if (ClientDataManager.Instance.OwnSleepTime > DateTime.Now)
-            {
-                SleepTableManager.STable table;
-                // If the entry is missing, the groups and title stay as they were.
-                if (SleepTableManager.Instance.FindTable(ClientDataManager.Instance.OwnSleepEnter, out table))
-                {
-                    rewardGroup.SetActive(false);
-                    progressGroup.SetActive(true);
-                    startGroup.SetActive(false);
-
-                    TimeSpan timeSpan = ClientDataManager.Instance.OwnSleepTime - DateTime.Now;
-                    // Percent elapsed, with nLeadTime in hours. For 8 hours the total is 28800 s,
-                    // so 7200 s left shows 75.
-                    titleLb.text = MagiStringUtil.GetReplaceString(1140021, "#@Value@#", string.Format("{0}", Mathf.RoundToInt((1.0f - (float)timeSpan.TotalSeconds / (table.nLeadTime * 60 * 60)) * 100.0f)));
-
-					if(LobbySceneScriptManager.Instance.m_LobbyEvent.SideSleepEffectObject != null)
-					{
-						LobbySceneScriptManager.Instance.m_LobbyEvent.SideSleepEffectObject.SetActive(false);
-					}
-                }
-            }
-            else
-            {
-                rewardGroup.SetActive(true);
-                progressGroup.SetActive(false);
-                startGroup.SetActive(false);
-                titleLb.text = MagiStringUtil.GetString(1004012);
-
-				if(LobbySceneScriptManager.Instance.m_LobbyEvent.SideSleepEffectObject != null)
-				{
-					LobbySceneScriptManager.Instance.m_LobbyEvent.SideSleepEffectObject.SetActive(true);
-				}
-            }
-        }
-        else
-        {
-            rewardGroup.SetActive(false);
-            progressGroup.SetActive(false);
-            startGroup.SetActive(true);
-            titleLb.text = MagiStringUtil.GetString(1140013);
-
-			if(LobbySceneScriptManager.Instance.m_LobbyEvent.SideSleepEffectObject != null)
+			ClientDataManager.Instance.SelectGameMode = ClientDataManager.GameMode.NormalMode;
+			System.Action goToGameReady = delegate
 			{
-				LobbySceneScriptManager.Instance.m_LobbyEvent.SideSleepEffectObject.SetActive(true);
-			}
-        }
-    }
+				LobbySceneScriptManager.Instance.OpenGameReady(false);
+			};
+			LobbySceneScriptManager.Instance.SetCameraFade(goToGameReady);
+			break;
+		case EIcon.Type_Expedition:
+			// Ignored while a lobby server post is pending, so repeated taps cannot send twice.
+			if (LobbySceneScriptManager.Instance.m_WWW_Lobby_Server.GetWWWSendPost)
+				return;
 
-    public void OnDestroy()
-    {
-        obj = null;
-        titleLb = null;
-        rewardGroup = null;
-        startGroup = null;
-        progressGroup = null;
-    }
+			if (ContentActiveTableManager.Instance.CheckCloseContents(ContentActiveTableManager.ActiveContents.Expedition))
+			{
+				LobbySceneScriptManager.Instance.m_MessageBoxEvent.SetWarningMessage(MagiStringUtil.GetString(1010103));
+				return;
+			}
+
+			if (TutorialManager.Instance.CheckTutorialProgress)
+				TutorialManager.Instance.ClearSelectEventSequence();
+
+			ExpeditionTableManager.CTable selTable = null;
+			// If the selected stage level has no table row, nothing happens.
+			if (ExpeditionTableManager.Instance.FindTableByID(ClientDataManager.Instance.SelectedExpeditionStageLv, out selTable))
+			{
+				if (selTable.category.Equals(ExpeditionTableManager.Category.Type_Stage))
+				{
+					// Stage entries go through a server check. Every other category opens the
+					// expedition screen directly after the fade.
+					LobbySceneScriptManager.Instance.m_WWW_Lobby_Server.SendExpeditionCheck(true);
+				}
+				else
+				{
+					System.Action goToExpedition = delegate
+					{
+						LobbySceneScriptManager.Instance.OpenExpedition(false);
+					};
+					LobbySceneScriptManager.Instance.SetCameraFade(goToExpedition);
+				}
+			}
+			break;
+		case EIcon.Type_Arena:
+			if (ContentActiveTableManager.Instance.CheckCloseContents(ContentActiveTableManager.ActiveContents.Arena))
+			{
+				LobbySceneScriptManager.Instance.m_MessageBoxEvent.SetWarningMessage(MagiStringUtil.GetString(1120064));
+				return;
+			}
+
+			if (TutorialManager.Instance.CheckTutorialProgress)
+				TutorialManager.Instance.ClearSelectEventSequence();
+
+			LobbySceneScriptManager.Instance.m_WWW_Lobby_Server.SendArenaInfo(true);		
+			break;
+		case EIcon.Type_Infinity:
+			if (LobbySceneScriptManager.Instance.m_WWW_Lobby_Server.GetWWWSendPost)
+				return;
+
+			InfinityTableManager.STable infinityTable = null;
+			// Stops silently if the current floor has no table row.
+			if (!InfinityTableManager.Instance.FindTable(ClientDataManager.Instance.InfinityFloor, out infinityTable))
+				return;
+
+			// The stage is stored before the rank check, so it is set even when the floor is still
+			// locked.
+			ClientDataManager.Instance.SelectedStage = infinityTable.stageID;
+
+			if (TutorialManager.Instance.CheckTutorialProgress && TutorialManager.Instance.CheckSelectEventSequence())
+				TutorialManager.Instance.ClearSelectEventSequence();
+
+			bool openInfinity = infinityTable.openLevel <= ClientDataManager.Instance.OwnRankLevel;
+			if (openInfinity)
+			{
+				// Game mode is set only for an open floor. Inside this branch the argument passed
+				// to SendInfinityInfo is always true.
+				ClientDataManager.Instance.SelectGameMode = ClientDataManager.GameMode.InfinityMode;
+				LobbySceneScriptManager.Instance.m_WWW_Lobby_Server.SendInfinityInfo(infinityTable.openLevel <= ClientDataManager.Instance.OwnRankLevel);
+			}
+			else
+			{
+				System.Action goToInfinity = delegate
+				{
+					LobbySceneScriptManager.Instance.OpenInfinity(false);
+				};
+				LobbySceneScriptManager.Instance.SetCameraFade(goToInfinity);
+			}
+			break;
+		case EIcon.Type_Sleep:
+			if (TutorialManager.Instance.CheckTutorialProgress)
+				TutorialManager.Instance.ClearSelectEventSequence();
+
+			System.Action goToSleep = delegate
+			{
+				LobbySceneScriptManager.Instance.OpenSleep();
+			};
+			LobbySceneScriptManager.Instance.SetCameraFade(goToSleep);
+			break;
+		}
+	}
+		
+	void OnDestroy()
+	{
+		titleLb = null;
+		// Each group's own OnDestroy runs before its reference is dropped.
+		adventureGroup.OnDestroy();
+		adventureGroup = null;
+		arenaGroup.OnDestroy();
+		arenaGroup = null;
+		sleepGroup.OnDestroy();
+		sleepGroup = null;
+	}
 }
