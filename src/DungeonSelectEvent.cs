@@ -536,12 +536,12 @@ public class DungeonSelectEvent : MonoBehaviour {
     #region LoadPrefabCompleteCB
     void LoadSelectedGroupCompleteCB(string tableName, GameObject o, Guid uid, string name, params object[] param)
     {
-        GameObject Freation = Instantiate(o) as GameObject;
-        Freation.transform.parent = this.transform;
-        Freation.transform.localPosition = Vector3.zero;
-        Freation.transform.localScale = Vector3.one;
+        GameObject frameObj = Instantiate(o) as GameObject;
+        frameObj.transform.parent = this.transform;
+        frameObj.transform.localPosition = Vector3.zero;
+        frameObj.transform.localScale = Vector3.one;
 
-        selectedFrame = Freation.GetComponent<DungeonSelectPanel_SelectedGroup>();
+        selectedFrame = frameObj.GetComponent<DungeonSelectPanel_SelectedGroup>();
 
         selectedFrame.OpenPanel(m_Stage_Table);
     }
