@@ -57,7 +57,7 @@ public class AttendanceTests
 			// The game menu reopens the calendar as it stands.
 			Steps(shell, "tap AttendanceCloseBtn", "tap MenuBtn", "tap AttendanceMenu");
 			Assert.True(Harness.Shown("Panel_Attendance_UI(Clone)"));
-			Assert.Equal(28, GameObject.Find("Frame/Items").GetComponentsInChildren<AttendanceItem>(true).Length);
+			Assert.Equal(GameServer.Accounts.AttendanceDays, GameObject.Find("Frame/Items").GetComponentsInChildren<AttendanceItem>(true).Length);
 			Assert.True(Stamped(2));
 		}
 	}
@@ -70,7 +70,7 @@ public class AttendanceTests
 			// The server's clock stays in the device's month, so the event it runs is the one the game
 			// menu shows.
 			DateTime now = DateTime.Now;
-			int nextDay = now.Day < DateTime.DaysInMonth(now.Year, now.Month) ? 1 : -1;
+			int otherDay = now.Day < DateTime.DaysInMonth(now.Year, now.Month) ? 1 : -1;
 			int shift = 0;
 			h.Server.Now = () => DateTime.Now.AddDays(shift);
 			Shell shell = EnterLobby(h.Settings, "Pim");
@@ -101,7 +101,7 @@ public class AttendanceTests
 			Assert.Equal(1, account.SpecialEventStep);
 
 			// Another day: the second day is claimed.
-			shift = nextDay;
+			shift = otherDay;
 			shell = EnterLobby(h.Settings, null);
 			Steps(shell, "tap MenuBtn", "tap SpecialAttendanceMenu");
 			Engine.Run(2f);

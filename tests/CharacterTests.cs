@@ -285,17 +285,17 @@ public class CharacterTests : IDisposable
 			Tap(shell, "MenuBtn");
 			Tap(shell, "BookMenu");
 			Assert.True(Harness.RunUntil(() => Harness.Shown("Panel_Book_UI(Clone)/Main/UIBook_Character_List"), 5f));
-			GameObject bruno = null, garo = null;
+			GameObject bruno = null, greta = null;
 			foreach (UICharacterIcon icon in GameObject.Find("Panel_Book_UI(Clone)/Main/UIBook_Character_List").GetComponentsInChildren<UICharacterIcon>())
 			{
 				if (icon.m_Name_Lb.text == "Bruno")
 					bruno = icon.gameObject;
 				if (icon.CharacterTableInfo.id == 107)
-					garo = icon.gameObject;
+					greta = icon.gameObject;
 			}
 			Assert.False(bruno.transform.Find("Unowned").gameObject.activeSelf);
 			Assert.True(bruno.transform.Find("New").gameObject.activeSelf);
-			Assert.True(garo.transform.Find("Unowned").gameObject.activeSelf);
+			Assert.True(greta.transform.Find("Unowned").gameObject.activeSelf);
 
 			TapObject(shell, bruno);
 			Assert.True(Harness.RunUntil(() => Harness.Shown("UIBook_Character_Detail_Frame(Clone)"), 5f));
