@@ -147,7 +147,7 @@ public class AdventureTests : IDisposable
 				for (int stage = 10001; stage <= 10020; stage++)
 					h.Server.Accounts.ClearStage(a, stage, 100);
 			});
-			Assert.Equal(2, ClientDataManager.Instance.SelectedStageGroup_Type);
+			Assert.Equal(Const.Stage.TYPE_HERO, ClientDataManager.Instance.SelectedStageGroup_Type);
 			Assert.Equal("Hero_Adventure_Map", GameObject.Find(Map + "/Map/World").GetComponent<UISprite>().spriteName);
 			Assert.True(OnFire(1));
 			string hero = shell.Execute("show");
@@ -160,7 +160,7 @@ public class AdventureTests : IDisposable
 
 			// The normal tier opens at the group of its last cleared stage.
 			Tap(shell, "NormalTierBtn");
-			Assert.Equal(1, ClientDataManager.Instance.SelectedStageGroup_Type);
+			Assert.Equal(Const.Stage.TYPE_NORMAL, ClientDataManager.Instance.SelectedStageGroup_Type);
 			Assert.Equal("Normal_Adventure_Map", GameObject.Find(Map + "/Map/World").GetComponent<UISprite>().spriteName);
 			Assert.Equal("2-1", Stage(1).numberLb.text);
 			Assert.Contains("Stars  \"★ 20/30\"", shell.Execute("show"));

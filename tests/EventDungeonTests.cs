@@ -253,10 +253,10 @@ public class EventDungeonTests : IDisposable
 		}
 	}
 
-	/// <summary>The account's count of each reward type (2: its gold).</summary>
+	/// <summary>The account's count of each reward type (RewardGold: its gold).</summary>
 	private static int[] Owned(Harness h, int[] types)
 	{
 		lock (h.Server.Accounts)
-			return Array.ConvertAll(types, t => t == 2 ? Account(h).Gold : Account(h).GoodsCount(t));
+			return Array.ConvertAll(types, t => t == GameServer.Accounts.RewardGold ? Account(h).Gold : Account(h).GoodsCount(t));
 	}
 }

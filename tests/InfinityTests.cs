@@ -100,7 +100,7 @@ public class InfinityTests : IDisposable
 				a.Gold = 1500;
 				a.Monsters.ForEach(m => m.Level = 15);
 				for (int s = 0; s < 3; s++)
-					a.Teams[3, s] = a.Teams[0, s];
+					a.Teams[GameServer.Accounts.InfinityTeam, s] = a.Teams[0, s];
 			});
 			int jewels = Account(h).Cash;
 			OpenTower(shell);
