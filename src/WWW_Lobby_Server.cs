@@ -1885,8 +1885,6 @@ public class WWW_Lobby_Server : MonoBehaviour
 		TutorialManager.Instance.RespClear();
 	}
 	
-	// The replies below feed screens that later work builds.
-	
 	/// <summary>
 	/// message: {"profile_number":iconID}. The icon asked for is the one the profile panel has
 	/// selected; the panel stores it and refreshes the main bar.
