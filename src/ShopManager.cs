@@ -279,7 +279,7 @@ public class ShopManager
         }
 
         // Store payments go through the SDK, never through this button.
-        if (info.nPriceType.Equals(1000))
+        if (info.nPriceType.Equals((int)ItemType.Type_Cash))
         {
             return false;
         }
