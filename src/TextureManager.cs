@@ -74,9 +74,7 @@ public class TextureManager : MonoBehaviour
 	
 	public bool Add (string textureName, Texture texture)
 	{
-        var loadName = textureName;
-
-		foreach(STexture sp in addingTexture_[loadName])
+		foreach(STexture sp in addingTexture_[textureName])
 		{
 			if (sp.loadComplateCB != null)
 				sp.loadComplateCB(sp.textureName, texture, sp.param);
@@ -84,10 +82,10 @@ public class TextureManager : MonoBehaviour
 		
 		addingTexture_.Remove(textureName);
 		
-		if (texture_.ContainsKey(loadName) == true)
+		if (texture_.ContainsKey(textureName) == true)
 			return true;
 		
-		texture_.Add(loadName, texture);
+		texture_.Add(textureName, texture);
 		
 		return true;
 	}

@@ -154,11 +154,9 @@ public class WWW_Update_Server : MonoBehaviour
             Hashtable hashTable_;
             if (WWW_Error.Instance.CheckWWWtext(www.text, out hashTable_, false))
             {
-                // The type is taken from the finished post, so the switch still
-                // dispatches on the request that just finished.
-                WWW_Update_Type www_Type = post.type_;
+                // The switch dispatches on the finished post's own type.
                 m_WWW_Update_Type = WWW_Update_Type.Type_None;
-                switch (www_Type)
+                switch (post.type_)
                 {
                     case WWW_Update_Type.Type_Version_Check:    SetVersionCheck(hashTable_); break;
                 }
