@@ -268,7 +268,7 @@ namespace GameServer
 		public static JsonObject MonsterJson(Account account, Monster monster)
 		{
 			JsonObject mon = new JsonObject { ["monster_id"] = monster.Id, ["monster_code"] = monster.Code };
-			for (int slot = 1; slot <= 6; slot++)
+			for (int slot = 1; slot <= GearEquipMax; slot++)
 				mon["equip_0" + slot] = Worn(account, monster.Id, slot);
 			mon["passive_slot"] = monster.PassiveSlot;
 			mon["level"] = monster.Level;

@@ -127,7 +127,7 @@ namespace GameServer
 						int type;
 						if (!int.TryParse(cell, out type) || type <= 0)
 							continue;
-						if (type == 2)
+						if (type == RewardGold)
 							account.Gold += count;
 						else
 							account.Goods[type] = account.GoodsCount(type) + count;

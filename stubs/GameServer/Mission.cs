@@ -119,7 +119,7 @@ namespace GameServer
 			{
 				if (account.Monsters.Count >= CharacterMax)
 					return Error("character inventory full");
-				if (type != 21)
+				if (type != RewardCharacter)
 					value = Draw(Path.Combine(server_.DataPath, "table", "characters.txt"), "nGrade", DrawGrade(type), 101, 199);
 				Monster monster = new Monster();
 				monster.Id = nextMonsterId_++;
@@ -131,7 +131,7 @@ namespace GameServer
 			{
 				if (account.UnwornGearCount() >= GearMax)
 					return Error("gear inventory full");
-				if (type != 22)
+				if (type != RewardGear)
 					value = Draw(Path.Combine(server_.DataPath, "table", "item.txt"), "nGrade", DrawGrade(type), 0, int.MaxValue);
 				Gear gear = new Gear();
 				gear.Id = nextGearId_++;
@@ -143,13 +143,13 @@ namespace GameServer
 			{
 				switch (type)
 				{
-					case 1: account.Point += value; break;
-					case 2: account.Gold += value; break;
-					case 3:
+					case RewardPoint: account.Point += value; break;
+					case RewardGold: account.Gold += value; break;
+					case RewardSword:
 						Regenerate(account);
 						account.Swords += value;
 						break;
-					case 4: account.Cash += value; break;
+					case RewardJewel: account.Cash += value; break;
 					default: return Error("unknown reward type " + type);
 				}
 			}
@@ -352,12 +352,12 @@ namespace GameServer
 		// (21) or gear (22), or a draw of one.
 		private static bool IsCharacterReward(int type)
 		{
-			return type == 21 || type == 26 || (type >= 73 && type <= 76);
+			return type == RewardCharacter || type == RandomCharacter || (type >= 73 && type <= 76);
 		}
 
 		private static bool IsGearReward(int type)
 		{
-			return type == 22 || type == 27 || (type >= 82 && type <= 86);
+			return type == RewardGear || type == RandomGear || (type >= 82 && type <= 86);
 		}
 
 		/// <summary>The grade a draw gives: 73..76 are grades 3..6, 82..86 grades 2..6; 26 and 27 any grade up to 3.</summary>

@@ -49,7 +49,7 @@ namespace GameServer
 				int grade;
 				if (!grades.TryGetValue(monster.Code, out grade) || codes.Contains(monster.Code))
 					continue;
-				if (monster.Level >= grade * 10 + monster.EnchantLevel * 2)
+				if (monster.Level >= grade * CharacterLevelPerGrade + monster.EnchantLevel * CharacterLevelPerEnchant)
 					codes.Add(monster.Code);
 			}
 			return codes;

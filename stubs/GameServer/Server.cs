@@ -228,8 +228,8 @@ namespace GameServer
 			JsonObject shutdownInfo = new JsonObject { ["is_shutdown"] = shutdown ? 1 : 0 };
 			if (shutdown)
 			{
-				shutdownInfo["start_dt"] = MaintenanceStart.Value.ToString("yyyy-MM-dd HH:mm:ss");
-				shutdownInfo["end_dt"] = MaintenanceEnd.Value.ToString("yyyy-MM-dd HH:mm:ss");
+				shutdownInfo["start_dt"] = MaintenanceStart.Value.ToString(Accounts.TimeFormat);
+				shutdownInfo["end_dt"] = MaintenanceEnd.Value.ToString(Accounts.TimeFormat);
 			}
 			return new JsonObject
 			{
@@ -252,8 +252,7 @@ namespace GameServer
 			{
 				aes.Key = Encoding.UTF8.GetBytes(cryptKey_);
 				aes.IV = Encoding.UTF8.GetBytes(iv_);
-				byte[] data = Convert.FromBase64String(base64);
-				return Encoding.UTF8.GetString(aes.DecryptCbc(data, aes.IV));
+				return Encoding.UTF8.GetString(aes.DecryptCbc(Convert.FromBase64String(base64), aes.IV));
 			}
 		}
 	}
