@@ -76,8 +76,8 @@ public class ProfileEvent : MonoBehaviour {
 			return;
 		}
 		
-		// Nothing is sent when the highlighted icon is already the owned one.
-		if(ClientDataManager.Instance.OwnProfileIconNumber.Equals(currentSelectProfile.CheckIconID)) {
+		// Nothing is sent when no icon is highlighted or the highlighted one is already owned.
+		if(null == currentSelectProfile || ClientDataManager.Instance.OwnProfileIconNumber.Equals(currentSelectProfile.CheckIconID)) {
 			return;	
 		}
 		LobbySceneScriptManager.Instance.m_WWW_Lobby_Server.SendUserProfileChange(currentSelectProfile.CheckIconID);
