@@ -23,17 +23,6 @@ public class DungeonTests : IDisposable
 		ClientDataManager.Instance = new ClientDataManager();
 	}
 
-	private static bool LobbyReady()
-	{
-		return LobbySceneScriptManager.Instance != null && LobbySceneScriptManager.Instance.LoadComplete;
-	}
-
-	private static bool Shown(string path)
-	{
-		GameObject go = GameObject.Find(path);
-		return go != null && go.activeInHierarchy;
-	}
-
 	private static void OpenMap(Shell shell)
 	{
 		Tap(shell, "AdventureMode");

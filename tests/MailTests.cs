@@ -5,11 +5,6 @@ using static Harness;
 
 public class MailTests
 {
-	private static int Count(Harness h, string line)
-	{
-		return h.Server.Log.FindAll(l => l == line).Count;
-	}
-
 	/// <summary>The plain (goods) mails of a category: what claiming all of that tab takes.</summary>
 	private static List<GameServer.Mail> PlainMails(GameServer.Account account, int category)
 	{

@@ -17,7 +17,7 @@ public class ProfileTests
 			Shell shell = EnterLobby(h.Settings, "Quy");
 			Assert.Equal("icon_hero_101", ProfileIcon());
 			// The grade 1 character 106 raised to its level cap (grade × 10).
-			GameServer.Account account = h.Server.Accounts.Find(ClientDataManager.Instance.account_ID);
+			GameServer.Account account = Account(h);
 			account.Monsters.Find(m => m.Code == 106).Level = 10;
 
 			Steps(shell, "tap ProfileBtn");

@@ -49,7 +49,7 @@ public class SleepTests
 			Assert.False(Harness.Shown("Panel_Reward_Token_Info_UI(Clone)/Frame"));
 			Assert.True(Harness.Shown("SleepStartBtn"));
 			Assert.Equal(1, Count(h, "/lobby 20025"));
-			Assert.Equal(6000, h.Server.Accounts.Find(ClientDataManager.Instance.account_ID).Gold);
+			Assert.Equal(6000, Account(h).Gold);
 		}
 	}
 
@@ -104,8 +104,8 @@ public class SleepTests
 			Assert.Contains("Message  \"sleep not done\"", refused);
 			Assert.False(Harness.Shown("Panel_Reward_Token_Info_UI(Clone)/Frame"));
 			Assert.Contains("Value  \"5,000\"", refused);
-			Assert.Equal(1, h.Server.Accounts.Find(ClientDataManager.Instance.account_ID).SleepEnter);
-			Assert.Equal(5000, h.Server.Accounts.Find(ClientDataManager.Instance.account_ID).Gold);
+			Assert.Equal(1, Account(h).SleepEnter);
+			Assert.Equal(5000, Account(h).Gold);
 		}
 	}
 
