@@ -155,8 +155,7 @@ namespace GameServer
 			int count = IntCell(reward, "nGoodsCount_00");
 			if (count <= 0)
 				return;
-			if (!AddGoods(account, type, count))
-				account.Goods[type] = account.GoodsCount(type) + count;
+			AddAnyGoods(account, type, count);
 			rewardJson["RewardType"] = "Goods";
 			rewardJson["RewardCode"] = type;
 			rewardJson["RewardCount"] = count;

@@ -127,10 +127,7 @@ namespace GameServer
 						int type;
 						if (!int.TryParse(cell, out type) || type <= 0)
 							continue;
-						if (type == RewardGold)
-							account.Gold += count;
-						else
-							account.Goods[type] = account.GoodsCount(type) + count;
+						AddAnyGoods(account, type, count);
 						rewards.Add(new JsonObject { ["rewardType"] = type, ["rewardValue"] = count });
 					}
 				}

@@ -64,7 +64,7 @@ namespace GameServer
 			int reached;
 			if (!int.TryParse(Field(request, "SectionNum"), out reached) || reached <= sections)
 				return new JsonObject { ["infinite"] = account.InfinityFloor };
-			AddGoods(account, IntCell(row, "nItemType"), IntCell(row, "nItemValue"));
+			AddAnyGoods(account, IntCell(row, "nItemType"), IntCell(row, "nItemValue"));
 			account.InfinityFloor++;
 			return new JsonObject { ["infinite"] = account.InfinityFloor };
 		}

@@ -269,5 +269,12 @@ namespace GameServer
 				default: return false;
 			}
 		}
+
+		/// <summary>Adds goods of any client ItemType: those AddGoods keeps in their own fields, the others (runes, essences, …) in Goods.</summary>
+		public void AddAnyGoods(Account account, int itemType, int count)
+		{
+			if (!AddGoods(account, itemType, count))
+				account.Goods[itemType] = account.GoodsCount(itemType) + count;
+		}
 	}
 }
