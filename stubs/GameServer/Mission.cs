@@ -121,11 +121,7 @@ namespace GameServer
 					return Error("character inventory full");
 				if (type != RewardCharacter)
 					value = Draw(Path.Combine(server_.DataPath, "table", "characters.txt"), "nGrade", DrawGrade(type), 101, 199);
-				Monster monster = new Monster();
-				monster.Id = nextMonsterId_++;
-				monster.Code = value;
-				account.Monsters.Add(monster);
-				rewardId = monster.Id;
+				rewardId = AddMonster(account, value).Id;
 			}
 			else if (IsGearReward(type))
 			{
@@ -133,25 +129,14 @@ namespace GameServer
 					return Error("gear inventory full");
 				if (type != RewardGear)
 					value = Draw(Path.Combine(server_.DataPath, "table", "item.txt"), "nGrade", DrawGrade(type), 0, int.MaxValue);
-				Gear gear = new Gear();
-				gear.Id = nextGearId_++;
-				gear.Code = value;
-				account.Gear.Add(gear);
-				rewardId = gear.Id;
+				rewardId = AddGear(account, value).Id;
 			}
 			else
 			{
-				switch (type)
-				{
-					case RewardPoint: account.Point += value; break;
-					case RewardGold: account.Gold += value; break;
-					case RewardSword:
-						Regenerate(account);
-						account.Swords += value;
-						break;
-					case RewardJewel: account.Cash += value; break;
-					default: return Error("unknown reward type " + type);
-				}
+				if (type == RewardSword)
+					Regenerate(account);
+				if (!AddGoods(account, type, value))
+					return Error("unknown reward type " + type);
 			}
 
 			// An achievement goes on to its next rank with a higher target; the last rank, and every
