@@ -192,7 +192,6 @@ public class StageTableManager : MonoBehaviour
     void Awake()
     {
         _instance = this;
-        stage_table_ = new Dictionary<int, CTable>();
     }
 
     // Use this for initialization
