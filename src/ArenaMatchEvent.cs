@@ -88,11 +88,8 @@ public class ArenaMatchEvent : MonoBehaviour
         // An empty enemy team skips loading, and the info group is shown at once.
         if (enemyTeamInfo_List.Count.Equals(0) == false)
         {
+            // Holds the reveal until every character of the team has loaded.
             yield return StartCoroutine(SetEnemyTeamCharacter(enemyTeamInfo_List));
-
-            // Holds the reveal until the last character's load callback has set isCreateComplete.
-            while (isCreateComplete == false)
-                yield return null;
         }
 
 
