@@ -262,7 +262,7 @@ public class PatchManager : MonoBehaviour
 
     public IEnumerator LoadCert()
     {
-        string certUrl = string.Format("http://{0}/cert.pem", OptionManager.Instance.GetDownloadPath());
+        string certUrl = string.Format("https://{0}/cert.pem", OptionManager.Instance.GetDownloadPath());
         WWW www = new WWW(certUrl);
         
 		yield return www;
